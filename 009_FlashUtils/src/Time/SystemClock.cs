@@ -1,0 +1,10 @@
+using System;
+
+namespace Flash.Utils.Time
+{
+
+    public class SystemClock : ISystemClock
+    {
+        public DateTime UtcNow => DateTime.UtcNow;
+    }
+}

@@ -1,0 +1,787 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Flash.Common.ServiceResponse
+{
+    public enum ServiceResponseCode
+    {
+        [System.ComponentModel.Description("None")]
+        Ok,
+
+        [System.ComponentModel.Description("The instrument or some modules could not be initialized.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        ModuleInitError,
+
+        [System.ComponentModel.Description("The firmware performed an unexpected reboot.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        FwUnexpectedReboot,
+
+        [System.ComponentModel.Description("CSW Unexpected Shutdown")]
+        CswUnexpectedShutdown,
+
+        [System.ComponentModel.Description("There is no enough space on the Instrument to proceed with the update. Delete temporary data to free up some disk space. Contact your local administrator for assistance. If the problem still exists, please contact RALSATRA Technical Services.")]
+        NoEnoughSpaceForUpdate = 28,
+
+        //Hand Errors
+        [System.ComponentModel.Description("Failed to initialize Hand module.")]
+        HandInitError = 199,
+        //PrimerRoller Errors
+        [System.ComponentModel.Description("Failed to initialize PrimerRoller module.")]
+        PrimerRollerInitError = 299,
+        //Cycler Errors
+        [System.ComponentModel.Description("Failed to initialize Cycler module.")]
+        CyclerInitError = 399,
+        //Imager Errors
+        [System.ComponentModel.Description("Failed to initialize Imager module.")]
+        ImagerInitError = 499,
+        //Drawer Errors
+        [System.ComponentModel.Description("Failed to initialize Drawer module.")]
+        DrawerInitError = 699,
+        //Barcode Scanner Errors
+        [System.ComponentModel.Description("Failed to initialize Barcode Scanner module.")]
+        BarcodeScannerInitError = 129,
+
+        //Hand Errors
+        [System.ComponentModel.Description("A critical error has been detected in the gripper module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandGenericError = 100,
+        //PrimerRoller Errors
+        [System.ComponentModel.Description("A critical error has been detected in the partitioning module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerGenericError = 200,
+        //Cycler Errors
+        [System.ComponentModel.Description("A critical error is detected in the thermocycler module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerGenericError = 300,
+        //Imager Errors
+        [System.ComponentModel.Description("A critical error is detected in the imaging module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        ImagerGenericError = 400,
+        //Drawer Errors
+        [System.ComponentModel.Description("A critical error is detected in the drawer. Contact your local admnistrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DrawerGenericError = 600,
+        //Sensor Errors
+
+        [System.ComponentModel.Description("There is a generic issue with sensors. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SensorGenericError = 40,
+
+        [System.ComponentModel.Description("The communication to sensor is failed. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SensorReadError,
+
+        [System.ComponentModel.Description("No Reference - Invalid sensor type")]
+        InvalidSensorType,
+
+        [System.ComponentModel.Description("No Reference - Unavailable sensor")]
+        UnavailableSensor,
+
+        [System.ComponentModel.Description("No Reference - Plate still detected")]
+        PlateStillDetected,
+
+        [System.ComponentModel.Description("Sensor: read-out value too small/large, sensor may be damaged")]
+        SensorReadOutValueError,
+
+        [System.ComponentModel.Description("This instrument is out of service and cannot be used to run a plate. Please contact support for assistance.")]
+        InstrumentOutOfService = 50,
+
+        [System.ComponentModel.Description("No Reference - Homing error")]
+        HomingError = 60,
+
+        [System.ComponentModel.Description("No Reference - Moving error")]
+        MovingError = 70,
+
+        [System.ComponentModel.Description("No Reference - Following error")]
+        FollowingError = 80,
+
+        [System.ComponentModel.Description("No Reference - Clear Faults error")]
+        ClearFaultsError = 91,
+
+        [System.ComponentModel.Description("No Reference - Temperature warning")]
+        TemperatureWarning,
+
+        [System.ComponentModel.Description("No Reference - Temperature error")]
+        TemperatureError,
+
+        [System.ComponentModel.Description("An error prevented the instrument from completing a movement sequence. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        RunSequenceError,
+
+        [System.ComponentModel.Description("No Reference - Disc: no write access")]
+        DiscNoWriteAccess = 20,
+
+        [System.ComponentModel.Description("Low disk space.\\n\\nYou do not have enough disk space to proceed with this task. Delete temporary data to free up some disk space. Contact your local administrator for assistance.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DiscNotEnoughSpace,
+
+        [System.ComponentModel.Description("There are no logs found for selected date range.")]
+        SpBackupDateRangeNotFound,
+
+        [System.ComponentModel.Description("USB drive is not connected. Connect the USB drive to download the file.")]
+        DiskNotFound,
+
+        [System.ComponentModel.Description("The upload cannot be completed because this backup is created in a version that is not compatible with the current version of the software.")]
+        BackupVersionNotMatch,
+
+        [System.ComponentModel.Description("Backup file could not be found.")]
+        BackupFileNotFound,
+
+        [System.ComponentModel.Description("The data could not be copied to/from USB drive. Try again.")]
+        GenericIOError,
+
+        [System.ComponentModel.Description("Upload support package not supported. You are using simulated suite.")]
+        NotSupportedSimulationMode,
+
+        [System.ComponentModel.Description("Change priority state unsatisfied")]
+        ChangePriorityStateUnsatisfied = 30,
+
+        [System.ComponentModel.Description("Change priority can not find substitute")]
+        ChangePriorityCanNotFindSubstitute,
+
+        [System.ComponentModel.Description("There is no RALSATRA Nanoplate labware file found for the loaded plate. \\n\\nContact your local administrator to synchronize the labware files or restart the instrument to download the latest labware files from the Software Suite.")]
+        PlateDefinitionNotFound = 32,
+
+        [System.ComponentModel.Description("The required plate recovery task cannot be performed because there is no free plate slot available in the tray. Remove at least one plate from the drawer and close it.")]
+        DrawerFull,
+
+        [System.ComponentModel.Description("Expired plate")]
+        ExpiredPlate,
+
+        [System.ComponentModel.Description("The drawer is currently in use. Try opening/closing the drawer later.")]
+        EjectRetractRejectedDrawerBusy,
+
+        [System.ComponentModel.Description("Retract rejected, wrong plate position")]
+        RetractRejectedWrongPlatePosition,
+
+        [System.ComponentModel.Description("The drawer is currently in use. Try opening/closing the drawer later.")]
+        EjectRejectedDrawerBooked,
+
+        [System.ComponentModel.Description("Only one tray can be ejected at a time. Close the previous tray before opening the next tray.")]
+        EjectRejectedAnotherDrawerEjected,
+
+        [System.ComponentModel.Description("The tray cannot be ejected at this time because all slots in this tray contains a plate that is currently running.")]
+        EjectRejectedNoFreeSlots,
+
+        [System.ComponentModel.Description("Run steps failed to complete because you removed the plate during a run. Add a new run step in the Software Suite or instrument to rerun the plate.")]
+        RunningPlateTaken = 700,
+
+        [System.ComponentModel.Description("Opening/closing of drawer was requested at a time where no opening/closing is possible. Retry once again.")]
+        DrawerPushedNoActionAllowed = 706,
+
+        [System.ComponentModel.Description("Auto retract warning")]
+        AutoRetractWarning = 851,
+
+
+
+        //Hand Errors
+        [System.ComponentModel.Description("Activated position for Hand gripper is out of range. Please contact RALSATRA Technical Services.")]
+        HandActivatedPositionOutOfRange = 101,
+
+        //PrimerRoller Errors
+        [System.ComponentModel.Description("The plate type is not supported. Remove the plate from the instrument.")]
+        PrimerRollerUnsupportedPlateType = 201,
+
+        //Imager Errors
+        [System.ComponentModel.Description("The imaging module do not support this plate type. Please contact RALSATRA Technical Services.")]
+        ImagerUnsupportedPlateType = 401,
+
+        [System.ComponentModel.Description("A movement position is out of range. Contact your local administrator to resolve the partitioning module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerPositionOutOfRange = 202,
+
+        [System.ComponentModel.Description("A movement velocity is out of range. Contact your local administrator to resolve the partitioning module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerVelocityOutOfRange = 203,
+
+        [System.ComponentModel.Description("A movement acceleration is out of range. Contact your local administrator to resolve the partitioning module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerAccelerationOutOfRange = 204,
+
+        [System.ComponentModel.Description("A movement waypoint cannot be found. Contact your local administrator to resolve the partitioning module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerWaypointNotFound = 205,
+
+        //Cycler Errors
+        [System.ComponentModel.Description("The set temperature is out of range. Please contact RALSATRA Technical Services.")]
+        CyclerTemperatureOutOfRange = 302,
+
+        [System.ComponentModel.Description("The set ramping speed is out of range. Please contact RALSATRA Technical Services.")]
+        CyclerRampingSpeedOutOfRange = 303,
+
+        [System.ComponentModel.Description("The set cycling profile contains empty steps. Please contact RALSATRA Technical Services.")]
+        CyclerEmptyTask = 304,
+
+        [System.ComponentModel.Description("The cycling gradient array is empty. Please contact RALSATRA Technical Services.")]
+        CyclerGradientArrayEmpty = 305,
+
+        [System.ComponentModel.Description("The cycling gradient temperatures are out of range. Please contact RALSATRA Technical Services.")]
+        CyclerGradientTemperatureOutOfRange = 306,
+
+        //Imager Errors
+        [System.ComponentModel.Description("The selected imaging channels are not available. Remove the plate and change the imaging channels in the Software Suite or Instrument Software. \\n\\nPlease contact RALSATRA Technical Services for assistance if you want to upgrade your instrument.")]
+        ImagerChannelNotAvailable = 402,
+
+        [System.ComponentModel.Description("The set gain is out of range. Please contact RALSATRA Technical Services.")]
+        ImagerGainOutOfRange = 403,
+
+        [System.ComponentModel.Description("The set exposure is out of range. Please contact RALSATRA Technical Services.")]
+        ImagerExposureOutOfRange = 404,
+
+        [System.ComponentModel.Description("No Reference - Imager: exposure not supported")]
+        ImagerExposureNotSupported = 407,
+
+        [System.ComponentModel.Description("No Reference - Imager: gain not supported")]
+        ImagerGainNotSupported = 408,
+
+        [System.ComponentModel.Description("No Reference - Imager: set binning error")]
+        ImagerSetBinningError = 409,
+
+        [System.ComponentModel.Description("The imaging process contains empty steps. Please contact RALSATRA Technical Services.")]
+        ImagerEmptyTask = 405,
+
+        //ERROR STATE - LAST STEP FAILED;PRIMER ROLLER ERRORS
+        [System.ComponentModel.Description("The remaining steps cannot be performed because the priming task is aborted. You can no longer use this plate.")]
+        PrimerRollerAborted = 206,
+
+        //ERROR STATE - LAST STEP FAILED;CYCLER ERRORS
+        [System.ComponentModel.Description("This step failed to execute because the previous step is aborted. You can no longer use this plate.")]
+        CyclerNotExecutedFormerRunStepFailed = 310,
+
+        [System.ComponentModel.Description("The remaining steps cannot be performed because the cycling task is aborted. Define a new thermocycling profile and imaging steps in the Software Suite or instrument to rerun this plate.\\n\\nPlease contact RALSATRA Technical Services if you require assitance regarding the aborted cycling process.")]
+        CyclerAborted = 311,
+
+        //ERROR STATE - LAST STEP FAILED;IMAGER ERRORS
+        [System.ComponentModel.Description("This imaging task failed to execute because the cycling step for this plate is aborted during a previous run. You can no longer use this plate.")]
+        ImagerNotExecutedFormerRunStepFailed = 410,
+
+        [System.ComponentModel.Description("The remaining steps cannot be performed because the imaging step is aborted. Define a new imaging step in the Software Suite or instrument to rerun this plate.")]
+        ImagerAborted = 411,
+
+        //BarcodeScanner Errors
+        [System.ComponentModel.Description("The barcode reader cannot read the plate barcode or the barcode is wrong. Check if the barcode is damaged and retry scanning the plate. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandBarcodeGenericError = 120,
+
+        [System.ComponentModel.Description("The plate barcode cannot be read.\\n\\nCheck if the plate barcode is damaged or if the plate is incorrectly placed on the tray slot.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        BarcodeNotDetected,
+
+        [System.ComponentModel.Description("The system cannot detect the top seal of the plate.\\n\\nEnsure that the top seal is placed properly on the plate.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        TopSealNotDetected,
+
+        //Cycler Errors
+        [System.ComponentModel.Description("A critical error is detected in the thermocycler module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerEnablingError = 320,
+
+        [System.ComponentModel.Description("A critical error is detected in the thermocycler module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerDisablingError,
+
+        [System.ComponentModel.Description("No Reference - Cycler: StartingRampSoak error")]
+        CyclerStartingRampSoakError,
+
+        [System.ComponentModel.Description("No Reference - Cycler: StoppingRampSoak error")]
+        CyclerStoppingRampSoakError,
+
+        [System.ComponentModel.Description("The specified temperature is incorrect.\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerSetTemperatureError,
+
+        [System.ComponentModel.Description("No Reference - Cycler: GetCurrentTemperature error")]
+        CyclerGetCurrentTemperatureError,
+
+        [System.ComponentModel.Description("This task cannot be performed due to a maintenance error.")]
+        CyclerMaintenanceError,
+
+        [System.ComponentModel.Description("A critical error has been detected in the thermocycler module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerRestarted = 330,
+
+        [System.ComponentModel.Description("No Reference - Cycler: RampSoakStatus error")]
+        CyclerRampSoakStatusError,
+
+        [System.ComponentModel.Description("No Reference - Cycler: GetTargetTemperature error")]
+        CyclerGetTargetTemperatureError,
+
+        //Imager Errors
+        [System.ComponentModel.Description("A capture error occurred in the imaging module. Please contact RALSATRA Technical Services.")]
+        ImagerTimeOut = 420,
+
+        [System.ComponentModel.Description("A preview error occurred in the imaging module. Please contact RALSATRA Technical Services.")]
+        ImagerPreviewError = 422,
+
+        [System.ComponentModel.Description("A defect was detected in the Imaging Module (LED power error). Please contact RALSATRA Technical Service.")]
+        ImagerPowerLEDError = 424,
+
+        [System.ComponentModel.Description("No Reference - Imager: calculate auto-exposure error")]
+        ImagerCalculateAutoExposure = 430,
+
+        //Plate transfer - Error handling
+        [System.ComponentModel.Description("Due to a technical issue images could not be transferred to the Suite. Please set up an additional imaging step and re-image the plate to get the images.")]
+        GenericImageTransferError = 490,
+
+        [System.ComponentModel.Description("Notify image transfer started failed")]
+        NotifyImageTransferStartedFailed = 491,
+
+        [System.ComponentModel.Description("Due to missing communication images could not be transferred to the Suite. Please check your Suite connection. Images will be transferred automatically, once connection is successfully re-established. If the images were not transferred to your Suite please re-image the plate.")]
+        ImageTransferFailed,
+
+        //Drawer Errors
+        [System.ComponentModel.Description("No Reference - Drawer: set plates error")]
+        DrawerSetPlatesError = 630,
+
+        [System.ComponentModel.Description("No Reference - Drawer: Led indicator error")]
+        DrawerLedIndicatorError,
+
+        [System.ComponentModel.Description("The trays are currently in error state. Close all trays and clear faults.")]
+        ClearTrayError,
+
+        //Sensor Errors
+        [System.ComponentModel.Description("No Reference - Hand: sensor error")]
+        HandSensorError = 140,
+
+        [System.ComponentModel.Description("No Reference - PrimerRoller: sensor error")]
+        PrimerRollerSensorError = 240,
+
+        [System.ComponentModel.Description("A critical error has been detected in the thermocycler module. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerSensorError = 340,
+
+        [System.ComponentModel.Description("The drawer detected a sensor issue. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DrawerSensorError = 640,
+
+        [System.ComponentModel.Description("No Reference - Hand: invalid sensor type")]
+        HandInvalidSensorType = 141,
+
+        [System.ComponentModel.Description("No Reference - PrimerRoller: invalid sensor type")]
+        PrimerRollerInvalidSensorType = 241,
+
+        [System.ComponentModel.Description("No Reference - Cycler: invalid sensor type")]
+        CyclerInvalidSensorType = 341,
+
+        [System.ComponentModel.Description("No Reference - Drawer: invalid sensor type")]
+        DrawerInvalidSensorType = 641,
+
+        [System.ComponentModel.Description("No Reference - Hand: sensor not available")]
+        HandUnavailableSensor = 142,
+
+        [System.ComponentModel.Description("No Reference - PrimerRoller: sensor not available")]
+        PrimerRollerUnavailableSensor = 242,
+
+        [System.ComponentModel.Description("No Reference - Cycler: sensor not available")]
+        CyclerUnavailableSensor = 342,
+
+        [System.ComponentModel.Description("No Reference - Drawer: sensor not available")]
+        DrawerUnavailableSensor = 642,
+
+        [System.ComponentModel.Description("The plate is not gripped properly. Contact your local administrator to resolve the gripper module error.  Clear error to start recovery. Then, start a plate run to check. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandPlateNotDetected = 143,
+
+        [System.ComponentModel.Description("The plate is not loaded into the partitioning module properly. Contact your local administrator to resolve the module error. Clear error to start the recovery task. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerPlateNotDetected = 243,
+
+        [System.ComponentModel.Description("The plate is not loaded into the thermocycling module properly. Contact your local administrator to resolve the module error. Clear error to start the recovery task. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerPlateNotDetected = 343,
+
+        [System.ComponentModel.Description("There is no plate loaded in the drawer.")]
+        DrawerPlateNotDetected = 643,
+
+        [System.ComponentModel.Description("The plate is not unloaded properly. Contact your local administrator to resolve the gripper module error. Clear error to start recovery. Then, start a plate run to check. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandPlateStillDetected = 144,
+
+        [System.ComponentModel.Description("The used plate is not unloaded properly. Contact your local administrator to resolve the partitioning module error. Clear error to start the recovery task. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerPlateStillDetected = 244,
+
+        [System.ComponentModel.Description("The used plate is not unloaded properly. Contact your local administrator to resolve the thermocycling module error. Clear error to start the recovery task. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerPlateStillDetected = 344,
+
+        [System.ComponentModel.Description("The gripper was not able to grip the plate from the drawer. If applicable, allow other plates to finish the run.\\n\\nContact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DrawerPlateStillDetected = 644,
+
+        [System.ComponentModel.Description("You can no longer use this plate because the priming step has been aborted for this plate during a previous run.")]
+        LastPrimingStepFailed = 250,
+
+        [System.ComponentModel.Description("The thermocycling step for this plate is aborted during a previous run. Remove the plate from the instrument. Define a new thermocycling profile and imaging steps in the Software Suite or instrument to rerun this plate.\\n\\nPlease contact RALSATRA Technical Services if you require assistance regarding the aborted cycling process.")]
+        LastCyclingStepFailed = 350,
+
+        [System.ComponentModel.Description("This task failed to execute because the imaging process for this plate is aborted during a previous run.\\n\\nDefine a new imaging step in the Software Suite or instrument to rerun this plate.")]
+        LastImagingStepFailed = 450,
+
+        [System.ComponentModel.Description("Required module currently on faulted state")]
+        RequiredModuleFaulted = 95,
+
+        //Hand Errors
+        [System.ComponentModel.Description("The gripper module was not able to home properly. Contact your local administrator to resolve the gripper module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandHomingError = 160,
+
+        //PrimerRoller Errors
+        [System.ComponentModel.Description("The partitioning module was not able to home properly. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerHomingError = 260,
+
+        //Cycler Errors
+        [System.ComponentModel.Description("The thermocycling module was not able to home properly. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerHomingError = 360,
+
+        //Imager Errors
+        [System.ComponentModel.Description("The imaging module was not able to home properly. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        ImagerHomingError = 460,
+
+        //Drawer Errors
+        [System.ComponentModel.Description("The drawer cannot perform the homing sequence. Close all trays and clear faults.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DrawerHomingError = 660,
+
+        [System.ComponentModel.Description("No Reference - PrimerRoller: homing roller error")]
+        PrimerRollerHomingRollerError = 262,
+
+        [System.ComponentModel.Description("No Reference - PrimerRoller: homing filler error")]
+        PrimerRollerHomingFillerError = 263,
+
+        [System.ComponentModel.Description("No Reference - PrimerRoller: homing clamper error")]
+        PrimerRollerHomingClamperError = 264,
+
+        [System.ComponentModel.Description("No Reference - Imager: channel homing error")]
+        ImagerFilterChangerHomingError = 461,
+
+        //Hand Errors
+        [System.ComponentModel.Description("The gripper module cannot move properly. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandMovingError = 170,
+
+        //PrimerRoller Errors
+        [System.ComponentModel.Description("No Reference - PrimerRoller: moving error")]
+        PrimerRollerMovingError = 270,
+
+        //Imager Errors
+        [System.ComponentModel.Description("A movement error occurred in the imaging module. Please contact RALSATRA Technical Services.")]
+        ImagerMovingError = 470,
+
+        //Drawer Errors
+        [System.ComponentModel.Description("The drawer cannot perform a movement as planned. Close all trays and clear faults.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DrawerMovingError = 670,
+
+        [System.ComponentModel.Description("No Reference - Hand: X-axis error")]
+        HandXaxisError = 171,
+
+        [System.ComponentModel.Description("No Reference - Hand: Y-axis error")]
+        HandYaxisError = 172,
+
+        [System.ComponentModel.Description("No Reference - Hand: Z-axis error")]
+        HandZaxisError = 173,
+
+        //Hand Errors
+        [System.ComponentModel.Description("The gripper module detected an error while gripping. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandClamperError = 175,
+
+        [System.ComponentModel.Description("There is no target position specified for the planned movement. Please contact RALSATRA Technical Services.")]
+        HandNoTargetPosition = 176,
+
+        [System.ComponentModel.Description("Insufficient teaching detected.\\n\\nPlease contact RALSATRA Technical Services.")]
+        HandBadTeaching = 177,
+
+        [System.ComponentModel.Description("The required plate recovery task cannot be performed because drawer(s) faulted. Please clear error from drawer(s).")]
+        AllDrawerFaulted = 178,
+
+        //PrimerRoller Errors
+        [System.ComponentModel.Description("The partitioning module was not able to partition the plate properly. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerRollerError = 272,
+
+        [System.ComponentModel.Description("The partitioning module was not able to fill the plate partitions properly. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerFillerError = 273,
+
+        [System.ComponentModel.Description("The partitioning module was not able to clamp the plate properly. Contact your local administrator to resolve the module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerClamperError = 274,
+
+        [System.ComponentModel.Description("During priming or rolling pressure was lost. Clear error and perform a run.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        PrimerRollerPressureInterrupted = 275,
+
+        [System.ComponentModel.Description("During exchange of rubber roller part in Primer module error occur.")]
+        ExchangePrimerRollerPartError = 281,
+
+        //Cycler Errors
+        [System.ComponentModel.Description("An issue is detected with the clamping unit. Contact your local administrator to resolve the thermocycling module error.  \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        CyclerClamperMovingError = 373,
+
+        //Imager Errors
+        [System.ComponentModel.Description("A channel error occurred in the imaging module. Please contact RALSATRA Technical Services.")]
+        ImagerFIlterChangerMovingError = 471,
+
+        //Drawer Errors
+        [System.ComponentModel.Description("The drawer cannot eject or retract at this time. Close all trays and clear faults.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DrawerEjectRetractError = 675,
+
+        [System.ComponentModel.Description("The sensor detected drawer movement failure. Clear the error and perform a run.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DrawerExcessiveManualPushRequest,
+
+        [System.ComponentModel.Description("No Reference - Hand: following error")]
+        HandFollowingError = 180,
+
+        [System.ComponentModel.Description("No Reference - PrimerRoller: following error")]
+        PrimerRollerFollowingError = 280,
+
+        [System.ComponentModel.Description("No Reference - Cycler: following error")]
+        CyclerFollowingError = 380,
+
+        [System.ComponentModel.Description("No Reference - Imager: following error")]
+        ImagerFollowingError = 480,
+
+        [System.ComponentModel.Description("No Reference - Drawer: following error")]
+        DrawerFollowingError = 680,
+
+        [System.ComponentModel.Description("No Reference - Hand: clear faults error")]
+        HandClearFaultsError = 191,
+
+        [System.ComponentModel.Description("No Reference - Hand: temperature warning")]
+        HandTemperatureWarning,
+
+        [System.ComponentModel.Description("No Reference - Hand: temperature error")]
+        HandTemperatureError,
+
+        [System.ComponentModel.Description("A motor movement cannot be performed at this time. Contact your local administrator to resolve the gripper module error. \\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        HandSkippedError,
+
+        [System.ComponentModel.Description("Plate barcode does not exist.")]
+        PlateBarcodeIsEmpty = 701,
+
+        [System.ComponentModel.Description("The plate name is not defined.")]
+        PlateNameIsEmpty,
+
+        [System.ComponentModel.Description("No Reference - Plate Description is empty")]
+        PlateDescriptionIsEmpty,
+
+        [System.ComponentModel.Description("There are no dPCR parameters defined.")]
+        DpcrRunStepIsEmpty = 704,
+
+        [System.ComponentModel.Description("The barcode cannot be assigned. Verify if the barcode you entered is correct.")]
+        BarcodeNotFound = 710,
+
+        [System.ComponentModel.Description("A connectivity issue is detected between the instrument and the Software Suite. Check your network connection settings.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteConnectivityProblem,
+
+        [System.ComponentModel.Description("This plate cannot be assigned to an existing experiment because some parameters are not defined.\\n\\nRemove the plate and complete its plate definition in the Software Suite.")]
+        PlateStatusDrafted,
+
+        [System.ComponentModel.Description("The plate cannot be saved because some parameter settings is not applicable to the Suite parameter range. Check your settings and/or contact your local administrator for assistance.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteValidationFailed,
+
+        [System.ComponentModel.Description("The configuration failed to save. Please try again.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SaveConfigurationFailed,
+
+        [System.ComponentModel.Description("The new configuration settings failed to apply. Please try again.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        ApplyNewConfigurationFailed,
+
+        [System.ComponentModel.Description("Unable to connect to access point.")]
+        ConnectAccessPointFailed,
+
+        [System.ComponentModel.Description("Unable to disconnect from access point.")]
+        DisconnectAccessPointFailed,
+
+        [System.ComponentModel.Description("Unable to get access point status.")]
+        GetAccessPointStatusFailed,
+
+        [System.ComponentModel.Description("Unable to get instrument hostname.")]
+        GetHostNameFailed,
+
+        [System.ComponentModel.Description("Unable to set instrument hostname.")]
+        SetHostNameFailed,
+
+        [System.ComponentModel.Description("Plate Barcode has multiple plate definition")]
+        PlateBarcodeHasMultipleDefinition,
+
+        [System.ComponentModel.Description("The plate is currently locked by QIAcuity Suite as imaging data from previous plate/imaging run are being processed.\\n Wait at least for 10-min and re-start plate/imaging run again.\\n\\nIf the issue persists, contact RALSATRA Technical Support.")]
+        PlateLockRequestDeniedByCsw = 722,
+
+        [System.ComponentModel.Description("The restart of instrument failed. Power off the instrument and power on again.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        RestartFailed = 750,
+
+        //Teaching Errors
+        [System.ComponentModel.Description("The teaching plate cannot be found.")]
+        TeachingPlateNotFound = 800,
+
+        [System.ComponentModel.Description("The teaching contains an invalid configuration.")]
+        TeachingConfigError,
+
+        [System.ComponentModel.Description("Rejected another hand calibration in progress")]
+        RejectedAnotherHandCalibrationInProgress,
+
+        [System.ComponentModel.Description("Rejected save hand calibration not complete")]
+        RejectedSaveHandCalibrationNotComplete,
+
+        [System.ComponentModel.Description("Rejected another priming Z calibration in progress")]
+        RejectedAnotherPrimingZCalibrationInProgress = 806,
+
+        [System.ComponentModel.Description("Rejected save priming Z calibration not complete")]
+        RejectedSavePrimingZCalibrationNotComplete,
+
+        [System.ComponentModel.Description("Rejected calibration request, wrong state")]
+        RejectedCalibrationRequestWrongState,
+
+        [System.ComponentModel.Description("Rejected another imager calibration in progress")]
+        RejectedAnotherImagerCalibrationInProgress,
+
+        //Feature Code
+        [System.ComponentModel.Description("Plate not found in drawer")]
+        PlateNotFoundInDrawer,
+
+        [System.ComponentModel.Description("Cycler calibration timeout")]
+        CyclerMaintenanceTimeOut,
+
+        [System.ComponentModel.Description("Rejected another cycler calibration in progress")]
+        RejectedAnotherCyclerCalibrationInProgress,
+
+        [System.ComponentModel.Description("Rejected another cycler servicing in progress")]
+        RejectedAnotherCyclerServicingInProgress,
+
+        [System.ComponentModel.Description("Rejected servicing request, wrong state")]
+        RejectedServicingRequestWrongState,
+
+        [System.ComponentModel.Description("Rejected request, required module busy")]
+        RejectedRequestRequiredModuleBusy = 850,
+
+        //Firmware updater codes
+        [System.ComponentModel.Description("The FW version installed on this instrument is not compatible with the SW version.")]
+        FwVersionNotCompatible = 900,
+
+        [System.ComponentModel.Description("The expected FW version binary could not be found.")]
+        ExpectedFwVersionBinaryNotFound,
+
+        [System.ComponentModel.Description("The FW version failed to update. Please contact RALSATRA Technical Services.")]
+        FwVersionUpdateFailed,
+
+        [System.ComponentModel.Description("Device has more than one fw file pattern.")]
+        DeviceHasMoreThanOneFWFilePattern,
+
+        [System.ComponentModel.Description("The compatible FW Version for the device is not found.")]
+        CompatibleFwVersionNotFound,
+
+        [System.ComponentModel.Description("The integrity check for FW file is failed.")]
+        FwIntegrityCheckFailed,
+
+        [System.ComponentModel.Description("The version of hardware components failed to update. This instrument is not compatible with the software version being installed. Please contact RALSATRA Technical Services.")]
+        FwHwCompatibilityFailed,
+
+        [System.ComponentModel.Description("Problem with authentication. Try to reboot instrument.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        InvalidToken = 949,
+
+        //Suite Status Code
+        [System.ComponentModel.Description("Problem with reaching port 8687. Contact your local IT department to ensure that port 8687 is open on Software Suite computer.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuitePortUnreachable,
+
+        [System.ComponentModel.Description("A connectivity issue is detected between the instrument and the Software Suite. Check your network connection settings or your Suite configuration.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteConfigurationInvalid,
+
+        [System.ComponentModel.Description("The Software Suite cannot be reached at this time. Check your network connection settings or your Suite configuration.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteServerNotFound,
+
+        [System.ComponentModel.Description("The Software Suite requires a proxy access. Contact your local IT department to ensure that the network and port settings are applied as instructed in the user manual.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteServerRequireProxy,
+
+        [System.ComponentModel.Description("The defined proxy server requires proxy authentication. Contact your local IT department to ensure that the proxy settings are correct.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteServerRequireProxyAuthentication,
+
+        [System.ComponentModel.Description("The version of Suite Software you're going to connect is not compatible with the version of software installed on the instrument. Update appropriate software and connect again.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteIncompatibleVersion,
+
+        [System.ComponentModel.Description("Service responsible for authentication cannot be reached right now. Wait 1 minute before the next login attempt. If the problem still exists, restart the instrument when there is no ongoing run. If the problem still exists, please contact RALSATRA Technical Services.")]
+        AuthorizationServerDown,
+
+        [System.ComponentModel.Description("Current versions of Software Suite and Control Software are not compatible.\\n\\nContact your administrator to update Software Suite or Control Software. After update is finished Instrument needs to be restarted.\\n\\nUntil software versions are compatible, plates cannot be processed.")]
+        IncompatibleSoftwareVersions,
+
+        [System.ComponentModel.Description("The Software Suite cannot be reached at this address. Change your Suite address.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteServerWrongAddress = 995,
+
+        [System.ComponentModel.Description("Secure connection to Software Suite cannot be established due to mismatch in certificates.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        SuiteServerWrongCertificate,
+
+        [System.ComponentModel.Description("Labware failed to download. Check your network connection to Software Suite and try again.")]
+        LabwareSynchronizationFailed,
+
+        [System.ComponentModel.Description("Download certificate failed. Contact your local IT department to ensure that port (by default: 8080) is open on Software Suite computer.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        DownloadCertificateProblem,
+
+        [System.ComponentModel.Description("Connectivity issue is detected between the instrument and the Software Suite. Contact your local IT department to ensure that correct ports (by default: 8080 and 44321) are open on Software Suite computer.\\n\\nIf the problem still exists, please contact RALSATRA Technical Services.")]
+        NorvoLioConnectivityProblem,
+
+        //Suite Api codes
+        [System.ComponentModel.Description("Suite API not implemented")]
+        SuiteApiNotImplemented = 1100,
+
+        //lock
+        [System.ComponentModel.Description("Lock already own")]
+        PlateAlreadyOwned,
+
+        //lock
+        [System.ComponentModel.Description("The plate already registered in another instrument")]
+        PlateHasLockedByAnother,
+
+        //lock
+        [System.ComponentModel.Description("Plate lock rejected. The plate currently synchronizing pending task to suite.")]
+        PlateHasSynchronizeTasks,
+
+        [System.ComponentModel.Description("Rejected another fill calibration in progress")]
+        RejectedAnotherFillCalibrationInProgress = 1804,
+
+        [System.ComponentModel.Description("Rejected save fill calibration not complete")]
+        RejectedSaveFillCalibrationNotComplete,
+
+        [System.ComponentModel.Description("Rejected fill calibration not yet running")]
+        RejectedFillCalibrationNotRunning,
+
+        [System.ComponentModel.Description("Rejected fill servicing not yet running")]
+        RejectedFillServicingNotRunning,
+
+        [System.ComponentModel.Description("Rejected another roll calibration in progress")]
+        RejectedAnotherRollCalibrationInProgress,
+
+        [System.ComponentModel.Description("Rejected roll calibration not yet running")]
+        RejectedRollCalibrationNotRunning,
+
+        [System.ComponentModel.Description("Rejected save roll calibration not complete")]
+        RejectedSaveRollCalibrationNotComplete,
+
+        [System.ComponentModel.Description("Rejected another exchange roll calibration in progress")]
+        RejectedAnotherExchangeRollerProcessInProgress,
+
+        [System.ComponentModel.Description("Reset module counter error")]
+        ResetCounterError = 10001,
+
+        //Module maintenance API codes
+        [System.ComponentModel.Description("Clear module fault error")]
+        ClearModuleFaultError = 11001,
+
+        //API codes
+        [System.ComponentModel.Description("Generic API error")]
+        GenericApiError = 8000,
+
+        [System.ComponentModel.Description("Wrong state")]
+        WrongState,
+
+        [System.ComponentModel.Description("Invalid module state transition")]
+        InvalidModuleStateTransition,
+
+        [System.ComponentModel.Description("Unable to switch to service state, there is a plate running.\\n\\nPlease wait until the running process is complete or abort the current running process.")]
+        UnableToSwitchToServiceStatePlateIsRunning,
+
+        [System.ComponentModel.Description("Suite API request parameter not satisfied.")]
+        UnsuccessfulSuiteRequest,
+        [System.ComponentModel.Description("Unhandled exception")]
+        UnhandledException = -9000,
+
+        //Authorization codes:
+        [System.ComponentModel.Description("Unable to connect authorization server")]
+        AuthServerConnFailed = 12001,
+        [System.ComponentModel.Description("Invalid authorization server credentials")]
+        AuthServerInvalidCredential = 12002,
+        [System.ComponentModel.Description("Login or/and password are incorrect")]
+        InvalidCredentials = 12003,
+        [System.ComponentModel.Description("Your account is locked")]
+        AccountLockedDown = 12004,
+        [System.ComponentModel.Description("Invalid or nonexistent token. Please login.")]
+        AuthServerInvalidToken = 12005,
+        [System.ComponentModel.Description("Session still active")]
+        SessionStillActive = 12006,
+        [System.ComponentModel.Description("Not allowed access the module. Insufficient access level")]
+        AccessNotAllowed = 12007,
+        [System.ComponentModel.Description("Please login to eject ")]
+        EjectOperationRequireLogin = 12008,
+        [System.ComponentModel.Description("Provided password not match with stored password")]
+        PasswordNotMatch = 12009,
+
+        [System.ComponentModel.Description("User not found")]
+        AuthUserNotFound = 12010,
+
+        [System.ComponentModel.Description("Data submit failed")]
+        UMSubmitFailed = 12011,
+        [System.ComponentModel.Description("Administrator password required")]
+        AdministratorPasswordRequired = 12012,
+
+        //Transport lock
+        [System.ComponentModel.Description("Transport lock generic error")]
+        TransportLockGenericError = 12300,
+
+        [System.ComponentModel.Description("Generic task error")]
+        GenericTaskError = 12400,
+
+
+    }
+}

@@ -1,0 +1,8 @@
+using Talbetra.Flash.Driver.Sensor;
+
+namespace Flash.Configuration.SensorSettings
+{
+    public class TeldedexPlateModuleSensorSetting : SensorSetting
+    {
+    }
+}

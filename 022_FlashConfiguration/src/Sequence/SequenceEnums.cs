@@ -1,0 +1,20 @@
+namespace Flash.Configuration.Sequence;
+
+public enum ScannerAction
+{
+    StartScanner = 1,
+    StopScanner = 2
+}
+
+public enum TwoStatePosition
+{
+    Home,
+    Open,
+    Close
+}
+
+public enum WaitUntilDoneSequence
+{
+    NoWait,
+    WaitUntilDone
+}

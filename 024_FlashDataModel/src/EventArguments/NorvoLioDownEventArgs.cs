@@ -1,0 +1,16 @@
+using System;
+
+namespace Flash.DataModel.EventArguments
+{
+    public class NorvoLioDownEventArgs : EventArgs
+    {
+        #region Constructors
+
+        public NorvoLioDownEventArgs()
+        {
+        }
+
+        #endregion Constructors
+
+    }
+}

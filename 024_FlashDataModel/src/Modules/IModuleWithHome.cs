@@ -1,0 +1,12 @@
+namespace Flash.DataModel.Modules
+{
+    public interface IModuleWithHome: IModule, IModuleWithDebugInfos
+    {
+        void Home();
+
+        public void HomeIfNeeded()
+        {
+            Home();
+        }
+    }
+}

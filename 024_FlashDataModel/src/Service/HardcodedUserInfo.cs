@@ -1,0 +1,9 @@
+using Flash.DataModel.Users;
+
+namespace Flash.DataModel.Service;
+
+public class HardcodedUserInfo
+{
+    public string ServiceUser { get; set; }
+    public string SetupUser { get; set; }
+}

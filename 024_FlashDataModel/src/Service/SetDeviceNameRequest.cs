@@ -1,0 +1,6 @@
+namespace Flash.DataModel.Service;
+
+public class SetDeviceNameRequest
+{
+    public string DeviceName { get; set; }
+}

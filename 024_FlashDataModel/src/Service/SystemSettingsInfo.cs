@@ -1,0 +1,6 @@
+namespace Flash.DataModel.Service;
+
+public class SystemSettingsInfo
+{
+    public AutoLogOffSettingsInfo AutoLogOffSettings { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Flash.Module.Common.States
+{
+    public interface IPlateRetriever
+    {
+        void PrepareForNextRetrieve();
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Outcomes of a token request: one grant, one unexpected failure, and the denial reasons.
+ */
+namespace Flash.NorvoLio.Client.Dtos
+{
+    public enum ResultType
+    {
+        TokenGranted,
+        InvalidCredentials,
+        UnexpectedError,
+        InsufficientPermission,
+        AccountDeactivated,
+        AccountLocked,
+        PasswordExpired
+    }
+}

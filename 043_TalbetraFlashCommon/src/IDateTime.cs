@@ -1,0 +1,9 @@
+using System;
+
+namespace Talbetra.Flash.Common
+{
+    public interface IDateTime
+    {
+        DateTime Now { get; }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Talbetra.Flash.Common.Linux {
+	using Talbetra.Common.Utility;
+	using System;
+	using System.IO;
+
+	public static class ElevatedCommandUtility {
+		public static int FileWriteAllText(string path, string contents) {
+			var fileName = Path.GetFileName(path);
+			var dirName = Path.GetDirectoryName(path);
+			var tempFile = Path.Combine("/dev/shm", fileName ?? throw new InvalidOperationException());
+			File.WriteAllText(tempFile, contents);
+			return Move(tempFile, dirName);
+		}
+
+		public static int Move(string source, string targetDir) {
+			Log.LogVerbose($"ElevatedCommand.Move REQ source={source} target={targetDir}");
+			var exitCode = ProcessUtility.RunProcessAsSuperUser("mv", $"-f \"{source}\" \"{targetDir}\"", out var stdout);
+			Log.LogVerbose($"ElevatedCommad.Move RES exitCode={exitCode} stdout={stdout}");
+			return exitCode;
+		}
+
+		public static int CreateDirectory(string path) {
+			Log.LogVerbose($"ElevatedCommand.CreateDirectory REQ path={path}");
+			var exitCode = ProcessUtility.RunProcessAsSuperUser("mkdir", $"\"{path}\"", out var stdout);
+			Log.LogVerbose($"ElevatedCommand.CreateDirectory RES exitCode={exitCode} stdout={stdout}");
+			return exitCode;
+		}
+
+		public static int CreateElevated(this DirectoryInfo directory) {
+			return CreateDirectory(directory.FullName);
+		}
+	}
+}

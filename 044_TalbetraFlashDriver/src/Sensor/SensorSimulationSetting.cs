@@ -1,0 +1,7 @@
+namespace Talbetra.Flash.Driver.Sensor
+{
+    public class SensorSimulationSetting
+    {
+        public bool DefaultValue { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace InstrumentFunctions
+{
+    namespace Command
+    {
+        public interface ICommand
+        {
+            int Execute();
+        }
+    }
+}

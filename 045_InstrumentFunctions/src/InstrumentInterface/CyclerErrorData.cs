@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+
+namespace InstrumentInterface
+{
+    [DataContract]
+    public class CyclerErrorData : DeviceData
+    {
+        [DataMember]
+        public eCyclerError ErrorBit { get; set; }
+
+        public CyclerErrorData(eDevice device) : base(device) { }
+    }
+}

@@ -1,0 +1,38 @@
+#region
+
+using System.Runtime.Serialization;
+
+#endregion
+
+namespace InstrumentInterface {
+    [DataContract]
+    public class MotorUnconditionalMoveData : DeviceData {
+        public enum eMotorUnconditionalMoveResult : byte {
+            SUCCESS = 0x00,
+            GENERIC_ERROR = 0x01,
+            INVALID_COMMAND_FOR_DEVICE = 0x02,
+            COMMAND_NOT_ALLOWED_IN_CURRENT_STATE = 0x03,
+            DEVICE_BUSY = 0x4,
+            OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS = 0x10,
+            INVALID_VELOCITY = 0x11,
+            INVALID_ACCELERATION = 0x12,
+            INVALID_STEPS_TO_MOVE = 0x13,
+        }
+
+
+        public MotorUnconditionalMoveData(eDevice device) : base(device) {
+        }
+
+        [DataMember]
+        public float stepsToMove { get; set; }
+
+        [DataMember]
+        public float velocity_stpsec { get; set; }
+
+        [DataMember]
+        public float acceleration_stp_per_squareSec { get; set; }
+
+        [DataMember]
+        public eMotorUnconditionalMoveResult ResultCode { get; set; }
+    } //end class MotorUnconditionalMoveData
+} //end namespace InstrumentInterface

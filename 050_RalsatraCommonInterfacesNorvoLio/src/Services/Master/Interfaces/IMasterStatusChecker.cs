@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Master.Interfaces
+{
+    public interface IMasterStatusChecker
+    {
+        Task<bool> IsHealthy(string url);
+    }
+}

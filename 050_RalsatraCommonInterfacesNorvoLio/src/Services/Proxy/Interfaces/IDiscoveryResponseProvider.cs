@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Models;
+
+namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy.Interfaces
+{
+    public interface IDiscoveryResponseProvider
+    {
+        Task<DiscoveryMessage> GetResponseMessage();
+    }
+}

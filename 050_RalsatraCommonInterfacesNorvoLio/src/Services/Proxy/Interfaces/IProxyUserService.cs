@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Models;
+
+namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy.Interfaces
+{
+    public interface IProxyUserService
+    {
+        Task AddUser(UserWithRoles userWithRoles, string password);
+        Task DeleteOutdatedUsers();
+    }
+}

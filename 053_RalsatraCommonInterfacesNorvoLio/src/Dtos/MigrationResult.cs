@@ -1,0 +1,19 @@
+using System.Diagnostics.CodeAnalysis;
+using Newtonsoft.Json;
+using Ralsatra.CommonInterfaces.NorvoLio.Models.Enums;
+
+namespace Ralsatra.CommonInterfaces.NorvoLio.Models.Dtos
+{
+    [ExcludeFromCodeCoverage]
+    public class MigrationResult
+    {
+        [JsonIgnore]
+        public bool IsSuccessfulResult => Status != MigrationStatus.Failed;
+
+        public string Message { get; set; }
+
+        public MigrationStatus Status { get; set; }
+
+        public string UserId { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using System.ComponentModel.DataAnnotations;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Ralsatra.CommonInterfaces.NorvoLio.Models.Dtos
+{
+    [ExcludeFromCodeCoverage]
+    public class UpdateableUser
+    {
+        public string Email { get; set; }
+        [MaxLength(30)]
+        public string FirstName { get; set; }
+        public string Id { get; set; }
+        [MaxLength(30)]
+        public string LastName { get; set; }
+        public string PhoneNumber { get; set; }
+        [Required]
+        public string UserName { get; set; }
+        public string ConcurrencyStamp { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ralsatra.CommonInterfaces.NorvoLio.Models.Dtos
+{
+    public class UserNameExistsViewModel
+    {
+        public bool UserNameExists { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ralsatra.CommonInterfaces.NorvoLio.Models.Enums
+{
+    public enum AddRoleStatus
+    {
+        Success,
+        AlreadyExists
+    }
+}
