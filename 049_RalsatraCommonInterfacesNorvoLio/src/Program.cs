@@ -65,7 +65,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App
             }
             finally
             {
-                Log.CloseAndFlush();
+                Serilog.Log.CloseAndFlush();
                 logger?.Dispose();
             }
         }
@@ -152,7 +152,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App
         {
             Console.WriteLine($"Loading {message}");
 
-            var certificate = CertificateLoader.Load(certLocation);
+            var certificate = Common.Helpers.CertificateLoader.Load(certLocation);
             if (certificate == null)
             {
                 throw new ValidationException($"{message} is null");
@@ -171,7 +171,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App
                                          && c.Level == LogEventLevel.Warning)
                 .Enrich.FromLogContext()
                 .WriteTo.SQLCipher(NorvoLioDataAccessLayerConfigurator.GetConnectionString(configuration),
-                    "Logs", batchSize, (int)TimeSpan.FromSeconds(writeInterval).TotalMilliseconds);
+                    "Logs", batchSize, (int)TimeSpan.FromSeconds(writeInterval).TotalMilliseconds, "ClientId");
         }
     }
 }

@@ -147,6 +147,8 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic
             services.AddTransient<IProxyUserClientService, ProxyUserClientService>();
             services.AddTransient<IForwardedResponseDispatcher, ForwardedResponseDispatcher>();
             services.AddTransient<IDiscoveredUrlResolver, DiscoveredUrlResolver>();
+            services.AddTransient<IDiscoveryResponseProvider, DiscoveryResponseProvider>();
+            services.AddTransient<IRequestsProxyTarget, MasterProxyTarget>();
             services.AddTransient<IForwardedTokenResponseProcessor, ForwardedTokenResponseProcessor>();
             services.AddScoped<IMasterService, MasterService>();
             services.AddScoped<IMasterStatusChecker, MasterStatusChecker>();

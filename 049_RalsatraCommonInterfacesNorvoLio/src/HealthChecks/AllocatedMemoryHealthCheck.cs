@@ -38,7 +38,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.HealthChecks
             var policy = LogRolloverPolicyManager.GetViewModel();
 
             var allocatedMemory = policy?.AllocatedMemory;
-            var fileInfo = _fileSystem.FileInfo.FromFileName(_databaseFilepath);
+            var fileInfo = _fileSystem.FileInfo.New(_databaseFilepath);
             long usedMemory = 0;
             if (!fileInfo.Exists)
             {
@@ -56,8 +56,8 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.HealthChecks
                 { "UsedMemory", usedMemory },
                 { "FractionOfAllocatedMemoryUsed", (float)usedMemory / (float?)allocatedMemory }
             };
-            if (((policy?.RolloverPolicy == LogRolloverPolicyFlags.ByMemory) ||
-                (policy?.RolloverPolicy == LogRolloverPolicyFlags.ByMemoryAndTime))
+            if (((policy?.RolloverPolicy == LogRolloverPolicyFlags.Memory) ||
+                (policy?.RolloverPolicy == LogRolloverPolicyFlags.All))
                 && allocatedMemory != null && policy?.PercentageThresholdOfRemoving != null)
             {
 

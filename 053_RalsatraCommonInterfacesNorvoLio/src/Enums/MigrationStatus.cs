@@ -6,6 +6,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Models.Enums
         Success,
         Failed,
         SuccessWithoutRoles,
-        UseridAlreadyExists
+        UseridAlreadyExists,
+        UsernameAlreadyExists
     }
 }

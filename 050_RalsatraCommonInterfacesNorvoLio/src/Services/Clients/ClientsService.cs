@@ -58,7 +58,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Clients
             {
                 ClientId = client.ClientId,
                 ClientName = client.ClientName,
-                ClientSecret = client.ClientSecrets.FirstOrDefault()?.Value
+                ClientSecret = clientViewModel.ClientSecret
             };
         }
 

@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Logging;
-using Ralsatra.CommonInterfaces.Common.Models.Enums;
+using Ralsatra.CommonInterfaces.NorvoLio.Entities.Enums;
 using Ralsatra.CommonInterfaces.Common.Models.Exceptions;
 using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Helpers;
 using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.LogRolloverPolicies.Interface;
@@ -41,13 +41,13 @@ public class LogRolloverPolicyService : ILogRolloverPolicyService
     {
         _logger.LogInformation("Saving log rollover policies.");
 
-        if ((viewModel.RolloverPolicy & (RolloverPolicies.RemoveOldLogsWhenMaxSizeOrCountIsReached | RolloverPolicies.RemoveLogsOlderThanADaysCount)) !=
+        if ((viewModel.RolloverPolicy & (LogRolloverPolicyFlags.Memory | LogRolloverPolicyFlags.Time)) !=
             viewModel.RolloverPolicy)
         {
             throw new ValidationException($"{viewModel.RolloverPolicy} is an incorrect value for {nameof(LogRolloverPolicyViewModel.RolloverPolicy)}");
         }
 
-        if ((viewModel.RolloverPolicy & RolloverPolicies.RemoveOldLogsWhenMaxSizeOrCountIsReached) != 0)
+        if ((viewModel.RolloverPolicy & LogRolloverPolicyFlags.Memory) != 0)
         {
             if (!viewModel.AllocatedMemory.HasValue)
             {
@@ -75,7 +75,7 @@ public class LogRolloverPolicyService : ILogRolloverPolicyService
             }
         }
 
-        if ((viewModel.RolloverPolicy & RolloverPolicies.RemoveLogsOlderThanADaysCount) != 0)
+        if ((viewModel.RolloverPolicy & LogRolloverPolicyFlags.Time) != 0)
         {
             if (!viewModel.DaysToLive.HasValue)
             {

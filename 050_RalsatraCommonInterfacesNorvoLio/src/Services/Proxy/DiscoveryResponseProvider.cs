@@ -1,24 +1,24 @@
 using System.Threading.Tasks;
 using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Models;
-using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Common.Interfaces;
+using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Master.Interfaces;
 using Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy.Interfaces;
 
 namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy
 {
     public class DiscoveryResponseProvider : IDiscoveryResponseProvider
     {
-        private readonly ISettingsService _settingsService;
+        private readonly IMasterService _masterService;
 
-        public DiscoveryResponseProvider(ISettingsService settingsService)
+        public DiscoveryResponseProvider(IMasterService masterService)
         {
-            _settingsService = settingsService;
+            _masterService = masterService;
         }
 
-        public async Task<DiscoveryMessage> GetResponseMessage()
+        public Task<DiscoveryMessage> GetResponseMessage()
         {
-            var settings = await _settingsService.GetMasterUrl();
+            var settings = _masterService.Get();
 
-            return new DiscoveryMessage
+            return Task.FromResult(new DiscoveryMessage
             {
                 IsProxy = !string.IsNullOrEmpty(settings.Host),
                 MasterHttpsPortNumber = settings.HttpsPortNumber,
@@ -26,7 +26,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy
                 MasterHost = settings.Host,
                 IsResponse = true,
                 Message = "Hello, I am IDP",
-            };
+            });
         }
     }
 }

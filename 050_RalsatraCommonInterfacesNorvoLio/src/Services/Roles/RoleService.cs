@@ -43,11 +43,11 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Roles
                 try
                 {
                     await AddRole(clientId, userId, roleData);
-                    result.Results.Add(new AddRoleResult { RoleName = roleData.Name, Status = AddRoleStatus.Added });
+                    result.Results.Add(new AddRoleResult { RoleName = roleData.Name, Status = AddRoleStatus.Success });
                 }
                 catch (ValidationException)
                 {
-                    result.Results.Add(new AddRoleResult { RoleName = roleData.Name, Status = AddRoleStatus.Existed });
+                    result.Results.Add(new AddRoleResult { RoleName = roleData.Name, Status = AddRoleStatus.AlreadyExists });
                 }
             }
 

@@ -60,7 +60,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
 
                 return new MigrationResult
                 {
-                    Status = MigrationStatus.IdExists,
+                    Status = MigrationStatus.UseridAlreadyExists,
                     Message = message,
                     UserId = migrationUser.Id
                 };
@@ -113,7 +113,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
             // if there are no roles to assign, mark as done
             if (migrationUser.RoleNames == null)
             {
-                return new MigrationResult { Status = MigrationStatus.Done, UserId = viewModel.Id };
+                return new MigrationResult { Status = MigrationStatus.Success, UserId = viewModel.Id };
             }
 
             // assign roles
@@ -141,13 +141,13 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
             {
                 return new MigrationResult
                 {
-                    Status = MigrationStatus.PartiallyDone,
+                    Status = MigrationStatus.SuccessWithoutRoles,
                     Message = $"Failed to assign following roles: {failedRoles.Aggregate((a, b) => $"{a}, {b}")}",
                     UserId = viewModel.Id
                 };
             }
 
-            return new MigrationResult { Status = MigrationStatus.Done, UserId = viewModel.Id };
+            return new MigrationResult { Status = MigrationStatus.Success, UserId = viewModel.Id };
         }
     }
 }

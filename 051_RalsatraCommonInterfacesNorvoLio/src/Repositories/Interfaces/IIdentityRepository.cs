@@ -9,7 +9,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories.Interf
     {
         Task<User> GetByName(string userName);
 
-        Task<(IdentityResult, string)> Add<TViewModel>(TViewModel viewModel, string password) where TViewModel : class;
+        Task<(IdentityResult Result, string Id)> Add<TViewModel>(TViewModel viewModel, string password = null) where TViewModel : class;
 
         Task<IdentityResult> Update(User user, UserViewModel viewModel);
 

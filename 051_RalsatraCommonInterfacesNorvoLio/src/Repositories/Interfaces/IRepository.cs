@@ -21,7 +21,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories.Interf
 
         Task<bool> Exists<TEntity>(Expression<Func<TEntity, bool>> predicate = null) where TEntity : class;
 
-        Task<TEntity> Add<TEntity>(TEntity entity, string userId, string clientId = null) where TEntity : class;
+        Task<TEntity> Add<TEntity>(TEntity entity, string userId = null, string clientId = null) where TEntity : class;
 
         Task<TEntity> Add<TEntity, TModel>(TModel model, string userId, string clientId = null) where TEntity : class where TModel : class;
 

@@ -1,0 +1,6 @@
+namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy.Interfaces
+{
+    public interface IForwardedTokenResponseProcessor : IForwardedResponseProcessor
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ralsatra.CommonInterfaces.Common.Extensions
+{
+    public enum ConnectionStringSection
+    {
+        DefaultConnection,
+        PasswordFile
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsatra.CommonInterfaces.Common.Models
+{
+    public class CommandResult
+    {
+        public string Output { get; set; }
+
+        public string Error { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ralsatra.CommonInterfaces.Common.Models
+{
+    public enum ComparisonType
+    {
+        Contains,
+        Equal
+    }
+}
