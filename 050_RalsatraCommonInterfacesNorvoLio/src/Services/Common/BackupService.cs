@@ -74,16 +74,10 @@ public class BackupService : IBackupService
         {
             await sourceDatabase.OpenAsync();
 
-            await using (var transaction = sourceDatabase.BeginTransaction(IsolationLevel.Serializable))
+            // The SQLite library served here has no sqlcipher_export; its online backup copies the (plain) database.
+            await using (var destination = new SqliteConnection($"Data Source={databaseFilePath};Pooling=False"))
             {
-                var query = sourceDatabase.CreateCommand();
-
-                query.CommandText = "ATTACH DATABASE $file AS tempDb KEY ''; SELECT sqlcipher_export('tempDb'); DETACH DATABASE tempDb;";
-                query.Parameters.AddWithValue("$file", $"file:{databaseFilePath}");
-
-                await query.ExecuteNonQueryAsync();
-
-                transaction.Commit();
+                sourceDatabase.BackupDatabase(destination);
             }
 
             await sourceDatabase.CloseAsync();
