@@ -103,12 +103,12 @@ public class CacheImmutabilities : ICacheImmutabilities
         _pathToConfigCacheKeyMap = new Dictionary<string, ConfigCacheKey>();
         foreach (ConfigCacheKey configKey in Enum.GetValues(typeof(ConfigCacheKey)))
         {
-            _pathToConfigCacheKeyMap.Add(configKey.GetPathForConfigFile(), configKey);
+            _pathToConfigCacheKeyMap[configKey.GetPathForConfigFile()] = configKey;
         }
         _pathToSequenceCacheKeyMap = new Dictionary<string, SequenceCacheKey>();
         foreach (SequenceCacheKey sequenceKey in Enum.GetValues(typeof(SequenceCacheKey)))
         {
-            _pathToSequenceCacheKeyMap.Add(sequenceKey.GetPathForConfigFile(), sequenceKey);
+            _pathToSequenceCacheKeyMap[sequenceKey.GetPathForConfigFile()] = sequenceKey;
         }
     }
 

@@ -238,6 +238,22 @@ namespace Flash.Storages.Cache.Abstractions
 
         [CacheType(typeof(RollerExchangeSettings))]
         [PathForConfigFile("Config/MechanicalTeaching/PrimerRoller/RollerExchangeSetting")]
-        RollerExchangeSettings
+        RollerExchangeSettings,
+
+        // Other names callers use for the keys above: the same key and file.
+        InstrumentSettingsJson = Instrument,
+        SuiteConnection = SuiteConnectionSettings,
+        SuiteSettings = SuiteConnectionSettings,
+        FakeTestCasesSettings = FakeTestCases,
+        CalibrationPlateTypeConfig = CalibrationPlateType,
+        TemporaryDataCleanerConfigJson = TemporaryDataCleaner,
+        HandTeachingOffset = TeachingSensorOffset,
+        HandModuleSettings = Hand,
+        ImagerModuleSettings = Imager,
+        BarcodeScannerModuleSettings = BarcodeScanner,
+        PrimerRollerModuleSetting = PrimerRoller,
+        PrimerRollerModuleSettings = PrimerRoller,
+        PlatesDrawerSlotsStatus = DrawerSlotsStatus0,
+        CapsDrawerSlotsStatus = DrawerSlotsStatus1
     }
 }

@@ -13,7 +13,11 @@ namespace Flash.Common
         {
             [Description("flashmain")] FlashMain,
 
-            [Description("norvolio")] NorvoLio
+            [Description("norvolio")] NorvoLio,
+
+            [Description("boot-nand")] Boot_Nand,
+
+            [Description("boot-reset")] Boot_Reset
         }
 
         public static class Directories

@@ -12,6 +12,10 @@ namespace Flash.Common.Coordinate
         X = 0, // moving the XY head laterally
         Y = 1, // moving the XY head vertically
         Z = 2, // moving the microchip nest
-        R = 3  // rotating the microchip nest
+        R = 3, // rotating the microchip nest
+        Theta = 4, // rotating the arm
+        X1 = 5,
+        X2 = 6,
+        Roller0 = 7
     }
 }

@@ -8,6 +8,12 @@ namespace Flash.Common.Coordinate
         TopLeft,
         TopRight,
         BottomRight,
-        BottomLeft
+        BottomLeft,
+
+        // Names callers use for the same corners.
+        TOP_LEFT = TopLeft,
+        TOP_RIGHT = TopRight,
+        BOT_RIGHT = BottomRight,
+        BOT_LEFT = BottomLeft
     }
 }

@@ -8,6 +8,11 @@ namespace Flash.Common.Instrument
     {
         P1,
         P4,
-        P8
+        P8,
+        A12,
+        Lite,
+        Q12,
+        TrakmaxFlash,
+        Ultra
     }
 }

@@ -6,6 +6,10 @@ namespace Flash.Common.Instrument
     public enum PlexType
     {
         Plex2 = 2,
-        Plex5 = 5
+        Plex5 = 5,
+
+        // Names callers use for the same plex counts.
+        DualPlex = Plex2,
+        FivePlex = Plex5
     }
 }

@@ -11,6 +11,11 @@ namespace Flash.Common.ServiceResponse
     [DataContract]
     public class ServiceResponse : IServiceResponse
     {
+        public ServiceResponse()
+            : this(ServiceResponseCode.Ok)
+        {
+        }
+
         public ServiceResponse(ServiceResponseCode code)
         {
             Code = code;

@@ -782,6 +782,726 @@ namespace Flash.Common.ServiceResponse
         [System.ComponentModel.Description("Generic task error")]
         GenericTaskError = 12400,
 
+        // Names callers use that meant "no error": the same code as Ok.
+        OK = Ok,
+        Success = Ok,
+        Code0_Ok = Ok,
+        NoError = Ok,
+        None = Ok,
+
+        // Further codes callers use.
+        [System.ComponentModel.Description("Action cannot be completed")]
+        ActionCannotBeCompleted = 20000,
+
+        [System.ComponentModel.Description("Another drawer ejection ongoing or succeed")]
+        AnotherDrawerEjectionOngoingOrSucceed = 20001,
+
+        [System.ComponentModel.Description("Apply lan config failed")]
+        ApplyLanConfigFailed = 20002,
+
+        [System.ComponentModel.Description("Audit trail plate movement failed to start")]
+        AuditTrailPlateMovementFailedToStart = 20003,
+
+        [System.ComponentModel.Description("Auto seal top seal error plate not sealed")]
+        AutoSealTopSealErrorPlateNotSealed = 20004,
+
+        [System.ComponentModel.Description("Barcode scan failure")]
+        BarcodeScanFailure = 20005,
+
+        [System.ComponentModel.Description("Barcode scanner module faulted")]
+        BarcodeScannerModuleFaulted = 20006,
+
+        [System.ComponentModel.Description("Calibration command not found")]
+        CalibrationCommandNotFound = 20007,
+
+        [System.ComponentModel.Description("Calibration command not successful")]
+        CalibrationCommandNotSuccessful = 20008,
+
+        [System.ComponentModel.Description("Camera exposure out of range")]
+        CameraExposureOutOfRange = 20009,
+
+        [System.ComponentModel.Description("Camera gain out of range")]
+        CameraGainOutOfRange = 20010,
+
+        [System.ComponentModel.Description("Camera low level issue")]
+        CameraLowLevelIssue = 20011,
+
+        [System.ComponentModel.Description("Cannot run ui command when running protocol")]
+        CannotRunUiCommandWhenRunningProtocol = 20012,
+
+        [System.ComponentModel.Description("Cannot save config file")]
+        CannotSaveConfigFile = 20013,
+
+        [System.ComponentModel.Description("Client request unauthorized")]
+        ClientRequestUnauthorized = 20014,
+
+        [System.ComponentModel.Description("Cloud service is not connected")]
+        CloudServiceIsNotConnected = 20015,
+
+        [System.ComponentModel.Description("Command already booked")]
+        CommandAlreadyBooked = 20016,
+
+        [System.ComponentModel.Description("Command is not permitted")]
+        CommandIsNotPermitted = 20017,
+
+        [System.ComponentModel.Description("Device reports error")]
+        DeviceReportsError = 20018,
+
+        [System.ComponentModel.Description("Disk full")]
+        DiskFull = 20019,
+
+        [System.ComponentModel.Description("Drawer could not be retracted due to high plate on top")]
+        DrawerCouldNotBeRetractedDueToHighPlateOnTop = 20020,
+
+        [System.ComponentModel.Description("Drawer driver error")]
+        DrawerDriverError = 20021,
+
+        [System.ComponentModel.Description("Drawer has plate error")]
+        DrawerHasPlateError = 20022,
+
+        [System.ComponentModel.Description("Drawer initialization error")]
+        DrawerInitializationError = 20023,
+
+        [System.ComponentModel.Description("Drawer is booked")]
+        DrawerIsBooked = 20024,
+
+        [System.ComponentModel.Description("Drawer is busy")]
+        DrawerIsBusy = 20025,
+
+        [System.ComponentModel.Description("Drawer is faulty")]
+        DrawerIsFaulty = 20026,
+
+        [System.ComponentModel.Description("Drawer module configuration not found")]
+        DrawerModuleConfigurationNotFound = 20027,
+
+        [System.ComponentModel.Description("Drawer module error")]
+        DrawerModuleError = 20028,
+
+        [System.ComponentModel.Description("Drawer module faulted")]
+        DrawerModuleFaulted = 20029,
+
+        [System.ComponentModel.Description("Drawer module operation failed plate not detected in drawer slot")]
+        DrawerModuleOperationFailedPlateNotDetectedInDrawerSlot = 20030,
+
+        [System.ComponentModel.Description("Drawer module slot plate not retrieved")]
+        DrawerModuleSlotPlateNotRetrieved = 20031,
+
+        [System.ComponentModel.Description("Drawer not closed error")]
+        DrawerNotClosedError = 20032,
+
+        [System.ComponentModel.Description("Drawer not initialized")]
+        DrawerNotInitialized = 20033,
+
+        [System.ComponentModel.Description("Drawer operation locked")]
+        DrawerOperationLocked = 20034,
+
+        [System.ComponentModel.Description("Drawer pushed out manually")]
+        DrawerPushedOutManually = 20035,
+
+        [System.ComponentModel.Description("Drawer slot position invalid")]
+        DrawerSlotPositionInvalid = 20036,
+
+        [System.ComponentModel.Description("Duplicate calibration command")]
+        DuplicateCalibrationCommand = 20037,
+
+        [System.ComponentModel.Description("Duplicate roll calibration command")]
+        DuplicateRollCalibrationCommand = 20038,
+
+        [System.ComponentModel.Description("Enum motor timeout")]
+        EnumMotorTimeout = 20039,
+
+        [System.ComponentModel.Description("Err imaging task failed to transfer")]
+        Err_ImagingTaskFailedToTransfer = 20040,
+
+        [System.ComponentModel.Description("Err imaging task failed to transfer and expect to retry")]
+        Err_ImagingTaskFailedToTransferAndExpectToRetry = 20041,
+
+        [System.ComponentModel.Description("Error when saving logs from the thermocycling")]
+        ErrorWhenSavingLogsFromTheThermocycling = 20042,
+
+        [System.ComponentModel.Description("Experiment not completed")]
+        ExperimentNotCompleted = 20043,
+
+        [System.ComponentModel.Description("Failed to assign barcode to plate")]
+        FailedToAssignBarcodeToPlate = 20044,
+
+        [System.ComponentModel.Description("Failed to assign custom barcode to plate")]
+        FailedToAssignCustomBarcodeToPlate = 20045,
+
+        [System.ComponentModel.Description("Failed to connect with device")]
+        FailedToConnectWithDevice = 20046,
+
+        [System.ComponentModel.Description("Failed to detect plate")]
+        FailedToDetectPlate = 20047,
+
+        [System.ComponentModel.Description("Failed to move plate from drawer")]
+        FailedToMovePlateFromDrawer = 20048,
+
+        [System.ComponentModel.Description("Failed to open barcodes file")]
+        FailedToOpenBarcodesFile = 20049,
+
+        [System.ComponentModel.Description("Firmware failed verify integrity")]
+        FirmwareFailedVerifyIntegrity = 20050,
+
+        [System.ComponentModel.Description("Firmware timeout on SDK callback")]
+        FirmwareTimeoutOnSDKCallback = 20051,
+
+        [System.ComponentModel.Description("General")]
+        General = 20052,
+
+        [System.ComponentModel.Description("General error")]
+        GeneralError = 20053,
+
+        [System.ComponentModel.Description("Hand gripper error")]
+        HandGripperError = 20054,
+
+        [System.ComponentModel.Description("Hand gripper home error")]
+        HandGripperHomeError = 20055,
+
+        [System.ComponentModel.Description("Hand home error")]
+        HandHomeError = 20056,
+
+        [System.ComponentModel.Description("Hand homing failed")]
+        HandHomingFailed = 20057,
+
+        [System.ComponentModel.Description("Hand initialize error")]
+        HandInitializeError = 20058,
+
+        [System.ComponentModel.Description("Hand module faulted")]
+        HandModuleFaulted = 20059,
+
+        [System.ComponentModel.Description("Hand module in use")]
+        HandModuleInUse = 20060,
+
+        [System.ComponentModel.Description("Hand moving fault")]
+        HandMovingFault = 20061,
+
+        [System.ComponentModel.Description("Hand not initialized")]
+        HandNotInitialized = 20062,
+
+        [System.ComponentModel.Description("Hand plate picking error")]
+        HandPlatePickingError = 20063,
+
+        [System.ComponentModel.Description("Hand plate placing error")]
+        HandPlatePlacingError = 20064,
+
+        [System.ComponentModel.Description("Hand state move plate failed reached skid without finding plate")]
+        HandStateMovePlateFailedReachedSkidWithoutFindingPlate = 20065,
+
+        [System.ComponentModel.Description("Hand unexpected plate detected")]
+        HandUnexpectedPlateDetected = 20066,
+
+        [System.ComponentModel.Description("Hardware error")]
+        HardwareError = 20067,
+
+        [System.ComponentModel.Description("Homing axis required")]
+        HomingAxisRequired = 20068,
+
+        [System.ComponentModel.Description("Http base code from software suite")]
+        HttpBaseCodeFromSoftwareSuite = 20069,
+
+        [System.ComponentModel.Description("Http response has error specific code")]
+        HttpResponseHasErrorSpecificCode = 20070,
+
+        [System.ComponentModel.Description("Image capture failed")]
+        ImageCaptureFailed = 20071,
+
+        [System.ComponentModel.Description("Image controller calibration command notcreate yet")]
+        ImageControllerCalibrationCommandNotcreateYet = 20072,
+
+        [System.ComponentModel.Description("Image transfer end")]
+        ImageTransferEnd = 20073,
+
+        [System.ComponentModel.Description("Image transfer error")]
+        ImageTransferError = 20074,
+
+        [System.ComponentModel.Description("Image transfer notification failed")]
+        ImageTransfer_NotificationFailed = 20075,
+
+        [System.ComponentModel.Description("Image transfer process failed")]
+        ImageTransfer_ProcessFailed = 20076,
+
+        [System.ComponentModel.Description("Image transfer unknown error")]
+        ImageTransfer_UnknownError = 20077,
+
+        [System.ComponentModel.Description("Imager calibration command not found")]
+        ImagerCalibrationCommandNotFound = 20078,
+
+        [System.ComponentModel.Description("Imager light source error")]
+        ImagerLightSourceError = 20079,
+
+        [System.ComponentModel.Description("Imager module error")]
+        ImagerModuleError = 20080,
+
+        [System.ComponentModel.Description("Imager module faulted")]
+        ImagerModuleFaulted = 20081,
+
+        [System.ComponentModel.Description("Imager not initialized")]
+        ImagerNotInitialized = 20082,
+
+        [System.ComponentModel.Description("Imager service calibration active")]
+        ImagerServiceCalibrationActive = 20083,
+
+        [System.ComponentModel.Description("Imager set filter error")]
+        ImagerSetFilterError = 20084,
+
+        [System.ComponentModel.Description("Imager startup error")]
+        ImagerStartupError = 20085,
+
+        [System.ComponentModel.Description("Imaging failed")]
+        ImagingFailed = 20086,
+
+        [System.ComponentModel.Description("Imaging failed exposure out of range")]
+        ImagingFailedExposureOutOfRange = 20087,
+
+        [System.ComponentModel.Description("Imaging failed gain out of range")]
+        ImagingFailedGainOutOfRange = 20088,
+
+        [System.ComponentModel.Description("Imaging failed imaging filter not supported")]
+        ImagingFailedImagingFilterNotSupported = 20089,
+
+        [System.ComponentModel.Description("Imaging failed invalid profile")]
+        ImagingFailedInvalidProfile = 20090,
+
+        [System.ComponentModel.Description("Imaging failed reference filter not supported")]
+        ImagingFailedReferenceFilterNotSupported = 20091,
+
+        [System.ComponentModel.Description("Imaging task aborted")]
+        ImagingTaskAborted = 20092,
+
+        [System.ComponentModel.Description("Imaging task exception occurred")]
+        ImagingTaskExceptionOccurred = 20093,
+
+        [System.ComponentModel.Description("Internal server error")]
+        InternalServerError = 20094,
+
+        [System.ComponentModel.Description("Internal service error 933")]
+        Internal_Service_Error_933 = 20095,
+
+        [System.ComponentModel.Description("Invalid argument")]
+        InvalidArgument = 20096,
+
+        [System.ComponentModel.Description("Invalid response from software suite")]
+        InvalidResponseFromSoftwareSuite = 20097,
+
+        [System.ComponentModel.Description("Microplate reference not found")]
+        MicroplateReferenceNotFound = 20098,
+
+        [System.ComponentModel.Description("Mitavik api error")]
+        MitavikApiError = 20099,
+
+        [System.ComponentModel.Description("Module booked")]
+        ModuleBooked = 20100,
+
+        [System.ComponentModel.Description("Module homing failure")]
+        ModuleHomingFailure = 20101,
+
+        [System.ComponentModel.Description("Module initialization failed")]
+        ModuleInitializationFailed = 20102,
+
+        [System.ComponentModel.Description("Module operation failed plate not retrieved")]
+        ModuleOperationFailedPlateNotRetrieved = 20103,
+
+        [System.ComponentModel.Description("Module operation failed plate still on hand")]
+        ModuleOperationFailedPlateStillOnHand = 20104,
+
+        [System.ComponentModel.Description("Module operation failed plate stuck")]
+        ModuleOperationFailedPlateStuck = 20105,
+
+        [System.ComponentModel.Description("Move plate destination not available")]
+        MovePlateDestinationNotAvailable = 20106,
+
+        [System.ComponentModel.Description("Multiple plate definition")]
+        MultiplePlateDefinition = 20107,
+
+        [System.ComponentModel.Description("No slot available for plate")]
+        NO_SLOT_AVAILABLE_FOR_PLATE = 20108,
+
+        [System.ComponentModel.Description("Network configuration error")]
+        NetworkConfigurationError = 20109,
+
+        [System.ComponentModel.Description("Network configuration save error")]
+        NetworkConfigurationSaveError = 20110,
+
+        [System.ComponentModel.Description("No logs from date range")]
+        NoLogsFromDateRange = 20111,
+
+        [System.ComponentModel.Description("No module with given name")]
+        NoModuleWithGivenName = 20112,
+
+        [System.ComponentModel.Description("No plates present for priority change")]
+        NoPlatesPresentForPriorityChange = 20113,
+
+        [System.ComponentModel.Description("No removable disk found")]
+        NoRemovableDiskFound = 20114,
+
+        [System.ComponentModel.Description("No valid removable disk was found")]
+        NoValidRemovableDiskWasFound = 20115,
+
+        [System.ComponentModel.Description("Not acceptable api miss match")]
+        NotAcceptable_ApiMissMatch = 20116,
+
+        [System.ComponentModel.Description("Not allowed when hardware running")]
+        NotAllowedWhenHardwareRunning = 20117,
+
+        [System.ComponentModel.Description("Not enough disk space")]
+        NotEnoughDiskSpace = 20118,
+
+        [System.ComponentModel.Description("Not logged in")]
+        NotLoggedIn = 20119,
+
+        [System.ComponentModel.Description("Not source drawer found plate not stored")]
+        NotSourceDrawerFoundPlateNotStored = 20120,
+
+        [System.ComponentModel.Description("PCR processing end")]
+        PCRProcessingEnd = 20121,
+
+        [System.ComponentModel.Description("PCR processing error")]
+        PCRProcessingError = 20122,
+
+        [System.ComponentModel.Description("PCR processing failed")]
+        PCRProcessingFailed = 20123,
+
+        [System.ComponentModel.Description("Package download timeout")]
+        PackageDownloadTimeout = 20124,
+
+        [System.ComponentModel.Description("Plasma cleaner Channel1 error")]
+        PlasmaCleanerChannel1Error = 20125,
+
+        [System.ComponentModel.Description("Plasma cleaner Channel2 error")]
+        PlasmaCleanerChannel2Error = 20126,
+
+        [System.ComponentModel.Description("Plasma cleaner Channel3 error")]
+        PlasmaCleanerChannel3Error = 20127,
+
+        [System.ComponentModel.Description("Plasma cleaner Channel4 error")]
+        PlasmaCleanerChannel4Error = 20128,
+
+        [System.ComponentModel.Description("Plate aborted by user")]
+        PlateAbortedByUser = 20129,
+
+        [System.ComponentModel.Description("Plate already removed from instrument")]
+        PlateAlreadyRemovedFromInstrument = 20130,
+
+        [System.ComponentModel.Description("Plate barcode expired")]
+        PlateBarcodeExpired = 20131,
+
+        [System.ComponentModel.Description("Plate create barcode empty")]
+        PlateCreateBarcodeEmpty = 20132,
+
+        [System.ComponentModel.Description("Plate create cannot edit")]
+        PlateCreateCannotEdit = 20133,
+
+        [System.ComponentModel.Description("Plate create duplicate")]
+        PlateCreateDuplicate = 20134,
+
+        [System.ComponentModel.Description("Plate create name duplicate")]
+        PlateCreateNameDuplicate = 20135,
+
+        [System.ComponentModel.Description("Plate create name empty")]
+        PlateCreateNameEmpty = 20136,
+
+        [System.ComponentModel.Description("Plate create ref plate")]
+        PlateCreateRefPlate = 20137,
+
+        [System.ComponentModel.Description("Plate create run steps empty")]
+        PlateCreateRunStepsEmpty = 20138,
+
+        [System.ComponentModel.Description("Plate expired")]
+        PlateExpired = 20139,
+
+        [System.ComponentModel.Description("Plate failed to move")]
+        PlateFailedToMove = 20140,
+
+        [System.ComponentModel.Description("Plate from hand operation cancelled")]
+        PlateFromHandOperationCancelled = 20141,
+
+        [System.ComponentModel.Description("Plate gives no barcode for scanner")]
+        PlateGivesNoBarcodeForScanner = 20142,
+
+        [System.ComponentModel.Description("Plate is detected but read value is unknown")]
+        PlateIsDetectedButReadValueIsUnknown = 20143,
+
+        [System.ComponentModel.Description("Plate is expired")]
+        PlateIsExpired = 20144,
+
+        [System.ComponentModel.Description("Plate is not present")]
+        PlateIsNotPresent = 20145,
+
+        [System.ComponentModel.Description("Plate is not running")]
+        PlateIsNotRunning = 20146,
+
+        [System.ComponentModel.Description("Plate lock error")]
+        PlateLockError = 20147,
+
+        [System.ComponentModel.Description("Plate lock rejected has pending task")]
+        PlateLockRejectedHasPendingTask = 20148,
+
+        [System.ComponentModel.Description("Plate not found in module")]
+        PlateNotFoundInModule = 20149,
+
+        [System.ComponentModel.Description("Plate not present in module")]
+        PlateNotPresentInModule = 20150,
+
+        [System.ComponentModel.Description("Plate plate not ready for processing")]
+        PlatePlateNotReadyForProcessing = 20151,
+
+        [System.ComponentModel.Description("Plate processing interrupted")]
+        PlateProcessingInterrupted = 20152,
+
+        [System.ComponentModel.Description("Plate profile no row col defs")]
+        PlateProfileNoRowColDefs = 20153,
+
+        [System.ComponentModel.Description("Plate profile row col defs not properly set")]
+        PlateProfileRowColDefsNotProperlySet = 20154,
+
+        [System.ComponentModel.Description("Position limits exceeded")]
+        PositionLimitsExceeded = 20155,
+
+        [System.ComponentModel.Description("Pre PCR processing interrupted")]
+        PrePCRProcessingInterrupted = 20156,
+
+        [System.ComponentModel.Description("Pre processing end")]
+        PreProcessingEnd = 20157,
+
+        [System.ComponentModel.Description("Pre processing error")]
+        PreProcessingError = 20158,
+
+        [System.ComponentModel.Description("Prime and roll aborted")]
+        PrimeAndRollAborted = 20159,
+
+        [System.ComponentModel.Description("Primer filling motor skip failed")]
+        PrimerFillingMotorSkipFailed = 20160,
+
+        [System.ComponentModel.Description("Primer roller incorrect calibration type")]
+        PrimerRollerIncorrectCalibrationType = 20161,
+
+        [System.ComponentModel.Description("Primer roller module clamp fault")]
+        PrimerRollerModuleClampFault = 20162,
+
+        [System.ComponentModel.Description("Primer roller module faulted")]
+        PrimerRollerModuleFaulted = 20163,
+
+        [System.ComponentModel.Description("Primer roller module fill fault")]
+        PrimerRollerModuleFillFault = 20164,
+
+        [System.ComponentModel.Description("Primer roller module general fault")]
+        PrimerRollerModuleGeneralFault = 20165,
+
+        [System.ComponentModel.Description("Primer roller module initialize fault")]
+        PrimerRollerModuleInitializeFault = 20166,
+
+        [System.ComponentModel.Description("Primer roller module operation failed plate not retrieved")]
+        PrimerRollerModuleOperationFailedPlateNotRetrieved = 20167,
+
+        [System.ComponentModel.Description("Primer roller module operation failed plate still on stage")]
+        PrimerRollerModuleOperationFailedPlateStillOnStage = 20168,
+
+        [System.ComponentModel.Description("Primer roller module prepare to roll fault")]
+        PrimerRollerModulePrepareToRollFault = 20169,
+
+        [System.ComponentModel.Description("Primer roller module rolling interrupt fault")]
+        PrimerRollerModuleRollingInterruptFault = 20170,
+
+        [System.ComponentModel.Description("Priming rolling failed")]
+        PrimingRollingFailed = 20171,
+
+        [System.ComponentModel.Description("Priming rolling failed acceleration out of range")]
+        PrimingRollingFailedAccelerationOutOfRange = 20172,
+
+        [System.ComponentModel.Description("Priming rolling failed invalid row col offset filling")]
+        PrimingRollingFailedInvalidRowColOffsetFilling = 20173,
+
+        [System.ComponentModel.Description("Priming rolling failed position out of range")]
+        PrimingRollingFailedPositionOutOfRange = 20174,
+
+        [System.ComponentModel.Description("Priming rolling failed velocity out of range")]
+        PrimingRollingFailedVelocityOutOfRange = 20175,
+
+        [System.ComponentModel.Description("Priming rolling failed velocity profile is not found")]
+        PrimingRollingFailedVelocityProfileIsNotFound = 20176,
+
+        [System.ComponentModel.Description("Process finished error")]
+        ProcessFinishedError = 20177,
+
+        [System.ComponentModel.Description("Profile optical filter not supported")]
+        ProfileOpticalFilterNotSupported = 20178,
+
+        [System.ComponentModel.Description("Proxy authentication required")]
+        ProxyAuthenticationRequired = 20179,
+
+        [System.ComponentModel.Description("Pt plate not detected by primer")]
+        PtPlateNotDetectedByPrimer = 20180,
+
+        [System.ComponentModel.Description("Pt plate still detected by primer")]
+        PtPlateStillDetectedByPrimer = 20181,
+
+        [System.ComponentModel.Description("Re stocking status log in failed")]
+        ReStockingStatus_LogInFailed = 20182,
+
+        [System.ComponentModel.Description("Rejected because running task")]
+        RejectedBecauseRunningTask = 20183,
+
+        [System.ComponentModel.Description("Removable disk safely remove error")]
+        RemovableDiskSafelyRemoveError = 20184,
+
+        [System.ComponentModel.Description("Response code generic")]
+        ResponseCodeGeneric = 20185,
+
+        [System.ComponentModel.Description("Result rejected by ownership control")]
+        ResultRejectedByOwnershipControl = 20186,
+
+        [System.ComponentModel.Description("Roll calibration command not found")]
+        RollCalibrationCommandNotFound = 20187,
+
+        [System.ComponentModel.Description("Roll calibration command not successful")]
+        RollCalibrationCommandNotSuccessful = 20188,
+
+        [System.ComponentModel.Description("Running plate removed from drawer error")]
+        RunningPlateRemovedFromDrawerError = 20189,
+
+        [System.ComponentModel.Description("Suite connection setting error")]
+        SUITE_CONNECTION_SETTING_ERROR = 20190,
+
+        [System.ComponentModel.Description("Save calibration file failed")]
+        SaveCalibrationFileFailed = 20191,
+
+        [System.ComponentModel.Description("Seal top seal error plate not sealed timed out")]
+        SealTopSealErrorPlateNotSealedTimedOut = 20192,
+
+        [System.ComponentModel.Description("Seal top seal not detected timed out")]
+        SealTopSealNotDetectedTimedOut = 20193,
+
+        [System.ComponentModel.Description("Sealer error")]
+        SealerError = 20194,
+
+        [System.ComponentModel.Description("Select no plate selected")]
+        SelectNoPlateSelected = 20195,
+
+        [System.ComponentModel.Description("Sequence error")]
+        SequenceError = 20196,
+
+        [System.ComponentModel.Description("Service test and calibration drawer faulted exception")]
+        ServiceTestAndCalibrationDrawerFaultedException = 20197,
+
+        [System.ComponentModel.Description("Simulation mode fault")]
+        SimulationModeFault = 20198,
+
+        [System.ComponentModel.Description("Some plate are at other module")]
+        SomePlateAreAtOtherModule = 20199,
+
+        [System.ComponentModel.Description("Suite connector rejected support package")]
+        SuiteConnectorRejectedSupportPackage = 20200,
+
+        [System.ComponentModel.Description("Suite is not available")]
+        SuiteIsNotAvailable = 20201,
+
+        [System.ComponentModel.Description("Suite url incorrect")]
+        SuiteUrlIncorrect = 20202,
+
+        [System.ComponentModel.Description("Svc generic hand error")]
+        SvcGenericHandError = 20203,
+
+        [System.ComponentModel.Description("Svc generic imager error")]
+        SvcGenericImagerError = 20204,
+
+        [System.ComponentModel.Description("Svc hand not ready")]
+        SvcHandNotReady = 20205,
+
+        [System.ComponentModel.Description("Svc invalid argument")]
+        SvcInvalidArgument = 20206,
+
+        [System.ComponentModel.Description("TC abort failed")]
+        TCAbortFailed = 20207,
+
+        [System.ComponentModel.Description("TC module cool down failed")]
+        TCModuleCoolDownFailed = 20208,
+
+        [System.ComponentModel.Description("TC module error")]
+        TCModuleError = 20209,
+
+        [System.ComponentModel.Description("TC module faulted")]
+        TCModuleFaulted = 20210,
+
+        [System.ComponentModel.Description("TC module heat up failed")]
+        TCModuleHeatUpFailed = 20211,
+
+        [System.ComponentModel.Description("TC module interrupted")]
+        TCModuleInterrupted = 20212,
+
+        [System.ComponentModel.Description("TC module plate stuck")]
+        TCModulePlateStuck = 20213,
+
+        [System.ComponentModel.Description("TC module set temperature failed")]
+        TCModuleSetTemperatureFailed = 20214,
+
+        [System.ComponentModel.Description("TC module unclamp failed")]
+        TCModuleUnclampFailed = 20215,
+
+        [System.ComponentModel.Description("Task aborted in thermo cycling")]
+        TaskAbortedInThermoCycling = 20216,
+
+        [System.ComponentModel.Description("Temp controller operation failed plate not retrieved internal")]
+        TempControllerOperationFailedPlateNotRetrievedInternal = 20217,
+
+        [System.ComponentModel.Description("Temperature failed to reach target")]
+        TemperatureFailedToReachTarget = 20218,
+
+        [System.ComponentModel.Description("Temperature log data missing")]
+        TemperatureLogDataMissing = 20219,
+
+        [System.ComponentModel.Description("Thermo cycler module busy exception")]
+        ThermoCyclerModuleBusyException = 20220,
+
+        [System.ComponentModel.Description("Thermo cycler module not initialized exception")]
+        ThermoCyclerModuleNotInitializedException = 20221,
+
+        [System.ComponentModel.Description("Thermocycler crashed during thermal protocol event")]
+        ThermocyclerCrashedDuringThermalProtocolEvent = 20222,
+
+        [System.ComponentModel.Description("Thermocycling failed")]
+        ThermocyclingFailed = 20223,
+
+        [System.ComponentModel.Description("Thermocycling failed empty temperatures")]
+        ThermocyclingFailedEmptyTemperatures = 20224,
+
+        [System.ComponentModel.Description("Thermocycling failed invalid profile")]
+        ThermocyclingFailedInvalidProfile = 20225,
+
+        [System.ComponentModel.Description("Thermocycling failed ramping speed out of range")]
+        ThermocyclingFailedRampingSpeedOutOfRange = 20226,
+
+        [System.ComponentModel.Description("Thermocycling failed temperature array out of range")]
+        ThermocyclingFailedTemperatureArrayOutOfRange = 20227,
+
+        [System.ComponentModel.Description("Thermocycling failed temperature out of range")]
+        ThermocyclingFailedTemperatureOutOfRange = 20228,
+
+        [System.ComponentModel.Description("Unable to move plate into the imager")]
+        UnableToMovePlateIntoTheImager = 20229,
+
+        [System.ComponentModel.Description("Unhandled module error")]
+        UnhandledModuleError = 20230,
+
+        [System.ComponentModel.Description("Unknown")]
+        Unknown = 20231,
+
+        [System.ComponentModel.Description("Unknown error")]
+        UnknownError = 20232,
+
+        [System.ComponentModel.Description("Unknown suite host exception")]
+        UnknownSuiteHostException = 20233,
+
+        [System.ComponentModel.Description("User connection settings failed")]
+        UserConnectionSettingsFailed = 20234,
+
+        [System.ComponentModel.Description("User id is null")]
+        UserIdIsNull = 20235,
+
+        [System.ComponentModel.Description("Wrapper internal error")]
+        WrapperInternalError = 20236,
+
+
 
     }
 }

@@ -7,6 +7,12 @@ namespace Flash.DataModel.AuditTrail
         [Description("hardware")]
         Hardware = 0,
         [Description("software")]
-        Software = 1
+        Software = 1,
+
+        // Names callers use: pressed on the UI, or not (the drawer's own button).
+        [Description("software")]
+        UiAction = Software,
+        [Description("hardware")]
+        None = Hardware
     }
 }

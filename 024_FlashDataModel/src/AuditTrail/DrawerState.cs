@@ -10,6 +10,9 @@ namespace Flash.DataModel.AuditTrail
         Close = 1,
         
         [Description("ejected")]
-        Open = 2
+        Open = 2,
+
+        // Name callers use for "neither open nor closed".
+        None = Other
     }
 }

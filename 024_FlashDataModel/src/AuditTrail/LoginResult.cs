@@ -15,6 +15,20 @@ namespace Flash.DataModel.AuditTrail
         [Description("INSUFFICIENT_PERMISSIONS")]
         INSUFFICIENT_PERMISSIONS = 4,
         [Description("PASSWORD_EXPIRED")]
-        PASSWORD_EXPIRED = 5
+        PASSWORD_EXPIRED = 5,
+
+        // Names callers use.
+        [Description("ACCESS_GRANTED")]
+        Success = SUCCESS,
+        [Description("ACCOUNT_TEMPORARILY_BLOCKED")]
+        AccountLocked = ACCOUNT_LOCKED,
+        [Description("PASSWORD_EXPIRED")]
+        PasswordExpired = PASSWORD_EXPIRED,
+        [Description("LOGIN_ERROR")]
+        Error = 6,
+        [Description("CLIENT_SIDE_ERROR")]
+        ClientSideError = 7,
+        [Description("SERVER_SIDE_ERROR")]
+        ServerSideError = 8
     }
 }

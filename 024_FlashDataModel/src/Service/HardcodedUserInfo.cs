@@ -1,4 +1,3 @@
-using Flash.DataModel.Users;
 
 namespace Flash.DataModel.Service;
 

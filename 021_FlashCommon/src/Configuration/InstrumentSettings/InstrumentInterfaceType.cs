@@ -7,6 +7,7 @@ namespace Flash.Common.Configuration.InstrumentSettings
     public enum InstrumentInterfaceType
     {
         LinuxCanOpen,
-        FakeInstrumentFunction
+        FakeInstrumentFunction,
+        Simulation
     }
 }

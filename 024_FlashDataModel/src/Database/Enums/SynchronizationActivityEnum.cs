@@ -22,5 +22,23 @@ namespace Flash.DataModel.Database.Enums
         AuditTrail = 5009,
         [Description("LabwareFiles")]
         LabwareFiles = 5010,
+
+        // Names callers use for the activities above.
+        [Description("RegisterInstrument")]
+        RegisterToSuite = RegisterInstrument,
+        [Description("LabwareFiles")]
+        GetLabwareFiles = LabwareFiles,
+        [Description("LockPlate")]
+        LockPlateToSuite = LockPlate,
+        [Description("UnlockPlate")]
+        UnlockPlateToSuite = UnlockPlate,
+        [Description("LockPlate")]
+        PlateLock = LockPlate,
+        [Description("UnlockPlate")]
+        PlateUnlock = UnlockPlate,
+        [Description("UploadImage")]
+        ImageTransfer = UploadImage,
+        [Description("ScheduleSupportPackageUpload")]
+        SupportPackageUpload = ScheduledSupportPackageUpload,
     }
 }

@@ -1,0 +1,12 @@
+namespace Flash.Utils.Processes
+{
+    public enum ProcessState
+    {
+        Running,
+        InterruptableWait,
+        UninterruptableDiskWait,
+        Zombie,
+        Traced,
+        Paging
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Flash.Utils.Time
+{
+    public interface ISystemClock
+    {
+        DateTime UtcNow { get; }
+    }
+}

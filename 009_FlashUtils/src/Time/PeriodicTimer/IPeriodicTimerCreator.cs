@@ -1,0 +1,7 @@
+namespace Flash.Utils.Time.PeriodicTimer
+{
+    public interface IPeriodicTimerCreator
+    {
+        PeriodicTimerWrapper CreateTimer(int periodInSecond);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Flash.DataModel.MechanicalTeaching;
+
+public enum GripperCalibrationAxis
+{
+    X,
+    Y,
+    Z
+}

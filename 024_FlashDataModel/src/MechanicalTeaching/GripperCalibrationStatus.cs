@@ -1,0 +1,7 @@
+namespace Flash.DataModel.MechanicalTeaching;
+
+public enum GripperCalibrationStatus
+{
+    Start,
+    End
+}

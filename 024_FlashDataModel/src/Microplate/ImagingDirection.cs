@@ -1,0 +1,7 @@
+namespace Flash.DataModel.Microplate;
+
+public enum ImagingDirection
+{
+    ROW,
+    COLUMN
+}

@@ -1,0 +1,22 @@
+using System;
+using Flash.Common.ServiceResponse;
+
+namespace Flash.DataModel.Modules;
+
+/// <summary>
+/// An instrument module (drawer, hand, imager, primer roller, thermocycler, barcode scanner).
+/// </summary>
+public interface IModule
+{
+    int ID { get; }
+    string Name { get; }
+    ModuleType ModuleType { get; }
+    ServiceResponseCode ErrorCode { get; }
+    bool IsFaulted { get; }
+    bool Booked { get; }
+
+    event EventHandler OnFaultCleared;
+
+    void SetFault(ServiceResponseCode errorCode);
+    void ClearFault();
+}

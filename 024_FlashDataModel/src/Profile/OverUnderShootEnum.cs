@@ -1,0 +1,9 @@
+namespace Flash.DataModel.Profile;
+
+public enum OverUnderShootEnum
+{
+    None,
+    Idle,
+    Overshoot,
+    Undershoot
+}

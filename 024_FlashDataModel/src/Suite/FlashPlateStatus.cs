@@ -1,0 +1,8 @@
+namespace Flash.DataModel.Suite;
+
+public enum FlashPlateStatus
+{
+    WaitBarcode,
+    Executed,
+    Error
+}

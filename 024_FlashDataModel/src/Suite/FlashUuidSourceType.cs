@@ -1,0 +1,6 @@
+namespace Flash.DataModel.Suite;
+
+public enum FlashUuidSourceType
+{
+    Plate
+}

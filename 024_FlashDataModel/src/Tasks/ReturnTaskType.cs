@@ -1,0 +1,8 @@
+namespace Flash.DataModel.Tasks;
+
+public enum ReturnTaskType
+{
+    MoveToDrawer,
+    MoveToWorkcell,
+    ReturnPlate
+}
