@@ -47,7 +47,7 @@ namespace Flash.Utils.FileSystem
             }
             catch (Exception e)
             {
-                _logger?.LogWarn($"Could not delete file {path}: {e.Message}");
+                _logger?.LogWarn($"Could not delete file '{path}': {e.Message}");
             }
         }
     }

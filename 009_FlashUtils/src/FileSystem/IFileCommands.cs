@@ -1,5 +1,8 @@
 namespace Flash.Utils.FileSystem
 {
+    /// <summary>
+    ///     Plain file operations, behind an interface so callers can be tested without the disk.
+    /// </summary>
     public interface IFileCommands
     {
         void Delete(string path);

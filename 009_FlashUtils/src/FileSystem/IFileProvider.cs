@@ -3,6 +3,9 @@ using System.Threading.Tasks;
 
 namespace Flash.Utils.FileSystem
 {
+    /// <summary>
+    ///     Reads, writes and deserializes configuration files.
+    /// </summary>
     public interface IFileProvider
     {
         object DeserializeObject(string content, Type type);

@@ -3,6 +3,9 @@ using System.IO;
 
 namespace Flash.Utils.FileSystem
 {
+    /// <summary>
+    ///     File and directory helpers used by the cache and the support packages.
+    /// </summary>
     public interface IFileSystemUtility
     {
         bool FileExists(string path);
