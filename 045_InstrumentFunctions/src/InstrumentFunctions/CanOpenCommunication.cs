@@ -97,7 +97,7 @@ namespace InstrumentFunctions
         /// Initialize the CanOpen shared library.
         /// </summary>
         /// <seealso cref="SafeNativeMethods.CO_init"/>
-        public int InitCanOpenLibrary()
+        public unsafe int InitCanOpenLibrary()
         {
             SafeNativeMethods.MessageReceiveCallback messageReceivedCallback = this.MessageReceived;
             SafeNativeMethods.LogReceiveCallback logReceiveCallback = this.LogReceived;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading;
 using InstrumentInterface;
 using System.Runtime.InteropServices;
-using static InstrumentFunctions.DeviceManager;
+using InstrumentFunctions.DeviceManager;
 
 namespace InstrumentFunctions
 {

@@ -16,6 +16,7 @@ namespace InstrumentFunctions
     {
         internal const int MAX_DEVICE_COUNT = 33;
         public const string IF_LOG_PREFIX = "IF_Lib";
+        public const string m_libraryName = IF_LOG_PREFIX;
         public const ushort PROTOCOL_VERSION_VALUE = 10;
         private const int RECEIVE_TIMEOUT = 1000;
         private const int COMMAND_TIMEOUT = 6000;
@@ -211,7 +212,7 @@ namespace InstrumentFunctions
             {
                 try
                 {
-                    if (instrumentDevice.m_State == eDeviceStatus.eNothingToDo)
+                    if (instrumentDevice.m_State == DeviceManager.DeviceState.Unused)
                     {
                         AutoResetEvent commandFinished = new AutoResetEvent(false);
 

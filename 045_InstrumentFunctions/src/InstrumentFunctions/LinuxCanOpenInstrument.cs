@@ -5,7 +5,6 @@ using System.ServiceModel;
 
 namespace InstrumentFunctions
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Single)]
     public class LinuxCanOpenInstrument : InstrumentFunction, IFunction
     {
         public event GenericError OnDeviceGenericError = delegate { };

@@ -48,6 +48,20 @@ namespace InstrumentInterface
         HARDWAREERROR = 4,
         UNABLETOSEND = 5,
         NOTINITIALIZED = 6,
+        TERMINATED = 7,
+        EINIT = 101,
+        EFAIL = 200,
+
+        // names of the return values used by the drivers
+        IF_NO_ERROR = ESUCCESS,
+        eOK = ESUCCESS,
+        eERR_BUSY = EDEVICE_BUSY,
+        eERR_COM_NOT_RESPONDING = ETIMEOUT,
+        eERR_DATA = INVALIDDATA,
+        eERR_COM_ER = HARDWAREERROR,
+        eERR_SENDQUEUE_NOT_READY = UNABLETOSEND,
+        eERR_INVALID_LIB_SETUP = NOTINITIALIZED,
+        IF_WARN_ALREADY_INITIALIZED = 100,
     };
 
     public enum eDevice : ushort

@@ -1,5 +1,4 @@
 using InstrumentInterface;
-using InstrumentFunctions.DataContracts;
 
 namespace InstrumentFunctions.Command
 {

@@ -1,6 +1,5 @@
 using System;
 using InstrumentInterface;
-using InstrumentFunctions.DataContracts;
 
 namespace InstrumentFunctions.Command
 {
@@ -12,6 +11,9 @@ namespace InstrumentFunctions.Command
         where TData : DeviceData
     {
         protected const int MIN_REQUEST_SIZE = 3;
+        protected const string IF_Lib = LibraryManager.IF_LOG_PREFIX;
+        protected const string m_ControllerLibName = LibraryManager.IF_LOG_PREFIX;
+        protected readonly string m_Source = LibraryManager.IF_LOG_PREFIX;
 
         protected static IInstrumentLogger m_logger => Logging.Logger.Instance;
         protected readonly TData data;

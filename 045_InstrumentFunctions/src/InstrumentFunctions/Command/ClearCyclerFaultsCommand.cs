@@ -1,7 +1,6 @@
 using InstrumentInterface;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
-using InstrumentFunctions.DataContracts;
 
 namespace InstrumentFunctions.Command
 {

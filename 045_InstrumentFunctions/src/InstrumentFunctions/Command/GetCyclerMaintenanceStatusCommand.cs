@@ -11,7 +11,7 @@ namespace InstrumentFunctions.Command {
         //*******************************************************************
         public override eRETURN_VALUES ParseResponse(byte[] bData) {
             data.ResultCode = (eResultCode)bData[ResponseOffset.Result];
-            data.MaintenanceProgress = (int)bData[ResponseOffset.Data];
+            data.MaintenanceProgress = bData[ResponseOffset.Data];
             m_logger.LogInfo(string.Format("{0} [{1}] [<--] Received Result Code = {2}", m_ControllerLibName, data.deviceID, data.ResultCode));
             m_logger.LogInfo(string.Format("{0} [{1}] [<--] Maintenance Progress = {2} %", m_ControllerLibName, data.deviceID, data.MaintenanceProgress));
             return eRETURN_VALUES.ESUCCESS;

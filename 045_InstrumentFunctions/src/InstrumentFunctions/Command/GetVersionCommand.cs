@@ -17,7 +17,7 @@ namespace InstrumentFunctions.Command
             data.firmwareMinorVer = bData[5];
             data.firmwarePatchVer = bData[6];
             data.implProtocolVer = (ushort)((bData[7] << 8) | bData[8]);
-            LibraryManager.m_deviceTable[data.deviceID].m_ProtocolVersion = data.implProtocolVer;
+            LibraryManager.m_deviceTable[(ushort)data.deviceID].m_ProtocolVersion = data.implProtocolVer;
 
             if (data.implProtocolVer != 10)
             {

@@ -1,5 +1,4 @@
 using InstrumentInterface;
-using LoggerLIB;
 
 namespace InstrumentFunctions.Command
 {

@@ -6,7 +6,6 @@ namespace InstrumentFunctions.Logging
 {
     using System;
     using System.Collections.Concurrent;
-    using InstrumentFunctions.DataContracts;
 
     /// <summary>
     /// Queues log entries and passes them to the underlying logger on a background thread.

@@ -1,5 +1,4 @@
 using System;
-using InstrumentFunctions.DataContracts;
 using log4net;
 
 namespace InstrumentFunctions.Logging

@@ -5,7 +5,6 @@ using System.ServiceModel;
 using System.Collections;
 using InstrumentFunctions.Logging;
 using InstrumentFunctions.Exceptions;
-using InstrumentFunctions.DataContracts.ControlFacade;
 
 namespace InstrumentFunctions.Test
 {
@@ -17,12 +16,8 @@ namespace InstrumentFunctions.Test
     using System.ServiceModel;
     using System.Xml.Serialization;
     using Command;
-    using ControlFacade;
-    using global::InstrumentFunctions.DataContracts;
     using Exceptions;
     using Logging;
-    using global::InstrumentFunctions.Command.Optional;
-    using CallBackData;
 
     /// <summary>
     /// Callback client that prints received device events and collects them per event type.
