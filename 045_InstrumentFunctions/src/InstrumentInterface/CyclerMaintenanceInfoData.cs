@@ -14,6 +14,10 @@ namespace InstrumentInterface
               READOUT_OF_ACTUAL_ADJUSTMENT_VALUES_COMPLETED = 0x04,
               CARTRIDGE_ENABLED                             = 0x05,
               CARTRIDGE_DISABLED                            = 0x06,
+
+              // names used by the drivers
+              PROCESS_FINISHED = ADJUSTMENT_PROCESS_COMPLETED,
+              PROCESS_ABORTED = ADJUSTMENT_PROCESS_ABORTED,
         }
 
         [DataMember]

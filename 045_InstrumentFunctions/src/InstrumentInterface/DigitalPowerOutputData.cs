@@ -12,7 +12,11 @@ namespace InstrumentInterface
             INVALID_COMMAND_FOR_DEVICE          = 0x02,
             COMMAND_NOT_ALLOWED_IN_CURRENT_STATE= 0x03,
             DEVICE_BUSY                         = 0x04,
-            INVALID_POWER_OUTPUT_STATE          = 0x10
+            INVALID_POWER_OUTPUT_STATE          = 0x10,
+
+            // names used by the drivers
+            eSetDigitalPowerOutput_Ok = SUCCESS,
+            ERR_OUT_OF_RANGE = INVALID_POWER_OUTPUT_STATE,
         }
 
 

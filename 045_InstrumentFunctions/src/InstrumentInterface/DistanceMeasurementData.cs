@@ -13,7 +13,12 @@ namespace InstrumentInterface
             COMMAND_NOT_ALLOWED_IN_CURRENT_STATE= 0x03,
             DEVICE_BUSY                         = 0x04,
             INVALID_SENSOR_ID                   = 0x10,
-            COMMUNICATION_ERROR_ON_I2C          = 0x11
+            COMMUNICATION_ERROR_ON_I2C          = 0x11,
+
+            // names used by the drivers
+            OK = SUCCESS,
+            SENSOR_ID_INVALID = INVALID_SENSOR_ID,
+            I2C = COMMUNICATION_ERROR_ON_I2C,
         }
 
 

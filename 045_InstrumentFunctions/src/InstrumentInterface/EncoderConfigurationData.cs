@@ -19,6 +19,16 @@ namespace InstrumentInterface
             COMMAND_NOT_ALLOWED_IN_CURRENT_STATE= 0x03,
             DEVICE_BUSY                = 0x04,
             INVALID_PARAMETERS  = 0x10,
+
+            // names used by the drivers
+            eRESULT_CODE_SUCCESS = SUCCESS,
+            eEncoderSuccess = SUCCESS,
+            eEncoderGenericError = GENERIC_ERROR,
+            eEncoderInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+            eEncoderCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+            eEncoderBusy = DEVICE_BUSY,
+            eEncoderInvalidParameter = INVALID_PARAMETERS,
+            eEncoderUnknown = 0xFF,
         }
 
 

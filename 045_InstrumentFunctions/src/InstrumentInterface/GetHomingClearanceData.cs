@@ -9,6 +9,9 @@ namespace InstrumentInterface
 	    {
 	        CLEAR_TO_HOME           = 0,
 	        OBSTACLE_IN_THE_WAY     = 1,
+
+            // names used by the drivers
+            eCLEARANCE_CLEARED = CLEAR_TO_HOME,
 	    }
         [DataMember]
         public eResultCode ResultCode { get; set; }

@@ -12,7 +12,17 @@ namespace InstrumentInterface
             , INVALID_COMMAND_FOR_DEVICE          = 0x02
             , COMMAND_NOT_ALLOWED_IN_CURRENT_STATE= 0x03
             , DEVICE_BUSY                         = 0x04
-            , MOTOR_NOT_INITIALIZED               = 0x10
+            , MOTOR_NOT_INITIALIZED               = 0x10,
+
+            // names used by the drivers
+            eRESULT_CODE_SUCCESS = SUCCESS,
+            eSuccess = SUCCESS,
+            eGenericError = GENERIC_ERROR,
+            eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+            eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+            eBusy = DEVICE_BUSY,
+            eMotorNotInitialized = MOTOR_NOT_INITIALIZED,
+            eUnknown = 0xFF,
         }
         [DataMember]
         public eMotorConfigResultCode ResultCode { get; set; }

@@ -12,7 +12,12 @@ namespace InstrumentInterface
               INVALID_COMMAND_FOR_DEVICE          = 0x02,
               COMMAND_NOT_ALLOWED_IN_CURRENT_STATE= 0x03,
               DEVICE_BUSY                         = 0x04,
-              NO_SERIAL_NUMBER_STORED             = 0x10
+              NO_SERIAL_NUMBER_STORED             = 0x10,
+
+              // names used by the drivers
+              eGetSerialNumber_Ok = SUCCESS,
+              eGetSerialNumber_NotFound = NO_SERIAL_NUMBER_STORED,
+              ERR_DEVICE_IN_SERVICE_MODE = 0x11,
         }
 
 

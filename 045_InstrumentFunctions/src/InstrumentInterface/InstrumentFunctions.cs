@@ -87,6 +87,10 @@ namespace InstrumentInterface
         Reserved_0x13 = 0x0013,
         LedDriver = 0x0014,
         InstrumentControl = 0x0020,
+
+        // names used by the drivers
+        dId_LoadLockDrawer1 = Drawer1,
+        dId_LoadLockDrawer2 = Drawer2,
     };
 
     [Flags]
@@ -124,7 +128,11 @@ namespace InstrumentInterface
     public enum eDigitalPowerOutputStatus : byte
     {
         DIGITAL_POWER_OUTPUT_INACTIVE = 0x00,
-        DIGITAL_POWER_OUTPUT_ACTIVE = 0x01
+        DIGITAL_POWER_OUTPUT_ACTIVE = 0x01,
+
+        // names used by the drivers
+        eDigitalPowerOutputStatus_Off = DIGITAL_POWER_OUTPUT_INACTIVE,
+        eDigitalPowerOutputStatus_ON = DIGITAL_POWER_OUTPUT_ACTIVE,
     }
 
     [Flags]
@@ -166,6 +174,23 @@ namespace InstrumentInterface
         MOTOR_DRIVER_INCOMPATIBLE_WITH_FIRMWARE = 0x00008000,
         FORCE_VALUE_EXCEEDED_THRESHOLD_IN_APPROACH_PHASE_OF_MOTOR_FORCE_MOVE = 0x00010000,
         LIMITSWITCH_STATE_INVALID = 0x00020000,
+
+        // names used by the drivers
+        eMOTOR_ERROR_NO_ERROR = 0x00000000,
+        eMOTOR_ERROR_GENERAL = GENERIC_ERROR,
+        eMOTOR_ERROR_LIMIT_NEG = RAN_INTO_LOWER_LIMIT,
+        eMOTOR_ERROR_LIMIT_POS = RAN_INTO_UPPER_LIMIT,
+        eMOTOR_ERROR_EXCEEDING_TRACKING_LIMIT_IDLE = TRACKING_ERROR_WHILE_IDLE,
+        eMOTOR_ERROR_EXCEEDING_TRACKING_LIMIT_MOVING = TRACKING_ERROR_WHILE_MOVING,
+        eMOTOR_ERROR_ENCODER_LOST = SENSING_DEVICE_ERROR,
+        eMOTOR_ERROR_NOT_INIT = NOT_INITIALIZED,
+        eMOTOR_ERROR_TEMPERATURE_TOO_HIGH = MOTOR_TEMPERATURE_ERROR,
+        eMOTOR_ERROR_PERSISTENT_STALL = MOTOR_STALL_ERROR,
+        eMOTOR_ERROR_DRIVER_COMMUNICATION_TIMEOUT = MOTOR_DRIVER_COMMUNICATION_ERROR,
+        eMOTOR_ERROR_TIMEOUT = MOVEMENT_TIMEOUT,
+        eMOTOR_ERROR_FORCE_NOT_REACHED = TARGET_FORCE_NOT_REACHED,
+        eMOTOR_ERROR_LIMIT_NOT_REACHED = LIMIT_SWITCH_NOT_ACTIVATED_ON_TARGET_POSITION,
+        eMOTOR_ERROR_THRESHOLD_REACHED = FORCE_VALUE_EXCEEDED_THRESHOLD_IN_APPROACH_PHASE_OF_MOTOR_FORCE_MOVE,
     }
 
     public enum eMotorHomeResult : byte
@@ -181,6 +206,20 @@ namespace InstrumentInterface
         RESERVED = 0x13,
         INVALID_HOMING_RUNNING_CURRENT = 0x14,
         INVALID_LIMITSWITCH_STATE = 0x15,
+
+        // names used by the drivers
+        eMOTOR_HOME_RESULT_SUCCESS = SUCCESS,
+        eMOTOR_HOME_RESULT_MOVE_IN_PROGRESS = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+        eSuccess = SUCCESS,
+        eGenericError = GENERIC_ERROR,
+        eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+        eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+        eBusy = DEVICE_BUSY,
+        eInvalidRunningCurrent = INVALID_HOMING_RUNNING_CURRENT,
+        eUnableToPerformFindHomeHomingProcedure = 0x30,
+        eUnableToPerformBack2HomeHomingProcedure = 0x31,
+        eUnableToPerformHomeUsingLimitSwitchHomingProcedure = 0x32,
+        eUnknown = 0xFF,
     }
 
     [Flags]
@@ -197,6 +236,16 @@ namespace InstrumentInterface
         INIT_DONE = 0x0100,
         MOTOR_TEMPERATURE_WARNING = 0x0200,
         MOTOR_HAS_LOST_STEPS = 0x0400,
+
+        // names used by the drivers
+        eMOTOR_STATUS_MOVE_IN_PROGRESS = OPERATION_POSITIONMOVE_ACTIVE,
+        eMOTOR_STATUS_REFERENCING_RUN_SLOW_RUNNIG = OPERATION_HOME_ACTIVE,
+        eMOTOR_STATUS_REFERENCING_RUN_BEFORE_SWTICH_RUNNING = 0x0800,
+        [Obsolete("Used only for production tester compatibility, replaced by eMOTOR_STATUS_MOVE_IN_PROGRESS")]
+        eMOTOR_STATUS_MOTOR_MOVE_ACTIVE = 0x1000,
+        eMOTOR_STATUS_TEMPERATURE_WARNING = MOTOR_TEMPERATURE_WARNING,
+        DM_HD_OVERTEMP = MOTOR_TEMPERATURE_WARNING,
+        eMOTOR_STATUS_TO_POSITIVE_SIDE = ERROR_NEED_HOMING,
     }
 
     public enum eResultCode : byte
@@ -206,6 +255,24 @@ namespace InstrumentInterface
         INVALID_COMMAND_FOR_DEVICE = 0x02,
         COMMAND_NOT_ALLOWED_IN_CURRENT_STATE = 0x03,
         DEVICE_BUSY = 0x04,
+
+        // names used by the drivers
+        eSuccess = SUCCESS,
+        eRESULT_CODE_SUCCESS = SUCCESS,
+        eResultOk = SUCCESS,
+        DONE = SUCCESS,
+        No_Error = SUCCESS,
+        NOERROR = SUCCESS,
+        LED_ERROR_CLEARED = SUCCESS,
+        eGenericError = GENERIC_ERROR,
+        eResultGenError = GENERIC_ERROR,
+        eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+        eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+        eRESULT_CODE_NOT_ALLOWED = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+        eResultInInvalidState = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+        eBusy = DEVICE_BUSY,
+        eResultInBusy = DEVICE_BUSY,
+        eResultInParamNotSupported = 0x10,
     }
 
     public struct MotorPositionData

@@ -8,7 +8,10 @@ namespace InstrumentInterface
         [System.Flags]
         public enum eLEDStatus : ushort
         {
-            TEMPERATURE_WARNING_THRESHOLD_REACHED = (1 << 0)
+            TEMPERATURE_WARNING_THRESHOLD_REACHED = (1 << 0),
+
+            // names used by the drivers
+            FATAL = TEMPERATURE_WARNING_THRESHOLD_REACHED,
         }
         [DataMember]
         public eLEDStatus LEDStatus { get; set; }

@@ -13,7 +13,14 @@ namespace InstrumentInterface
             , HIGH_POWER_LED_CURRENT    = 0x03
             , HIGH_POWER_LED_TEMPERATURE = 0x04
             , HIGH_POWER_LED_VOLTAGE    = 0x05
-            , PRESENCE_SENSOR_VOLTAGE   = 0xAA
+            , PRESENCE_SENSOR_VOLTAGE   = 0xAA,
+
+            // names used by the drivers
+            eADC = ADC_VALUE_VOLT,
+            eTEMPERATURE = BOARD_TEMPERATURE,
+            eForce = FORCE_NEWTON,
+            LED_CURRENT = HIGH_POWER_LED_CURRENT,
+            LED_TEMPERATURE = HIGH_POWER_LED_TEMPERATURE,
         }
 
         [DataMember]

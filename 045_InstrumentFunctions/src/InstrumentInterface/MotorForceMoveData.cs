@@ -24,6 +24,26 @@ namespace InstrumentInterface {
             INVALID_START_CONDITION = 0x18,
             INVALID_FORCE_ADJUSTMENT_VALUE = 0x19,
             INVALID_ADC_REGISTER_VALUE = 0x20,
+
+            // names used by the drivers
+            eMOTOR_FORCE_MOVE_COMMAND_ERROR_SUCCESS = SUCCESS,
+            eMOTOR_FORCE_MOVE_COMMAND_ERROR_MOVE_IN_PROGRESS = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eSuccess = SUCCESS,
+            eGenericError = GENERIC_ERROR,
+            eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+            eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+            eBusy = DEVICE_BUSY,
+            eMoveAlreadyStarted = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eMotorNotInitialized = 0x30,
+            eUnconnectedDriver = 0x31,
+            eUnknown = 0xFF,
+            eInvalidStepRate = INVALID_VELOCITY,
+            eInvalidAcceleration = INVALID_ACCELERATION,
+            eInvalidTotalSteps = 0x32,
+            eInvalidDirection = 0x33,
+            eEncoderNoPositionerMove = 0x34,
+            eEncoderTimeOut = 0x35,
+            eEncoderNoChange = 0x36,
         }
 
 

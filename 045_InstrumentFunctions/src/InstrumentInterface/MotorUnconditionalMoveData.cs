@@ -17,6 +17,20 @@ namespace InstrumentInterface {
             INVALID_VELOCITY = 0x11,
             INVALID_ACCELERATION = 0x12,
             INVALID_STEPS_TO_MOVE = 0x13,
+
+            // names used by the drivers
+            eMOTOR_UNCONDITIONAL_MOVE_COMMAND_ERROR_SUCCESS = SUCCESS,
+            eMOTOR_UNCONDITIONAL_MOVE_COMMAND_ERROR_MOVE_IN_PROGRESS = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eSuccess = SUCCESS,
+            eGenericError = GENERIC_ERROR,
+            eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+            eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+            eBusy = DEVICE_BUSY,
+            eMoveAlreadyStarted = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eMotorNotInitialized = 0x30,
+            eUnconnectedDriver = 0x31,
+            eUnknown = 0xFF,
+            eInvalidDistance = INVALID_STEPS_TO_MOVE,
         }
 
 

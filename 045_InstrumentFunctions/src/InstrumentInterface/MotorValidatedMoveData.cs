@@ -23,6 +23,21 @@ namespace InstrumentInterface {
             INVALID_MOVEMENT_TARGET = 0x13,
             INVALID_ITERATIONS_TO_ERROR = 0x14,
             INVALID_START_CONDITION = 0x15,
+
+            // names used by the drivers
+            eMOTOR_RESULT_VALIDATED_MOVE_COMMAND_SUCCESS = SUCCESS,
+            eMOTOR_RESULT_VALIDATED_MOVE_COMMAND_SUCCESS_MOVE_IN_PROGRESS = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eSuccess = SUCCESS,
+            eGenericError = GENERIC_ERROR,
+            eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+            eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+            eBusy = DEVICE_BUSY,
+            eMoveAlreadyStarted = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eMotorNotInitialized = 0x30,
+            eUnconnectedDriver = 0x31,
+            eUnknown = 0xFF,
+            eInvalidcDistance = INVALID_MOVEMENT_TARGET,
+            eInvalidWindow = 0x32,
         }
 
 

@@ -15,6 +15,11 @@ namespace InstrumentInterface {
             DEVICE_BUSY = 0x04,
             INVALID_INDEX = 0x10,
             EEPROM_READ_ERROR = 0x11,
+
+            // names used by the drivers
+            eSuccess = SUCCESS,
+            ERR_INDEX_OUT_OF_RANGE = INVALID_INDEX,
+            ERR_READING_EEPROM = EEPROM_READ_ERROR,
         }
 
 

@@ -31,6 +31,24 @@ namespace InstrumentInterface {
             MOTOR_DRIVER_INCOMPATIBLE_WITH_FIRMWARE = 0x15,
             MOTOR_DRIVER_COMMUNICATION_ERROR = 0x16,
             INVALID_STALLGUARD_PARAMETER = 0x17,
+
+            // names used by the drivers
+            eRESULT_CODE_SUCCESS = SUCCESS,
+            eSuccess = SUCCESS,
+            eGenericError = GENERIC_ERROR,
+            eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+            eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+            eBusy = DEVICE_BUSY,
+            eInvalidLimits = INVALID_LIMITS,
+            eInvalidTravelCurrent = INVALID_TRAVEL_CURRENT,
+            eInvalidHoldCurrent = INVALID_HOLD_CURRENT,
+            eInvalidMicroStep = INVALID_MICROSTEPS,
+            eInvalidHomeOffset = INVALID_HOME_OFFSET,
+            eIncompatibleMotorFwVersion = MOTOR_DRIVER_INCOMPATIBLE_WITH_FIRMWARE,
+            eDriverCommError = MOTOR_DRIVER_COMMUNICATION_ERROR,
+            eInvalidStallGuardParameter = INVALID_STALLGUARD_PARAMETER,
+            eMotorNotInitialized = 0x30,
+            eUnknown = 0xFF,
         } //end enum
 
 

@@ -15,6 +15,11 @@ namespace InstrumentInterface {
             DEVICE_BUSY = 0x04,
             INVALID_CHARACTERS = 0x10,
             FLASH_WRITE_ERROR = 0x11,
+
+            // names used by the drivers
+            eSetSerialNumber_Ok = SUCCESS,
+            ERR_ILLEGAL_CHARACTERS = INVALID_CHARACTERS,
+            ERR_WRITE_TO_FLASH_MEMORY = FLASH_WRITE_ERROR,
         }
 
 

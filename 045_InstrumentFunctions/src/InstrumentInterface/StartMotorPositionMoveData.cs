@@ -17,7 +17,22 @@ namespace InstrumentInterface {
             INVALID_VELOCITY = 0x11,
             INVALID_ACCELERATION = 0x12,
             INVALID_NUMBER_OF_WAYPOINTS = 0x13,
-            INVALID_TARGET_POSITION = 0x14
+            INVALID_TARGET_POSITION = 0x14,
+
+            // names used by the drivers
+            ePOSITION_MOVE_COMMAND_ERROR_SUCCESS = SUCCESS,
+            ePOSITION_MOVE_COMMAND_ERROR_MOVE_IN_PROGRESS = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eSuccess = SUCCESS,
+            eGenericError = ERROR_GENERIC,
+            eInvalidCommand = INVALID_COMMAND_FOR_DEVICE,
+            eCommandNotAllowed = COMMAND_NOT_ALLOWED_IN_CURRENT_STATE,
+            eBusy = DEVICE_BUSY,
+            eMoveAlreadyStarted = OTHER_MOVEMENT_COMMAND_ALREADY_IN_PROGRESS,
+            eMotorNotInitialized = 0x30,
+            eUnconnectedDriver = 0x31,
+            eUnknown = 0xFF,
+            eInvalidNoOfWayPoints = INVALID_NUMBER_OF_WAYPOINTS,
+            eInvalidTargetPosition = INVALID_TARGET_POSITION,
         }
 
 
