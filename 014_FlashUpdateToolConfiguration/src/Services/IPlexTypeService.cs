@@ -1,0 +1,6 @@
+namespace Flash.UpdateTool.Configuration.Services;
+
+public interface IPlexTypeService
+{
+    void UpdatePlexType(string instrumentVersion, string instrumentType, string[] twoPlexSerialNumbers, string systemFeatureFile);
+}

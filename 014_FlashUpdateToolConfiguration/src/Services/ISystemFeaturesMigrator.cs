@@ -1,0 +1,6 @@
+namespace Flash.UpdateTool.Configuration.Services;
+
+public interface ISystemFeaturesMigrator
+{
+    void MigrateSystemFeatures(string systemFeatureFile);
+}

@@ -1,0 +1,6 @@
+namespace ConsoleTool.Core.Interfaces;
+
+public interface IConfigurationProvider<out TConfig>
+{
+    TConfig GetConfiguration();
+}
