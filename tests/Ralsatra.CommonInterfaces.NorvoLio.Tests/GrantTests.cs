@@ -56,6 +56,16 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Tests
         }
 
         [Fact]
+        public async Task ClientCredentialsGrant_ConfiguredClientIsAcceptedWithItsSecretAsConfigured()
+        {
+            // The product client's secret is configured in plain text; the store keeps its hash.
+            var token = await _factory.Token(
+                "grant_type=client_credentials&client_id=D6BEB12F-4B4F-452E-9FF9-D5D4F35CB69D&client_secret=CLIENT_SECRET_PLACEHOLDER&scope=application");
+
+            Assert.NotNull((string)token["access_token"]);
+        }
+
+        [Fact]
         public async Task ClientCredentialsGrant_GivesTokenForTheScopes()
         {
             var token = await _factory.ClientToken("identity_setup");
