@@ -21,7 +21,7 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core
         {
             return setting.Type switch
             {
-                CameraTypes.None => new CameraSimulator(setting),
+                CameraTypes.Simulation => new CameraSimulator(setting),
                 CameraTypes.SpinCamera => new SpinCamera.SpinCamera(setting, _logger),
                 _ => throw new ArgumentOutOfRangeException()
             };

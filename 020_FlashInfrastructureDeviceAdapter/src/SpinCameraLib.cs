@@ -65,7 +65,7 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.SpinCameraClient
             return SetCommand(SpinCameraCommand.SetParamEnumerationCommand, param, name);
         }
 
-        public int GetParamEnumeration(string param, out string output)
+        public int GetParamEnumeration(string param, ref string output)
         {
             lock (_sync)
             {
@@ -97,13 +97,13 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.SpinCameraClient
             return SetCommand(SpinCameraCommand.SetParamBooleanCommand, param, value);
         }
 
-        public int Grab(out SpinCameraParamImage result, int timeoutMs)
+        public int Grab(ref SpinCameraParamImage result, int timeoutMs)
         {
             result = GetCommand<SpinCameraParamImage>(SpinCameraCommand.GrabCommand, timeoutMs.ToString("D"), out int state);
             return state;
         }
 
-        public int Retrieve(out byte[] result)
+        public int Retrieve(ref byte[] result)
         {
             lock (_sync)
             {
@@ -174,7 +174,7 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.SpinCameraClient
         }
 
         
-        public int GetParamBoolean(string param, out SpinCameraParamBoolean result, bool ignoreNotAvailableOrNotReadable = false)
+        public int GetParamBoolean(string param, ref SpinCameraParamBoolean result, bool ignoreNotAvailableOrNotReadable = false)
         {
             result = GetCommand<SpinCameraParamBoolean>(SpinCameraCommand.GetParamBooleanCommand, param, out int state);
             if (ignoreNotAvailableOrNotReadable && 
@@ -187,13 +187,13 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.SpinCameraClient
             return state;
         }
 
-        public int GetParamInteger(string param, out SpinCameraParamInteger result)
+        public int GetParamInteger(string param, ref SpinCameraParamInteger result)
         {
             result = GetCommand<SpinCameraParamInteger>(SpinCameraCommand.GetParamIntegerCommand, param, out int state);
             return state;
         }
 
-        public int GetParamFloat64(string param, out SpinCameraParamFloat64 result, bool ignoreNotAvailableOrNotReadable = false)
+        public int GetParamFloat64(string param, ref SpinCameraParamFloat64 result, bool ignoreNotAvailableOrNotReadable = false)
         {
             result = GetCommand<SpinCameraParamFloat64>(SpinCameraCommand.GetParamFloat64Command, param, out int state);
             if (ignoreNotAvailableOrNotReadable &&

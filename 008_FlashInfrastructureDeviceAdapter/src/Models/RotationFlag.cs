@@ -8,5 +8,6 @@ public enum RotationFlag
     No,
     FlipVertical,
     FlipHorizontal,
-    FlipBoth
+    FlipBoth,
+    RotateClockwise_90Degree
 }

@@ -7,5 +7,8 @@ public enum SpinCameraParamDirection
 {
     Min,
     Max,
-    Current
+    Current,
+    Negative,
+    Positive,
+    Rewind
 }

@@ -6,5 +6,6 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction.Models;
 public enum TriggerMode
 {
   Continuous,
-  SoftwareTrigger
+  SoftwareTrigger,
+  Software
 }

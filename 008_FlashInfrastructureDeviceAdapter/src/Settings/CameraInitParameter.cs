@@ -12,7 +12,8 @@ public enum CameraInterfaceParam
     IBoolean,
     IEnumeration,
     IFloat,
-    IDefault
+    IDefault,
+    ICommand
 }
 
 public class CameraInitParameter
