@@ -1,0 +1,10 @@
+namespace Talbetra.Flash.Driver.Illuminator
+{
+    public enum IlluminatorTypes
+    {
+        Teldedex,
+        HmiLED,
+        HiPowerSimulator,
+        HmiLedSimulator
+    }
+}

@@ -1,0 +1,8 @@
+namespace Talbetra.Flash.Driver.Motor
+{
+    public enum MotorTypes
+    {
+        Teldedex,
+        Simulator
+    }
+}

@@ -1,0 +1,8 @@
+namespace Talbetra.Flash.Driver.PressureMotor
+{
+    public enum PressureMotorTypes
+    {
+        Teldedex,
+        Simulator
+    }
+}

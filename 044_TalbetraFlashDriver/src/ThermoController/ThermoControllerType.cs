@@ -1,0 +1,8 @@
+namespace Talbetra.Flash.Driver.ThermoController
+{
+    public enum ThermoControllerType
+    {
+        Teldedex,
+        Simulator
+    }
+}

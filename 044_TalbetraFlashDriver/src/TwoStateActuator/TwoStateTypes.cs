@@ -1,0 +1,8 @@
+namespace Talbetra.Flash.Driver.TwoStateActuator
+{
+    public enum TwoStateTypes
+    {
+        Teldedex,
+        Simulator
+    }
+}
