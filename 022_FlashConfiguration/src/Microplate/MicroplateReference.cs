@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using Flash.Common.Coordinate;
 using Flash.DataModel.Microplate;
-using Flash.Utils.Attributes;
 
 namespace Flash.Configuration.Microplate
 {

@@ -1,0 +1,14 @@
+using System;
+
+namespace Flash.DataModel.Norvolio.Enums;
+
+/// <summary>
+/// Which logs of the identity server the log rollover policy applies to (client side).
+/// </summary>
+[Flags]
+public enum LogRolloverPolicyFlags
+{
+    None = 0,
+    AffectInstrumentFunction = 1,
+    AffectHardwareDiagnostic = 2
+}

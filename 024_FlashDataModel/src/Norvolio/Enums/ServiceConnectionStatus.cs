@@ -1,0 +1,7 @@
+namespace Flash.DataModel.Norvolio.Enums;
+
+public enum ServiceConnectionStatus
+{
+    Disconnected,
+    Connected
+}

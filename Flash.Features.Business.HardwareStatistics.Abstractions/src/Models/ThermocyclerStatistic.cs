@@ -1,0 +1,7 @@
+namespace Flash.Features.Business.HardwareStatistics.Abstractions.Models;
+
+public class ThermocyclerStatistic : ModuleStatistic
+{
+    public long ControllerUpTime { get; set; }
+    public uint TotalDutyMinutes { get; set; }
+}
