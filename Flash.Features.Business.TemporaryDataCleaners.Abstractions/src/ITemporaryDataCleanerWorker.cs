@@ -1,0 +1,8 @@
+namespace Flash.Features.Business.TemporaryDataCleaners.Abstractions;
+
+public interface ITemporaryDataCleanerWorker
+{
+    void StartWorker();
+
+    void StopWorker();
+}

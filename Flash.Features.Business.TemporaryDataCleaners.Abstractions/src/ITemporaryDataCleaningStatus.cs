@@ -1,0 +1,6 @@
+namespace Flash.Features.Business.TemporaryDataCleaners.Abstractions;
+
+public interface ITemporaryDataCleaningStatus
+{
+    TemporaryDataCleanerInfo GetStatus();
+}
