@@ -100,7 +100,7 @@ namespace Talbetra.Flash.Common
                 foreach (var subDir in dir.EnumerateDirectories())
                     CopyFiles(subDir.FullName, Path.Combine(targetDirectory, subDir.Name), isReplace);
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 throw e;
             }
@@ -123,7 +123,7 @@ namespace Talbetra.Flash.Common
                     subDir.Delete();
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 throw e;
             }

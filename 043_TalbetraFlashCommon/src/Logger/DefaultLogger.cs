@@ -57,7 +57,7 @@ namespace Talbetra.Flash.Common.Logger
             Log.LogText(level, msg);
         }
 
-        public void LogException(Exception exception)
+        public void LogException(System.Exception exception)
         {
             Log.LogException(exception);
         }
@@ -112,7 +112,7 @@ namespace Talbetra.Flash.Common.Logger
             }
         }
 
-        public void LogException(Exception ex, string fullMethodName)
+        public void LogException(System.Exception ex, string fullMethodName)
         {
             Log.LogException(ex);
         }
@@ -207,7 +207,7 @@ namespace Talbetra.Flash.Common.Logger
         /// Writes the error line before the exception, so the context appears ahead of the
         /// exception entry in the log.
         /// </summary>
-        public void ErrorPrefix(string prefix, Exception ex, string message)
+        public void ErrorPrefix(string prefix, System.Exception ex, string message)
         {
             Log.LogError(string.Format("{0}, {1}", prefix, message));
             Log.LogException(ex);

@@ -1,6 +1,5 @@
 namespace Talbetra.Flash.Common.Resources {
     using System.IO;
-    using System.Runtime.Remoting.Channels;
 
     using Talbetra.Common.Utility;
 

@@ -10,5 +10,11 @@ namespace Talbetra.Flash.Common.Serializer {
 
             return val;
         }
+
+        public string Reverse(string value) {
+            if (string.IsNullOrEmpty(value.Trim())) return string.Empty;
+
+            return value[0].ToString().ToUpper() + value.Substring(1);
+        }
     }
 }

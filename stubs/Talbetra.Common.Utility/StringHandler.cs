@@ -1,0 +1,5 @@
+// Stands in for the Talbetra.Common.Utility library, which NuGet does not serve.
+namespace Talbetra.Common.Utility
+{
+    public delegate void StringHandler(string text);
+}
