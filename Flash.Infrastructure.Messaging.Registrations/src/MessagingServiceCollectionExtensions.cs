@@ -1,0 +1,18 @@
+using Flash.Infrastructure.Messaging;
+using Flash.Infrastructure.Messaging.Abstractions;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Flash.Infrastructure.Messaging.Registrations;
+
+public static class MessagingServiceCollectionExtensions
+{
+    /// <summary>
+    /// The message bus, and every message handler of the program (found by scanning its assembly).
+    /// </summary>
+    public static IServiceCollection AddMessaging(this IServiceCollection services)
+    {
+        services.AddMediatR(cfg => cfg.RegisterServicesFromAssembly(typeof(MessageBus).Assembly));
+        services.AddSingleton<IMessageBus, MessageBus>();
+        return services;
+    }
+}
