@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Talbetra.Flash.Common.Json;
 using Talbetra.Flash.Common.Logger;
 
 namespace Talbetra.Flash.Driver.Arm;
@@ -71,7 +70,7 @@ public class Rotating2DArm : Axis2DArm
         }
         catch (Exception ex)
         {
-            _logger.LogException(ex.Message, ex, 0);
+            _logger.LogException(ex.Message, ex);
 
             // A timeout, or a failure before any axis accepted a command, is rethrown without
             // stopping any axis.

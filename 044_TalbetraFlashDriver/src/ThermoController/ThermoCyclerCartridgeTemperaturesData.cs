@@ -1,4 +1,4 @@
-using static InstrumentInterface;
+using InstrumentInterface;
 
 using eResultCode = InstrumentInterface.eResultCode;
 using Float32 = System.Single;

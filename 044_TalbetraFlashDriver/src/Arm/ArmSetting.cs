@@ -1,0 +1,6 @@
+namespace Talbetra.Flash.Driver.Arm;
+
+public class ArmSetting
+{
+    public string Name { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace Talbetra.Flash.Driver.Illuminator;
+
+public enum IlluminatorTypes
+{
+    Teldedex,
+    HmiLED,
+    HmiLedSimulator,
+    HiPowerSimulator,
+}

@@ -1,0 +1,3 @@
+namespace Talbetra.Flash.Driver.Motor;
+
+public delegate void MotionEventHandler();

@@ -1,0 +1,7 @@
+namespace Talbetra.Flash.Driver.PressureMotor;
+
+public enum PressureMotorTypes
+{
+    Teldedex,
+    Simulator,
+}

@@ -1,0 +1,9 @@
+namespace Talbetra.Flash.Driver.Sensor;
+
+public enum SensorError
+{
+    ReadError,
+    ReadOutValueError,
+    COMMUNICATION_ERROR,
+    INCORRECT_READING,
+}

@@ -1,0 +1,12 @@
+namespace Talbetra.Flash.Driver.Sensor;
+
+public enum SensorTypes
+{
+    TeldedexPlateModule,
+    TeldedexPlateTeaching,
+    TeldedexPlateDrawer,
+    TeldedexPlateSealing,
+    TrueFalseSimulator,
+    WellDetection,
+    FixtureHeight,
+}

@@ -1,0 +1,10 @@
+namespace Talbetra.Flash.Driver.ThermoController;
+
+public enum TCErrorCode
+{
+    HeatUpTimeout,
+    TemperatureUnstable,
+    HeatingOrCoolingRateExceeded,
+    OvershootingErrorOccurred,
+    BoardWaterDensityLowError,
+}

@@ -1,0 +1,7 @@
+namespace Talbetra.Flash.Driver.ThermoController;
+
+public enum ThermoControllerType
+{
+    Teldedex,
+    Simulator,
+}

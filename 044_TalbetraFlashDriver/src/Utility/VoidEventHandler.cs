@@ -1,0 +1,3 @@
+namespace Talbetra.Flash.Driver.Utility;
+
+public delegate void VoidEventHandler(object sender);
