@@ -1,0 +1,29 @@
+using Flash.Storages.Cache.Abstractions;
+using Flash.Storages.Cache.Abstractions.Extensions;
+using Flash.Storages.Entities.Repositories;
+using Flash.Storages.Entities.Repositories.Interfaces;
+using Flash.Storages.Entities.Services;
+using Flash.Storages.Entities.Services.Interfaces;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Flash.Storages.Entities.Configuration;
+
+public static class FlashEntitiesServiceCollectionExtensions
+{
+    /// <summary>
+    /// The database (SQLite file named by ApplicationSettings' SQLiteSettings), its repositories,
+    /// migrator and configurator; all scoped, as the context.
+    /// </summary>
+    public static IServiceCollection ConfigureFlashEntitiesServices(this IServiceCollection services)
+    {
+        services.AddDbContext<FlashDbContext>((provider, options) => options.UseSqlite(
+            provider.GetRequiredService<ICacheService>().GetApplicationSettingsConfigJson().SQLiteSettings.ConnectionString));
+        services.AddScoped<IDatabaseMigrator, DatabaseMigrator>();
+        services.AddScoped<IDatabaseConfigurator, DatabaseConfigurator>();
+        services.AddScoped<ISynchronizationTaskRepository, SynchronizationTaskRepository>();
+        services.AddScoped<IFlashPlateRepository, FlashPlateRepository>();
+        services.AddScoped<IFlashTaskRepository, FlashTaskRepository>();
+        return services;
+    }
+}
