@@ -1,0 +1,17 @@
+using Flash.Storages.PlateStore.Abstractions;
+using Flash.Storages.PlateStore.Core;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Flash.Storages.Registrations;
+
+public static class PlateStoreServiceCollectionExtensions
+{
+    /// <summary>
+    /// The plate store: notifier of plate changes (its message handler is registered by AddMessaging).
+    /// </summary>
+    public static IServiceCollection AddPlateStore(this IServiceCollection services)
+    {
+        services.AddSingleton<IFlashPlateUpdateNotifier, FlashPlateUpdateNotifier>();
+        return services;
+    }
+}
