@@ -11,8 +11,8 @@ public static class MessagingServiceCollectionExtensions
     /// </summary>
     public static IServiceCollection AddMessaging(this IServiceCollection services)
     {
-        services.AddMediatR(cfg => cfg.RegisterServicesFromAssembly(typeof(MessageBus).Assembly));
-        services.AddSingleton<IMessageBus, MessageBus>();
+        services.AddMediatR(cfg => cfg.RegisterServicesFromAssembly(typeof(MediatorMessageBus).Assembly));
+        services.AddSingleton<IMessageBus, MediatorMessageBus>();
         return services;
     }
 }

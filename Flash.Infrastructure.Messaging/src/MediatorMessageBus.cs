@@ -6,11 +6,11 @@ namespace Flash.Infrastructure.Messaging;
 /// <summary>
 /// <see cref="IMessageBus"/> handing on to MediatR.
 /// </summary>
-public class MessageBus : IMessageBus
+public class MediatorMessageBus : IMessageBus
 {
     private readonly IMediator _mediator;
 
-    public MessageBus(IMediator mediator)
+    public MediatorMessageBus(IMediator mediator)
     {
         _mediator = mediator;
     }
