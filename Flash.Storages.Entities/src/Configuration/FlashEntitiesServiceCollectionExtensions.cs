@@ -1,4 +1,5 @@
 using Flash.Storages.Cache.Abstractions;
+using Flash.Storages.Entities.Bridges;
 using Flash.Storages.Cache.Abstractions.Extensions;
 using Flash.Storages.Entities.Repositories;
 using Flash.Storages.Entities.Repositories.Interfaces;
@@ -24,6 +25,9 @@ public static class FlashEntitiesServiceCollectionExtensions
         services.AddScoped<ISynchronizationTaskRepository, SynchronizationTaskRepository>();
         services.AddScoped<IFlashPlateRepository, FlashPlateRepository>();
         services.AddScoped<IFlashTaskRepository, FlashTaskRepository>();
+        services.AddScoped<IFlashPlateManagementService, FlashPlateManagementService>();
+        services.AddSingleton<IFlashDataModelConverter, FlashDataModelConverter>();
+        services.AddSingleton<IRepositoryBridge, RepositoryBridge>();
         return services;
     }
 }

@@ -1,7 +1,10 @@
 using Flash.DataModel.Database.Enums;
+using Flash.DataModel.Database.Interface;
 using Flash.DataModel.Suite;
-using Flash.Storages.Entities.LegacyModel;
+using Flash.Storages.Entities.Models;
 using Flash.Storages.Entities.Repositories.Interfaces;
+using Flash.Storages.Entities.Services.Interfaces;
+using Microsoft.EntityFrameworkCore;
 
 namespace Flash.Storages.Entities.Repositories;
 
@@ -9,22 +12,22 @@ namespace Flash.Storages.Entities.Repositories;
 public class FlashTaskRepository : IFlashTaskRepository
 {
     private readonly FlashDbContext _dbContext;
+    private readonly IFlashDataModelConverter _converter;
 
-    public FlashTaskRepository(FlashDbContext dbContext)
+    public FlashTaskRepository(FlashDbContext dbContext, IFlashDataModelConverter converter)
     {
         _dbContext = dbContext;
+        _converter = converter;
     }
 
-    public IEnumerable<IFlashAuditTrailTask> GetAllQueuedAuditTrailTasks()
-    {
-        return _dbContext.SynchronizationTasks
-            .Where(t => t.SynchronizationActivity == SynchronizationActivityEnum.AuditTrail
-                        && t.SynchronizationStatus == SynchronizationStatusEnum.Queued)
-            .OrderBy(t => t.Id)
-            .ToList()
-            .Select(t => new FlashAuditTrailTask(t))
-            .ToList();
-    }
+    public IEnumerable<IFlashTaskParam> GetAllQueuedTasksWithoutAuditTrail() =>
+        Waiting(t => t.SynchronizationActivity != SynchronizationActivityEnum.AuditTrail).ToList();
+
+    public IEnumerable<IFlashImageToUpload> GetAllQueuedImageFlashTasks() =>
+        Waiting(t => t.SynchronizationActivity == SynchronizationActivityEnum.UploadImage).Cast<IFlashImageToUpload>().ToList();
+
+    public IEnumerable<IFlashAuditTrailTask> GetAllQueuedAuditTrailTasks() =>
+        Waiting(t => t.SynchronizationActivity == SynchronizationActivityEnum.AuditTrail).Cast<IFlashAuditTrailTask>().ToList();
 
     public bool HasPendingUnlockTasks(string plateUuid)
     {
@@ -33,5 +36,17 @@ public class FlashTaskRepository : IFlashTaskRepository
             && t.SynchronizationActivity == SynchronizationActivityEnum.UnlockPlate
             && (t.SynchronizationStatus == SynchronizationStatusEnum.Queued
                 || t.SynchronizationStatus == SynchronizationStatusEnum.NotStarted));
+    }
+
+    private IEnumerable<IFlashTaskParam> Waiting(System.Linq.Expressions.Expression<Func<SynchronizationTask, bool>> filter)
+    {
+        return _dbContext.SynchronizationTasks
+            .Include(t => t.FlashPlate)
+            .Where(t => t.SynchronizationStatus == SynchronizationStatusEnum.Queued
+                        || t.SynchronizationStatus == SynchronizationStatusEnum.NotStarted)
+            .Where(filter)
+            .OrderBy(t => t.Id)
+            .AsEnumerable()
+            .Select(_converter.ConvertSynchronizationTaskToIFlashTaskParam);
     }
 }
