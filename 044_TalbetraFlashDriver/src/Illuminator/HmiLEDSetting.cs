@@ -1,10 +1,9 @@
-namespace Talbetra.Flash.Driver.Illuminator
+namespace Talbetra.Flash.Driver.Illuminator;
+
+/// <summary>
+/// An RGB status LED of the drawer, addressed by its group on the LED driver.
+/// </summary>
+public class HmiLEDSetting : IlluminatorSetting
 {
-    /// <summary>
-    ///     Settings of a drawer's HMI LED; Slot is the drawer slot it shows.
-    /// </summary>
-    public class HmiLEDSetting : IlluminatorSetting
-    {
-        public int Slot { get; set; }
-    }
+    public byte GroupId { get; set; }
 }

@@ -1,20 +1,25 @@
-namespace Talbetra.Flash.Driver.Illuminator
+using Newtonsoft.Json;
+
+namespace Talbetra.Flash.Driver.Illuminator;
+
+public class LightSourceSetting
 {
-    public class LightSourceSetting
-    {
-        public LightSourcePowerSetting Power { get; set; }
+    [JsonProperty(Required = Required.Always)]
+    public LedPowerSetting Power { get; set; }
 
-        public LightSourceSelfTestSetting SelfTest { get; set; }
+    public LedFanSetting Fan { get; set; }
 
-        public LightSourceFanSetting Fan { get; set; }
+    public HiPowerLEDSelfTestSetting SelfTest { get; set; }
 
-        public double SafeOperatingTemperature { get; set; }
+    public double SafeOperatingTemperature { get; set; }
 
-        /// <summary>
-        ///     Seconds without use before the light is switched off; 0 keeps it on.
-        /// </summary>
-        public int IdleTimeout { get; set; }
+    /// <summary>
+    /// Seconds without a change after which the LED is dimmed; 0 = never.
+    /// </summary>
+    public int IdleTimeout { get; set; }
 
-        public int TempWarningCooldown { get; set; }
-    }
+    /// <summary>
+    /// Seconds to wait after a temperature warning before the LED is switched on again.
+    /// </summary>
+    public int TempWarningCooldown { get; set; }
 }

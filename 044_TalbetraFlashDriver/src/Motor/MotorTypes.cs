@@ -1,8 +1,7 @@
-namespace Talbetra.Flash.Driver.Motor
+namespace Talbetra.Flash.Driver.Motor;
+
+public enum MotorTypes
 {
-    public enum MotorTypes
-    {
-        Teldedex,
-        Simulator
-    }
+    Teldedex,
+    Simulator,
 }

@@ -1,8 +1,7 @@
-namespace Talbetra.Flash.Driver.ThermoController
+namespace Talbetra.Flash.Driver.ThermoController;
+
+public enum ThermoControllerType
 {
-    public enum ThermoControllerType
-    {
-        Teldedex,
-        Simulator
-    }
+    Teldedex,
+    Simulator,
 }

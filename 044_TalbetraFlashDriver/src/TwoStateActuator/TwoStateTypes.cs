@@ -1,8 +1,7 @@
-namespace Talbetra.Flash.Driver.TwoStateActuator
+namespace Talbetra.Flash.Driver.TwoStateActuator;
+
+public enum TwoStateTypes
 {
-    public enum TwoStateTypes
-    {
-        Teldedex,
-        Simulator
-    }
+    Teldedex,
+    Simulator,
 }
