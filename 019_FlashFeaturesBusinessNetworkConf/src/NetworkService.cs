@@ -304,7 +304,7 @@ internal sealed class NetworkService : INetworkService, IDisposable
     private bool IsDhcpEnabled(string interfaceId)
     {
         string arg = "ip route show default";
-        ProcessResult result = _processLauncher.RunToCompletionUsingBash(arg, copyToCache: false);
+        ProcessResult result = _processLauncher.RunToCompletionUsingBash(arg);
 
         var filter = new[]
         {

@@ -3,12 +3,9 @@ namespace Flash.Features.Business.NetworkConfigurator.Abstractions;
 /// <summary>
 /// Addresses and state of the instrument's LAN interface.
 /// </summary>
-public class LanInfo
+public class LanInfo : LanIpInfo
 {
     public string Name { get; set; }
-    public string IpAddress { get; set; }
-    public string SubnetMask { get; set; }
-    public string Gateway { get; set; }
     public string MacAddress { get; set; }
     public bool DhcpEnabled { get; set; }
     public bool IsNetworkAvailable { get; set; }

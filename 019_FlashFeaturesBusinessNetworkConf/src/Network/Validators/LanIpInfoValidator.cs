@@ -44,7 +44,7 @@ internal sealed class LanIpInfoValidator : BaseValidator<LanIpInfo>
             {
                 var gatewayIpAddress = IPAddress.Parse(lanInfo.Gateway);
 
-                var ipNetwork = System.Net.IPNetwork.Parse(lanInfo.IpAddress, lanInfo.SubnetMask);
+                var ipNetwork = System.Net.IPNetwork2.Parse(lanInfo.IpAddress, lanInfo.SubnetMask);
 
                 return ipNetwork.Contains(gatewayIpAddress);
             })
@@ -55,7 +55,7 @@ internal sealed class LanIpInfoValidator : BaseValidator<LanIpInfo>
             {
                 var gatewayIpAddress = IPAddress.Parse(lanInfo.Gateway);
 
-                var ipNetwork = System.Net.IPNetwork.Parse(lanInfo.IpAddress, lanInfo.SubnetMask);
+                var ipNetwork = System.Net.IPNetwork2.Parse(lanInfo.IpAddress, lanInfo.SubnetMask);
 
                 var addressEqualsBroadcast = object.Equals(gatewayIpAddress, ipNetwork.Broadcast);
 
