@@ -2,9 +2,11 @@ using System;
 using Flash.Configuration;
 using Flash.Features.Business.TemporaryDataCleaners.Abstractions;
 using Flash.Features.Business.TemporaryDataCleaners.Core.Worker;
+using Flash.Features.Business.TemporaryDataCleaners.Core.Worker.CleanJobs;
 using Flash.Features.Business.TemporaryDataCleaners.Core.Worker.CleanJobs.LogCleaners;
 using Flash.Features.Business.TemporaryDataCleaners.Core.Worker.CleanJobs.LogCleaners.Configs;
 using Flash.Storages.Cache.Abstractions;
+using Flash.Storages.Entities.Repositories.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Flash.Features.Business.TemporaryDataCleaners.Registrations;
@@ -20,6 +22,9 @@ public static class TemporaryDataCleanersServiceCollectionExtensions
         AddLogCleaner<InstrumentLogCleaner>(services, c => (c.InstrumentFunctionLogLocation, c.InstrumentFunctionLogFilePattern));
         AddLogCleaner<ControlSoftwareLogCleaner>(services, c => (c.ControlSoftwareLogLocation, c.ControlSoftwareLogFilePattern));
         AddLogCleaner<HardwareDiagnosticLogCleaner>(services, c => (c.HardwareDiagnosticLogLocation, c.HardwareDiagnosticLogFilePattern));
+        // The repository is scoped (database context): each clean takes it from a scope of its own.
+        services.AddSingleton<ICleanJob>(sp => ActivatorUtilities.CreateInstance<ProcessedTaskFileCleaner>(sp,
+            new Func<ISynchronizationTaskRepository>(() => sp.CreateScope().ServiceProvider.GetRequiredService<ISynchronizationTaskRepository>())));
 
         services.AddSingleton<TemporaryDataCleanerWorker>();
         services.AddSingleton<ITemporaryDataCleanerWorker>(sp => sp.GetRequiredService<TemporaryDataCleanerWorker>());
