@@ -9,7 +9,7 @@ namespace Flash.UIService
 {
     public static class StaticFilesConfigurator
     {
-        public static void UseStaticDirectory(this IApplicationBuilder app, IWebHostEnvironment env, string directoryName, string requestPath)
+        public static void UseStaticDirectory(this IApplicationBuilder app, IWebHostEnvironment env, string directoryName, string requestPath = "")
         {
             var targetStaticPath = Path.Combine(env.ContentRootPath, directoryName);
             Directory.CreateDirectory(targetStaticPath);
