@@ -23,16 +23,21 @@ namespace Flash.Configuration
             switch (deserializedType)
             {
                 case BarcodeScannerType.ZebraOnDemand:
+                case BarcodeScannerType.ZEBRA_SR_1:
                     return jObject.ToObject<ZebraScannerSetting>();
 
                 case BarcodeScannerType.SR32:
+                case BarcodeScannerType.DLMATRIX120:
                     return jObject.ToObject<DLMatrix120ScannerSetting>();
 
                 case BarcodeScannerType.DE21:
+                case BarcodeScannerType.DE_2120:
                     return jObject.ToObject<DE2120ScannerSettings>();
 
                 case BarcodeScannerType.ZebraContinuous:
                 case BarcodeScannerType.OrchestraFsi:
+                case BarcodeScannerType.SR_FAKE_XML:
+                case BarcodeScannerType.KY_BL660M:
                    return jObject.ToObject<BarcodeScannerSettings>();
 
                 default:

@@ -1,4 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
+using Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Abstractions;
+using Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Core;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core;
 using Microsoft.Extensions.DependencyInjection;
@@ -14,6 +16,7 @@ namespace Flash.Infrastructure.DeviceAdapters.Registrations
         public static IServiceCollection AddDeviceAdapters(this IServiceCollection services)
         {
             services.AddSingleton<ICameraFactory, CameraFactory>();
+            services.AddSingleton<IBarcodeScannerFactory, BarcodeScannerFactory>();
 
             return services;
         }

@@ -1,0 +1,3 @@
+namespace Talbetra.Flash.Driver.Utility;
+
+public delegate void OneValueEventHandler<in T>(object sender, T value);

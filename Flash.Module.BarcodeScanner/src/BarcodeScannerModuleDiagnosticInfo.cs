@@ -1,0 +1,8 @@
+using Talbetra.Flash.Driver.Diagnostics;
+
+namespace Flash.Module.BarcodeScanner;
+
+public class BarcodeScannerModuleDiagnosticInfo : DiagnosticInfo
+{
+    public string ScannerStatus { get; set; }
+}
