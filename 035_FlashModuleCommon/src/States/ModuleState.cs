@@ -64,6 +64,11 @@ namespace Flash.Module.Common.States
         /// <summary>
         /// This state occurs when user powered off the instrument.
         /// </summary>
-        ShuttingDown = 6
+        ShuttingDown = 6,
+
+        /// <summary>
+        /// The module is faulted; the name the modules and their callers use.
+        /// </summary>
+        Faulted = 7
     }
 }

@@ -1,8 +1,12 @@
+using Flash.Common.ServiceResponse;
 using Flash.Configuration;
 using Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Abstractions;
 using Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Core.Scanners.DataLogic;
 using Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Core.Scanners.DE2120;
 using Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Core.Scanners.Simulators;
+using Flash.Module.BarcodeScanner;
+using Flash.Module.BarcodeScanner.Abstractions;
+using Flash.Module.Common.States;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Talbetra.Flash.Common.Logger;
@@ -16,31 +20,51 @@ public class BarcodeScannerTests
         DeviceAdapterFixture.Services().GetRequiredService<IBarcodeScannerFactory>()
             .Create(JsonConvert.DeserializeObject<BarcodeScannerModuleSettings>(settingsJson).ScannerSetting);
 
-    private static string[] ScanOnce(IBarcodeScanner scanner)
+    private static BarcodeScannerModule CreateShippedModule()
     {
-        scanner.StartScan();
-        Thread.Sleep(600);
-        scanner.StopScan();
-        return scanner.GetScanResult();
+        var services = DeviceAdapterFixture.Services();
+        var settings = JsonConvert.DeserializeObject<BarcodeScannerModuleSettings>(
+            File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Config/BarcodeScanner/BarcodeScanner.json")));
+        var module = new BarcodeScannerModule(settings, services.GetRequiredService<IBarcodeScannerFactory>(),
+            services.GetRequiredService<ICSWLogger>());
+        module.Initialize();
+        return module;
     }
 
     [Fact]
-    public void ShippedSimulatorScansTheBarcodeItWasSetTo()
+    public void ModuleScansTheBarcodeTheSimulatorWasSetTo()
     {
-        var scanner = Create(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Config/BarcodeScanner/BarcodeScanner.json")));
-        scanner.Initialize();
-        ((BarcodeScannerSimulator)scanner).SetScanValue("PLATE-0001");
+        var module = CreateShippedModule();
+        ((BarcodeScannerSimulator)module.Scanner).SetScanValue("PLATE-0001");
 
-        Assert.Equal(new[] { "PLATE-0001" }, ScanOnce(scanner));
+        Assert.True(module.Scan(null, out var barcode, ScanRegion.Left));
+        Assert.Equal("PLATE-0001", barcode);
+        Assert.Equal(ModuleState.Idle, module.CurrentState);
     }
 
     [Fact]
-    public void ScanWithNoBarcodeSetReadsNothing()
+    public void ScanWithNoBarcodeSetIsReportedWithoutFaultingTheModule()
     {
-        var scanner = Create(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Config/BarcodeScanner/BarcodeScanner.json")));
-        scanner.Initialize();
+        var module = CreateShippedModule();
 
-        Assert.Empty(ScanOnce(scanner));
+        Assert.False(module.Scan(out var barcodes));
+        Assert.Empty(barcodes);
+        Assert.False(module.IsFaulted);
+    }
+
+    [Fact]
+    public void FaultedModuleRefusesToScanUntilTheFaultIsCleared()
+    {
+        var module = CreateShippedModule();
+        ((BarcodeScannerSimulator)module.Scanner).SetScanValue("PLATE-0002");
+        module.SetFault(ServiceResponseCode.BarcodeScannerInitError);
+
+        var refused = Assert.Throws<ServiceResponseException>(() => module.Scan(out _));
+        module.ClearFault();
+
+        Assert.Equal(ServiceResponseCode.BarcodeScannerInitError, refused.ResponseCode);
+        Assert.True(module.Scan(out var barcodes));
+        Assert.Equal(new[] { "PLATE-0002" }, barcodes);
     }
 
     [Fact]

@@ -1,0 +1,6 @@
+namespace Talbetra.Flash.Driver.Diagnostics;
+
+public class DeviceDiagnosticInfo : DiagnosticInfo
+{
+    public string ExternalPowerInfo { get; set; }
+}
