@@ -1,3 +1,4 @@
+using Flash.DataModel.Modules;
 using Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Abstractions;
 using Flash.Module.Common;
 using Flash.Module.Common.States;
@@ -11,6 +12,11 @@ namespace Flash.Module.BarcodeScanner.Abstractions;
 public interface IBarcodeScannerModule : IModule<ModuleState>
 {
     IBarcodeScanner Scanner { get; }
+
+    /// <summary>
+    /// The command using the module, or null while it is free.
+    /// </summary>
+    ICommand BookedBy { get; set; }
 
     void Initialize();
 
