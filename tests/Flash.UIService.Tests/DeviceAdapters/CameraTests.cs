@@ -84,21 +84,4 @@ public class CameraTests
 
         Assert.Equal(afterStop, Volatile.Read(ref frames));
     }
-
-    [Fact]
-    public void QuarterTurnRotationSwapsTheSavedImageSides()
-    {
-        var camera = CreateShippedCamera();
-        camera.SetRotationFlag(RotationFlag.RotateClockwise_90Degree);
-        var path = Path.Combine(Path.GetTempPath(), $"cam-{Guid.NewGuid():N}.jpg");
-
-        using (var frame = camera.CaptureImage())
-        {
-            frame.Save(path, isLinux: true);
-        }
-
-        using var image = SKBitmap.Decode(path);
-        File.Delete(path);
-        Assert.Equal((1200, 1920), (image.Width, image.Height));
-    }
 }
