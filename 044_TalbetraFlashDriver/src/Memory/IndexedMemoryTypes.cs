@@ -1,12 +1,14 @@
-namespace Talbetra.Flash.Driver.Memory;
-
-/// <summary>
-/// Kind of EEPROM driver. EEPROM and SIMULATOR are the names the settings converter uses for Teldedex and Simulator.
-/// </summary>
-public enum IndexedMemoryTypes
+namespace Talbetra.Flash.Driver.Memory
 {
-    Teldedex = 0,
-    Simulator = 1,
-    EEPROM = Teldedex,
-    SIMULATOR = Simulator,
+    /// <summary>
+    ///     Kinds of configuration memory. The settings reader uses the names EEPROM and SIMULATOR,
+    ///     the device factory Teldedex and Simulator: both pairs name the same two kinds.
+    /// </summary>
+    public enum IndexedMemoryTypes
+    {
+        EEPROM,
+        SIMULATOR,
+        Teldedex = EEPROM,
+        Simulator = SIMULATOR
+    }
 }

@@ -1,7 +1,8 @@
-namespace Talbetra.Flash.Driver.ThermoController;
-
-public enum ThermoControllerType
+namespace Talbetra.Flash.Driver.ThermoController
 {
-    Teldedex,
-    Simulator,
+    public enum ThermoControllerType
+    {
+        Teldedex,
+        Simulator
+    }
 }
