@@ -6,7 +6,7 @@ namespace Talbetra.Flash.Driver
 {
     public static class DeviceTypeHelper
     {
-        public static eDevice ToDeviceType(DeviceType source) => Parse<DeviceType, eDevice>(source);
+        public static eDevice ToDeviceType(this DeviceType source) => Parse<DeviceType, eDevice>(source);
 
         public static DeviceType ToEDevice(eDevice source) => Parse<eDevice, DeviceType>(source);
 

@@ -9,6 +9,7 @@ using MeasurementData = InstrumentInterface.MeasurementData;
 using LEDCurrentData = InstrumentInterface.LEDCurrentData;
 using System.Threading.Tasks;
 using Flash.Utils.Time;
+using HiPowerLEDSelfTestSetting = Talbetra.Flash.Driver.Illuminator.LightSourceSelfTestSetting;
 
 namespace Flash.Driver.Illuminator
 {
@@ -562,7 +563,7 @@ namespace Flash.Driver.Illuminator
                 case LEDCurrentData.eLedCurrentResult.FATAL_ERROR_NOT_INITIALIZED:
                 case LEDCurrentData.eLedCurrentResult.FATAL_ERROR_VERSION_MISMATCH:
                 case LEDCurrentData.eLedCurrentResult.ALREADY_EXISTING_ID:
-                    ThrowCommonDeviceError(response, "Unable to set LED current");
+                    ThrowCommonDeviceError((eResultCode)response, "Unable to set LED current");
                     break;
 
                 case LEDCurrentData.eLedCurrentResult.ERROR_USER_BAD_VALUE:

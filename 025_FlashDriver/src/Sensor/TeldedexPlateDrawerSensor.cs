@@ -117,7 +117,7 @@ public class TeldedexPlateDrawerSensor : TeldedexDevice, ISensorValueType<bool>
 			default:
 				if ((uint)resultCode <= 4)
 				{
-					ThrowCommonDeviceError(resultCode, "Unable to GetDistanceMeasurement");
+					ThrowCommonDeviceError((eResultCode)resultCode, "Unable to GetDistanceMeasurement");
 				}
 				else
 				{

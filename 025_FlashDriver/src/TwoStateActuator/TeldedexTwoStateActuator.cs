@@ -1,11 +1,7 @@
 using System;
 using InstrumentInterface;
 using Talbetra.Flash.Common.Logger;
-using Flash.Driver.ActuatorGripper;
-using Flash.Driver.Arm;
-using Flash.Driver.ModuleDetection;
 using Flash.Driver.Motor;
-using Flash.Driver.Utility;
 using Flash.Common.Configuration.Settings;
 using Flash.Storages.Cache.Abstractions;
 using Flash.Storages.Cache.Abstractions.Providers;

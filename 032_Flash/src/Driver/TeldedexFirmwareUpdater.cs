@@ -1,7 +1,6 @@
 using System.Threading;
 using Flash.Common;
 using Flash.Common.ServiceResponse;
-using Talbetra.Flash.Logging.Abstractions;
 using Talbetra.Flash.Driver;
 using Talbetra.Flash.Driver.Interfaces;
 using Talbetra.Flash.Common.Logger;

@@ -121,7 +121,10 @@ namespace InstrumentInterface
     public enum eDetectionStatus : byte
     {
         PLATE_NOT_PRESENT = 0x00,
-        PLATE_PRESENT = 0x01
+        PLATE_PRESENT = 0x01,
+
+        // names used by the drivers
+        NoErrorPlatePresent = PLATE_PRESENT,
     }
 
     [Flags]

@@ -1,4 +1,4 @@
-namespace Talbetra.Flash.Driver.Memory;
+namespace Flash.Driver.Memory;
 
 /// <summary>
 /// Indexed non-volatile memory holding calibration words.

@@ -1,4 +1,4 @@
-namespace Talbetra.Flash.Driver;
+namespace Flash.Driver;
 
 /// <summary>
 /// Hands the instrument function (the CANopen bus or its stand-in) to the Teldedex device drivers.

@@ -1,0 +1,8 @@
+namespace Flash.Common.Services.HardwareInfo.Abstractions;
+
+public enum FirmwareCompatibilityCheckFailureCode
+{
+    None,
+    VersionNotCompatible,
+    MissingDevice,
+}
