@@ -1,6 +1,11 @@
-namespace Talbetra.Flash.Driver.Arm;
+using Flash.Common.Configuration.Device;
 
-public class ArmSetting
+namespace Talbetra.Flash.Driver.Arm
 {
-    public string Name { get; set; }
+    /// <summary>
+    ///     Base of the arm settings; each kind of arm adds its axis settings.
+    /// </summary>
+    public abstract class ArmSetting : DeviceSettings
+    {
+    }
 }

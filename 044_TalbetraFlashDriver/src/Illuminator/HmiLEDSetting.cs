@@ -1,9 +1,10 @@
-namespace Talbetra.Flash.Driver.Illuminator;
-
-/// <summary>
-/// An RGB status LED of the drawer, addressed by its group on the LED driver.
-/// </summary>
-public class HmiLEDSetting : IlluminatorSetting
+namespace Talbetra.Flash.Driver.Illuminator
 {
-    public byte GroupId { get; set; }
+    /// <summary>
+    ///     Settings of a drawer's HMI LED; Slot is the drawer slot it shows.
+    /// </summary>
+    public class HmiLEDSetting : IlluminatorSetting
+    {
+        public int Slot { get; set; }
+    }
 }

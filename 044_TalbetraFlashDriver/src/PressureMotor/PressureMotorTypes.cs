@@ -1,7 +1,8 @@
-namespace Talbetra.Flash.Driver.PressureMotor;
-
-public enum PressureMotorTypes
+namespace Talbetra.Flash.Driver.PressureMotor
 {
-    Teldedex,
-    Simulator,
+    public enum PressureMotorTypes
+    {
+        Teldedex,
+        Simulator
+    }
 }

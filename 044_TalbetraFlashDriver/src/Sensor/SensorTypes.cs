@@ -1,12 +1,13 @@
-namespace Talbetra.Flash.Driver.Sensor;
-
-public enum SensorTypes
+namespace Talbetra.Flash.Driver.Sensor
 {
-    TeldedexPlateModule,
-    TeldedexPlateTeaching,
-    TeldedexPlateDrawer,
-    TeldedexPlateSealing,
-    TrueFalseSimulator,
-    WellDetection,
-    FixtureHeight,
+    public enum SensorTypes
+    {
+        TeldedexPlateDrawer,
+        TeldedexPlateModule,
+        TeldedexPlateSealing,
+        TeldedexPlateTeaching,
+        WellDetection,
+        FixtureHeight,
+        TrueFalseSimulator
+    }
 }
