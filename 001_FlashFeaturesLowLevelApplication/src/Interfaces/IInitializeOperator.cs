@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Flash.DataModel.Service;
+
+namespace Flash.Features.LowLevel.ApplicationLifecycle.Core.Interfaces;
+
+public interface IInitializeOperator
+{
+    /// <summary>Initializes every module in order and checks (and updates) the firmware.</summary>
+    Task<InitializeOperatorResult> Initialize();
+}
