@@ -16,6 +16,19 @@ namespace Flash.DataModel
         private Version _version;
         private int _hardwareVersion = -1;
 
+        /// <summary>
+        /// Basic information of a module given by its motors (no version getters).
+        /// </summary>
+        public DeviceBasicInfo() : this(null, () => null, () => null, () => -1, null)
+        {
+        }
+
+        public int NumberOfMotors { get; set; }
+
+        public Talbetra.Flash.Driver.DeviceType Type { get; set; }
+
+        public System.Collections.Generic.List<string> MotorNameList { get; set; }
+
         private DeviceBasicInfo(string id, Func<Version> versionGetter, Func<string> serialNumberGetter,
             Func<int> hardwareVersionGetter, ICSWLogger logger)
         {

@@ -1,4 +1,5 @@
 using Flash.Driver;
+using Talbetra.Flash.Driver;
 
 namespace Flash.Module.Common
 {

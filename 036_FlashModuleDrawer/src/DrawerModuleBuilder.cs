@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Flash.Common.Algorithm;
 using Flash.Configuration;
 using Flash.Driver;
+using Talbetra.Flash.Driver;
 using Flash.Driver.Illuminator;
 using Flash.Driver.Sensor;
 using Flash.Driver.TwoStateArm;

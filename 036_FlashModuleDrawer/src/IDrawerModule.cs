@@ -4,6 +4,7 @@ using Flash.Common.ServiceResponse;
 using Flash.DataModel.Modules;
 using Flash.Driver.TwoStateArm;
 using Flash.Module.Common;
+using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
 
 namespace Flash.Module.Drawer
 {

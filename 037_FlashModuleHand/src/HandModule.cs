@@ -334,7 +334,7 @@ namespace Flash.Module.Hand
             return clamped;
         }
 
-        public (Coordinates lower, Coordinates upper) GetTravelLimits()
+        public (Coordinates lowerLimit, Coordinates upperLimit) GetTravelLimits()
         {
             _logger.LogDebug($"Module, {Name} REQ ");
             HandArm.GetTravelLimits(out Coordinates lower, out Coordinates upper);
@@ -342,7 +342,7 @@ namespace Flash.Module.Hand
             return (lower, upper);
         }
 
-        public (double lower, double upper) GetZAxisTravelLimitsForImaging()
+        public (double lowerLimit, double upperLimit) GetZAxisTravelLimitsForImaging()
         {
             _logger.LogDebug($"Module, {Name} REQ imaging Z:");
             ImagingTravelLimit imagingTravelLimit = HandArm.Motors[Arm.ArmAxes.Z].GetSetting().ImagingTravelLimit;
@@ -644,6 +644,22 @@ namespace Flash.Module.Hand
                     {
                         HandleHandMovingException(ex);
                     }
+                });
+        }
+
+        public void ShutDown()
+        {
+            _logger.LogDebug($"Module, {Name}, ");
+            AddInnerLog(nameof(ShutDown));
+            StateTransition
+                .Prerequisite
+                .Except(ModuleState.NotInitialized)
+                .Begin(ModuleState.ShutdownBusy)
+                .End(ModuleState.NotInitialized)
+                .Execute(() =>
+                {
+                    HandArm.Shutdown();
+                    GripperArm.Shutdown();
                 });
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Flash.Module.Common;
+using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
 using Flash.Module.Common.States;
 using Flash.Common.Coordinate;
 using Flash.DataModel.Modules;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Flash.Configuration;
 using Flash.DataModel.Modules;
 using Flash.Module.Common;
-using Flash.Module.Common.Services;
+using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
 using Flash.Module.Common.States;
 using Talbetra.Flash.Driver.Illuminator;
 using Talbetra.Flash.Driver.Arm;
@@ -11,7 +11,6 @@ using Flash.DataModel.Profile;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction.Models;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction.Settings;
-using Flash.Module.Imager.Services;
 
 namespace Flash.Module.Imager
 {

@@ -10,6 +10,7 @@ using Flash.Common.Services.SystemInfo.Abstractions;
 using Flash.Configuration;
 using Flash.DataModel.Profile;
 using Flash.Driver;
+using Talbetra.Flash.Driver;
 using Flash.Driver.Arm;
 using Flash.Driver.Illuminator;
 using Flash.Driver.Memory;

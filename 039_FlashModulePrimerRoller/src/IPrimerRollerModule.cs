@@ -5,6 +5,7 @@ using Flash.Driver.PressureArm;
 using Flash.Driver.TwoStateArm;
 using Flash.Features.Business.Maintenance.ExchangeRoller.Abstractions;
 using Flash.Module.Common;
+using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
 using Talbetra.Flash.Driver.Arm;
 using Talbetra.Flash.Driver.Motor;
 using Talbetra.Flash.Driver.Sensor;

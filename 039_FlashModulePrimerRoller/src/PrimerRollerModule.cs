@@ -15,13 +15,15 @@ using Flash.Driver.TwoStateArm;
 using Flash.Features.Business.HardwareStatistics.Abstractions;
 using Flash.Features.Business.Maintenance.ExchangeRoller.Abstractions;
 using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
-using Flash.Features.LowLevel.Logging.Abstractions;
 using Talbetra.Flash.Driver.Arm;
 using Talbetra.Flash.Driver.CustomTimer;
 using Talbetra.Flash.Driver.Diagnostics;
 using Talbetra.Flash.Driver.Motor;
 using Talbetra.Flash.Driver.Sensor;
 using Flash.Module.Common;
+using Flash.Storages.Cache.Abstractions;
+using Flash.Storages.Cache.Abstractions.Extensions;
+using Talbetra.Flash.Common.Logger;
 
 namespace Flash.Module.PrimerRoller {
     /// <inheritdoc cref="IPrimerRollerModule" />
@@ -35,6 +37,26 @@ namespace Flash.Module.PrimerRoller {
         private bool _pressInterrupted;
         private RollerExchangeSettings _rollerExchangeSettings;
         private PrimerRollerModuleSettings _moduleSettings;
+
+        public PrimerRollerModule(int id, Axis1DMultiTargetArm fillArm, Axis1DTwoStateArm rollerArm,
+            Axis1DPressureArm pressureArm, DetectionSensor platePresenceSensor,
+            IPrimerRollerStatisticsService statisticsService, ICSWLogger logger, ICacheService cacheService)
+            : base(ModuleType.PrimerRoller, id, logger, cacheService) {
+            FillArm = fillArm;
+            RollerArm = rollerArm;
+            PressureArm = pressureArm;
+            PlatePresenceSensor = platePresenceSensor;
+            PlatePresenceSensor.ErrorOccurred += PlatePresenceSensorErrorOccurred;
+            _statisticsService = statisticsService;
+            _supportSequenceArm = new Dictionary<string, ISupportSequenceArm>();
+            _unclampPrerequisite = new[] {
+                PrimerRollerModuleState.Initialized, PrimerRollerModuleState.RollClamped, PrimerRollerModuleState.PrimerRollRolled
+            };
+            _moduleSettings = cacheService.GetPrimerRollerModuleSettings();
+            _rollerExchangeSettings = cacheService.GetConfigCacheItem<RollerExchangeSettings>(ConfigCacheKey.RollerExchangeSettings);
+            _dutyTimer = new HighResolutionTimer(1000); // one tick a second of motor duty
+            _dutyTimer.Elapsed += OnDutyTimerElapsed;
+        }
 
         public Axis1DMultiTargetArm FillArm { get; }
 
@@ -523,6 +545,43 @@ namespace Flash.Module.PrimerRoller {
                         throw new ServiceResponseException(message,
                             ServiceResponseCode.PrimerRollerModuleInitializeFault, ex);
                     }
+                });
+        }
+
+        /// <inheritdoc />
+        public void Home() {
+            _logger.LogDebug($"Module, {Name}, ");
+
+            StateTransition
+                .Prerequisite.Except(PrimerRollerModuleState.Created, PrimerRollerModuleState.Fault)
+                .Begin(PrimerRollerModuleState.Busy)
+                .End(PrimerRollerModuleState.Initialized)
+                .Execute(() => {
+                    try {
+                        RunSequence(PrimerRollerSequence.Home);
+                    }
+                    catch (Exception ex) {
+                        throw new ServiceResponseException(
+                            "Error occurred when homing PrimerRoller module", ServiceResponseCode.ModuleHomingFailure, ex
+                        );
+                    }
+                });
+        }
+
+        /// <inheritdoc />
+        public void Shutdown() {
+            _logger.LogDebug($"Module, {Name}, ");
+            _statisticsService.SaveStatistics();
+
+            StateTransition
+                .Prerequisite.Except(PrimerRollerModuleState.Created)
+                .End(PrimerRollerModuleState.Created)
+                .Execute(() => {
+                    StopDutyTimer();
+                    PressureArm.PressInterrupted -= HandlePressInterrupted;
+                    FillArm.Shutdown();
+                    RollerArm.Shutdown();
+                    PressureArm.Shutdown();
                 });
         }
 

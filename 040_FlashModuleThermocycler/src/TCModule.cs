@@ -5,23 +5,23 @@ using System.Threading;
 using System.Threading.Tasks;
 using Flash.Configuration.Sequence;
 using Flash.Driver;
-using Flash.Common.LowLevel.Logging.Abstractions;
 using Flash.Common.ServiceResponse;
 using Flash.DataModel;
-using Flash.DataModel.Devices;
 using Flash.DataModel.Microplate;
 using Flash.Features.Business.HardwareStatistics.Abstractions;
 using Flash.Module.Common;
 using Flash.Module.Thermocycler.FunctionalFeatures;
 using Flash.DataModel.Modules;
 using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
-using Talbetra.Flash.Driver.Fusion.Flash.Driver;
 using Flash.Utils.Time;
+using Talbetra.Flash.Driver;
 using Talbetra.Flash.Driver.Arm;
 using Talbetra.Flash.Driver.Diagnostics;
 using Talbetra.Flash.Driver.Motor;
 using Talbetra.Flash.Driver.Sensor;
 using Talbetra.Flash.Driver.ThermoController;
+using Flash.Storages.Cache.Abstractions;
+using Talbetra.Flash.Common.Logger;
 
 namespace Flash.Module.Thermocycler
 {
@@ -75,6 +75,23 @@ namespace Flash.Module.Thermocycler
 
         private readonly IDelayer _delayer;
 
+        public TCModule(int id, Axis1DArm clamperArm, IThermoController thermoController, DetectionSensor platePresenceSensor,
+            IOverUndershootFunction overUndershootFunction, int maxUnclampIterations,
+            IThermocyclerStatisticsService statisticsService, IDelayer delayer, ICSWLogger logger, ICacheService cacheService)
+            : base(ModuleType.Cycler, id, logger, cacheService)
+        {
+            ClamperArm = clamperArm;
+            ThermoController = thermoController;
+            PlatePresenceSensor = platePresenceSensor;
+            PlatePresenceSensor.ErrorOccurred += PlatePresenceSensorErrorOccurred;
+            OverUndershootFunction = overUndershootFunction;
+            MaxUnclampIterations = maxUnclampIterations;
+            UnclampIteration = 1;
+            _statisticsService = statisticsService;
+            _delayer = delayer;
+            _unclampPrerequisite = new[] { TCModuleState.Idle, TCModuleState.Initialized };
+        }
+
         protected override void ClearDeviceFaults()
         {
             _logger.LogInfo($"Module, {Name}, Clearing {Name} devices.");
@@ -90,7 +107,7 @@ namespace Flash.Module.Thermocycler
             {
                 NumberOfMotors = ClamperArm.Motors.Count,
                 Type = DeviceType.Module | DeviceType.TC,
-                MotorNameList = ClamperArm.Motors.ToList().Select(m => m.Value.LogicalName).ToList()
+                MotorNameList = ClamperArm.Motors.ToList().Select(m => m.Value.Name).ToList()
             };
         }
 
@@ -779,7 +796,7 @@ namespace Flash.Module.Thermocycler
             ThermoController.CyclerMaintenanceCompleted += OnCyclerMaintenanceCompleted;
         }
 
-        private void Clamp() => StateTransition.Prerequisite.Any(TCModuleState.Initialized).Begin(TCModuleState.Clamping).End(TCModuleState.Clamped).Execute(() =>
+        public void Clamp() => StateTransition.Prerequisite.Any(TCModuleState.Initialized).Begin(TCModuleState.Clamping).End(TCModuleState.Clamped).Execute(() =>
         {
             try
             {
@@ -793,7 +810,7 @@ namespace Flash.Module.Thermocycler
             }
         });
 
-        private void ClampCartridge() => StateTransition.Prerequisite.Any(TCModuleState.Initialized).Begin(TCModuleState.Clamping).End(TCModuleState.Clamped).Execute(() =>
+        public void ClampCartridge() => StateTransition.Prerequisite.Any(TCModuleState.Initialized).Begin(TCModuleState.Clamping).End(TCModuleState.Clamped).Execute(() =>
             {
                 try
                 {
@@ -807,7 +824,7 @@ namespace Flash.Module.Thermocycler
                 }
             });
 
-        private void Home() => StateTransition.Prerequisite.Any(TCModuleState.Cooling, TCModuleState.Initialized, TCModuleState.Error).Begin(TCModuleState.Servicing).End(TCModuleState.Initialized).Execute(
+        public void Home() => StateTransition.Prerequisite.Any(TCModuleState.Cooling, TCModuleState.Initialized, TCModuleState.Error).Begin(TCModuleState.Servicing).End(TCModuleState.Initialized).Execute(
             () =>
             {
                 try
@@ -822,7 +839,7 @@ namespace Flash.Module.Thermocycler
                 }
             });
 
-        private void MoveToAvoidPlateCollision() => StateTransition.Prerequisite.Any(_unclampPrerequisite)
+        public void MoveToAvoidPlateCollision() => StateTransition.Prerequisite.Any(_unclampPrerequisite)
             .CanChangeStateTo(TCModuleState.Error).End(TCModuleState.UnClamped).Execute(() =>
             {
                 try

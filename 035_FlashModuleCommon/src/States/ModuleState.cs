@@ -64,6 +64,20 @@ namespace Flash.Module.Common.States
         /// <summary>
         /// This state occurs when user powered off the instrument.
         /// </summary>
-        ShuttingDown = 6
+        ShuttingDown = 6,
+
+        // Names the hand, imager and feature code use. NotInitialized is the state every module starts in
+        // (ModuleBase starts at default), Faulted/Error the fault state, Ready the idle state.
+        NotInitialized = Uninitialized,
+        Faulted = Fault,
+        Error = Fault,
+        Ready = Idle,
+        Unknown = 7,
+        StandardBusy = 8,
+        HomeBusy = 9,
+        ShutdownBusy = 10,
+        InHome = 11,
+        InUse = 12,
+        Initialized = 13
     }
 }

@@ -26,6 +26,8 @@ namespace Flash.Module.Common.States
       return this;
     }
 
+    public ModuleStateTransition<TStateType> CanChangeStateTo(TStateType state) => Begin(state);
+
     public ModuleStateTransition<TStateType> End(TStateType state)
     {
       _endState = state;

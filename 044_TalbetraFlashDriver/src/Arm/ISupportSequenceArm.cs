@@ -7,7 +7,7 @@ public interface ISupportSequenceArm
 {
     ArmAxes GetAxisByMotorName(string motorName);
 
-    void Home(ArmAxes axis, bool wait);
+    void Home(ArmAxes axis, bool wait = true);
 
     void MoveAbsolute(ArmAxes axis, double position, double velocity = double.NaN, double acceleration = double.NaN, bool wait = false);
 

@@ -4,4 +4,5 @@ public class ThermocyclerStatistic : ModuleStatistic
 {
     public long ControllerUpTime { get; set; }
     public uint TotalDutyMinutes { get; set; }
+    public long StickyPlateSituationsCount { get; set; }
 }

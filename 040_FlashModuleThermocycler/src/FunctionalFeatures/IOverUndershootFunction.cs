@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Flash.DataModel.Profile;
+
+namespace Flash.Module.Thermocycler.FunctionalFeatures
+{
+    /// <summary>
+    /// Adds the over- and undershoot steps of the thermocycler settings to a profile's cycles.
+    /// </summary>
+    public interface IOverUndershootFunction
+    {
+        IReadOnlyList<ThermocycleProfileCycling> GetCyclesWithOverUndershoot(IReadOnlyList<ThermocycleProfileCycling> cycles);
+    }
+}
