@@ -1,9 +1,15 @@
+using Flash.Common.Services.HardwareInfo.Abstractions;
+using Flash.Configuration;
 using Flash.Driver.DeviceDependency;
+using Flash.Entities.Repositories;
+using Flash.Entities.Repositories.Interfaces;
+using Flash.Operator.FirmwareCompatibility;
 using Flash.Driver.Motor.ErrorMessage;
 using Flash.Storages.Cache.Abstractions;
 using Flash.Storages.Cache.Abstractions.Extensions;
 using Talbetra.Flash.Common.Logger;
 using Talbetra.Flash.Driver;
+using Talbetra.Flash.Driver.Interfaces;
 using InstrumentInterface;
 using Microsoft.Extensions.DependencyInjection;
 using System.Diagnostics.CodeAnalysis;
@@ -24,5 +30,9 @@ public static class FlashDriverConfigurator
             return instrumentFunctionFactory.Create(instrumentSettings.InstrumentInterface);
         });
         services.AddSingleton<IInstrumentFunctionLifecycleService, InstrumentFunctionLifecycleService>();
+        services.AddTransient<ITeldedexFirmwareUpdater, TeldedexFirmwareUpdater>();
+        services.AddTransient<IJsonDeserializer<FlashFirmwareCompatibility>, JsonDeserializer<FlashFirmwareCompatibility>>();
+        services.AddTransient<IFirmwareCompatibilityChecker, FirmwareCompatibilityChecker>();
+        services.AddScoped<IFirmwareUpdateInfoRepository, FirmwareUpdateInfoRepository>();
     }
 }

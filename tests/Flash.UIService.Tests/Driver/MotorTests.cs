@@ -1,0 +1,97 @@
+using System.Diagnostics;
+using Flash.Driver.DeviceDependency;
+using Flash.Driver.Motor;
+using Talbetra.Flash.Driver.Motor;
+using Talbetra.Flash.Driver.Motor.Simulation;
+using Xunit;
+
+namespace Flash.UIService.Tests.Driver;
+
+[Collection("Config")]
+public class MotorTests : IClassFixture<DriverFixture>
+{
+    private readonly DriverFixture _fixture;
+
+    public MotorTests(DriverFixture fixture) => _fixture = fixture;
+
+    [Fact]
+    public void TheShippedSettingsStartTheFakeBus()
+    {
+        Assert.True(_fixture.Started);
+        Assert.IsType<FakeInstrumentFunction>(_fixture.Bus);
+    }
+
+    [Fact]
+    public void SimulatedMotorHomesAndMoves()
+    {
+        var motor = _fixture.Motor("Simulator", "HandZ");
+        motor.Initialize();
+
+        motor.Home();
+        Assert.True(motor.Wait(5000));
+        motor.MoveAbsolute(12, double.NaN, double.NaN, true);
+
+        Assert.True(motor.IsHomed);
+        Assert.Equal(12, motor.Position, 3);
+    }
+
+    [Fact]
+    public void TeldedexMotorHomesAndMovesOnTheFakeBusInUserUnits()
+    {
+        var motor = _fixture.Motor("Teldedex", "HandX");
+        motor.Initialize();
+
+        motor.Home();
+        Assert.True(motor.Wait(5000));
+        motor.MoveAbsolute(10, 100, 500, false);
+        Assert.True(motor.Wait(5000));
+
+        Assert.True(motor.IsHomed);
+        // (10 mm - 5 mm offset) / 0.01 mm per step
+        Assert.Equal(500, motor.PositionN, 3);
+        Assert.Equal(10, motor.Position, 3);
+    }
+
+    [Fact]
+    public void MoveBeyondTheTravelLimitIsRefused()
+    {
+        var motor = _fixture.Motor("Teldedex", "HandY", upperLimit: 1000);
+        motor.Initialize();
+        motor.Home();
+        Assert.True(motor.Wait(5000));
+
+        // 5 mm + 1000 steps * 0.01 mm = 15 mm is the upper limit
+        Assert.ThrowsAny<Exception>(() => motor.MoveAbsolute(16, double.NaN, double.NaN, true));
+        Assert.Equal(0, motor.PositionN, 3);
+    }
+
+    [Fact]
+    public void SimulatedMotionTimeShrinksWithTheTimeModifier()
+    {
+        double Seconds(int timeModifier)
+        {
+            var motor = new MotorSimulator(DriverFixture.Setting<MotorSetting>(DriverFixture.MotorJson("Simulator", "Fill", timeModifier: timeModifier)), _fixture.Logger);
+            motor.Initialize();
+            var clock = Stopwatch.StartNew();
+            // 1000 steps at 4000 steps/s and 40000 steps/s²: 0.35 s of simulated motion
+            motor.MoveAbsolute(1000, 4000, 40000, true);
+            return clock.Elapsed.TotalSeconds;
+        }
+
+        var real = Seconds(1);
+        var fast = Seconds(5);
+
+        Assert.InRange(real, 0.3, 1.5);
+        Assert.True(real / fast > 2.5, $"1x took {real:F3}s, 5x took {fast:F3}s");
+    }
+
+    [Fact]
+    public void CommandsFailWhileTheBusIsNotStarted()
+    {
+        var setting = DriverFixture.Setting<MotorSetting>(DriverFixture.MotorJson("Teldedex", "PrimingZ"));
+        var motor = new TeldedexMotor(new FakeInstrumentFunction(), setting, _fixture.Logger);
+
+        var error = Assert.ThrowsAny<Exception>(() => motor.Initialize());
+        Assert.Contains("not been initialized", error.Message);
+    }
+}
