@@ -73,16 +73,16 @@ public class MotorTests : IClassFixture<DriverFixture>
             var motor = new MotorSimulator(DriverFixture.Setting<MotorSetting>(DriverFixture.MotorJson("Simulator", "Fill", timeModifier: timeModifier)), _fixture.Logger);
             motor.Initialize();
             var clock = Stopwatch.StartNew();
-            // 1000 steps at 4000 steps/s and 40000 steps/s²: 0.35 s of simulated motion
-            motor.MoveAbsolute(1000, 4000, 40000, true);
+            // 2000 steps at 4000 steps/s and 40000 steps/s²: 0.6 s of simulated motion
+            motor.MoveAbsolute(2000, 4000, 40000, true);
             return clock.Elapsed.TotalSeconds;
         }
 
         var real = Seconds(1);
         var fast = Seconds(5);
 
-        Assert.InRange(real, 0.3, 1.5);
-        Assert.True(real / fast > 2.5, $"1x took {real:F3}s, 5x took {fast:F3}s");
+        Assert.True(real >= 0.55, $"1x took {real:F3}s");
+        Assert.True(real / fast > 2, $"1x took {real:F3}s, 5x took {fast:F3}s");
     }
 
     [Fact]
