@@ -447,7 +447,7 @@ public class FakeInstrumentFunction : InstrumentFunction
             .Take(data.NumberOfValidWaypoints).ToArray();
 
         data.ResultCode = CheckMove(state, wayPoints.Length > 0 && wayPoints.Length <= 5, wayPoints.Select(w => (double)w.endPos_stp).ToArray(),
-            wayPoints.All(w => w.velocity_stpsec > 0),
+            wayPoints.All(w => w.velocity_stpsec != 0),
             StartMotorPositionMoveData.eMotorPositionMoveResult.INVALID_NUMBER_OF_WAYPOINTS,
             StartMotorPositionMoveData.eMotorPositionMoveResult.INVALID_TARGET_POSITION,
             StartMotorPositionMoveData.eMotorPositionMoveResult.INVALID_VELOCITY,
@@ -456,7 +456,7 @@ public class FakeInstrumentFunction : InstrumentFunction
             StartMotorPositionMoveData.eMotorPositionMoveResult.SUCCESS);
 
         if (data.ResultCode == StartMotorPositionMoveData.eMotorPositionMoveResult.SUCCESS)
-            StartMotion(data.deviceID, state, wayPoints.Select(w => new Segment(w.endPos_stp, w.velocity_stpsec, w.acceleration_stp_per_squareSec)).ToArray());
+            StartMotion(data.deviceID, state, wayPoints.Select(w => new Segment(w.endPos_stp, Math.Abs(w.velocity_stpsec), Math.Abs(w.acceleration_stp_per_squareSec))).ToArray());
 
         return Ok;
     }
@@ -467,7 +467,7 @@ public class FakeInstrumentFunction : InstrumentFunction
         if (code != 0) return code;
 
         var state = Device(data.deviceID);
-        data.ResultCode = CheckMove(state, true, null, data.velocity_stpsec > 0,
+        data.ResultCode = CheckMove(state, true, null, data.velocity_stpsec != 0,
             MotorUnconditionalMoveData.eMotorUnconditionalMoveResult.INVALID_STEPS_TO_MOVE,
             MotorUnconditionalMoveData.eMotorUnconditionalMoveResult.INVALID_STEPS_TO_MOVE,
             MotorUnconditionalMoveData.eMotorUnconditionalMoveResult.INVALID_VELOCITY,
@@ -487,7 +487,7 @@ public class FakeInstrumentFunction : InstrumentFunction
         if (code != 0) return code;
 
         var state = Device(data.deviceID);
-        data.ResultCode = CheckMove(state, true, null, data.velocity_stpsec > 0,
+        data.ResultCode = CheckMove(state, true, null, data.velocity_stpsec != 0,
             MotorLimitswitchMoveData.eMotorLimitsMoveResult.INVALID_MOVEMENT_TARGET,
             MotorLimitswitchMoveData.eMotorLimitsMoveResult.INVALID_MOVEMENT_TARGET,
             MotorLimitswitchMoveData.eMotorLimitsMoveResult.INVALID_VELOCITY,
@@ -507,7 +507,7 @@ public class FakeInstrumentFunction : InstrumentFunction
         if (code != 0) return code;
 
         var state = Device(data.deviceID);
-        data.ResultCode = CheckMove(state, true, new double[] { data.endPosition_stps }, data.velocity_stpsPerSec > 0,
+        data.ResultCode = CheckMove(state, true, new double[] { data.endPosition_stps }, data.velocity_stpsPerSec != 0,
             MotorValidatedMoveData.eMotorValidateMoveResultCode.INVALID_MOVEMENT_TARGET,
             MotorValidatedMoveData.eMotorValidateMoveResultCode.INVALID_MOVEMENT_TARGET,
             MotorValidatedMoveData.eMotorValidateMoveResultCode.INVALID_VELOCITY,
@@ -527,7 +527,7 @@ public class FakeInstrumentFunction : InstrumentFunction
         if (code != 0) return code;
 
         var state = Device(data.deviceID);
-        data.ResultCode = CheckMove(state, true, null, data.Velocity_stpsPerSec > 0,
+        data.ResultCode = CheckMove(state, true, null, data.Velocity_stpsPerSec != 0,
             MotorRotationMoveData.eMotorRotationMoveResultCode.INVALID_MOVEMENT_TARGET,
             MotorRotationMoveData.eMotorRotationMoveResultCode.INVALID_MOVEMENT_TARGET,
             MotorRotationMoveData.eMotorRotationMoveResultCode.INVALID_VELOCITY,
@@ -550,7 +550,7 @@ public class FakeInstrumentFunction : InstrumentFunction
         if (code != 0) return code;
 
         var state = Device(data.deviceID);
-        data.ResultCode = CheckMove(state, true, null, data.forceControlVelocity_stpsPerSec > 0 || data.approachVelocity > 0,
+        data.ResultCode = CheckMove(state, true, null, data.forceControlVelocity_stpsPerSec != 0 || data.approachVelocity != 0,
             MotorForceMoveData.eMotorForceMoveResult.INVALID_TARGET_FORCE,
             MotorForceMoveData.eMotorForceMoveResult.INVALID_TARGET_FORCE,
             MotorForceMoveData.eMotorForceMoveResult.INVALID_VELOCITY,
@@ -560,7 +560,7 @@ public class FakeInstrumentFunction : InstrumentFunction
 
         if (data.ResultCode == MotorForceMoveData.eMotorForceMoveResult.SUCCESS)
         {
-            var velocity = Math.Max(data.approachVelocity, data.forceControlVelocity_stpsPerSec);
+            var velocity = Math.Max(Math.Abs(data.approachVelocity), Math.Abs(data.forceControlVelocity_stpsPerSec));
             StartMotion(data.deviceID, state, state.Configuration.upperMotLimit_stp, velocity, data.acceleration_stpsPerSquareSec);
         }
 
@@ -917,9 +917,12 @@ public class FakeInstrumentFunction : InstrumentFunction
             : state.Configuration.lowerMotLimit_stp;
     }
 
+    /// <summary>
+    /// The sign of a velocity is no direction (the target is), so the magnitudes count.
+    /// </summary>
     private void StartMotion(eDevice device, FakeDevice state, double target, double velocity, double acceleration, bool homing = false)
     {
-        StartMotion(device, state, new[] { new Segment(target, velocity, acceleration) }, homing);
+        StartMotion(device, state, new[] { new Segment(target, Math.Abs(velocity), Math.Abs(acceleration)) }, homing);
     }
 
     private void StartMotion(eDevice device, FakeDevice state, Segment[] segments, bool homing = false)
