@@ -7,7 +7,7 @@ using Talbetra.Flash.Driver.Illuminator;
 namespace Flash.Driver.Illuminator;
 
 /// <summary>
-/// RGB status LED of a drawer slot on the Teldedex LED driver, addressed by the group of its setting. The colour
+/// RGB status LED of a drawer slot on the Teldedex LED driver, addressed by the slot of its setting. The colour
 /// is written scaled by the brightness (power percentage).
 /// </summary>
 public class TeldedexHmiLED : TeldedexDevice, IIlluminator
