@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Flash.Driver.DeviceDependency;
 using Flash.Driver.Motor;
 using Talbetra.Flash.Driver.Motor;
@@ -68,21 +67,20 @@ public class MotorTests : IClassFixture<DriverFixture>
     [Fact]
     public void SimulatedMotionTimeShrinksWithTheTimeModifier()
     {
-        double Seconds(int timeModifier)
+        // every update of the simulation (10 ms apart) advances the motion by 10 ms times the modifier
+        int Updates(int timeModifier)
         {
             var motor = new MotorSimulator(DriverFixture.Setting<MotorSetting>(DriverFixture.MotorJson("Simulator", "Fill", timeModifier: timeModifier)), _fixture.Logger);
+            var updates = 0;
+            motor.PositionChanged += _ => Interlocked.Increment(ref updates);
             motor.Initialize();
-            var clock = Stopwatch.StartNew();
-            // 2000 steps at 4000 steps/s and 40000 steps/s²: 0.6 s of simulated motion
+            // 2000 steps at 4000 steps/s and 40000 steps/s²: 600 ms of simulated motion
             motor.MoveAbsolute(2000, 4000, 40000, true);
-            return clock.Elapsed.TotalSeconds;
+            return updates;
         }
 
-        var real = Seconds(1);
-        var fast = Seconds(5);
-
-        Assert.True(real >= 0.55, $"1x took {real:F3}s");
-        Assert.True(real / fast > 2, $"1x took {real:F3}s, 5x took {fast:F3}s");
+        Assert.InRange(Updates(1), 58, 62);
+        Assert.InRange(Updates(5), 12, 13);
     }
 
     [Fact]
