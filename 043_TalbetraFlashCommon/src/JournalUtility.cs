@@ -3,6 +3,7 @@
  * journalctl and writing each output it reports as a line. A per-instance lock keeps dumps from
  * interleaving, and nothing is written unless the Mono check passes.
  */
+using Flash.Utils.Processes;
 using Talbetra.Flash.Common.Linux;
 using Talbetra.Flash.Common.Logger;
 using System;

@@ -427,8 +427,5 @@ namespace Talbetra.Flash.Common
 
         [System.ComponentModel.Description("Data submit failed")]
         UMSubmitFailed = 120091,
-
-        [System.ComponentModel.Description("Applying the LAN configuration failed")]
-        ApplyLanConfigFailed = 20000,
     }
 }

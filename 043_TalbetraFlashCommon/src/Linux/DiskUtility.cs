@@ -1,4 +1,5 @@
 namespace Talbetra.Flash.Common.Linux {
+	using global::Flash.Utils.Processes;
 	using Talbetra.Flash.Common.Logger;
 	using System;
 	using System.Collections.Generic;

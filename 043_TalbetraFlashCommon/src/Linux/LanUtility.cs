@@ -1,4 +1,6 @@
 namespace Talbetra.Flash.Common.Linux {
+	using global::Flash.Common.ServiceResponse;
+	using global::Flash.Utils.Processes;
 	using Talbetra.Common.Utility;
 	using Talbetra.Flash.Common.Serializer;
 	using System;

@@ -1,4 +1,5 @@
 namespace Talbetra.Flash.Common.Linux {
+	using global::Flash.Utils.Processes;
 	using Talbetra.Common.Utility;
 	using System;
 	using System.Linq;
