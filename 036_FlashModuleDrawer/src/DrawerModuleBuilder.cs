@@ -73,7 +73,7 @@ namespace Flash.Module.Drawer
             
             var factory = new SensorFactory(DependenciesProvider, _logger);
             var factory2 = new SensorFactory(DependenciesProvider, _logger);
-            var iluminatorFactory = new IlluminatorFactory(DependenciesProvider, _logger);
+            var iluminatorFactory = new IlluminatorFactory(DependenciesProvider, _logger, null);
             var slots = new List<IDrawerSlot>();
             foreach (var item in moduleSettings.SlotSettings)
             {

@@ -1,7 +1,5 @@
 using System;
 using Flash.Common.ServiceResponse;
-using Flash.Driver.DrawerLED;
-using Flash.Driver.Sensor.ToF;
 using Flash.Module.Drawer.Interfaces;
 using Talbetra.Flash.Common.Logger;
 using Talbetra.Flash.Driver.Sensor;

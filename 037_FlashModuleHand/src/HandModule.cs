@@ -484,7 +484,7 @@ namespace Flash.Module.Hand
                             }
                         }
 
-                        HandArm.Home(false);
+                        HandArm.Home();
                     }
                     catch (Exception ex)
                     {

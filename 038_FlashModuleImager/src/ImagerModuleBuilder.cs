@@ -11,7 +11,6 @@ using Flash.Configuration;
 using Flash.DataModel.Profile;
 using Flash.Driver;
 using Talbetra.Flash.Driver;
-using Flash.Driver.Arm;
 using Flash.Driver.Illuminator;
 using Flash.Driver.Memory;
 using Flash.Features.Business.HardwareStatistics.Abstractions;

@@ -1,7 +1,8 @@
 namespace Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
 
 /// <summary>
-/// One line of an instrument test's progress.
+/// One line of an instrument test's progress: its text, its kind, and whether it heads a group of
+/// checks (PreProcess) rather than reporting one.
 /// </summary>
 public class InstrumentTestReport
 {
@@ -16,16 +17,11 @@ public class InstrumentTestReport
 
     public InstrumentTestReportType ReportType { get; }
 
-    /// <summary>
-    /// True for a heading announcing the checks that follow.
-    /// </summary>
     public bool IsPreProcess { get; }
 
-    public static InstrumentTestReport Success(string message) =>
-        new InstrumentTestReport(message, InstrumentTestReportType.Success, false);
+    public static InstrumentTestReport PreProcess(string message) => new(message, InstrumentTestReportType.Log, true);
 
-    public static InstrumentTestReport PreProcess(string message) =>
-        new InstrumentTestReport(message, InstrumentTestReportType.Log, true);
+    public static InstrumentTestReport Success(string message) => new(message, InstrumentTestReportType.Success, false);
 
     public override string ToString() => $"{ReportType}: {Message}";
 }
