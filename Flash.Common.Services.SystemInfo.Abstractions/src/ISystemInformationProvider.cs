@@ -1,7 +1,7 @@
 namespace Flash.Common.Services.SystemInfo.Abstractions;
 
 /// <summary>
-/// The operating system the control software runs on.
+/// The operating system the service runs on.
 /// </summary>
 public interface ISystemInformationProvider
 {
@@ -9,9 +9,10 @@ public interface ISystemInformationProvider
 
     bool IsWindows { get; }
 
-    /// <summary>Operating system description, for the start-up log.</summary>
-    string GetSystemInformation();
-
-    /// <exception cref="System.PlatformNotSupportedException">when not running on Linux.</exception>
+    /// <summary>
+    /// Throws <see cref="System.PlatformNotSupportedException"/> when not on Linux.
+    /// </summary>
     void ThrowIfNotLinux();
+
+    string GetSystemInformation();
 }

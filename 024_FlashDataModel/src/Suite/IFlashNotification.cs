@@ -8,5 +8,4 @@ public interface IFlashNotification : IFlashTaskParam
     string Uuid { get; }
     string Barcode { get; }
     string CreationDate { get; set; }
-    bool IsCompleted { get; }
 }
