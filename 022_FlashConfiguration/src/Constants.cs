@@ -21,7 +21,10 @@ public enum HmiLedEvent
     PlateEmpty,
     PlateFinished,
     PlateError,
-    PlateLoaded
+    PlateLoaded,
+    Extracted,
+    LatchingError,
+    MaintenanceMode
 }
 
 public static class Constants
