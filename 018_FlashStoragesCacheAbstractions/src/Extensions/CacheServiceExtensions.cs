@@ -4,6 +4,7 @@ using System.Linq;
 using Flash.Common.Configuration.InstrumentSettings;
 using Flash.Configuration;
 using Flash.Configuration.Extensions;
+using Flash.Configuration.Microplate;
 using Flash.Configuration.Sequence;
 using Flash.DataModel.MechanicalTeaching;
 using Flash.DataModel.Modules;
@@ -75,6 +76,12 @@ namespace Flash.Storages.Cache.Abstractions.Extensions
 
         public static SequenceTemplateList GetPrimerRollerRollSequenceTemplate(this IConfigCache cache) =>
             cache.GetConfigCacheItem<SequenceTemplateList>(ConfigCacheKey.PrimerRollerRollCalibrationTemplate);
+
+        /// <summary>
+        ///     Labware of the thermocycler calibration plate (cycler cartridge); its barcode pattern tells such plates apart.
+        /// </summary>
+        public static MicroplateReference GetCyclerCartridgeLabware(this IConfigCache cache) =>
+            cache.GetConfigCacheItem<MicroplateReference>(ConfigCacheKey.LabwareThermocyclerCalibrationPlate);
 
         /// <summary>
         ///     Settings of a drawer by module name (<c>Drawer0</c>, <c>Drawer1</c>) and the key to save them under.
