@@ -5,7 +5,6 @@ using Flash.Storages.Cache.Abstractions;
 using Flash.Storages.Cache.Abstractions.Extensions;
 using Flash.Utils.FileSystem;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Talbetra.Flash.Common.Logger;
 
 namespace Flash.Storages.Cache.Core;
@@ -14,6 +13,7 @@ namespace Flash.Storages.Cache.Core;
 /// Writes configuration changes back to the Config folder and into the cache.
 /// A change goes into the key's <c>.var.json</c> overlay, so the shipped base file stays as it was;
 /// a configuration that may override its file (<see cref="ConfigJson.CanOverrideFile"/>) replaces the base file.
+/// A module's settings are saved as their partial instance: the overlay then holds exactly the module's per-instrument values.
 /// Returns the path written and the content written.
 /// </summary>
 public class ConfigFileSaver : IConfigFileSaver
@@ -51,12 +51,9 @@ public class ConfigFileSaver : IConfigFileSaver
     {
         CheckType<TConfigJson>(configCacheKey);
         var path = _cacheImmutabilities.GetPathByConfigCacheKey(configCacheKey) + ".var.json";
-        var overlay = _fileSystemUtility.FileExists(path)
-            ? JObject.Parse(_fileProvider.ReadAllText(path))
-            : new JObject();
-        overlay.Merge(JObject.Parse(config.CreatePartialInstance().ToJson(DefaultValueHandling.Include)),
-            new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
-        var content = overlay.ToString();
+        // The partial instance holds every value of the module kept per instrument; values at their
+        // default are left out, so the base file's values apply for them.
+        var content = config.CreatePartialInstance().ToJson(DefaultValueHandling.Ignore);
         Write(path, content);
         _cacheService.SetConfigCacheItem(configCacheKey, config);
         return (path, content);
