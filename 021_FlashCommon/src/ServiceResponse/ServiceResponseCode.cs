@@ -783,10 +783,15 @@ namespace Flash.Common.ServiceResponse
         GenericTaskError = 12400,
 
         // Names callers use that meant "no error": the same code as Ok.
+        [System.ComponentModel.Description("None")]
         OK = Ok,
+        [System.ComponentModel.Description("None")]
         Success = Ok,
+        [System.ComponentModel.Description("None")]
         Code0_Ok = Ok,
+        [System.ComponentModel.Description("None")]
         NoError = Ok,
+        [System.ComponentModel.Description("None")]
         None = Ok,
 
         // Further codes callers use.
