@@ -19,12 +19,15 @@ using Xunit;
 
 namespace Flash.UIService.Tests.Storages;
 
+[Collection("Config")]
 public class PlateStoreTests
 {
     /// <summary>Plate store, messaging and SignalR as their registrations join them, with 029's message buffer.</summary>
     private static void AddPlateServices(IServiceCollection services)
     {
+        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         services.AddSingleton<ICSWLogger>(new CSWLogger(LogManager.GetLogger(typeof(PlateStoreTests))));
+        services.AddCacheService();
         services.AddSingleton<IFlashPlateInfoRepository, SlotPlateInfoRepository>();
         services.AddSingleton<IFlashPlateMessageBuffer, FlashPlateMessageBuffer>();
         services.AddPlateStore();
