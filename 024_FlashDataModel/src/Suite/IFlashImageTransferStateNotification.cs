@@ -1,8 +1,9 @@
 namespace Flash.DataModel.Suite;
 
 /// <summary>
-/// A notification of the start or end of a plate's image transfer.
+/// Notification that the image transfer of a plate starts (IsCompleted false) or ended.
 /// </summary>
 public interface IFlashImageTransferStateNotification : IFlashNotification
 {
+    bool IsCompleted { get; }
 }

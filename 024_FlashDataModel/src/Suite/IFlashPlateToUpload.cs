@@ -1,7 +1,7 @@
 namespace Flash.DataModel.Suite;
 
 /// <summary>
-/// A plate (its JSON) to post to the Suite.
+/// A plate (serialised FlashPlateInfo) queued for upload to the Suite.
 /// </summary>
 public interface IFlashPlateToUpload : IFlashTaskParam
 {

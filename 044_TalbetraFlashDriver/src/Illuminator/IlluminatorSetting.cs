@@ -1,11 +1,12 @@
 using Flash.Common.Configuration.Device;
 
-namespace Talbetra.Flash.Driver.Illuminator;
-
-public class IlluminatorSetting : DeviceWithTypeAndIDSettings<IlluminatorTypes>
+namespace Talbetra.Flash.Driver.Illuminator
 {
     /// <summary>
-    /// Hi-power LED light source; not used by the HMI LEDs.
+    ///     Settings of a light source (the imager's LEDs, the drawers' HMI LEDs).
     /// </summary>
-    public LightSourceSetting LightSource { get; set; }
+    public class IlluminatorSetting : DeviceWithTypeAndIDSettings<IlluminatorTypes>
+    {
+        public LightSourceSetting LightSource { get; set; }
+    }
 }

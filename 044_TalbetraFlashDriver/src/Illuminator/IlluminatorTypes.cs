@@ -1,9 +1,10 @@
-namespace Talbetra.Flash.Driver.Illuminator;
-
-public enum IlluminatorTypes
+namespace Talbetra.Flash.Driver.Illuminator
 {
-    Teldedex,
-    HmiLED,
-    HmiLedSimulator,
-    HiPowerSimulator,
+    public enum IlluminatorTypes
+    {
+        Teldedex,
+        HmiLED,
+        HiPowerSimulator,
+        HmiLedSimulator
+    }
 }

@@ -1,7 +1,8 @@
-namespace Talbetra.Flash.Driver.TwoStateActuator;
-
-public enum TwoStateTypes
+namespace Talbetra.Flash.Driver.TwoStateActuator
 {
-    Teldedex,
-    Simulator,
+    public enum TwoStateTypes
+    {
+        Teldedex,
+        Simulator
+    }
 }

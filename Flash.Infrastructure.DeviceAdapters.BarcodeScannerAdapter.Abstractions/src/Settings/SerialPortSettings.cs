@@ -1,16 +1,37 @@
+using System.ComponentModel;
 using System.IO.Ports;
+using Newtonsoft.Json;
 
 namespace Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Abstractions.Settings;
 
 /// <summary>
-/// Serial line of a scanner attached to a serial port.
+/// Settings of a scanner on a serial port; the factory opens FlashSerialPort with them.
 /// </summary>
 public class SerialPortSettings : BarcodeScannerSettings
 {
+    [JsonProperty(Required = Required.Always)]
     public string PortName { get; set; }
-    public int BaudRate { get; set; } = 9600;
-    public Parity Parity { get; set; } = Parity.None;
-    public int DataBits { get; set; } = 8;
-    public StopBits StopBits { get; set; } = StopBits.One;
-    public int ReadTimeOut { get; set; } = 500;
+
+    [DefaultValue(9600)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public int BaudRate { get; set; }
+
+    [DefaultValue(Parity.None)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public Parity Parity { get; set; }
+
+    [DefaultValue(8)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public int DataBits { get; set; }
+
+    [DefaultValue(StopBits.One)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public StopBits StopBits { get; set; }
+
+    /// <summary>
+    /// Milliseconds a read waits for data.
+    /// </summary>
+    [DefaultValue(500)]
+    [JsonProperty(DefaultValueHandling = DefaultValueHandling.Populate)]
+    public int ReadTimeOut { get; set; }
 }

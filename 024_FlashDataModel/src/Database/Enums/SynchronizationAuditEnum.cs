@@ -3,67 +3,67 @@ using System.ComponentModel;
 namespace Flash.DataModel.Database.Enums
 {
     /// <summary>
-    /// Audit-trail events; the description is the event action sent to the Suite.
+    ///     Audit trail events reported to the Suite; the description is the event action sent.
+    ///     The ...Event names are the names the Suite client uses for the same events.
     /// </summary>
     public enum SynchronizationAuditEnum
     {
+        [Description("AUTO_LOG_OFF_ACTION")]
+        AutoLogOffAction = 6001,
         [Description("CALIBRATION")]
-        Calibration = 6001,
-        [Description("PLATE_SCHEDULE_UPDATED")]
-        PlateScheduleUpdate = 6002,
-        [Description("EXPERIMENT_RUN")]
-        ExperimentRun = 6003,
-        [Description("EXPERIMENT_CANCELED")]
-        ExperimentCanceled = 6004,
+        Calibration = 6002,
         [Description("CREATING_SUPPORT_PACKAGE")]
-        CreatingSupportPackage = 6005,
-        [Description("UPDATE_STARTED")]
-        UpdateStarted = 6006,
+        CreatingSupportPackage = 6003,
         [Description("DRAWER")]
-        Drawer = 6007,
+        Drawer = 6004,
         [Description("ERROR_CLEARING")]
-        ErrorClearing = 6008,
-        [Description("LOG_IN_SUCCESS")]
+        ErrorClearing = 6005,
+        [Description("EXPERIMENT_CANCELED")]
+        ExperimentCanceled = 6006,
+        [Description("EXPERIMENT_RUN")]
+        ExperimentRun = 6007,
+        [Description("LOG_IN_USER_FAILED_ACTION")]
+        LogInUserFailedAction = 6008,
+        [Description("LOG_IN_SUCCESS_ACTION")]
         LogInSuccessAction = 6009,
-        [Description("LOG_IN_FAILURE")]
-        LogInUserFailedAction = 6010,
-        [Description("USER_LOG_OFF")]
-        UserLogOffAction = 6011,
-        [Description("AUTO_LOG_OFF")]
-        AutoLogOffAction = 6012,
-        [Description("THERMOCYCLER_USED")]
-        ThermocyclerUsed = 6013,
+        [Description("PLATE_SCHEDULE_UPDATE")]
+        PlateScheduleUpdate = 6010,
         [Description("SET_AUTO_LOG_OFF_SETTINGS")]
-        SetAutoLogOffSettings = 6014,
+        SetAutoLogOffSettings = 6011,
+        [Description("THERMOCYCLER_USED")]
+        ThermocyclerUsed = 6012,
+        [Description("UPDATE_STARTED")]
+        UpdateStarted = 6013,
+        [Description("USER_LOG_OFF_ACTION")]
+        UserLogOffAction = 6014,
 
-        // Names the Suite connector uses for the events above.
+        [Description("AUTO_LOG_OFF_ACTION")]
+        AutoLogOffActionEvent = AutoLogOffAction,
         [Description("CALIBRATION")]
         CalibrationEvent = Calibration,
-        [Description("PLATE_SCHEDULE_UPDATED")]
-        PlateScheduleUpdatedEvent = PlateScheduleUpdate,
-        [Description("EXPERIMENT_RUN")]
-        ExperimentRunEvent = ExperimentRun,
-        [Description("EXPERIMENT_CANCELED")]
-        ExperimentCanceledEvent = ExperimentCanceled,
         [Description("CREATING_SUPPORT_PACKAGE")]
         CreatingSupportPackageEvent = CreatingSupportPackage,
-        [Description("UPDATE_STARTED")]
-        UpdateStartedEvent = UpdateStarted,
         [Description("DRAWER")]
         DrawerEvent = Drawer,
         [Description("ERROR_CLEARING")]
         ErrorClearingEvent = ErrorClearing,
-        [Description("LOG_IN_SUCCESS")]
-        LogInSuccessActionEvent = LogInSuccessAction,
-        [Description("LOG_IN_FAILURE")]
+        [Description("EXPERIMENT_CANCELED")]
+        ExperimentCanceledEvent = ExperimentCanceled,
+        [Description("EXPERIMENT_RUN")]
+        ExperimentRunEvent = ExperimentRun,
+        [Description("LOG_IN_USER_FAILED_ACTION")]
         LogInFailureActionEvent = LogInUserFailedAction,
-        [Description("USER_LOG_OFF")]
-        UserLogOffActionEvent = UserLogOffAction,
-        [Description("AUTO_LOG_OFF")]
-        AutoLogOffActionEvent = AutoLogOffAction,
+        [Description("LOG_IN_SUCCESS_ACTION")]
+        LogInSuccessActionEvent = LogInSuccessAction,
+        [Description("PLATE_SCHEDULE_UPDATE")]
+        PlateScheduleUpdatedEvent = PlateScheduleUpdate,
+        [Description("SET_AUTO_LOG_OFF_SETTINGS")]
+        SetAutoLogOffSettingsEvent = SetAutoLogOffSettings,
         [Description("THERMOCYCLER_USED")]
         ThermoCyclerUsedEvent = ThermocyclerUsed,
-        [Description("SET_AUTO_LOG_OFF_SETTINGS")]
-        SetAutoLogOffSettingsEvent = SetAutoLogOffSettings
+        [Description("UPDATE_STARTED")]
+        UpdateStartedEvent = UpdateStarted,
+        [Description("USER_LOG_OFF_ACTION")]
+        UserLogOffActionEvent = UserLogOffAction
     }
 }

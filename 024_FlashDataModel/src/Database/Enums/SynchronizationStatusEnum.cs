@@ -1,20 +1,15 @@
-using System.ComponentModel;
-
 namespace Flash.DataModel.Database.Enums
 {
+    /// <summary>
+    ///     State of a task queued for synchronisation with the Suite.
+    /// </summary>
     public enum SynchronizationStatusEnum
     {
-        [Description("Not Started")]
-        NotStarted = 5101,
-        [Description("Queued")]
-        Queued = 5102,
-        [Description("Transferred To Server")]
-        TransferredToServer = 5103,
-        [Description("Not Finished In Time")]
-        NotFinishedInTime = 5104,
-        [Description("Task Aborted")]
-        TaskAborted = 5105,
-        [Description("Task Purged")]
-        TaskPurged = 5106
+        NotStarted,
+        Queued,
+        TransferredToServer,
+        NotFinishedInTime,
+        TaskAborted,
+        TaskPurged
     }
 }

@@ -1,9 +1,11 @@
+using System;
+using System.IO;
 using Flash.DataModel.Suite;
 
 namespace Flash.DataModel.Database.Interface;
 
 /// <summary>
-/// A captured image queued for upload to the Suite.
+/// An image queued for upload to the Suite.
 /// </summary>
 public interface IFlashImageToUpload : IFlashTaskParam
 {

@@ -1,9 +1,10 @@
+using System;
 using Flash.DataModel.Suite;
 
 namespace Flash.DataModel.Database.Interface;
 
 /// <summary>
-/// A scheduled support package upload (the package file and the period it covers).
+/// A support package upload queued for later; DueDate stays DateTime.MinValue until it is done.
 /// </summary>
 public interface IFlashScheduledSupportPckgToUpload : IFlashTaskParam
 {

@@ -1,7 +1,10 @@
+using System;
+using System.IO;
+
 namespace Flash.DataModel.Database.Interface;
 
 /// <summary>
-/// A support package file to upload to the Suite.
+/// A support package file to upload to the Suite, covering the logs from FromDate to ToDate.
 /// </summary>
 public interface IFlashSupportPckgToUpload : IDisposable
 {
