@@ -212,10 +212,6 @@ public abstract class ArmBase : IDevice
 
     private void HandleMotorError(MotorErrorCode errCode, ArmAxes axis)
     {
-        // NotHomed is announced by every motor start; it is no movement error.
-        if (errCode is MotorErrorCode.None or MotorErrorCode.NotHomed)
-            return;
-
         lock (_syncRoot)
         {
             _motorErrorReceived[axis] = errCode;

@@ -1,4 +1,7 @@
+using Flash.Common.Configuration.InstrumentSettings;
+using Flash.Driver;
 using Flash.Driver.DeviceDependency;
+using InstrumentFunctions;
 using Flash.Driver.Motor;
 using Talbetra.Flash.Driver.Motor;
 using Talbetra.Flash.Driver.Motor.Simulation;
@@ -84,6 +87,15 @@ public class MotorTests : IClassFixture<DriverFixture>
     }
 
     [Fact]
+    public void TheCanOpenBusDoesNotStartWithoutItsNativeLibrary()
+    {
+        var canOpen = new InstrumentFunctionFactory().Create(InstrumentInterfaceType.LinuxCanOpen);
+
+        Assert.IsType<LinuxCanOpenInstrument>(canOpen);
+        Assert.False(new InstrumentFunctionLifecycleService(new Bus(canOpen), _fixture.Logger).Initialize());
+    }
+
+    [Fact]
     public void CommandsFailWhileTheBusIsNotStarted()
     {
         var setting = DriverFixture.Setting<MotorSetting>(DriverFixture.MotorJson("Teldedex", "PrimingZ"));
@@ -91,5 +103,12 @@ public class MotorTests : IClassFixture<DriverFixture>
 
         var error = Assert.ThrowsAny<Exception>(() => motor.Initialize());
         Assert.Contains("not been initialized", error.Message);
+    }
+
+    private sealed class Bus : Flash.Driver.ITeldedexDependenciesProvider
+    {
+        public Bus(InstrumentInterface.InstrumentFunction instrumentFunction) => InstrumentFunction = instrumentFunction;
+
+        public InstrumentInterface.InstrumentFunction InstrumentFunction { get; }
     }
 }
