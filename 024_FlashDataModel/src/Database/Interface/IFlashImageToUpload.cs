@@ -11,7 +11,7 @@ public interface IFlashImageToUpload : IFlashTaskParam
 {
     string CanonicalPath { get; }
     Lazy<Stream> FileData { get; }
-    string CreatedDate { get; }
+    string CreatedDate { get; set; }
     int Position { get; }
     int TotalWell { get; }
     string GetBarcode();
