@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Flash.Common.Services.RemovableDisk.Abstractions;
+using Flash.Utils.Processes;
 using Talbetra.Flash.Common.Linux;
 using Talbetra.Flash.Common.Logger;
 
