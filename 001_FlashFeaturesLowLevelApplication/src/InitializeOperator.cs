@@ -98,10 +98,10 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Core
                     () => thermoCycler.SetFault(ServiceResponseCode.ThermoCyclerModuleNotInitializedException), ref result);
             }
 
-            Run(_primerRollerInitializer.Module.Name, _primerRollerInitializer.PerformInitialization, _primerRollerInitializer.SetInitializationError, ref result);
-            Run(_imagerInitializer.Module.Name, _imagerInitializer.PerformInitialization, _imagerInitializer.SetInitializationError, ref result);
+            Run("PrimerRoller", _primerRollerInitializer.PerformInitialization, _primerRollerInitializer.SetInitializationError, ref result);
+            Run("Imager", _imagerInitializer.PerformInitialization, _imagerInitializer.SetInitializationError, ref result);
 
-            var handInitialized = Run(_handInitializer.Module.Name, _handInitializer.PerformInitialization, _handInitializer.SetInitializationError, ref result);
+            var handInitialized = Run("Hand", _handInitializer.PerformInitialization, _handInitializer.SetInitializationError, ref result);
             if (handInitialized)
             {
                 ReturnAbandonedPlates(ref result);

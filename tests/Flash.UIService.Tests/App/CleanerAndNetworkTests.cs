@@ -84,4 +84,21 @@ public class CleanerAndNetworkTests
             .GetIPProperties().UnicastAddresses.First(x => x.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             .Address.ToString(), lan.IpAddress);
     }
+
+    [Fact]
+    public void StaticLanSettingsWithAGatewayOutsideTheNetworkAreRefused()
+    {
+        using var provider = StorageFixture.Services(s =>
+        {
+            s.AddFlashCommonServices();
+            s.AddLogging();
+            s.AddSignalServices();
+            s.AddNetworkConfigurator();
+        });
+        var validator = provider.GetRequiredService<FluentValidation.IValidator<LanIpInfo>>();
+
+        var result = validator.Validate(new LanIpInfo { IpAddress = "192.168.1.10", SubnetMask = "255.255.255.0", Gateway = "192.168.2.1" });
+
+        Assert.Equal("Gateway is outside of network", Assert.Single(result.Errors).ErrorMessage);
+    }
 }
