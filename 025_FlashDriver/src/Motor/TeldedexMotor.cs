@@ -1321,7 +1321,7 @@ namespace Flash.Driver.Motor
                 {
                     // IsFlagSet requires every bit of the declared value, so a combined incoming
                     // value produces one warning per contained flag.
-                    if (!IsFlagSet((uint)errorCode, error))
+                    if (error == InstrumentInterface.eMotorError.eMOTOR_ERROR_NO_ERROR || !IsFlagSet((uint)errorCode, error))
                     {
                         continue;
                     }

@@ -180,6 +180,10 @@ namespace Flash.Driver.TwoStateActuator
                     $"{GetType().Name}, {ToString()}, SetValue REQ arg={(activate ? "activated position" : "de-activated position)")} vel={velocity} acc={acceleration}");
 
 
+                _lastSetValueCommandArg = activate;
+                IsFullyActivated = false;
+                IsFullyDeactivated = false;
+
                 GetFlag(activate, out var direction, out var invertVelocity);
                 if (_setting.ValidatedMoveSetting != null)
                 {
@@ -193,11 +197,6 @@ namespace Flash.Driver.TwoStateActuator
                 {
                     _motor.MoveToLimitSwitch(direction, invertVelocity ? -velocity : velocity, acceleration, false);
                 }
-
-                _lastSetValueCommandArg = activate;
-
-                IsFullyActivated = false;
-                IsFullyDeactivated = false;
             }
         }
 
@@ -230,6 +229,10 @@ namespace Flash.Driver.TwoStateActuator
             
             lock (_syncRoot)
             {
+                _lastSetValueCommandArg = activate;
+                IsFullyActivated = false;
+                IsFullyDeactivated = false;
+
                 GetFlag(activate, out var direction, out var invertVelocity);
                 if (_setting.ValidatedMoveSetting != null)
                 {
@@ -242,11 +245,6 @@ namespace Flash.Driver.TwoStateActuator
                     _logger.LogInfo($"{GetType().Name}, {ToString()}, SetValue REQ arg={(activate ? "activated position" : "de-activated position)")}");
                     _motor.MoveToLimitSwitch(direction, invertVelocity, true);
                 }
-
-                _lastSetValueCommandArg = activate;
-
-                IsFullyActivated = false;
-                IsFullyDeactivated = false;
             }
         }
 

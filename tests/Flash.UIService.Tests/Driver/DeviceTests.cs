@@ -43,9 +43,11 @@ public class DeviceTests : IClassFixture<DriverFixture>
         // the drawer opens to the limit switch at the end of its travel (step 1500) and closes to the other one
         drawer.SetValue(true);
         Assert.Equal(1500, motor.Position, 3);
+        Assert.True(SpinWait.SpinUntil(() => drawer.IsFullyActivated, 2000));
 
         drawer.SetValue(false);
         Assert.Equal(0, motor.Position, 3);
+        Assert.True(SpinWait.SpinUntil(() => !drawer.IsFullyActivated, 2000));
     }
 
     [Fact]
