@@ -11,6 +11,11 @@ namespace Flash.NorvoLio.Client.Dtos
         InsufficientPermission,
         AccountDeactivated,
         AccountLocked,
-        PasswordExpired
+        PasswordExpired,
+        Success = TokenGranted,
+        Error = 7,
+        ClientSideError = 8,
+        InvalidClient = 9,
+        InvalidGrant = 10
     }
 }

@@ -11,5 +11,6 @@ namespace Flash.NorvoLio.Client.Helpers
         Task<bool> WaitTillMasterIsHealthy(CancellationToken ct);
         bool IsMasterHealthy { get; }
         void Set(bool isMasterHealthy);
+        void SetMasterConnectionStatus(bool isConnected);
     }
 }

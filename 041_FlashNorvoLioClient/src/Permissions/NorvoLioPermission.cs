@@ -33,6 +33,13 @@ namespace Flash.NorvoLio.Client.Permissions
 
         QIACUITY_PLATE_OWNED_EDITDATA,
 
-        QIACUITY_PLATE_OWNED_READ
+        QIACUITY_PLATE_OWNED_READ,
+        CswLogin,
+        ControlSport,
+        ControlDiskDrive,
+        ReadInstrumentInformation,
+        Flash_Common_AdminFunctions,
+        Flash_Common_LimitedAdminFunctions,
+        ManagementWorklistWrite
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Flash.DataModel.Norvolio;
 using Flash.DataModel.Norvolio.Enums;
 using Flash.NorvoLio.Client.Builders;
 using Flash.NorvoLio.Client.Dtos;

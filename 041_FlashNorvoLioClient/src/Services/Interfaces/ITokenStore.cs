@@ -9,5 +9,6 @@ public interface ITokenStore
 {
     void ClearTokenStore();
     Task<string> GetAccessTokenAsync(string scope, bool forceRefresh = false);
+    Task<string> GetAccessTokenAsync(bool isJWTget = false);
     void RemoveTokenFromCache(string scope);
 }

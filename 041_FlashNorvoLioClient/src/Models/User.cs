@@ -1,0 +1,9 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace Flash.NorvoLio.Client.Models;
+
+[ExcludeFromCodeCoverage]
+public class User
+{
+    public string UserName { get; set; }
+}
