@@ -10,5 +10,9 @@ public enum LogRolloverPolicyFlags
 {
     None = 0,
     AffectInstrumentFunction = 1,
-    AffectHardwareDiagnostic = 2
+    AffectHardwareDiagnostic = 2,
+    // The NorvoLio server's names (sent by name on the wire).
+    Memory = 4,
+    Time = 8,
+    All = Memory | Time
 }
