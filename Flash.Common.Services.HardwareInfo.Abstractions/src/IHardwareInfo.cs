@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Flash.Common.Configuration.InstrumentSettings;
+using Flash.Configuration;
 using Talbetra.Flash.Driver;
 
 namespace Flash.Common.Services.HardwareInfo.Abstractions;
@@ -12,4 +14,8 @@ public interface IHardwareInfo
     /// Hardware version each device reported when it started.
     /// </summary>
     IDictionary<DeviceType, int> GetDeviceHardwareVersion();
+
+    InstrumentSettingsJson InstrumentSettings { get; }
+
+    SystemFeatureConfigJson SystemFeature { get; }
 }

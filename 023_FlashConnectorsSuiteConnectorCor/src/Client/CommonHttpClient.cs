@@ -88,6 +88,46 @@ internal class CommonHttpClient<TClient, TService> : ICommonHttpClient<TClient, 
         return await GetApiResponse<TResponse>(httpResponse);
     }
 
+    public async Task<CommonHttpResponse<TResponse>> SendGetAsync<TResponse>(
+        string uri,
+        bool isJWTget,
+        bool isApplyCommonHeaders,
+        bool ignoreUnknownContentType,
+        HttpStatusCode[]? acceptedStatusCodes,
+        CancellationToken cancellationToken = default)
+    {
+        async Task<HttpRequestMessage> Request()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, uri);
+
+            if (isApplyCommonHeaders)
+            {
+                _commonHeaders.AddRequired(request);
+            }
+
+            if (isJWTget)
+            {
+                await _commonHeaders.AddAuthorizationAsync(request);
+            }
+
+            return request;
+        }
+
+        using var httpResponse = await SendAsync(Request, cancellationToken, isJWTget);
+        var response = await GetApiResponse<TResponse>(httpResponse);
+        if (acceptedStatusCodes is not null && acceptedStatusCodes.Contains(response.StatusCode))
+        {
+            response.IsSuccessStatusCode = true;
+        }
+
+        if (response.Content is null && typeof(TResponse) == typeof(string))
+        {
+            response.Content = (TResponse)(object)response.RawContent;
+        }
+
+        return response;
+    }
+
     public async Task<CommonHttpResponse<TResponse>> SendPostAsync<TResponse>(
         string path,
         string content,

@@ -8,7 +8,7 @@ namespace Flash.Connectors.SuiteConnector.Abstractions.Dtos.Exceptions
 {
     public class SuiteHttpRequestException : HttpRequestException
     {
-        public SuiteHttpRequestException(string message, Exception innerException, SuiteErrorBody errorBody) : base(message, innerException)
+        public SuiteHttpRequestException(string message, Exception innerException, SuiteErrorBody errorBody) : base(message, innerException, (innerException as HttpRequestException)?.StatusCode)
         {
             ErrorBody = errorBody;
         }

@@ -218,7 +218,7 @@ namespace Flash.Connectors.SuiteConnector.Core.Api.Plate
 
         private void FillImagingChannelDataFromSystemFeature(ImagingChannel imagingChannel)
         {
-            if (imagingChannel.CameraFilter != OpticalFilter.Invalid && imagingChannel.LedFilter != LedFilter.Invalid)
+            if (imagingChannel.CameraFilter != OpticalFilter.Invalid && imagingChannel.LedFilter != OpticalFilter.Invalid)
             {
                 var systemFilter = _imagingFeature.AvailableImagingFilters.FirstOrDefault(f => f.LedFilter == imagingChannel.LedFilter && f.CameraFilter == imagingChannel.CameraFilter);
                 if (systemFilter != null)

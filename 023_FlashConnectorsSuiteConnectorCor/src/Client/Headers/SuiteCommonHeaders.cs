@@ -52,4 +52,18 @@ internal class SuiteCommonHeaders : ICommonHeaders
 
     private async Task<string> GetAccessTokenAsync() => await _tokenStore.GetAccessTokenAsync(isJWTget: true);
 
+    public bool IsUnAuthorizedReceived { get; private set; }
+
+    // A refused token is dropped, so the next request asks NorvoLio for a new one.
+    public Task CheckAuthorizeAsync(System.Net.HttpStatusCode statusCode)
+    {
+        IsUnAuthorizedReceived = statusCode == System.Net.HttpStatusCode.Unauthorized;
+        if (IsUnAuthorizedReceived)
+        {
+            _tokenStore.RemoveTokenFromCache(Flash.Configuration.Constants.NorvoLio.Scopes.APPLICATION);
+        }
+
+        return Task.CompletedTask;
+    }
+
 }
