@@ -7,13 +7,13 @@ namespace Flash.UIService.Tests.Connectors;
 /// <summary>
 /// The backend's NorvoLio client (041) against the running NorvoLio server.
 /// </summary>
-[Collection("Config")]
-public class NorvoLioClientTests : IClassFixture<NorvoLioServerFixture>
+[Collection(SuiteCollection.Name)]
+public class NorvoLioClientTests
 {
     private const string ADMIN_ID = "c552dd42-709c-4aef-a932-35e24b1cc418";
     private readonly NorvoLioServerFixture _server;
 
-    public NorvoLioClientTests(NorvoLioServerFixture server) => _server = server;
+    public NorvoLioClientTests(SuiteFixture fixture) => _server = fixture.NorvoLio;
 
     [Fact]
     public async Task InstrumentTokenIsGrantedToTheConfiguredClient()

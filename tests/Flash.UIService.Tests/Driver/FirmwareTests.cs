@@ -102,5 +102,9 @@ public class FirmwareTests : IClassFixture<DriverFixture>
         public HardwareVersions(IDictionary<DeviceType, int> versions) => _versions = versions;
 
         public IDictionary<DeviceType, int> GetDeviceHardwareVersion() => _versions;
+
+        public Flash.Common.Configuration.InstrumentSettings.InstrumentSettingsJson InstrumentSettings => null;
+
+        public Flash.Configuration.SystemFeatureConfigJson SystemFeature => null;
     }
 }
