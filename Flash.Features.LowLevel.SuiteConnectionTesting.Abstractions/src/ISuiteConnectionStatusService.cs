@@ -1,0 +1,6 @@
+namespace Flash.Features.LowLevel.SuiteConnectionTesting.Abstractions;
+
+public interface ISuiteConnectionStatusService
+{
+    bool IsConnected { get; }
+}
