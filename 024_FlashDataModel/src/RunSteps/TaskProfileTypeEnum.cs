@@ -5,7 +5,7 @@ public enum TaskProfileTypeEnum
     Imaging,
     Thermocycling,
     PrimingRolling,
-    ImgTasks,
-    TcTasks,
-    PrTasks
+    ImgTasks = Imaging,
+    TcTasks = Thermocycling,
+    PrTasks = PrimingRolling
 }

@@ -1,0 +1,12 @@
+using Flash.DataModel.Plates;
+
+namespace Flash.Features.Business.TaskRunTimeEstimators.Abstractions;
+
+public interface IPlatesScheduleEstimatorService
+{
+    void BuildSchedule(IEnumerable<IPlate> runningPlateList, int retrieveInProgressRemainTime = 0);
+
+    int GetEstimatedPlateFinishTime(string barcode);
+
+    string CreateScheduleLog(string optionalMessage = "");
+}
