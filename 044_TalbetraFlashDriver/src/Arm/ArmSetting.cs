@@ -1,11 +1,6 @@
-using Flash.Common.Configuration.Device;
+namespace Talbetra.Flash.Driver.Arm;
 
-namespace Talbetra.Flash.Driver.Arm
+public class ArmSetting
 {
-    /// <summary>
-    ///     Base of the arm settings; each kind of arm adds its axis settings.
-    /// </summary>
-    public abstract class ArmSetting : DeviceSettings
-    {
-    }
+    public string Name { get; set; }
 }

@@ -1,12 +1,11 @@
 using Flash.Common.Configuration.Device;
 
-namespace Talbetra.Flash.Driver.Illuminator
+namespace Talbetra.Flash.Driver.Illuminator;
+
+public class IlluminatorSetting : DeviceWithTypeAndIDSettings<IlluminatorTypes>
 {
     /// <summary>
-    ///     Settings of a light source (the imager's LEDs, the drawers' HMI LEDs).
+    /// Hi-power LED light source; not used by the HMI LEDs.
     /// </summary>
-    public class IlluminatorSetting : DeviceWithTypeAndIDSettings<IlluminatorTypes>
-    {
-        public LightSourceSetting LightSource { get; set; }
-    }
+    public LightSourceSetting LightSource { get; set; }
 }

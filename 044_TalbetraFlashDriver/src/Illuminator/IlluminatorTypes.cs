@@ -1,10 +1,9 @@
-namespace Talbetra.Flash.Driver.Illuminator
+namespace Talbetra.Flash.Driver.Illuminator;
+
+public enum IlluminatorTypes
 {
-    public enum IlluminatorTypes
-    {
-        Teldedex,
-        HmiLED,
-        HiPowerSimulator,
-        HmiLedSimulator
-    }
+    Teldedex,
+    HmiLED,
+    HmiLedSimulator,
+    HiPowerSimulator,
 }

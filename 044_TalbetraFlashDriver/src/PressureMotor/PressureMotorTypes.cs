@@ -1,8 +1,7 @@
-namespace Talbetra.Flash.Driver.PressureMotor
+namespace Talbetra.Flash.Driver.PressureMotor;
+
+public enum PressureMotorTypes
 {
-    public enum PressureMotorTypes
-    {
-        Teldedex,
-        Simulator
-    }
+    Teldedex,
+    Simulator,
 }

@@ -1,13 +1,12 @@
-namespace Talbetra.Flash.Driver.Sensor
+namespace Talbetra.Flash.Driver.Sensor;
+
+public enum SensorTypes
 {
-    public enum SensorTypes
-    {
-        TeldedexPlateDrawer,
-        TeldedexPlateModule,
-        TeldedexPlateSealing,
-        TeldedexPlateTeaching,
-        WellDetection,
-        FixtureHeight,
-        TrueFalseSimulator
-    }
+    TeldedexPlateModule,
+    TeldedexPlateTeaching,
+    TeldedexPlateDrawer,
+    TeldedexPlateSealing,
+    TrueFalseSimulator,
+    WellDetection,
+    FixtureHeight,
 }
