@@ -1,5 +1,4 @@
 using System;
-using Flash.Common.Configuration.Settings;
 using Talbetra.Flash.Common.Logger;
 
 using Talbetra.Flash.Driver.ThermoController;

@@ -1,14 +1,15 @@
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using Talbetra.Flash.Driver.Motor;
+using Newtonsoft.Json;
 
-namespace Talbetra.Flash.Driver.Arm;
-
-/// <summary>
-/// An arm of motors, one per axis.
-/// </summary>
-public class LinearArmSetting : ArmSetting
+namespace Talbetra.Flash.Driver.Arm
 {
-    [JsonProperty(Required = Required.Always)]
-    public IDictionary<ArmAxes, MotorSetting> AxisSetting { get; set; }
+    /// <summary>
+    ///     Arm whose axes are driven by motors.
+    /// </summary>
+    public class LinearArmSetting : ArmSetting
+    {
+        [JsonProperty(Required = Required.Always)]
+        public IDictionary<ArmAxes, MotorSetting> AxisSetting { get; set; }
+    }
 }

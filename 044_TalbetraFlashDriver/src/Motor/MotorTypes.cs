@@ -1,7 +1,8 @@
-namespace Talbetra.Flash.Driver.Motor;
-
-public enum MotorTypes
+namespace Talbetra.Flash.Driver.Motor
 {
-    Teldedex,
-    Simulator,
+    public enum MotorTypes
+    {
+        Teldedex,
+        Simulator
+    }
 }
