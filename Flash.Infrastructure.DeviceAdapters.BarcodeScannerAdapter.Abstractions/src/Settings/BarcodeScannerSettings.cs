@@ -3,8 +3,10 @@ using Flash.Common.Configuration.Device;
 namespace Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Abstractions.Settings;
 
 /// <summary>
-/// Settings of a barcode scanner; the model's own settings derive from it.
+/// Settings of a scanner: its Name and Type (the factory builds by Type), and for simulators the
+/// simulated scan time. Scanners with more settings read them from the derived classes.
 /// </summary>
 public class BarcodeScannerSettings : DeviceSettings<BarcodeScannerType>
 {
+    public BarcodeScannerSimulationSetting SimulationSetting { get; set; }
 }
