@@ -34,7 +34,7 @@ public class ConfigFileSaver : IConfigFileSaver
         _logger = logger;
     }
 
-    public (string currentFileVersion, string saveFileVersion) Save<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey)
+    public (string fileName, string content) Save<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey)
         where TConfigJson : ConfigJson<TConfigJson>, new()
     {
         CheckType<TConfigJson>(configCacheKey);
@@ -46,7 +46,7 @@ public class ConfigFileSaver : IConfigFileSaver
         return (path, content);
     }
 
-    public (string currentFileVersion, string saveFileVersion) SavePartial<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey)
+    public (string fileName, string content) SavePartial<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey)
         where TConfigJson : ModuleConfigJson<TConfigJson>, new()
     {
         CheckType<TConfigJson>(configCacheKey);
@@ -62,7 +62,7 @@ public class ConfigFileSaver : IConfigFileSaver
         return (path, content);
     }
 
-    public (string currentFileVersion, string saveFileVersion) Save<TSequenceObject>(TSequenceObject sequenceObject, SequenceCacheKey sequenceCacheKey)
+    public (string fileName, string content) Save<TSequenceObject>(TSequenceObject sequenceObject, SequenceCacheKey sequenceCacheKey)
         where TSequenceObject : ModuleSequence
     {
         var path = ExistingBaseFile(_cacheImmutabilities.GetPathBySequenceCacheKey(sequenceCacheKey), ".sequence");

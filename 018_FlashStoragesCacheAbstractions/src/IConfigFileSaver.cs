@@ -21,8 +21,8 @@ namespace Flash.Storages.Cache.Abstractions
         /// <exception cref="DataMisalignedException">
         /// The unpacked object's type is not matching the class specified in the key configuration
         /// </exception>
-        /// <returns>Instrument software version tuple when saving instrument config. Fail to get Current version will return null</returns>
-        (string currentFileVersion, string saveFileVersion) Save<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey) 
+        /// <returns>The path of the file written and its content.</returns>
+        (string fileName, string content) Save<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey) 
             where TConfigJson : ConfigJson<TConfigJson>, new();
 
         /// <summary>
@@ -41,8 +41,8 @@ namespace Flash.Storages.Cache.Abstractions
         /// <exception cref="DataMisalignedException">
         /// The unpacked object's type is not matching the class specified in the key configuration
         /// </exception>
-        /// <returns>Instrument software version tuple when saving instrument config. Fail to get Current version will return null</returns>
-        (string currentFileVersion, string saveFileVersion) SavePartial<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey)
+        /// <returns>The path of the file written and its content.</returns>
+        (string fileName, string content) SavePartial<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey)
             where TConfigJson : ModuleConfigJson<TConfigJson>, new();
 
         /// <summary>
@@ -57,8 +57,8 @@ namespace Flash.Storages.Cache.Abstractions
         /// <exception cref="DataMisalignedException">
         /// The key prefix with the end of the file relative path is not matching or the type is unmatched the saved file
         /// </exception>
-        /// <returns>Instrument software version tuple when saving instrument config. Fail to get Current version will return null</returns>
-        (string currentFileVersion, string saveFileVersion) Save<TSequenceObject>(TSequenceObject sequenceObject, SequenceCacheKey sequenceCacheKey) 
+        /// <returns>The path of the file written and its content.</returns>
+        (string fileName, string content) Save<TSequenceObject>(TSequenceObject sequenceObject, SequenceCacheKey sequenceCacheKey) 
             where TSequenceObject : ModuleSequence;
     }
 }

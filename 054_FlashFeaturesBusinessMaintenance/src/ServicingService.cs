@@ -1,13 +1,11 @@
 using Flash.Common.Configuration.InstrumentSettings;
 using Flash.Common.ServiceResponse;
 using Flash.Common.Services.RemovableDisk.Abstractions;
-using Flash.DataModel.Imager;
 using Flash.DataModel.Service;
 using Flash.Storages.Cache.Abstractions;
 using Flash.Storages.Cache.Abstractions.Extensions;
 using Flash.Storages.MicroplateStore.Abstractions;
 using Talbetra.Flash.Common.Logger;
-using Talbetra.Flash.Common.Logger.Extensions;
 using System;
 using System.IO;
 

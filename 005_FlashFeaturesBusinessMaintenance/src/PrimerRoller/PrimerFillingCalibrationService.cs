@@ -96,11 +96,11 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller
 			}
 
 			return new FillingCalibrationState(
-                IsCalibrationOngoing: concretePrimerCommand is not null,
-                IsPlatePresent: _primerRollerModule.PlatePresenceSensor.LatestPlatePresence,
-                IsPrimerRollerModuleSensorTriggered: _primerRollerModule.CurrentState == PrimerRollerModuleState.PlateDetected,
-                ErrorCode: concretePrimerCommand?.CurrentTask.ErrorCode ?? ServiceResponseCode.Success,
-                FillingCalibrationHomeOffset: concretePrimerCommand?.CurrentTask.PlungerCalibratedHomeOffsetInMillimeters);
+                IsCalibrating: concretePrimerCommand is not null,
+                IsPlateDetected: _primerRollerModule.PlatePresenceSensor.LatestPlatePresence,
+                IsUnClamped: _primerRollerModule.CurrentState == PrimerRollerModuleState.PlateDetected,
+                Status: concretePrimerCommand?.CurrentTask.ErrorCode ?? ServiceResponseCode.Success,
+                Result: concretePrimerCommand?.CurrentTask.PlungerCalibratedHomeOffsetInMillimeters);
 		}
 
 		public string GetPrimerModuleName()

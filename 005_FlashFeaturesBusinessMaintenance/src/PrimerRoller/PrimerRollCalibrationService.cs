@@ -95,11 +95,11 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller
 			}
 
 			return new RollCalibrationState(
-				IsCalibrationOngoing: concretePrimerCommand is not null,
-				IsPlatePresent: _primerRollerModule.PlatePresenceSensor.LatestPlatePresence,
-				IsPrimerRollerModuleSensorTriggered: _primerRollerModule.CurrentState == PrimerRollerModuleState.PlateDetected,
-				ErrorCode: concretePrimerCommand?.CurrentTask.ErrorCode ?? ServiceResponseCode.Success,
-				PositionResult: concretePrimerCommand?.CurrentTask.PositionResult);
+				IsCalibrating: concretePrimerCommand is not null,
+				IsPlateDetected: _primerRollerModule.PlatePresenceSensor.LatestPlatePresence,
+				IsUnClamped: _primerRollerModule.CurrentState == PrimerRollerModuleState.PlateDetected,
+				Status: concretePrimerCommand?.CurrentTask.ErrorCode ?? ServiceResponseCode.Success,
+				Result: concretePrimerCommand?.CurrentTask.PositionResult);
 		}
 
 		public string GetPrimerModuleName()

@@ -151,7 +151,7 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
                     var calibrationState = _configFileSaver.Save(sequence, cacheKey);
                     
                     var arm = _handGripperCalibrationService.GetHandModuleName();
-                    _auditTrailService.AuditCalibration(arm, calibrationState.user, calibrationState.fileName);
+                    _auditTrailService.AuditCalibration(arm, calibrationState.fileName, calibrationState.content);
                 }
 
                 return ServiceResponseCode.Success;

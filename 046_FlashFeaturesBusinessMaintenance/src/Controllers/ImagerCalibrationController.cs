@@ -19,7 +19,7 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
     {
         NorvoLioPermission.Flash_Common_AdminFunctions
     })]
-    public class ImagerCalibrationController : ControllerBase
+    public class ImagerCalibrationController : Flash.Common.ControllerBase.ControllerBase
     {
         private readonly IAuditTrailService _auditTrailService;
         private readonly IHardwareInfo _hardwareInfo;

@@ -21,7 +21,7 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
     {
         NorvoLioPermission.Flash_Common_AdminFunctions
     })]
-    public class ImagerServicingController : ControllerBase
+    public class ImagerServicingController : Flash.Common.ControllerBase.ControllerBase
     {
         private readonly IHardwareInfo _hardwareInfo;
         private readonly IImagerCalibrationService _imagerCalibration;

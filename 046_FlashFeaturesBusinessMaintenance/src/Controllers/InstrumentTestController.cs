@@ -15,7 +15,7 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
         NorvoLioPermission.Flash_Common_LimitedAdminFunctions,
         NorvoLioPermission.Flash_Common_AdminFunctions
     })]
-    public class InstrumentTestController : ControllerBase
+    public class InstrumentTestController : Flash.Common.ControllerBase.ControllerBase
     {
         private readonly IInstrumentTestService _instrumentTestService;
 

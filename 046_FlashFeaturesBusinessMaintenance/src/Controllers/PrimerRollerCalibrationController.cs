@@ -17,7 +17,7 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
     {
         NorvoLioPermission.Flash_Common_AdminFunctions
     })]
-    public class PrimerRollerCalibrationController : ControllerBase
+    public class PrimerRollerCalibrationController : Flash.Common.ControllerBase.ControllerBase
     {
         private const string FILLING = "filling";
         private const string ROLL = "roll";

@@ -15,7 +15,7 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
     {
         NorvoLioPermission.Flash_Common_AdminFunctions
     })]
-    public class PrimerRollerServicingController : ControllerBase
+    public class PrimerRollerServicingController : Flash.Common.ControllerBase.ControllerBase
     {
         private readonly IPrimerRollerServicingService _primeServicing;
         private readonly IServiceOperator _serviceOperator;

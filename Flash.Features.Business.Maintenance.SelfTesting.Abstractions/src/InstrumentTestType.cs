@@ -1,0 +1,7 @@
+namespace Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
+
+public enum InstrumentTestType
+{
+    Quick,
+    Extended
+}
