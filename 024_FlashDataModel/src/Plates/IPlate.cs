@@ -17,4 +17,6 @@ public interface IPlate
     PlateState ExecutionState { get; }
     ServiceResponseCode ErrorStatus { get; set; }
     int PlateRemainTime { get; }
+    string RunBy { get; }
+    void ModifyPriority(int priority);
 }

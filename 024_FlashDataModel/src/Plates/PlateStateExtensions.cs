@@ -10,6 +10,12 @@ namespace Flash.DataModel.Plates
             switch (me)
             {
                 case PlateState.RUN_COMPLETED:
+                case PlateState.Completed:
+                case PlateState.Aborted:
+                case PlateState.Canceled:
+                case PlateState.Failed:
+                case PlateState.Error:
+                case PlateState.BadPlate:
                 case PlateState.ABORTED:
                 case PlateState.STOPPED:
                 case PlateState.ABORT_FAILED:
@@ -26,6 +32,9 @@ namespace Flash.DataModel.Plates
             {
                 case PlateState.RUN_REQUESTED:
                 case PlateState.RUNNING:
+                case PlateState.RunRequested:
+                case PlateState.Running:
+                case PlateState.Aborting:
                 case PlateState.ABORT_REQUESTED:
                 case PlateState.STOP_REQUESTED:
                     return true;
@@ -36,7 +45,8 @@ namespace Flash.DataModel.Plates
 
         public static bool CanAbort(this PlateState me)
         {
-            return me == PlateState.RUN_REQUESTED || me == PlateState.RUNNING;
+            return me == PlateState.RUN_REQUESTED || me == PlateState.RUNNING ||
+                   me == PlateState.RunRequested || me == PlateState.Running;
         }
     }
 }

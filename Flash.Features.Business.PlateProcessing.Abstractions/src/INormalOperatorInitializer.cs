@@ -1,0 +1,8 @@
+namespace Flash.Features.Business.PlateProcessing.Abstractions;
+
+public interface INormalOperatorInitializer
+{
+    void QueueScanAllBarcodesOnInitialization();
+
+    void StartWorker();
+}
