@@ -1,9 +1,10 @@
+using System;
 using Flash.DataModel.Database.Enums;
 
 namespace Flash.DataModel.Suite;
 
 /// <summary>
-/// An audit-trail event queued for the Suite.
+/// An audit trail event queued for the Suite.
 /// </summary>
 public interface IFlashAuditTrailTask : IFlashTaskParam
 {
