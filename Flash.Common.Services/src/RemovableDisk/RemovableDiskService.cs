@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Flash.Common.Services.RemovableDisk.Abstractions;
 using Talbetra.Flash.Common.Linux;
+using Flash.Utils.Processes;
 using Talbetra.Flash.Common.Logger;
 
 namespace Flash.Common.Services.RemovableDisk;
