@@ -2,7 +2,7 @@ using Flash.DataModel.EventArguments;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Tasks;
 
-namespace Flash.Features.Business.PlateProcessing.Abstractions;
+namespace Flash.Features.Business.PlateProcessing.Operator.Operator;
 
 /// <summary>
 /// The worker that runs the plates' tasks on the instrument, one command per module at a time.
