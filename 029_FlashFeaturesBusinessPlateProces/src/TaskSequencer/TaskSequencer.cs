@@ -431,7 +431,7 @@ namespace Flash.Features.Business.PlateProcessing.Core.TaskSequencer
 
         private void HandleDrawerTaskStateChange(DrawerTask task)
         {
-            if (task.State != TaskState.Success || task.Type != DrawerTaskType.Open)
+            if (task.State is not (TaskState.Success or TaskState.Completed) || task.Type != DrawerTaskType.Open)
             {
                 return;
             }
@@ -451,7 +451,7 @@ namespace Flash.Features.Business.PlateProcessing.Core.TaskSequencer
 
         private void HandleScanBarcodeTaskStateChange(ScanBarcodeTask task)
         {
-            if (task.State != TaskState.Success && task.State != TaskState.Failed)
+            if (task.State is not (TaskState.Success or TaskState.Completed or TaskState.Failed))
             {
                 return;
             }

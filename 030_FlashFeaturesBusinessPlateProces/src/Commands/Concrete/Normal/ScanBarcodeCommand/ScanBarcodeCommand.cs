@@ -99,7 +99,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
                         ++index;
                     }
 
-                    CommandTask.State = TaskState.Idle;
+                    CommandTask.State = TaskState.Completed;
                 }
                 catch (Exception ex)
                 {

@@ -1,0 +1,6 @@
+namespace Flash.Features.Business.PlateProcessing.Operator.Commands;
+
+public interface IAbortableCommand
+{
+    void Abort();
+}
