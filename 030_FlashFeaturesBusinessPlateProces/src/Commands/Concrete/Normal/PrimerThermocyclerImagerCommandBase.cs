@@ -100,6 +100,36 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
             }
         }
 
+        /// <summary>
+        /// Books the process module, the hand and the module the plate comes from for this command.
+        /// </summary>
+        protected void BookModule()
+        {
+            Module.BookedBy = this;
+            HandModule.BookedBy = this;
+            if (PlateOrigin != null)
+            {
+                PlateOrigin.BookedBy = this;
+            }
+        }
+
+        /// <summary>
+        /// Frees what the command still holds, reports the task's final state and lets a waiting Abort return.
+        /// </summary>
+        protected void AfterCommandExecution()
+        {
+            ProcessRunning = false;
+            Module.BookedBy = null;
+            if (ReferenceEquals(HandModule.BookedBy, this))
+            {
+                HandModule.BookedBy = null;
+            }
+
+            UnBookPlateOrigin();
+            NotifyTaskEnd();
+            WaitForCommandProcess.Set();
+        }
+
         protected void AfterRetrieveAndStorePlate()
         {
             Module.SaveStatistics();

@@ -118,7 +118,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
 
                     CommandTask.State = Aborted ?
                                      AbortedDuringTransport ? TaskState.Failure : TaskState.Aborted :
-                                     Interrupted ? TaskState.Interrupted : TaskState.Idle;
+                                     Interrupted ? TaskState.Interrupted : TaskState.Finished;
                 }
                 catch (Exception ex)
                 {
