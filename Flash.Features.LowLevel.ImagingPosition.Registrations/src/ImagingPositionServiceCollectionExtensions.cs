@@ -1,0 +1,13 @@
+using Flash.Features.LowLevel.ImagingPosition.Abstractions;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Flash.Features.LowLevel.ImagingPosition.Registrations;
+
+public static class ImagingPositionServiceCollectionExtensions
+{
+    public static IServiceCollection AddImagingPositionFeature(this IServiceCollection services)
+    {
+        services.AddSingleton<IImagingHandPositionService, ImagingHandPositionService>();
+        return services;
+    }
+}
