@@ -10,7 +10,10 @@ public enum TwoStatePosition
 {
     Home,
     Open,
-    Close
+    Close,
+    Active,
+    Inactive,
+    InactiveAndActive
 }
 
 public enum WaitUntilDoneSequence
