@@ -9,5 +9,10 @@ namespace Flash.Module.Thermocycler.FunctionalFeatures
     public interface IOverUndershootFunction
     {
         IReadOnlyList<ThermocycleProfileCycling> GetCyclesWithOverUndershoot(IReadOnlyList<ThermocycleProfileCycling> cycles);
+
+        /// <summary>
+        /// The block temperature a profile starts from (the thermo controller's minimum ambient temperature).
+        /// </summary>
+        float MinAmbientTemperature { get; }
     }
 }

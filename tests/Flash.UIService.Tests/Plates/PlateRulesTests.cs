@@ -1,7 +1,11 @@
+using Flash.DataModel.Profile;
+using Flash.DataModel.RunSteps;
 using Flash.DataModel.Tasks;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand.ImageManager;
 using Flash.Features.Business.TaskRunTimeEstimators.Core;
 using Flash.Features.Business.TaskRunTimeEstimators.Core.Estimators.PrimeAndRoll;
+using Flash.Features.Business.TaskRunTimeEstimators.Core.Estimators.Thermocycle;
+using Flash.Module.Thermocycler.FunctionalFeatures;
 using Flash.Features.LowLevel.AutoFocus.Abstractions;
 using Flash.Features.LowLevel.AutoFocus.Core.Enums;
 using Flash.Features.LowLevel.AutoFocus.Core.Models;
@@ -78,6 +82,37 @@ public class PlateRulesTests
 
         // handling 25000 + 3000 + 15000 + 3000, roll 5000 + 20000, filling 100 mm at 1 mm/s, homing 10000
         Assert.Equal(TimeSpan.FromMilliseconds(181000), time);
+    }
+
+    /// <summary>No over/undershoot steps; blocks start at 25 °C.</summary>
+    private sealed class PlainCycles : IOverUndershootFunction
+    {
+        public IReadOnlyList<ThermocycleProfileCycling> GetCyclesWithOverUndershoot(IReadOnlyList<ThermocycleProfileCycling> cycles) => cycles;
+        public float MinAmbientTemperature => 25;
+    }
+
+    [Fact]
+    public void ThermocycleTimeRampsWithTheFormulaForLargeStepsAndAtTheStepSpeedForSmallOnes()
+    {
+        var services = new ServiceCollection();
+        services.AddSingleton(Logger);
+        services.AddCacheService();
+        var parameters = new ThermocycleEstimationParameters(services.BuildServiceProvider().GetRequiredService<ICacheService>());
+        var estimator = new ThermocycleTimeEstimator(Logger, parameters, new PlainCycles());
+        var runStep = new ThermocycleRunStep
+        {
+            Cycles = new List<ThermocycleProfileCycling>
+            {
+                new() { NumberOfCycles = 1, CyclingSteps = new List<ThermocycleProfileStep> { new(95, 10, 2), new(93, 5, 2) } }
+            }
+        };
+
+        var time = estimator.EstimateExecutionTime(new ThermocycleTask(runStep, new TaskProgressInfo(), null));
+
+        // handling 25000 + 20000, start 8000 + 2000, end 2000 + 60000;
+        // 25 -> 95 °C: 70 / (0.9 * 70^0.3 + 0.5) s + 10 s; 95 -> 93 °C: 2 / 2 * 1.22 s + 5 s
+        var ramp = 70 / (0.9 * Math.Pow(70, 0.3) + 0.5);
+        Assert.Equal(117000 + (ramp + 10) * 1000 + 6220, time.TotalMilliseconds, 0);
     }
 
     [Fact]
