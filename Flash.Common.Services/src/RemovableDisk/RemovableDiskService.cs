@@ -4,6 +4,7 @@ using System.Linq;
 using Flash.Common.Services.RemovableDisk.Abstractions;
 using Flash.Utils.Processes;
 using Talbetra.Flash.Common.Linux;
+using Flash.Utils.Processes;
 using Talbetra.Flash.Common.Logger;
 
 namespace Flash.Common.Services.RemovableDisk;
