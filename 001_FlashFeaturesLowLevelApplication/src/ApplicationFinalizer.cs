@@ -1,4 +1,5 @@
 using Flash.Common.Services.HardwareInfo.Abstractions;
+using Flash.Driver;
 using Flash.Features.Business.SupportPackages.Abstractions;
 using Flash.Features.Business.TemporaryDataCleaners.Abstractions;
 using Flash.Features.LowLevel.ApplicationLifecycle.Abstractions;
