@@ -127,5 +127,21 @@ public class DeviceTests : IClassFixture<DriverFixture>
         public void UpdateLedUpTime()
         {
         }
+
+        public void IncrementFilterUsage(Flash.DataModel.Profile.OpticalFilter ledFilter, Flash.DataModel.Profile.OpticalFilter cameraFilter)
+        {
+        }
+
+        public void IncrementModuleUsageCount(bool save = false)
+        {
+        }
+
+        public void UpdateCalibrationDate(bool save = false)
+        {
+        }
+
+        public void SaveStatistics()
+        {
+        }
     }
 }
