@@ -1,8 +1,11 @@
+using System.Threading.Tasks;
+
 namespace Flash.DataModel.Modules;
 
 /// <summary>
-/// A command run on the instrument; a module it books names it in BookedBy while it runs.
+/// A business command; the modules it runs on are booked by it.
 /// </summary>
 public interface ICommand
 {
+    Task RunAsync();
 }

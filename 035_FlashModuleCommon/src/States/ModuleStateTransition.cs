@@ -26,6 +26,8 @@ namespace Flash.Module.Common.States
       return this;
     }
 
+    public ModuleStateTransition<TStateType> CanChangeStateTo(TStateType state) => Begin(state);
+
     public ModuleStateTransition<TStateType> End(TStateType state)
     {
       _endState = state;
@@ -33,7 +35,7 @@ namespace Flash.Module.Common.States
       return this;
     }
 
-    public void Execute(Action action)
+    public ModuleStateTransition<TStateType> Execute(Action action)
     {
       if (_hasBeginState)
       {
@@ -53,6 +55,8 @@ namespace Flash.Module.Common.States
       {
         _module.ChangeState(_endState);
       }
+
+      return this;
     }
 
     private void HandleError(Exception ex)

@@ -1,6 +1,5 @@
 using System;
 using Flash.Common.ServiceResponse;
-using Flash.Driver.DrawerLED;
 
 namespace Flash.Module.Drawer.Interfaces
 {
