@@ -19,6 +19,7 @@ public static class ServiceCollectionExtensions
         services.AddTransient<ISuiteConnectionTestFactory, SuiteConnectionTestFactory>();
         services.AddTransient<IExamineConnectionComponentsService, ExamineConnectionComponentsService>();
         services.AddSingleton<ISuiteConnectionNotifier, SuiteConnectionNotifier>();
+        services.AddScoped<ISuiteImportantCommunicationTaskService, SuiteImportantCommunicationTaskService>();
         return services;
     }
 }

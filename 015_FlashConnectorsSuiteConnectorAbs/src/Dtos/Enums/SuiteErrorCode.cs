@@ -6,5 +6,6 @@ namespace Flash.Connectors.SuiteConnector.Abstractions.Dtos.Enums;
 public enum SuiteErrorCode
 {
     UnknownError = 0,
-    WellImagesAlreadyStored = 301
+    WellImagesAlreadyStored = 301,
+    PatchDateTimeIsLaterThanNowDateTime
 }
