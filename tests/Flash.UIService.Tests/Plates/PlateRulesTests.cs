@@ -1,7 +1,10 @@
 using Flash.DataModel.Profile;
 using Flash.DataModel.RunSteps;
 using Flash.DataModel.Tasks;
+using Flash.Common.Services.SystemInfo.Abstractions;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand.ImageManager;
+using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction.Models;
+using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core;
 using Flash.Features.Business.TaskRunTimeEstimators.Core;
 using Flash.Features.Business.TaskRunTimeEstimators.Core.Estimators.PrimeAndRoll;
 using Flash.Features.Business.TaskRunTimeEstimators.Core.Estimators.Thermocycle;
@@ -115,36 +118,42 @@ public class PlateRulesTests
         Assert.Equal(117000 + (ramp + 10) * 1000 + 6220, time.TotalMilliseconds, 0);
     }
 
-    [Fact]
-    public void ImageMetadataIsStoredInTextChunksBeforeTheImageDataAndReadBack()
+    private sealed class Linux : ISystemInformationProvider
     {
-        var path = Path.Combine(Path.GetTempPath(), $"plate-rules-{Guid.NewGuid():N}.png");
+        public bool IsLinux => true;
+        public bool IsWindows => false;
+        public string GetSystemInformation() => "Linux";
+        public void ThrowIfNotLinux() { }
+    }
+
+    [Fact]
+    public void CapturedImageIsSavedAsPngWithItsMetadataInTextChunksBeforeTheImageData()
+    {
+        var wellPath = Path.Combine(Path.GetTempPath(), $"plate-rules-{Guid.NewGuid():N}");
+        var imagePath = Path.Combine(wellPath, "FAM.png");
+        var frame = new DefaultFrame(Enumerable.Range(0, 12).Select(i => (byte)(i * 20)).ToArray(), 4, 3, 8, RotationFlag.No,
+            DateTime.UtcNow, DateTime.UtcNow, 20000, 6, new BlackLevels(), new Sharpening());
+        var helper = new PngMetadataHelper(Logger);
+        var metadata = new Dictionary<string, string> { ["Barcode"] = "PLATE-1", ["Channel"] = "FAM" };
         try
         {
-            File.WriteAllBytes(path, PngWriter.WriteBytes(new[]
+            using (var manager = new ImagingCapturedImageManager(Logger, helper, new Linux()))
             {
-                Chunk("IHDR", new byte[] { 0, 0, 0, 1, 0, 0, 0, 1, 8, 0, 0, 0, 0 }),
-                Chunk("IDAT", new byte[] { 0x78, 0x9C, 0x63, 0x60, 0x00, 0x00, 0x00, 0x02, 0x00, 0x01 }),
-                Chunk("IEND", Array.Empty<byte>())
-            }));
-            var helper = new PngMetadataHelper(Logger);
+                manager.AddRange(new List<ImagingCapturedImageData>
+                {
+                    new() { Frame = frame, WellPath = wellPath, ImagePath = imagePath, Metadata = new(metadata) }
+                });
+                manager.SaveToDiskAndCleanBuffer();
+            }
 
-            helper.InsertMetadata(path, new Dictionary<string, string> { ["Barcode"] = "PLATE-1", ["Channel"] = "FAM" });
-
-            Assert.Equal("PLATE-1", helper.ReadMetadata(path)["Barcode"]);
-            Assert.Equal("FAM", helper.ReadMetadata(path)["Channel"]);
-            var types = PngReader.ReadBytes(File.ReadAllBytes(path)).Select(c => c.ChunkType).ToList();
+            Assert.Equal(metadata, helper.ReadMetadata(imagePath));
+            var types = PngReader.ReadBytes(File.ReadAllBytes(imagePath)).Select(c => c.ChunkType).ToList();
+            Assert.Equal("IHDR", types[0]);
             Assert.True(types.LastIndexOf("tEXt") < types.IndexOf("IDAT"));
         }
         finally
         {
-            File.Delete(path);
+            Directory.Delete(wellPath, true);
         }
-    }
-
-    private static Chunk Chunk(string type, byte[] data)
-    {
-        Koyashiro.PngChunkUtil.Chunk.TryCreate(System.Text.Encoding.ASCII.GetBytes(type), data, out var chunk);
-        return chunk;
     }
 }
