@@ -1,5 +1,3 @@
-using Flash.Common.InstrumentConfigurationServices;
-using Flash.Common.Logger;
 using Flash.Common.ServiceResponse;
 using Flash.Common.Instrument;
 using Flash.Configuration;

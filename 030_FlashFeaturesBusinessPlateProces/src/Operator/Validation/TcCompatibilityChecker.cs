@@ -1,4 +1,3 @@
-using Flash.Common.InstrumentConfigurationServices;
 using Flash.Common.ServiceResponse;
 using Flash.Configuration;
 using Flash.DataModel.Modules;

@@ -39,12 +39,10 @@ using Flash.Common.Coordinate;
 using Flash.Common.ServiceResponse;
 using Flash.Common.Services.SystemInfo.Abstractions;
 using Flash.Configuration;
-using Flash.DataModel.Common;
 using Flash.DataModel.EventArguments;
 using Flash.DataModel.Exceptions.Debugging;
 using Flash.Infrastructure.Messaging.Abstractions;
 using Flash.Infrastructure.Messaging.Abstractions.Messages;
-using Flash.Storages.Cache.Abstractions.Caches;
 
 namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand
 {

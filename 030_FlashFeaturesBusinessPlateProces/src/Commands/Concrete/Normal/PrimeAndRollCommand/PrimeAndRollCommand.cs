@@ -2,7 +2,6 @@ using Flash.Common.ServiceResponse;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.DataModel.Tasks;
-using Flash.DataModel.Tasks.Skippers;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Notifiers;
 using Flash.Features.Debugging.ExecutionTimeCounters;
 using Flash.Features.Debugging.ExecutionTimeCounters.Extensions;

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Flash.Common.ServiceResponse;
-using Flash.Configuration.Attributes;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.DataModel.Profile;
