@@ -29,6 +29,7 @@ namespace Flash.Configuration.SensorSettings
                 SensorTypes.TeldedexPlateSealing => jObject.ToObject<TeldedexPlateSealingSensorSetting>(),
                 SensorTypes.TeldedexPlateDrawer => jObject.ToObject<TeldedexPlateDrawerSensorSetting>(),
                 SensorTypes.FixtureHeight => jObject.ToObject<SensorSetting>(),
+                SensorTypes.TrueFalseSimulator => jObject.ToObject<SensorSetting>(),
                 _ => throw new ArgumentOutOfRangeException(nameof(type), "Unsupported sensor type")
             };
         }

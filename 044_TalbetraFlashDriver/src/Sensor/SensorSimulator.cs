@@ -3,7 +3,7 @@ using Talbetra.Flash.Driver.Diagnostics;
 
 namespace Talbetra.Flash.Driver.Sensor
 {
-    public sealed class TrueFalseSensorSimulator : SensorSimulator<bool>
+    public sealed class TrueFalseSensorSimulator : SensorSimulator<bool>, ISensorValueType<bool>
     {
         private readonly ICSWLogger _logger;
         private readonly SensorSetting _setting;
@@ -23,6 +23,11 @@ namespace Talbetra.Flash.Driver.Sensor
             _logger = logger;
             _logger.LogInfo($"{ToString()}, Constructor called, initial simulation value: {initialValue}");
         }
+
+        /// <summary>
+        /// As a plate ToF sensor reads it: a shorter distance (0) with a plate detected, 1 without.
+        /// </summary>
+        public double GetCurrentReadingValue() => GetCurrentReading() ? 0 : 1;
 
         public override SensorDiagnosticInfo GetDiagnosticInfo()
         {
