@@ -1,5 +1,4 @@
 using Flash.Driver;
-using Talbetra.Flash.Driver;
 
 namespace Flash.Module.Common
 {

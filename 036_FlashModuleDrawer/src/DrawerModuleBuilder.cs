@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Flash.Configuration;
 using Flash.Driver;
-using Talbetra.Flash.Driver;
 using Flash.Driver.Illuminator;
 using Flash.Driver.Sensor;
 using Flash.Driver.TwoStateArm;

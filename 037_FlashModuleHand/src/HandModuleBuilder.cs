@@ -1,7 +1,6 @@
 using Flash.Module.Common;
 using Flash.Configuration;
 using Flash.Driver;
-using Talbetra.Flash.Driver;
 using Flash.Driver.Sensor;
 using Flash.Driver.TwoStateArm;
 using Flash.Storages.Cache.Abstractions;

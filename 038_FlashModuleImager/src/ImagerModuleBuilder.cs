@@ -10,7 +10,6 @@ using Flash.Common.Services.SystemInfo.Abstractions;
 using Flash.Configuration;
 using Flash.DataModel.Profile;
 using Flash.Driver;
-using Talbetra.Flash.Driver;
 using Flash.Driver.Illuminator;
 using Flash.Driver.Memory;
 using Flash.Features.Business.HardwareStatistics.Abstractions;

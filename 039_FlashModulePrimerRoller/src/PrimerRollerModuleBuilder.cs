@@ -1,6 +1,5 @@
 using Flash.Configuration;
 using Flash.Driver;
-using Talbetra.Flash.Driver;
 using Flash.Module.Common;
 using Flash.Storages.Cache.Abstractions;
 

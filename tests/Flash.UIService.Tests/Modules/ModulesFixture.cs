@@ -1,7 +1,6 @@
 using Flash.Configuration;
 using Flash.Driver;
 using Flash.Features.Business.HardwareStatistics.Abstractions;
-using Flash.Features.Business.HardwareStatistics.Core;
 using Flash.Features.Business.HardwareStatistics.Registrations;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction;
 using Flash.Infrastructure.DeviceAdapters.Registrations;
@@ -10,6 +9,7 @@ using Flash.Module.Hand;
 using Flash.Module.Imager;
 using Flash.Module.PrimerRoller;
 using Flash.Module.Thermocycler;
+using Flash.Module.ThermoCycler;
 using Flash.Storages.Cache.Abstractions;
 using Flash.Storages.Cache.Abstractions.Extensions;
 using Flash.Storages.Registrations;
@@ -39,6 +39,7 @@ public sealed class ModulesFixture : IDisposable
         services.ConfigureFlashDriverServices();
         services.AddDeviceAdapters();
         services.AddModulesStatistics();
+        services.ConfigureFlashModuleThermocyclerServices();
         Services = services.BuildServiceProvider();
         Services.GetRequiredService<IInstrumentFunctionLifecycleService>().Initialize();
     }
@@ -72,12 +73,10 @@ public sealed class ModulesFixture : IDisposable
         new PrimerRollerModuleBuilder(Cache.GetPrimerRollerModuleSettings(), Get<ITeldedexDependenciesProvider>(), Logger, Cache,
             Get<IPrimerRollerStatisticsService>()).Build();
 
-    public TCModule Thermocycler(int id = 0)
-    {
-        var (settings, key) = Cache.GetThermocyclerModuleSettings($"Thermocycler{id}");
-        var statistics = new ThermocyclerStatisticsService(key, Cache, Get<IConfigFileSaver>(), Get<ISystemClock>(), Logger);
-        return new TCModuleBuilder(settings, Get<ITeldedexDependenciesProvider>(), statistics, null, Cache, Get<IDelayer>(), Logger).Build();
-    }
+    /// <summary>
+    /// A thermocycler as ConfigureFlashModuleThermocyclerServices registers it.
+    /// </summary>
+    public ITCModule Thermocycler(int id = 0) => Services.GetServices<ITCModule>().Single(m => m.ID == id);
 
     public void Dispose()
     {
