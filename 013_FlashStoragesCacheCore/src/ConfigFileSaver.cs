@@ -46,6 +46,24 @@ public class ConfigFileSaver : IConfigFileSaver
         return (path, content);
     }
 
+    // A partial instance leaves the settings' required parts null: they stay out of the overlay.
+    private static readonly JsonSerializer PartialSerializer = JsonSerializer.Create(new JsonSerializerSettings
+    {
+        NullValueHandling = NullValueHandling.Ignore,
+        ContractResolver = new PartialContractResolver()
+    });
+
+    private sealed class PartialContractResolver : Newtonsoft.Json.Serialization.DefaultContractResolver
+    {
+        protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(System.Reflection.MemberInfo member,
+            MemberSerialization memberSerialization)
+        {
+            var property = base.CreateProperty(member, memberSerialization);
+            property.Required = Required.Default;
+            return property;
+        }
+    }
+
     public (string currentFileVersion, string saveFileVersion) SavePartial<TConfigJson>(TConfigJson config, ConfigCacheKey configCacheKey)
         where TConfigJson : ModuleConfigJson<TConfigJson>, new()
     {
@@ -54,7 +72,7 @@ public class ConfigFileSaver : IConfigFileSaver
         var overlay = _fileSystemUtility.FileExists(path)
             ? JObject.Parse(_fileProvider.ReadAllText(path))
             : new JObject();
-        overlay.Merge(JObject.Parse(config.CreatePartialInstance().ToJson(DefaultValueHandling.Include)),
+        overlay.Merge(JObject.FromObject(config.CreatePartialInstance(), PartialSerializer),
             new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
         var content = overlay.ToString();
         Write(path, content);
