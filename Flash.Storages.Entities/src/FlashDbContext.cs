@@ -4,7 +4,7 @@ using Microsoft.EntityFrameworkCore;
 namespace Flash.Storages.Entities;
 
 /// <summary>
-/// The backend's database (SQLite).
+/// The instrument's database (SQLite).
 /// </summary>
 public class FlashDbContext : DbContext
 {
@@ -12,5 +12,20 @@ public class FlashDbContext : DbContext
     {
     }
 
-    public DbSet<FirmwareUpdateInfo> FirmwareUpdateInfo { get; set; }
+    public DbSet<FlashPlate> FlashPlates => Set<FlashPlate>();
+
+    public DbSet<SynchronizationTask> SynchronizationTasks => Set<SynchronizationTask>();
+
+    public DbSet<FirmwareUpdateInfo> FirmwareUpdateInfo => Set<FirmwareUpdateInfo>();
+
+    protected override void OnModelCreating(ModelBuilder modelBuilder)
+    {
+        modelBuilder.Entity<FlashPlate>().HasIndex(p => p.Uuid).IsUnique();
+        modelBuilder.Entity<SynchronizationTask>()
+            .HasOne(t => t.FlashPlate)
+            .WithMany(p => p.SynchronizationTasks)
+            .HasForeignKey(t => t.FlashPlateId)
+            .OnDelete(DeleteBehavior.Cascade);
+        modelBuilder.Entity<SynchronizationTask>().HasIndex(t => t.SynchronizationStatus);
+    }
 }
