@@ -23,9 +23,9 @@ public class PrimerRollerModuleBuilder : ModuleBuilder<PrimerRollerModule, Prime
 
     protected override PrimerRollerModule Build(PrimerRollerModuleSettings moduleSetting)
     {
-        var fillArmSetting = new Talbetra.Flash.Driver.Arm.Axis1DMultiTargetArm(moduleSetting.PlungerSetting, Talbetra.Flash.Driver.Arm.ArmAxes.Fill, _logger);
-        var rollerArmSetting = new Flash.Driver.TwoStateArm.Axis1DTwoStateArm(moduleSetting.RollerSetting, _logger, Talbetra.Flash.Driver.Arm.ArmAxes.Clamp);
-        var pressureArmSetting = new Flash.Driver.PressureArm.Axis1DPressureArm(moduleSetting.PressureArmSetting, _logger, Talbetra.Flash.Driver.Arm.ArmAxes.Fill);
+        var fillArmSetting = new Talbetra.Flash.Driver.Arm.Axis1DMultiTargetArm(moduleSetting.PlungerSetting, Talbetra.Flash.Driver.Arm.ArmAxes.Z, _logger);
+        var rollerArmSetting = new Flash.Driver.TwoStateArm.Axis1DTwoStateArm(moduleSetting.RollerSetting, _logger, Talbetra.Flash.Driver.Arm.ArmAxes.Z);
+        var pressureArmSetting = new Flash.Driver.PressureArm.Axis1DPressureArm(moduleSetting.PressureArmSetting, _logger, Talbetra.Flash.Driver.Arm.ArmAxes.Z);
 
         var actuatorBuilder = new Flash.Driver.ArmBuilder(DependenciesProvider, _cacheService, _logger);
         actuatorBuilder.Build(fillArmSetting, moduleSetting.PlungerSetting.AxisSetting);

@@ -30,6 +30,9 @@ public class PrimerRollerModuleTests : IClassFixture<ModulesFixture>
 
         Assert.Equal(PrimerRollerModuleState.PrimerRollRolled, primerRoller.CurrentState);
         Assert.True(primerRoller.IsReadyToUnclamp());
+        primerRoller.IncrementModuleUsageCount();
+        primerRoller.SaveStatistics();
+        Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "Config", "PrimerRoller", "PrimerRoller.var.json")));
     }
 
     [Fact]
