@@ -11,5 +11,10 @@ namespace Flash.Module.Thermocycler.FunctionalFeatures
         float MinAmbientTemperature { get; }
 
         IReadOnlyList<ThermocycleProfileCycling> GetCyclesWithOverUndershoot(IReadOnlyList<ThermocycleProfileCycling> cycles);
+
+        /// <summary>
+        /// The block temperature a profile starts from (the thermo controller's minimum ambient temperature).
+        /// </summary>
+        float MinAmbientTemperature { get; }
     }
 }
