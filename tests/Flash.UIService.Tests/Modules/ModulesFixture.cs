@@ -1,3 +1,4 @@
+using Flash.Common.Services.Registrations;
 using Flash.Configuration;
 using Flash.Driver;
 using Flash.Features.Business.HardwareStatistics.Abstractions;
@@ -33,8 +34,7 @@ public sealed class ModulesFixture : IDisposable
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         var services = new ServiceCollection();
         services.AddSingleton<ICSWLogger>(Logger);
-        services.AddSingleton<ISystemClock, SystemClock>();
-        services.AddSingleton<IDelayer, Delayer>();
+        services.AddFlashCommonServices();
         services.AddCacheService();
         services.ConfigureFlashDriverServices();
         services.AddDeviceAdapters();
@@ -66,7 +66,7 @@ public sealed class ModulesFixture : IDisposable
             Get<ISystemClock>(), new MemoryCache(new MemoryCacheOptions())).Build();
 
     public ImagerModule Imager() =>
-        new ImagerModuleBuilder(new Flash.Common.Services.SystemInfo.SystemInformationProvider(), Get<ITeldedexDependenciesProvider>(),
+        new ImagerModuleBuilder(Get<Flash.Common.Services.SystemInfo.Abstractions.ISystemInformationProvider>(), Get<ITeldedexDependenciesProvider>(),
             Get<IImagerStatisticsService>(), Get<ICameraFactory>(), Cache, Logger, Get<IDelayer>()).Build();
 
     public PrimerRollerModule PrimerRoller() =>
