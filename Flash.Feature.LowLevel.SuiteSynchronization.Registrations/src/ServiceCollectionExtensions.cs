@@ -14,7 +14,8 @@ public static class ServiceCollectionExtensions
     {
         services.AddSingleton<IActivitySynchronizer, ActivitySynchronizer>();
         services.AddScoped<ISuiteSynchronizationService, SuiteSynchronizationService>();
-        services.AddHostedService<SuiteSynchronizerWorker>();
+        services.AddSingleton<SuiteSynchronizerWorker>();
+        services.AddHostedService(sp => sp.GetRequiredService<SuiteSynchronizerWorker>());
         return services;
     }
 }

@@ -1,23 +1,39 @@
+using Flash.DataModel.Database.Enums;
 using Flash.Feature.LowLevel.SuiteSynchronization.Abstractions;
+using Flash.Features.LowLevel.SuiteConnectionTesting.Abstractions;
+using Flash.Storages.Entities.Repositories.Interfaces;
 using Talbetra.Flash.Common.Logger;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 
 namespace Flash.Feature.LowLevel.SuiteSynchronization.Core.Worker
 {
     /// <summary>
-    /// Hosted worker driving the activity synchronizer: runs it again at once while it had tasks to send, else
-    /// after a pause.
+    /// Hosted worker driving the activity synchronizer, and sending the queued audit-trail events (which the
+    /// synchronizer's queue leaves out) while the Suite is connected. Runs again at once while there was work,
+    /// else after a pause.
     /// </summary>
     public class SuiteSynchronizerWorker : BackgroundService
     {
         private static readonly TimeSpan IDLE_DELAY = TimeSpan.FromSeconds(2);
         private readonly IActivitySynchronizer _activitySynchronizer;
+        private readonly ISuiteConnectionStatusService _suiteConnectionStatus;
+        private readonly IServiceScopeFactory _scopeFactory;
         private readonly ICSWLogger _logger;
 
-        public SuiteSynchronizerWorker(IActivitySynchronizer activitySynchronizer, ICSWLogger logger)
+        public SuiteSynchronizerWorker(IActivitySynchronizer activitySynchronizer, ISuiteConnectionStatusService suiteConnectionStatus,
+            IServiceScopeFactory scopeFactory, ICSWLogger logger)
         {
             _activitySynchronizer = activitySynchronizer;
+            _suiteConnectionStatus = suiteConnectionStatus;
+            _scopeFactory = scopeFactory;
             _logger = logger;
+        }
+
+        public async Task<bool> RunOnceAsync(CancellationToken cancellationToken)
+        {
+            var hadWork = await _activitySynchronizer.RunAsync(cancellationToken);
+            return await SendAuditTrailEventsAsync() || hadWork;
         }
 
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
@@ -28,7 +44,7 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core.Worker
                 bool hadWork;
                 try
                 {
-                    hadWork = await _activitySynchronizer.RunAsync(stoppingToken);
+                    hadWork = await RunOnceAsync(stoppingToken);
                 }
                 catch (OperationCanceledException) when (stoppingToken.IsCancellationRequested)
                 {
@@ -52,6 +68,28 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core.Worker
                     }
                 }
             }
+        }
+
+        private async Task<bool> SendAuditTrailEventsAsync()
+        {
+            if (!_suiteConnectionStatus.IsConnected)
+            {
+                return false;
+            }
+
+            using var scope = _scopeFactory.CreateScope();
+            var tasks = scope.ServiceProvider.GetRequiredService<IFlashTaskRepository>().GetAllQueuedAuditTrailTasks().ToList();
+            var suiteSyncService = scope.ServiceProvider.GetRequiredService<ISuiteSynchronizationService>();
+            var syncTaskRepository = scope.ServiceProvider.GetRequiredService<ISynchronizationTaskRepository>();
+            foreach (var task in tasks)
+            {
+                if (await suiteSyncService.ReportAuditTrailTaskAsync(task))
+                {
+                    await syncTaskRepository.ChangeStateAsync(task.GetId(), SynchronizationStatusEnum.TransferredToServer);
+                }
+            }
+
+            return tasks.Count > 0;
         }
     }
 }
