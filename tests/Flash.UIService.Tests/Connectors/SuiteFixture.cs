@@ -76,7 +76,7 @@ public sealed class SuiteFixture : IDisposable
     /// <summary>What the stand-in received, by endpoint.</summary>
     public JObject Received() => JObject.Parse(Http.GetStringAsync(new Uri(new Uri(SuiteUrl), "/_stub/received")).Result);
 
-    public ServiceProvider Services(bool simulation = false, Action<IServiceCollection> more = null)
+    public ServiceProvider Services(bool simulation = false, Action<IServiceCollection> more = null, Func<HttpMessageHandler> suiteTransport = null)
     {
         var services = new ServiceCollection();
         services.AddSingleton(NorvoLio.Logger);
@@ -100,8 +100,8 @@ public sealed class SuiteFixture : IDisposable
         services.AddSuiteConnectionConfigurator();
         more?.Invoke(services);
         services.AddSuiteConnector();
-        services.AddHttpClient("suite").ConfigurePrimaryHttpMessageHandler(() =>
-            new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true });
+        services.AddHttpClient("suite").ConfigurePrimaryHttpMessageHandler(suiteTransport ?? (() =>
+            new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true }));
         services.AddHttpClient("testSuite").ConfigurePrimaryHttpMessageHandler(() =>
             new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true });
         return services.BuildServiceProvider();
