@@ -3,14 +3,20 @@ using System.Security.Claims;
 namespace Flash.Common.Services.LoggedUser.Abstractions;
 
 /// <summary>
-/// The user logged in to the instrument software, taken from the request's token identity.
+/// Who is logged in to the control software (one user at a time; a singleton).
 /// </summary>
 public interface ILoggedUserService
 {
     bool IsLoggedToCsw { get; }
+
     string UserName { get; }
+
     string UserId { get; }
-    void SetUser(ClaimsIdentity claimsIdentity);
+
+    /// <summary>Takes the user of an authenticated request.</summary>
+    void SetUser(ClaimsIdentity identity);
+
     void SetUserAsLoggedIn();
+
     void SetUserAsLoggedOut();
 }
