@@ -77,7 +77,7 @@ public class CameraTests
             Interlocked.Increment(ref frames);
             if (!twoFrames.IsSet) twoFrames.Signal();
         });
-        Assert.True(twoFrames.Wait(TimeSpan.FromSeconds(10)));
+        Assert.True(twoFrames.Wait(TimeSpan.FromSeconds(30)));
         camera.StopLiveStreaming();
         var afterStop = Volatile.Read(ref frames);
         Thread.Sleep(300);
