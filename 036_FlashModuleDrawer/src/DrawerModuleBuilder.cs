@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Flash.Common.Algorithm;
 using Flash.Configuration;
 using Flash.Driver;
+using Talbetra.Flash.Driver;
 using Flash.Driver.Illuminator;
 using Flash.Driver.Sensor;
 using Flash.Driver.TwoStateArm;
@@ -73,7 +73,7 @@ namespace Flash.Module.Drawer
             
             var factory = new SensorFactory(DependenciesProvider, _logger);
             var factory2 = new SensorFactory(DependenciesProvider, _logger);
-            var iluminatorFactory = new IlluminatorFactory(DependenciesProvider, _logger);
+            var iluminatorFactory = new IlluminatorFactory(DependenciesProvider, _logger, null);
             var slots = new List<IDrawerSlot>();
             foreach (var item in moduleSettings.SlotSettings)
             {
