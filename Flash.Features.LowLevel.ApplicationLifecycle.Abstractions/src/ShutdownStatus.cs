@@ -1,7 +1,7 @@
 namespace Flash.Features.LowLevel.ApplicationLifecycle.Abstractions;
 
 /// <summary>
-/// Whether the program has started shutting the instrument down (set once by the application finalizer).
+/// Whether the instrument has begun to shut down.
 /// </summary>
 public static class ShutdownStatus
 {
@@ -9,5 +9,8 @@ public static class ShutdownStatus
 
     public static bool IsInstrumentShuttingDown => _isInstrumentShuttingDown;
 
-    public static void SetShutdownStarted() => _isInstrumentShuttingDown = true;
+    public static void SetShutdownStarted()
+    {
+        _isInstrumentShuttingDown = true;
+    }
 }
