@@ -10,8 +10,12 @@ public class TransportLockCalibrationService : ITransportLockCalibrationService
 {
     private readonly IMaintenanceCommandContainer _commandContainer;
 
-    public TransportLockCalibrationService(IMaintenanceCommandContainer commandContainer) =>
+    public TransportLockCalibrationService(IMaintenanceCommandContainer commandContainer)
+    {
         _commandContainer = commandContainer;
+        if (_commandContainer.GetCommand<TransportLockCalibrationCommand>() is null)
+            _commandContainer.SetCommand(new TransportLockCalibrationCommand());
+    }
 
     public ModuleSequence SetTransportLockCalibrationPosition(ModuleSequence secureForTransport, Coordinates teachingResults)
     {
