@@ -127,10 +127,10 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller
 			try
 			{
 				var sequenceTemplates = _cacheService.GetPrimerRollerRollSequenceTemplate();
-				var coordinate = new Coordinates()
+				var coordinate = new Coordinates(new Dictionary<Axis, double>
 				{
 					{ Axis.Roller0, currentTask.PositionResult!.Value }
-				};
+				});
 				var sequences = MechanicalResultSequenceGenerator.GenerateSequences(sequenceTemplates, "PrimerRoller", "", coordinate);
 				(fileName, content) = _configFileSaver.Save(sequences[SequenceCacheKey.PrimerRollerRollCalibration], SequenceCacheKey.PrimerRollerRollCalibration);
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using Flash.Common.ServiceResponse;
 using Flash.Features.Business.Maintenance.Calibration.Abstractions;
-using Flash.Features.Business.Maintenance.Calibration.Core.Exceptions;
 using Flash.Storages.Cache.Abstractions;
 using Flash.Common.ControllerBase;
 using Flash.Configuration.Sequence;
@@ -11,17 +10,12 @@ using Flash.NorvoLio.Client.Attributes;
 using Flash.NorvoLio.Client.Permissions;
 using Talbetra.Flash.Common.Logger;
 using Microsoft.AspNetCore.Mvc;
-using Flash.DataModel.CalibrationResults;
 using Flash.Common.Services.HardwareInfo.Abstractions;
 using Flash.DataModel.MechanicalTeaching;
 using Flash.Common.Coordinate;
-using Flash.DataModel.TeachingResults;
 using Microsoft.AspNetCore.Http;
 using Flash.Storages.Cache.Abstractions.Extensions;
 using Flash.Features.LowLevel.AuditTrail.Abstractions;
-using Flash.Common.DataModel.General;
-using Flash.Features.Business.Maintenance.Calibration.Core.Exceptions.Data;
-using Flash.Common.Services.HardwareInfo.Abstractions.Extensions;
 using Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.Models;
 
 namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.Controllers

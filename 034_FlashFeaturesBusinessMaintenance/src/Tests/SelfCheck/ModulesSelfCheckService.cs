@@ -1,6 +1,7 @@
 using Flash.Common.Services.HardwareInfo.Abstractions;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
+using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
 using Flash.Features.Business.Maintenance.SelfTesting.Core.Commands;
 using Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.ModulesSelfTestsCommand;
 using Flash.Features.Business.PlateProcessing.Abstractions;

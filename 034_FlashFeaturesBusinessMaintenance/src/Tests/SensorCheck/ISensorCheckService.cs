@@ -1,6 +1,6 @@
 using Flash.Common.ServiceResponse;
 
-namespace Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
+namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Tests.SensorCheck;
 
 /// <summary>
 /// Repeats the presence-sensor check with a plate a given number of times.

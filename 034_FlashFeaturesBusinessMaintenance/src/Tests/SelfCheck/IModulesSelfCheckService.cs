@@ -1,6 +1,6 @@
 using Flash.Common.ServiceResponse;
 
-namespace Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
+namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Tests.SelfCheck;
 
 /// <summary>
 /// Starts the modules' own self tests, quick or extended.

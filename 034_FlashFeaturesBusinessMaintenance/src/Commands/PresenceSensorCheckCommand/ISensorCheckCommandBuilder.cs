@@ -1,4 +1,4 @@
-namespace Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
+namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.PresenceSensorCheckCommand;
 
 /// <summary>
 /// Builds the presence-sensor check command over the instrument's modules.
