@@ -93,7 +93,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Hand
             {
                 Validate(activatedPosition);
 
-                _handModuleSettings.GripperSetting.AxisSetting[ArmAxes.RollAxis].ValidatedMoveSetting.ActivatedPosition = Math.Round(activatedPosition, 1);
+                _handModuleSettings.GripperSetting.AxisSetting[ArmAxes.Gripper].ValidatedMoveSetting.ActivatedPosition = Math.Round(activatedPosition, 1);
                 (fileName, fileContent) = _configFileSaver.SavePartial<HandModuleSettings>(_handModuleSettings, ConfigCacheKey.Hand);
                 return ServiceResponseCode.Success;
             }
@@ -112,8 +112,8 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Hand
 
         private void Validate(double activatedPosition)
         {
-            var min = _handModuleSettings.GripperSetting.AxisSetting[ArmAxes.RollAxis].ValidatedMoveSetting.MinActivatedPosition;
-            var max = _handModuleSettings.GripperSetting.AxisSetting[ArmAxes.RollAxis].ValidatedMoveSetting.MaxActivatedPosition;
+            var min = _handModuleSettings.GripperSetting.AxisSetting[ArmAxes.Gripper].ValidatedMoveSetting.MinActivatedPosition;
+            var max = _handModuleSettings.GripperSetting.AxisSetting[ArmAxes.Gripper].ValidatedMoveSetting.MaxActivatedPosition;
             if (activatedPosition.CompareTo(min) == -1 || activatedPosition.CompareTo(max) == 1)
             {
                 throw new ArgumentOutOfRangeException(nameof(activatedPosition), $"{nameof(activatedPosition)} {activatedPosition:##.#} cannot be outside range <{min:##.#}, {max:##.#}>");

@@ -38,7 +38,7 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
         [HttpGet("activated-position-params")]
         public ServiceResponse<ValidatedMoveSetting> GetActivatedPositionParameters()
         {
-            var activaitedPositionParams = _cacheService.GetHandModuleSettings().GripperSetting.AxisSetting[ArmAxes.Grip].ValidatedMoveSetting;
+            var activaitedPositionParams = _cacheService.GetHandModuleSettings().GripperSetting.AxisSetting[ArmAxes.Gripper].ValidatedMoveSetting;
 
             return new ServiceResponse<ValidatedMoveSetting>(ServiceResponseCode.Success, activaitedPositionParams);
         }

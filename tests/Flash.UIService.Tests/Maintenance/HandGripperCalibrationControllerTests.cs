@@ -3,6 +3,7 @@ using Flash.Common.ServiceResponse;
 using Flash.Features.Business.Maintenance.Calibration.Abstractions;
 using Flash.Features.LowLevel.AuditTrail.Abstractions;
 using Flash.NorvoLio.Client.Permissions;
+using Flash.Storages.Registrations;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -13,8 +14,22 @@ public class HandGripperCalibrationControllerTests
     private readonly (IHandGripperCalibrationService Service, Recorder<IHandGripperCalibrationService> Recorder) _gripper = Recorder<IHandGripperCalibrationService>.Create();
     private readonly (IAuditTrailService Service, Recorder<IAuditTrailService> Recorder) _audit = Recorder<IAuditTrailService>.Create();
 
-    private MaintenanceHost Host() => new(s => s.AddSingleton(_gripper.Service).AddSingleton(_audit.Service)
-        .AddSingleton(Recorder<Flash.Storages.Cache.Abstractions.ICacheService>.Create().Service));
+    private MaintenanceHost Host()
+    {
+        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+        return new(s => s.AddSingleton(_gripper.Service).AddSingleton(_audit.Service).AddCacheService());
+    }
+
+    [Fact]
+    public async Task ActivatedPositionParametersComeFromTheHandSettings()
+    {
+        using var host = Host();
+
+        var payload = (await MaintenanceHost.Json(await host.Client(NorvoLioPermission.ManagementWorklistWrite)
+            .GetAsync("api/calibration/hand-gripper/activated-position-params")))["payload"]!;
+
+        Assert.Equal((8.0, 13.0), ((double)payload["activatedPosition"], (double)payload["maxActivatedPosition"]));
+    }
 
     [Fact]
     public async Task GripThenSaveAuditsTheSettingsFile()
