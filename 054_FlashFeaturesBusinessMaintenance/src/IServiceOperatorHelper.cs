@@ -4,7 +4,7 @@ using Flash.Common.ServiceResponse;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Tasks;
 
-namespace Flash.Features.Business.Maintenance.Servicing.Abstractions;
+namespace Flash.Features.Business.Maintenance.Servicing.Core;
 
 /// <summary>
 /// The module work behind the service actions: sequences, drawers, hand moves, barcode scans.

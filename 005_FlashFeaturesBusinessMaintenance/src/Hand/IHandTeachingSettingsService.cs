@@ -1,6 +1,6 @@
 using Flash.DataModel.MechanicalTeaching;
 
-namespace Flash.Features.Business.Maintenance.Calibration.Abstractions;
+namespace Flash.Features.Business.Maintenance.Calibration.Core.Hand;
 
 /// <summary>
 /// The hand teaching settings of every module.
