@@ -1,4 +1,3 @@
-using Flash.ApplicationService.Tools;
 using Flash.DataModel.Database.Enums;
 using Flash.DataModel.Database.Interface;
 using Flash.Features.Business.InternalReporting.Abstractions;

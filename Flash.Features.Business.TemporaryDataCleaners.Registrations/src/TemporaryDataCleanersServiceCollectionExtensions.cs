@@ -1,6 +1,7 @@
 using System;
 using Flash.Configuration;
 using Flash.Features.Business.TemporaryDataCleaners.Abstractions;
+using Flash.Features.Business.TemporaryDataCleaners.Core;
 using Flash.Features.Business.TemporaryDataCleaners.Core.Worker;
 using Flash.Features.Business.TemporaryDataCleaners.Core.Worker.CleanJobs;
 using Flash.Features.Business.TemporaryDataCleaners.Core.Worker.CleanJobs.LogCleaners;
@@ -26,6 +27,7 @@ public static class TemporaryDataCleanersServiceCollectionExtensions
         services.AddSingleton<ICleanJob>(sp => ActivatorUtilities.CreateInstance<ProcessedTaskFileCleaner>(sp,
             new Func<ISynchronizationTaskRepository>(() => sp.CreateScope().ServiceProvider.GetRequiredService<ISynchronizationTaskRepository>())));
 
+        services.AddSingleton<IImageCleaningService, ImageCleaningService>();
         services.AddSingleton<TemporaryDataCleanerWorker>();
         services.AddSingleton<ITemporaryDataCleanerWorker>(sp => sp.GetRequiredService<TemporaryDataCleanerWorker>());
         services.AddSingleton<ITemporaryDataCleaningStatus>(sp => sp.GetRequiredService<TemporaryDataCleanerWorker>());

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace Flash.Features.Business.TemporaryDataCleaners.Abstractions;
+namespace Flash.Features.Business.TemporaryDataCleaners.Core;
 
 public interface IImageCleaningService
 {
