@@ -8,8 +8,6 @@ namespace Flash.Module.Thermocycler.FunctionalFeatures
     /// </summary>
     public interface IOverUndershootFunction
     {
-        float MinAmbientTemperature { get; }
-
         IReadOnlyList<ThermocycleProfileCycling> GetCyclesWithOverUndershoot(IReadOnlyList<ThermocycleProfileCycling> cycles);
 
         /// <summary>

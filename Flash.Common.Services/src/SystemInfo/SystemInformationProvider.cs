@@ -4,7 +4,7 @@ using Flash.Common.Services.SystemInfo.Abstractions;
 
 namespace Flash.Common.Services.SystemInfo;
 
-internal sealed class SystemInformationProvider : ISystemInformationProvider
+public sealed class SystemInformationProvider : ISystemInformationProvider
 {
     public bool IsLinux => OperatingSystem.IsLinux();
 
