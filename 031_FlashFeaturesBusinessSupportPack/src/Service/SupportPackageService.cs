@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Flash.Common.Services.RemovableDisk.Abstractions;
 using Flash.Common.ServiceResponse;
 using Flash.Configuration;
-using Flash.Configuration.Services.Configurations;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.Upload;
 using Flash.DataModel.Database.Interface;
 using Flash.DataModel.EventArguments;

@@ -1,0 +1,8 @@
+namespace Flash.Features.Business.SupportPackages.Abstractions;
+
+public interface ISupportPackageUploadWorker
+{
+    void StartWorker();
+
+    void StopWorker();
+}

@@ -1,0 +1,10 @@
+namespace Flash.Features.Business.SupportPackages.Abstractions;
+
+public enum SupportPackageStatus
+{
+    NotStarted,
+    Generating,
+    Uploading,
+    Finished,
+    Cancelled
+}
