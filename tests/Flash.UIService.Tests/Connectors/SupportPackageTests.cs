@@ -1,0 +1,66 @@
+using System.IO.Compression;
+using Flash.Common.Services.Registrations;
+using Flash.Common.Services.SystemInfo.Abstractions;
+using Flash.Features.Business.SupportPackages.Abstractions;
+using Flash.Features.Business.SupportPackages.Registrations;
+using Flash.NorvoLio.Client.Services;
+using Flash.NorvoLio.Client.Services.Interfaces;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Flash.UIService.Tests.Connectors;
+
+/// <summary>
+/// Support packages (031) as AddSupportPackages joins them, beside the Suite connector on the Suite stand-in.
+/// </summary>
+[Collection(SuiteCollection.Name)]
+public class SupportPackageTests
+{
+    private readonly SuiteFixture _suite;
+
+    public SupportPackageTests(SuiteFixture suite) => _suite = suite;
+
+    // Not Linux: no shell commands (journal, network, NorvoLio database export) run here.
+    private sealed class NotLinux : ISystemInformationProvider
+    {
+        public bool IsLinux => false;
+        public bool IsWindows => true;
+        public void ThrowIfNotLinux() => throw new PlatformNotSupportedException();
+        public string GetSystemInformation() => "test";
+    }
+
+    [Fact]
+    public void PackageHoldsTheLogsAndMasksTheNorvoLioClientSecret()
+    {
+        using var services = _suite.Services(more: s => s
+            .AddFlashCommonServices()
+            .AddSingleton<ISystemInformationProvider, NotLinux>()
+            .AddSingleton<INorvoLioLogsManager, NorvoLioLogsManager>()
+            .AddSupportPackages());
+        Directory.CreateDirectory("Logs");
+        var log = Path.Combine("Logs", "csw_support_test.log");
+        File.WriteAllText(log, "a log line");
+        SupportPackageGenerationResult result = null;
+        try
+        {
+            result = services.GetRequiredService<ISupportPackageService>()
+                .GeneratePackage(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1));
+
+            using var zip = ZipFile.OpenRead(result.PackagePath);
+            using var logEntry = new StreamReader(zip.GetEntry("Logs/csw_support_test.log")!.Open());
+            using var settings = new StreamReader(zip.GetEntry("InstrumentMetadata/Config/NorvoLioSettings.json")!.Open());
+            var settingsText = settings.ReadToEnd();
+
+            Assert.True(result.IsSuccess);
+            Assert.Equal("a log line", logEntry.ReadToEnd());
+            Assert.DoesNotContain("CLIENT_SECRET_PLACEHOLDER", settingsText);
+            Assert.Contains("OBFUSCATED", settingsText);
+        }
+        finally
+        {
+            File.Delete(log);
+            if (result?.PackagePath != null)
+                File.Delete(result.PackagePath);
+        }
+    }
+}
