@@ -1,4 +1,5 @@
 using System.IO.Compression;
+using Flash.Common.ServiceResponse;
 using Flash.Common.Services.Registrations;
 using Flash.Common.Services.SystemInfo.Abstractions;
 using Flash.Features.Business.SupportPackages.Abstractions;
@@ -29,14 +30,16 @@ public class SupportPackageTests
         public string GetSystemInformation() => "test";
     }
 
+    private ServiceProvider Services() => _suite.Services(more: s => s
+        .AddFlashCommonServices()
+        .AddSingleton<ISystemInformationProvider, NotLinux>()
+        .AddSingleton<INorvoLioLogsManager, NorvoLioLogsManager>()
+        .AddSupportPackages());
+
     [Fact]
     public void PackageHoldsTheLogsAndMasksTheNorvoLioClientSecret()
     {
-        using var services = _suite.Services(more: s => s
-            .AddFlashCommonServices()
-            .AddSingleton<ISystemInformationProvider, NotLinux>()
-            .AddSingleton<INorvoLioLogsManager, NorvoLioLogsManager>()
-            .AddSupportPackages());
+        using var services = Services();
         Directory.CreateDirectory("Logs");
         var log = Path.Combine("Logs", "csw_support_test.log");
         File.WriteAllText(log, "a log line");
@@ -62,5 +65,20 @@ public class SupportPackageTests
             if (result?.PackagePath != null)
                 File.Delete(result.PackagePath);
         }
+    }
+
+    [Fact]
+    public async Task UploadedPackageReachesTheSuite()
+    {
+        using var services = Services();
+
+        // No log of this test's hour: the package still goes, the answer says the logs were empty.
+        var response = await services.GetRequiredService<ISupportPackageService>()
+            .UploadToSuiteAsync(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow);
+
+        Assert.Equal(ServiceResponseCode.NoLogsFromDateRange, response.Code);
+        var uploaded = _suite.Received()["supportPackages"]!.Last!;
+        Assert.StartsWith("SP_", uploaded.Value<string>("fileName"));
+        Assert.Contains("InstrumentMetadata/Config/NorvoLioSettings.json", uploaded["entries"]!.ToString());
     }
 }
