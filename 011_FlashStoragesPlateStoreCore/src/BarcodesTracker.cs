@@ -24,7 +24,7 @@ public sealed class BarcodesTracker : IBarcodesTracker
     /// removes every entry with its barcode.
     /// </summary>
     private readonly Dictionary<string, IPlateInfo> _modulesWithPlate = new();
-    private readonly DrawerModule[] _drawerModules;
+    private readonly IDrawerModule[] _drawerModules;
     /// <summary>
     /// One array per drawer, sized by that drawer's SlotCount; a null entry marks an empty slot,
     /// and every slot starts null.
