@@ -1,5 +1,6 @@
 using System.Net.Http;
 using Flash.Configuration.Extensions;
+using Flash.Connectors.SuiteConnector.Abstractions.Api;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.AuditTrail;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.LabwareFiles;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.Notification;
@@ -8,6 +9,7 @@ using Flash.Connectors.SuiteConnector.Abstractions.Api.RegisterInstrument;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.TestConnection;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.Upload;
 using Flash.Connectors.SuiteConnector.Core;
+using Flash.Connectors.SuiteConnector.Core.Api;
 using Flash.Connectors.SuiteConnector.Core.Api.AuditTrail;
 using Flash.Connectors.SuiteConnector.Core.Api.LabwareFiles;
 using Flash.Connectors.SuiteConnector.Core.Api.Notification;
@@ -63,6 +65,7 @@ public static class ServiceCollectionExtensions
         services.AddTransient<IPlatesApiServiceResponseConverter, PlatesApiServiceResponseConverter>();
         services.AddTransient<INotificationApiServiceResponseConverter, NotificationApiServiceResponseConverter>();
         services.AddTransient<ITestConnectionService, TestConnectionService>();
+        services.AddTransient<ISuiteConnectionTesterClient, SuiteConnectionTesterClient>();
 
         services.ChooseImplementation<IPlateApiService, PlateSimulationApiService, PlateApiService>(simulation);
         services.ChooseImplementation<INotificationApiService, NotificationSimulationApiService, NotificationApiService>(simulation);
