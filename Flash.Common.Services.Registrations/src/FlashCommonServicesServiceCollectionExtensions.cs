@@ -1,3 +1,5 @@
+using Flash.Common.Services.HardwareInfo;
+using Flash.Common.Services.HardwareInfo.Abstractions;
 using Flash.Common.Services.JournalLogs;
 using Flash.Common.Services.JournalLogs.Abstractions;
 using Flash.Common.Services.LoggedUser;
@@ -19,7 +21,8 @@ public static class FlashCommonServicesServiceCollectionExtensions
 {
     /// <summary>
     /// The common services: system information and device name, the logged-in user (one for the whole program),
-    /// software restart, removable disk, journal logs, and the clock and process launcher they use.
+    /// software restart, removable disk, journal logs, the hardware info over the built modules, and the clock and
+    /// process launcher they use.
     /// </summary>
     public static IServiceCollection AddFlashCommonServices(this IServiceCollection services)
     {
@@ -33,6 +36,7 @@ public static class FlashCommonServicesServiceCollectionExtensions
         services.AddSingleton<IRebootingService, RebootingService>();
         services.AddSingleton<IRemovableDiskService, RemovableDiskService>();
         services.AddSingleton<IJournalLogsService, JournalLogsService>();
+        services.AddSingleton<IHardwareInfo, HardwareInfo.HardwareInfo>();
 
         return services;
     }

@@ -5,4 +5,6 @@ namespace Flash.DataModel.Modules;
 public interface IModuleWithDebugInfos
 {
     IReadOnlyList<ModuleDebugInfo> GetDebugInfos();
+
+    IEnumerable<DeviceBasicInfo> GetDevicesInfo();
 }

@@ -155,13 +155,12 @@ public sealed class SuiteFixture : IDisposable
         public void SetUserAsLoggedOut() { }
     }
 
-    private class TestHardware : IHardwareInfo
+    private class TestHardware : Fakes.NoModulesHardware
     {
         private readonly ICacheService _cache;
         public TestHardware(ICacheService cache) => _cache = cache;
-        public IDictionary<DeviceType, int> GetDeviceHardwareVersion() => new Dictionary<DeviceType, int>();
-        public InstrumentSettingsJson InstrumentSettings => _cache.GetInstrumentSettingsJson();
-        public SystemFeatureConfigJson SystemFeature => _cache.GetSystemFeatureConfig();
+        public override InstrumentSettingsJson InstrumentSettings => _cache.GetInstrumentSettingsJson();
+        public override SystemFeatureConfigJson SystemFeature => _cache.GetSystemFeatureConfig();
     }
 }
 

@@ -95,16 +95,12 @@ public class FirmwareTests : IClassFixture<DriverFixture>
         }
     }
 
-    private sealed class HardwareVersions : IHardwareInfo
+    private sealed class HardwareVersions : Fakes.NoModulesHardware
     {
         private readonly IDictionary<DeviceType, int> _versions;
 
         public HardwareVersions(IDictionary<DeviceType, int> versions) => _versions = versions;
 
-        public IDictionary<DeviceType, int> GetDeviceHardwareVersion() => _versions;
-
-        public Flash.Common.Configuration.InstrumentSettings.InstrumentSettingsJson InstrumentSettings => null;
-
-        public Flash.Configuration.SystemFeatureConfigJson SystemFeature => null;
+        public override IDictionary<DeviceType, int> GetDeviceHardwareVersion() => _versions;
     }
 }
