@@ -35,7 +35,7 @@ public static class PlateAutomaticSealerHelper
             return null;
         }
 
-        var primeAndRollMotorSettings = plateInfo.MicroplateReference.VelocityProfiles.FirstOrDefault(c => c.Uuid.Equals(velocityProfile, StringComparison.OrdinalIgnoreCase))?.Waypoints;
+        var primeAndRollMotorSettings = plateInfo.PlateInfo.MicroplateReference.VelocityProfiles.FirstOrDefault(c => c.Uuid.Equals(velocityProfile, StringComparison.OrdinalIgnoreCase))?.Waypoints;
         return !primeAndRollMotorSettings?.Any();
     }
 }
