@@ -5,6 +5,4 @@ namespace Flash.DataModel.Modules;
 public interface IModuleWithDebugInfos
 {
     IReadOnlyList<ModuleDebugInfo> GetDebugInfos();
-
-    IEnumerable<DeviceBasicInfo> GetDevicesInfo();
 }

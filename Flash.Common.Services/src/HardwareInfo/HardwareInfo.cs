@@ -8,6 +8,8 @@ using Flash.DataModel;
 using Flash.DataModel.Modules;
 using Flash.Features.LowLevel.InstrumentBuilder.Abstractions;
 using Flash.Module.BarcodeScanner.Abstractions;
+using Flash.Module.Common;
+using Flash.Module.Common.States;
 using Flash.Module.Drawer;
 using Flash.Module.Hand;
 using Flash.Module.Imager;
@@ -103,6 +105,14 @@ internal sealed class HardwareInfo : IHardwareInfo
     }
 
     private IEnumerable<DeviceBasicInfo> GetDevices() =>
-        AllModules.OfType<IModuleWithDebugInfos>().SelectMany(m => m.GetDevicesInfo())
-            .Where(d => !string.IsNullOrEmpty(d.Identifier));
+        AllModules.SelectMany(GetDevicesInfo).Where(d => !string.IsNullOrEmpty(d.Identifier));
+
+    private static IEnumerable<DeviceBasicInfo> GetDevicesInfo(IModule module) => module switch
+    {
+        ModuleBase<ModuleState> m => m.GetDevicesInfo(),
+        ModuleBase<DrawerModuleState> m => m.GetDevicesInfo(),
+        ModuleBase<PrimerRollerModuleState> m => m.GetDevicesInfo(),
+        ModuleBase<TCModuleState> m => m.GetDevicesInfo(),
+        _ => Enumerable.Empty<DeviceBasicInfo>()
+    };
 }
