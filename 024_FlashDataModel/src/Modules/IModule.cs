@@ -15,6 +15,11 @@ public interface IModule
     bool IsFaulted { get; }
     bool Booked { get; }
 
+    /// <summary>
+    /// The command using the module, or null while it is free.
+    /// </summary>
+    ICommand BookedBy { get; set; }
+
     event EventHandler OnFaultCleared;
 
     void SetFault(ServiceResponseCode errorCode);

@@ -39,6 +39,7 @@ public class ErrorClearingTests
         public ServiceResponseCode ErrorCode { get; private set; }
         public bool IsFaulted { get; private set; }
         public bool Booked => false;
+        public ICommand BookedBy { get; set; }
         public event EventHandler OnFaultCleared;
         public void SetFault(ServiceResponseCode errorCode) => (IsFaulted, ErrorCode) = (true, errorCode);
         public void ClearFault() => (IsFaulted, ErrorCode) = (false, ServiceResponseCode.Ok);

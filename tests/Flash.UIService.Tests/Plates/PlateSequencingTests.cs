@@ -61,6 +61,7 @@ public class PlateSequencingTests
         public ServiceResponseCode ErrorCode => ServiceResponseCode.Success;
         public bool IsFaulted => false;
         public bool Booked => false;
+        public ICommand BookedBy { get; set; }
         public event EventHandler OnFaultCleared { add { } remove { } }
         public void SetFault(ServiceResponseCode errorCode) { }
         public void ClearFault() { }
