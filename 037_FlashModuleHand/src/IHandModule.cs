@@ -27,6 +27,7 @@ namespace Flash.Module.Hand
         ServiceResponseCode GenericErrorCode { get; }
         
         void Abort();
+        void SetFault(ServiceResponseCode errorCode, bool playSoundWhenError);
         Coordinates ClampTargetPosition(Coordinates targetPosition);
         (Coordinates lowerLimit, Coordinates upperLimit) GetTravelLimits();
         (double lowerLimit, double upperLimit) GetZAxisTravelLimitsForImaging();

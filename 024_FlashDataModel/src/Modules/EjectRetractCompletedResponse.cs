@@ -13,7 +13,7 @@ namespace Flash.DataModel.Modules
             string moduleName,
             int drawerID,
             ServiceResponseCode code,
-            DrawerModuleState? state
+            DrawerModuleState? state = null
         ) : base(moduleName, code, state)
         {
             DrawerID = drawerID;

@@ -4,7 +4,7 @@ namespace Flash.DataModel.Modules;
 
 public class HomeCompletedResponse : EjectRetractResponseBase
 {
-    public HomeCompletedResponse(string moduleName, ServiceResponseCode code, DrawerModuleState? state)
+    public HomeCompletedResponse(string moduleName, ServiceResponseCode code, DrawerModuleState? state = null)
         : base(moduleName, code, state)
     {
     }

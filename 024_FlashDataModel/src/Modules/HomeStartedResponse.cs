@@ -4,7 +4,7 @@ namespace Flash.DataModel.Modules
 {
     public class HomeStartedResponse : EjectRetractResponseBase
     {
-        public HomeStartedResponse(string moduleName, ServiceResponseCode code, DrawerModuleState? state)
+        public HomeStartedResponse(string moduleName, ServiceResponseCode code, DrawerModuleState? state = null)
             : base(moduleName, code, state)
         {
         }

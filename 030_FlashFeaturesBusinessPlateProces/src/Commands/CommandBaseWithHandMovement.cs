@@ -50,6 +50,22 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
     protected bool Interrupted;
     public PlatePosition CurrentPlatePosition { get; private set; }
 
+    protected CommandBaseWithHandMovement(IHandModule handModule, TTask task, TNotifier notifier,
+        PlatePosition currentPlatePosition, IEnumerable<ITCModule> thermoCyclerModules,
+        IBarcodeScannerModule barcodeScannerModule, Talbetra.Flash.Common.Logger.ICSWLogger logger, IMessageBus? messageBus,
+        IBarcodesTracker barcodeTracker) : base(task, notifier, logger)
+    {
+        HandModule = handModule;
+        CurrentPlatePosition = currentPlatePosition;
+        _thermoCyclerModules = thermoCyclerModules;
+        BarcodeScannerModule = barcodeScannerModule;
+        _messageBus = messageBus!;
+        _barcodeTracker = barcodeTracker;
+        // only a clamped or open, idle thermocycler can be moved out of the hand's way
+        _safeTCModuleStates = Enum.GetValues<TCModuleState>()
+            .Where(state => state != TCModuleState.Idle && state != TCModuleState.Initialized).ToArray();
+    }
+
     protected virtual void Retrieve(PlatePosition positionFrom, bool useAlternativeUnClamp = false,
         bool isSensorCheck = false)
     {

@@ -28,6 +28,7 @@ using Flash.Common.ServiceResponse;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Flash.Features.Business.Maintenance.ExchangeRoller.Abstractions;
 
 namespace Flash.Features.Business.PlateProcessing.Operator.Operator
 {

@@ -1,4 +1,3 @@
-using Flash.DataModel.Common.Extensions;
 using Flash.DataModel.Microplate;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
@@ -40,7 +39,6 @@ using Flash.Common.ServiceResponse;
 using Flash.Common.Services.SystemInfo.Abstractions;
 using Flash.Configuration;
 using Flash.DataModel.EventArguments;
-using Flash.DataModel.Exceptions.Debugging;
 using Flash.Infrastructure.Messaging.Abstractions;
 using Flash.Infrastructure.Messaging.Abstractions.Messages;
 
@@ -93,8 +91,8 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
             _messageBus = messageBus;
         }
 
-        protected override ServiceResponse.ServiceResponseCode TaskAbortedErrorCode =>
-            ServiceResponse.ServiceResponseCode.ImagingTaskAborted;
+        protected override ServiceResponseCode TaskAbortedErrorCode =>
+            ServiceResponseCode.ImagingTaskAborted;
 
         public override Task RunAsync()
         {
@@ -624,6 +622,6 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
         #endregion Imaging Sequencing
 
         private static Exception WrapImagingException(Exception ex) => 
-            ex as ServiceResponseException ?? ex.InnerException as ServiceResponseException ?? new ServiceResponseException("Generic imaging error occurred.", ServiceResponse.ServiceResponseCode.ImagingTaskExceptionOccurred, ex);
+            ex as ServiceResponseException ?? ex.InnerException as ServiceResponseException ?? new ServiceResponseException("Generic imaging error occurred.", ServiceResponseCode.ImagingTaskExceptionOccurred, ex);
     }
 }

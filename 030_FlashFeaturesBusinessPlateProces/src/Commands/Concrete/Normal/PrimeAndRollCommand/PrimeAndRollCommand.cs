@@ -8,7 +8,6 @@ using Flash.Features.Debugging.ExecutionTimeCounters.Extensions;
 using Flash.Features.Debugging.ExecutionTimeCounters.SafeWrapper;
 using Flash.Helpers.Debugging.ExecutionTimeCounters;
 using Flash.Infrastructure.Messaging.Abstractions;
-using Flash.Infrastructure.Messaging.Messages.EventMessages;
 using Flash.Module.BarcodeScanner.Abstractions;
 using Flash.Module.Hand;
 using Flash.Module.PrimerRoller;

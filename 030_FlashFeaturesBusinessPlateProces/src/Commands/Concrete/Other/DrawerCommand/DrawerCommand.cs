@@ -8,7 +8,7 @@ using Redbus.Events;
 
 namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Other.DrawerCommand
 {
-    public class DrawerCommand : CommandBase<DrawerTask, ICommandNotifier>
+    public class DrawerCommand : CommandBase<DrawerTask, ICommandNotifier>, ICommand
     {
         private readonly IDrawerModule _drawerModule;
 

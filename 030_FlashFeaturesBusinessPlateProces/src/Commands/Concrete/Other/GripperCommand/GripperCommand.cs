@@ -5,7 +5,7 @@ using Talbetra.Flash.Common.Logger;
 
 namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Other.GripperCommand
 {
-    public class GripperCommand : CommandBase<GripperTask, ICommandNotifier>
+    public class GripperCommand : CommandBase<GripperTask, ICommandNotifier>, Flash.DataModel.Modules.ICommand
     {
         private readonly IHandModule _handModule;
 
