@@ -9,6 +9,7 @@ public static class ServiceCollectionExtensions
     public static IServiceCollection AddInternalReportingServices(this IServiceCollection services)
     {
         services.AddSingleton<IImageTransferManager, ImageTransferManager>();
+        services.AddSingleton<IGripperCalibrationProgressNotifier, GripperCalibrationProgressNotifier>();
         return services;
     }
 }
