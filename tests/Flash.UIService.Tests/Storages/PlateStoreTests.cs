@@ -28,9 +28,9 @@ public class PlateStoreTests
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         services.AddSingleton<ICSWLogger>(new CSWLogger(LogManager.GetLogger(typeof(PlateStoreTests))));
         services.AddCacheService();
-        services.AddSingleton<IFlashPlateInfoRepository, SlotPlateInfoRepository>();
         services.AddSingleton<IFlashPlateMessageBuffer, FlashPlateMessageBuffer>();
         services.AddPlateStore();
+        services.AddSingleton<IFlashPlateInfoRepository, SlotPlateInfoRepository>();
         services.AddMessaging();
         services.AddSignalServices();
     }
