@@ -37,6 +37,7 @@ using Flash.Utils.Misc;
 using Flash.Module.Common.States;
 using Flash.Configuration.Extensions;
 using System.Threading;
+using ModuleErrorCode = Flash.Common.ServiceResponse.ServiceResponseCode;
 
 namespace Flash.Features.LowLevel.ApplicationLifecycle.Registrations
 {

@@ -3,7 +3,7 @@ using Flash.DataModel.Service;
 
 namespace Flash.Features.LowLevel.ApplicationLifecycle.Core.Interfaces;
 
-public interface IInitializeOperator
+public interface IInitializeOperator : IInstrumentRecovery
 {
     /// <summary>Initializes every module in order and checks (and updates) the firmware.</summary>
     Task<InitializeOperatorResult> Initialize();
