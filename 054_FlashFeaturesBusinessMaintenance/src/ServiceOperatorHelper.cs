@@ -19,7 +19,6 @@ using Flash.Storages.Cache.Abstractions;
 using Flash.Storages.PlateStore.Abstractions;
 using Microsoft.Extensions.Caching.Memory;
 using Talbetra.Flash.Common.Logger;
-using Talbetra.Flash.Common.Logger.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;

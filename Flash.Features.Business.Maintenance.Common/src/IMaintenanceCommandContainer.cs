@@ -10,4 +10,7 @@ public interface IMaintenanceCommandContainer
     void SetCommand<T>(T command, string? key = null) where T : class;
 
     void AbandonCommand<T>(string? key = null) where T : class;
+
+    /// <summary>Whether a command whose type is named <paramref name="commandName"/> is held under the key.</summary>
+    bool HasCommand(string commandName, string? key = null);
 }

@@ -19,6 +19,8 @@ public interface IMicroplateReference
     Roller Roller { get; }
 
     int CountImagingTargets();
+    int GetWellNumber(MicroplatePos microplatePos);
+    string GetSectionAlphabet(MicroplatePos microplatePos);
     string GetCalibrationPointCoordinateWellName(WellCorner corner);
     Point GetImagingSectorCoordinates(MicroplatePos microplatePos);
     Position3D GetWellPositionAtPlate(WellCorner corner);

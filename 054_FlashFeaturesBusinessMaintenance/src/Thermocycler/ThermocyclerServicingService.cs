@@ -61,7 +61,7 @@ namespace Flash.Features.Business.Maintenance.Servicing.Core.Thermocycler
     {
       ThrowIfNoModuleName(moduleName);
       var targetModule = _thermoCyclerModules.First(tc => tc.Name == moduleName);
-      var checkResultCode = _commandEvaluator.
+      var command = _commandEvaluator.
                             IsNoOtherCommandRun(moduleName, nameof(ThermocycleServicingCommand)).
                             CheckAndProceed(() =>
       {
@@ -87,7 +87,7 @@ namespace Flash.Features.Business.Maintenance.Servicing.Core.Thermocycler
                                                _logger,
                                                _messageBus,
                                                _barcodesTracker);
-      }, out var command);
+      }, out var checkResultCode);
       if (checkResultCode != ServiceResponseCode.NoError ||
           command is null)
 	      return checkResultCode;
@@ -120,11 +120,11 @@ namespace Flash.Features.Business.Maintenance.Servicing.Core.Thermocycler
       ThrowIfNoModuleName(moduleName);
       var command = _commandContainer.GetCommand<ThermocycleServicingCommand>(moduleName);
       var plateDrawerOriginalPosition = command?.CurrentTask.PlateDrawerPos;
-      var checkResultCode = _commandEvaluator.
+      var returnPlateStartedTask = _commandEvaluator.
                             IsCommandCurrentlyProcessed(command, ServiceResponseCode.SelectNoPlateSelected).
                             IsHandReady().
                             IsDrawerReadyForHostingPlate(plateDrawerOriginalPosition).
-                            CheckAndProceed(() => command.ReturnPlateAsync(), out var returnPlateStartedTask);
+                            CheckAndProceed(() => command.ReturnPlateAsync(), out var checkResultCode);
 
       if (checkResultCode != ServiceResponseCode.NoError ||
           returnPlateStartedTask is null)

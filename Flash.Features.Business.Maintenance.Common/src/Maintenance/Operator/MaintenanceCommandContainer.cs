@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 
 namespace Flash.Features.Business.Maintenance.Common.Maintenance.Operator;
 
@@ -18,4 +19,7 @@ public class MaintenanceCommandContainer : IMaintenanceCommandContainer
 
     public void AbandonCommand<T>(string? key = null) where T : class =>
         _commands.TryRemove((typeof(T), key ?? string.Empty), out _);
+
+    public bool HasCommand(string commandName, string? key = null) =>
+        _commands.Keys.Any(k => k.Item1.Name == commandName && k.Item2 == (key ?? string.Empty));
 }
