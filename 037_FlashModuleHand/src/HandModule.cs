@@ -847,6 +847,7 @@ namespace Flash.Module.Hand
         {
             var sensorSimulator = drawerSlot.PlateSensor.BaseSensor as SensorSimulator<bool>;
             sensorSimulator?.SetValue(!drawerSlot.IsPlatePresentInSlot);
+            (PlatePresenceSensor.BaseSensor as SensorSimulator<bool>)?.SetValue(drawerSlot.IsPlatePresentInSlot);
         }
 
         private bool TryEscapeAttempt()

@@ -1,31 +1,35 @@
 using Flash.Common.ServiceResponse;
-using Flash.Features.Business.Maintenance.Servicing.Abstractions;
+using Flash.DataModel.Microplate;
 using Flash.NorvoLio.Client.Permissions;
-using Microsoft.Extensions.DependencyInjection;
+using Flash.Storages.MicroplateStore.Abstractions;
+using Talbetra.Flash.Driver.Motor;
 using Xunit;
 
 namespace Flash.UIService.Tests.Maintenance;
 
+[Collection("Config")]
 public class PrimerRollerServicingControllerTests
 {
-    private readonly (IServiceOperator Service, Recorder<IServiceOperator> Recorder) _operator = Recorder<IServiceOperator>.Create();
-    private readonly (IPrimerRollerServicingService Service, Recorder<IPrimerRollerServicingService> Recorder) _servicing = Recorder<IPrimerRollerServicingService>.Create();
-
     [Fact]
     public async Task StoreRunReturn()
     {
-        _servicing.Recorder.Answers["PrimeFilling"] = ServiceResponseCode.PrimerRollerModuleFaulted;
-        using var host = new MaintenanceHost(s => s.AddSingleton(_operator.Service).AddSingleton(_servicing.Service));
+        using var instrument = new ServicingInstrument();
+        instrument.PlaceInDrawer(1);
+        instrument.Get<IMicroplateReferenceRepository>().GetFirstOrNull(ServicingInstrument.Barcode).VelocityProfiles
+            .Add(new VelocityProfile { Uuid = "vp-1", Name = "servicing", Waypoints = new() { new FlashMotorTarget(12, 100, 500) } });
+        using var host = new MaintenanceHost(instrument.Share);
         var client = host.Client(NorvoLioPermission.Flash_Common_AdminFunctions);
+        async Task<ServiceResponseCode> Post(string route) =>
+            (ServiceResponseCode)(int)(await MaintenanceHost.Json(await client.PostAsync("api/servicing/primer-roller/" + route, null)))["code"];
 
-        var store = await MaintenanceHost.Json(await client.PostAsync("api/servicing/primer-roller/store/PLATE1", null));
-        var run = await MaintenanceHost.Json(await client.PostAsync("api/servicing/primer-roller/run/uuid-1", null));
-        await MaintenanceHost.Json(await client.PostAsync("api/servicing/primer-roller/return/PLATE1", null));
+        Assert.Equal(ServiceResponseCode.Success, await Post("store/" + ServicingInstrument.Barcode));
+        Assert.True(instrument.Modules.PrimerRoller.HasPlate());
+        Assert.Equal(ServiceResponseCode.PrimingRollingFailedVelocityProfileIsNotFound, await Post("run/vp-2"));
+        Assert.Equal(ServiceResponseCode.Success, await Post("run/vp-1"));
+        instrument.ReadSlotBase(1);
+        Assert.Equal(ServiceResponseCode.Success, await Post("return/" + ServicingInstrument.Barcode));
 
-        Assert.True((bool)store["payload"]);
-        Assert.Equal(("MovePlateToPrimer", "PLATE1"), (_operator.Recorder.Calls[0].Method, _operator.Recorder.Calls[0].Args[0]));
-        Assert.Equal((int)ServiceResponseCode.PrimerRollerModuleFaulted, (int)run["code"]);
-        Assert.False((bool)run["payload"]);
-        Assert.Equal(new[] { "PrimeFilling", "ReturnPlateFromPrimer" }, _servicing.Recorder.Calls.Select(c => c.Method));
+        Assert.True(instrument.Modules.Drawers[0].IsPlateExist(1));
+        Assert.Equal(ServiceResponseCode.SelectNoPlateSelected, await Post("return/" + ServicingInstrument.Barcode));
     }
 }
