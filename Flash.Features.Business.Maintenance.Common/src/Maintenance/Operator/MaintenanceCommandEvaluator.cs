@@ -16,7 +16,8 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Operator;
 /// <summary>
 /// The checks a maintenance command must pass before it starts, as the plate operator's command evaluator makes
 /// them: faulted modules give their fault, busy ones <see cref="ServiceResponseCode.RejectedRequestRequiredModuleBusy"/>,
-/// ones in the wrong state <see cref="ServiceResponseCode.RejectedServicingRequestWrongState"/>.
+/// ones in the wrong state <see cref="ServiceResponseCode.RejectedServicingRequestWrongState"/>. A plate sensor that
+/// could not be read gives the module's read error.
 /// </summary>
 public class MaintenanceCommandEvaluator : IMaintenanceCommandEvaluator
 {
@@ -56,19 +57,25 @@ public class MaintenanceCommandEvaluator : IMaintenanceCommandEvaluator
         });
 
     public IMaintenanceCommandEvaluator IsNoPlateInModule(IModuleWithPlate module) =>
-        Add(() => module.HasPlate(out var code) == true && code == ServiceResponseCode.Ok
-            ? module.ModuleType switch
+        Add(() => module.HasPlate(out var code) switch
+        {
+            null => code,
+            false => ServiceResponseCode.Ok,
+            true => module.ModuleType switch
             {
                 ModuleType.Cycler => ServiceResponseCode.CyclerPlateStillDetected,
                 ModuleType.PrimerRoller => ServiceResponseCode.PrimerRollerPlateStillDetected,
                 _ => ServiceResponseCode.PlateStillDetected
             }
-            : code);
+        });
 
     public IMaintenanceCommandEvaluator IsAnyPlateInModule(IModuleWithPlate module) =>
-        Add(() => module.HasPlate(out var code) != true && code == ServiceResponseCode.Ok
-            ? ServiceResponseCode.PlateNotFoundInModule
-            : code);
+        Add(() => module.HasPlate(out var code) switch
+        {
+            null => code,
+            false => ServiceResponseCode.PlateNotFoundInModule,
+            true => ServiceResponseCode.Ok
+        });
 
     public IMaintenanceCommandEvaluator IsHandReady() =>
         Add(() =>
@@ -77,9 +84,12 @@ public class MaintenanceCommandEvaluator : IMaintenanceCommandEvaluator
             if (hand.IsFaulted) return FaultOf(hand);
             if (hand.Booked) return ServiceResponseCode.RejectedRequestRequiredModuleBusy;
             if (hand.CurrentState != ModuleState.Idle) return ServiceResponseCode.SvcHandNotReady;
-            return hand.HasPlate(out var code) == true && code == ServiceResponseCode.Ok
-                ? ServiceResponseCode.HandUnexpectedPlateDetected
-                : code;
+            return hand.HasPlate(out var code) switch
+            {
+                null => code,
+                false => ServiceResponseCode.Ok,
+                true => ServiceResponseCode.HandUnexpectedPlateDetected
+            };
         });
 
     public IMaintenanceCommandEvaluator IsDrawerWithPlateReady(string barcode) =>
