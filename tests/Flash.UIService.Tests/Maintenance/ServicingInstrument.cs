@@ -74,6 +74,8 @@ internal sealed class ServicingInstrument : IDisposable
         }
 
         modules.BarcodeScanner.Initialize();
+        modules.Imager.Initialize();
+        modules.Imager.Home();
         modules.Hand.Initialize();
         modules.Hand.Home();
     }
