@@ -10,6 +10,8 @@ public static class ServiceCollectionExtensions
     {
         services.AddSingleton<IImageTransferManager, ImageTransferManager>();
         services.AddSingleton<IGripperCalibrationProgressNotifier, GripperCalibrationProgressNotifier>();
+        services.AddSingleton<IFlashErrorNotification, FlashErrorNotification>();
+        services.AddSingleton<IFlashDeviceInfoCreator, FlashDeviceInfoCreator>();
         return services;
     }
 }

@@ -794,7 +794,8 @@ namespace Flash.Common.ServiceResponse
         [System.ComponentModel.Description("None")]
         None = Ok,
 
-        // Further codes callers use.
+        // Further codes callers use. PreProcessing*/PCRProcessing*/ImageTransfer* Error..End bound the hand and primer roller,
+        // cycler and image-transfer codes that 027 reads as ranges.
         [System.ComponentModel.Description("Action cannot be completed")]
         ActionCannotBeCompleted = 20000,
 
@@ -1015,19 +1016,19 @@ namespace Flash.Common.ServiceResponse
         ImageControllerCalibrationCommandNotcreateYet = 20072,
 
         [System.ComponentModel.Description("Image transfer end")]
-        ImageTransferEnd = 20073,
+        ImageTransferEnd = 496,
 
         [System.ComponentModel.Description("Image transfer error")]
-        ImageTransferError = 20074,
+        ImageTransferError = 489,
 
         [System.ComponentModel.Description("Image transfer notification failed")]
-        ImageTransfer_NotificationFailed = 20075,
+        ImageTransfer_NotificationFailed = 493,
 
         [System.ComponentModel.Description("Image transfer process failed")]
-        ImageTransfer_ProcessFailed = 20076,
+        ImageTransfer_ProcessFailed = 494,
 
         [System.ComponentModel.Description("Image transfer unknown error")]
-        ImageTransfer_UnknownError = 20077,
+        ImageTransfer_UnknownError = 495,
 
         [System.ComponentModel.Description("Imager calibration command not found")]
         ImagerCalibrationCommandNotFound = 20078,
@@ -1159,10 +1160,10 @@ namespace Flash.Common.ServiceResponse
         NotSourceDrawerFoundPlateNotStored = 20120,
 
         [System.ComponentModel.Description("PCR processing end")]
-        PCRProcessingEnd = 20121,
+        PCRProcessingEnd = 398,
 
         [System.ComponentModel.Description("PCR processing error")]
-        PCRProcessingError = 20122,
+        PCRProcessingError = 298,
 
         [System.ComponentModel.Description("PCR processing failed")]
         PCRProcessingFailed = 20123,
@@ -1267,10 +1268,10 @@ namespace Flash.Common.ServiceResponse
         PrePCRProcessingInterrupted = 20156,
 
         [System.ComponentModel.Description("Pre processing end")]
-        PreProcessingEnd = 20157,
+        PreProcessingEnd = 297,
 
         [System.ComponentModel.Description("Pre processing error")]
-        PreProcessingError = 20158,
+        PreProcessingError = 99,
 
         [System.ComponentModel.Description("Prime and roll aborted")]
         PrimeAndRollAborted = 20159,
