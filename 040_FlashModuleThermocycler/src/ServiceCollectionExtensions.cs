@@ -15,7 +15,7 @@ namespace Flash.Module.ThermoCycler
     {
         /// <summary>
         /// Registers the two thermocycler modules (settings Thermocycler0 and Thermocycler1), each built by
-        /// <see cref="TCModuleBuilder"/> with its own hardware statistic.
+        /// <see cref="TCModuleBuilder"/> with its own hardware statistic and named after its settings.
         /// </summary>
         public static IServiceCollection ConfigureFlashModuleThermocyclerServices(this IServiceCollection services)
         {
@@ -35,8 +35,11 @@ namespace Flash.Module.ThermoCycler
             var statistics = new ThermocyclerStatisticsService(key, cache, sp.GetRequiredService<IConfigFileSaver>(),
                 sp.GetRequiredService<ISystemClock>(), logger);
 
-            return new TCModuleBuilder(settings, sp.GetRequiredService<ITeldedexDependenciesProvider>(), statistics,
+            var module = new TCModuleBuilder(settings, sp.GetRequiredService<ITeldedexDependenciesProvider>(), statistics,
                 sp.GetService<IOverUndershootFunction>(), cache, sp.GetRequiredService<IDelayer>(), logger).Build();
+            // Named after its settings, as the code that finds a cycler's settings or plate by module name reads it.
+            module.Name = moduleName;
+            return module;
         }
     }
 }

@@ -10,7 +10,9 @@ using Flash.Common.Services.RemovableDisk;
 using Flash.Common.Services.RemovableDisk.Abstractions;
 using Flash.Common.Services.SystemInfo;
 using Flash.Common.Services.SystemInfo.Abstractions;
+using Flash.Utils.Serialization.Json;
 using Flash.Utils.Time;
+using Flash.Utils.Time.PeriodicTimer;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Talbetra.Flash.Common.Linux.Processes;
@@ -21,14 +23,16 @@ public static class FlashCommonServicesServiceCollectionExtensions
 {
     /// <summary>
     /// The common services: system information and device name, the logged-in user (one for the whole program),
-    /// software restart, removable disk, journal logs, the hardware info over the built modules, and the clock and
-    /// process launcher they use.
+    /// software restart, removable disk, journal logs, the hardware info over the built modules, and the clock, timers and
+    /// process launcher they use, and the JSON converter the NorvoLio and Suite clients take.
     /// </summary>
     public static IServiceCollection AddFlashCommonServices(this IServiceCollection services)
     {
         services.TryAddSingleton<ISystemClock, SystemClock>();
         services.TryAddSingleton<IDelayer, Delayer>();
+        services.TryAddSingleton<IPeriodicTimerCreator, PeriodicTimerCreator>();
         services.TryAddSingleton<IProcessLauncher, ProcessLauncher>();
+        services.TryAddSingleton<IJsonConverter, JsonConverter>();
 
         services.AddSingleton<ISystemInformationProvider, SystemInformationProvider>();
         services.AddSingleton<ISystemService, SystemService>();

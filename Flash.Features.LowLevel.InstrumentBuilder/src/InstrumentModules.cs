@@ -55,8 +55,11 @@ internal sealed class InstrumentModules : IInstrumentModules
         {
             var settings = cache.GetConfigCacheItem<DrawerModuleSettings>(keys.drawer);
             var slotsStatus = cache.GetConfigCacheItem<DrawerSlotsStatus>(keys.slotsStatus);
-            return (IDrawerModule)new DrawerModuleBuilder(settings, slotsStatus, dependencies, settings.SlotSettings.Count,
+            var drawer = new DrawerModuleBuilder(settings, slotsStatus, dependencies, settings.SlotSettings.Count,
                 illuminatorConfig, cache, logger, services.GetRequiredService<IConfigFileSaver>(), delayer).Build();
+            // Named after its settings (Drawer0, Drawer1), as the code that finds a drawer's settings by module name reads it.
+            drawer.Name = keys.drawer.ToString();
+            return (IDrawerModule)drawer;
         }).ToArray();
 
         Imager = new ImagerModuleBuilder(services.GetRequiredService<ISystemInformationProvider>(), dependencies,

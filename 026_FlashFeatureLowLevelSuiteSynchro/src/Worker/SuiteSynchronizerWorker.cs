@@ -30,21 +30,22 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core.Worker
             _logger = logger;
         }
 
-        public async Task<bool> RunOnceAsync(CancellationToken cancellationToken)
+        public async Task RunOnceAsync(CancellationToken cancellationToken)
         {
-            var hadWork = await _activitySynchronizer.RunAsync(cancellationToken);
-            return await SendAuditTrailEventsAsync() || hadWork;
+            await _activitySynchronizer.RunAsync(cancellationToken);
+            await SendAuditTrailEventsAsync();
         }
 
+        // ActivitySynchronizer.RunAsync answers true whenever the Suite was reachable, work or not: the worker waits
+        // between rounds either way.
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
             _logger.LogDebug("Suite synchronizer worker started.");
             while (!stoppingToken.IsCancellationRequested)
             {
-                bool hadWork;
                 try
                 {
-                    hadWork = await RunOnceAsync(stoppingToken);
+                    await RunOnceAsync(stoppingToken);
                 }
                 catch (OperationCanceledException) when (stoppingToken.IsCancellationRequested)
                 {
@@ -53,28 +54,24 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core.Worker
                 catch (Exception ex)
                 {
                     _logger.LogException("Suite synchronizer worker - error occurred.", ex);
-                    hadWork = false;
                 }
 
-                if (!hadWork)
+                try
                 {
-                    try
-                    {
-                        await Task.Delay(IDLE_DELAY, stoppingToken);
-                    }
-                    catch (OperationCanceledException)
-                    {
-                        break;
-                    }
+                    await Task.Delay(IDLE_DELAY, stoppingToken);
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
                 }
             }
         }
 
-        private async Task<bool> SendAuditTrailEventsAsync()
+        private async Task SendAuditTrailEventsAsync()
         {
             if (!_suiteConnectionStatus.IsConnected)
             {
-                return false;
+                return;
             }
 
             using var scope = _scopeFactory.CreateScope();
@@ -88,8 +85,6 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core.Worker
                     await syncTaskRepository.ChangeStateAsync(task.GetId(), SynchronizationStatusEnum.TransferredToServer);
                 }
             }
-
-            return tasks.Count > 0;
         }
     }
 }
