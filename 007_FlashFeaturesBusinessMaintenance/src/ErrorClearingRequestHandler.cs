@@ -3,7 +3,6 @@ using Flash.Module.Drawer;
 using Flash.Module.Hand;
 using Flash.Module.PrimerRoller;
 using Flash.Module.Thermocycler;
-using Flash.Features.LowLevel.Logging.Abstractions.Enums;
 using Microsoft.Extensions.Caching.Memory;
 using Flash.Module.Imager;
 using Flash.Features.LowLevel.ApplicationLifecycle.Core.Interfaces;
@@ -304,7 +303,7 @@ public class ErrorClearingRequestHandler : IErrorClearingRequestHandler
 
         foreach (var drawerModule in _hardwareInfo.DrawerModules)
         {
-            if (drawerModule.Slots.Any(s => s.Status != DrawerSlotState.Empty))
+            if (drawerModule.Slots.Any(s => s.Status != ServiceResponseCode.Ok))
             {
                 hasDrawerModuleLoadedHolders = true;
                 break;
@@ -391,7 +390,7 @@ public class ErrorClearingRequestHandler : IErrorClearingRequestHandler
 
         foreach (var drawer in drawers)
         {
-            if (drawer.Slots.Any(s => s.Status != DrawerSlotState.Empty))
+            if (drawer.Slots.Any(s => s.Status != ServiceResponseCode.Ok))
             {
                 faultedModules.Add(drawer);
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Flash.DataModel.Modules;
 using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
 
 namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands;
@@ -6,7 +7,7 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands;
 /// <summary>
 /// An instrument test command booking the modules it tests: its task, its reports so far, and its abort.
 /// </summary>
-internal interface IInstrumentTestCommand
+internal interface IInstrumentTestCommand : ICommand
 {
     InstrumentTestsTask CurrentTask { get; }
 

@@ -8,7 +8,6 @@ using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.DataModel.Tasks;
 using Flash.Features.Business.Maintenance.SelfTesting.Abstractions;
-using Flash.Features.Business.Maintenance.SelfTesting.Core.Exceptions;
 using Flash.Features.Business.PlateProcessing.Operator.Commands;
 using Flash.Infrastructure.Messaging.Abstractions;
 using Flash.Module.BarcodeScanner.Abstractions;
@@ -24,7 +23,7 @@ using Flash.Storages.Cache.Abstractions.Extensions;
 
 namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.PresenceSensorCheckCommand
 {
-    internal sealed class PresenceSensorCheckCommand : CommandBaseWithHandMovement<InstrumentTestsTask, IInstrumentTestNotifier>, ISensorCheckCommand
+    internal sealed class PresenceSensorCheckCommand : CommandBaseWithHandMovement<InstrumentTestsTask, IInstrumentTestNotifier>, ISensorCheckCommand, IInstrumentTestCommand
     {
         private const string INFINITY_SYMBOL = "∞";
 
