@@ -512,7 +512,7 @@ namespace Flash.Module.Thermocycler
         {
             _logger.LogDebug($"Module, {Name} REQ ");
 
-            resultCode = ServiceResponseCode.Unknown;
+            resultCode = ServiceResponseCode.Ok;
 
             bool? plateExists = null;
 

@@ -22,7 +22,7 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.ModulesS
     /// <summary>
     /// Runs the modules' own self tests one after the other, quick or extended as the task says, with every tested
     /// module booked by it. The plate the hand holds is first stored to the drawer slot the task names.
-    /// Each report is kept in the task and passed on to the notifier.
+    /// Each report is kept in the task and passed on to the notifier; the modules are free again when the last one goes out.
     /// </summary>
     internal sealed class ModulesSelfTestsCommand : CommandBaseWithHandMovement<InstrumentTestsTask, IInstrumentTestNotifier>,
         IInstrumentTestCommand, IProgress<InstrumentTestReport>
@@ -119,6 +119,7 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.ModulesS
             finally
             {
                 _logger.LogInfo("End.");
+                BookModules(null);
                 if (cancellationToken.IsCancellationRequested) {
                     SendProgressReport("[SelfTest] Self Test Stopped.", InstrumentTestReportType.Aborted);
                     CommandTask.State = TaskState.Aborted;
@@ -129,8 +130,6 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.ModulesS
                     SendProgressReport("[SelfTest] Self Test Completed.", InstrumentTestReportType.Finished);
                     CommandTask.State = TaskState.Completed;
                 }
-
-                BookModules(null);
             }
         }
 

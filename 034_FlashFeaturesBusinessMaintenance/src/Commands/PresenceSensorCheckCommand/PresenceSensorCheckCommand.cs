@@ -150,8 +150,8 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.Presence
                     preReqPass = false;
                 }
 
-                // Drawer Module that has CurrentState different than Retracked
-                if (_drawerModules.Any(dm => dm.CurrentState != DrawerModuleState.Retracked)) {
+                // Drawer Module that has CurrentState different than Homed (the drawer module's retracted state)
+                if (_drawerModules.Any(dm => dm.CurrentState != DrawerModuleState.Homed)) {
                     SendProgressReport($"[SensorCheck] Unable to start due to one of the drawer is not retracted.", InstrumentTestReportType.Error);
                     SendProgressReport($"[SensorCheck] Please retract the drawer(s) and try again.", InstrumentTestReportType.Error);
                     preReqPass = false;
