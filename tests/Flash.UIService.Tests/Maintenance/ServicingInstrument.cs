@@ -1,7 +1,5 @@
 using Flash.Common.Services.HardwareInfo.Abstractions;
-using Flash.Common.Services.Registrations;
 using Flash.Driver;
-using Flash.Features.Business.HardwareStatistics.Registrations;
 using Flash.Features.Business.LabwareFiles.Abstractions;
 using Flash.Features.Business.Maintenance.Calibration.Abstractions;
 using Flash.Features.Business.Maintenance.Common;
@@ -14,15 +12,9 @@ using Flash.Features.Business.Maintenance.Servicing.Core.PrimerRoller;
 using Flash.Features.Business.Maintenance.Servicing.Core.Thermocycler;
 using Flash.Features.Business.SuiteConnectionConfigurator.Registrations;
 using Flash.Features.LowLevel.InstrumentBuilder.Abstractions;
-using Flash.Features.LowLevel.InstrumentBuilder.Registrations;
-using Flash.Infrastructure.DeviceAdapters.Registrations;
-using Flash.Infrastructure.Messaging.Registrations;
-using Flash.Module.ThermoCycler;
 using Flash.Storages.PlateStore.Abstractions;
 using Flash.Storages.Registrations;
-using log4net;
 using Microsoft.Extensions.DependencyInjection;
-using Talbetra.Flash.Common.Logger;
 using Talbetra.Flash.Driver.Sensor;
 
 namespace Flash.UIService.Tests.Maintenance;
@@ -38,46 +30,20 @@ internal sealed class ServicingInstrument : IDisposable
 
     public ServicingInstrument()
     {
-        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
-        var s = new ServiceCollection();
-        s.AddSingleton<ICSWLogger>(new CSWLogger(LogManager.GetLogger(typeof(ServicingInstrument))));
-        s.AddMemoryCache().AddFlashCommonServices().AddCacheService();
-        s.ConfigureFlashDriverServices();
-        s.AddDeviceAdapters();
-        s.AddModulesStatistics();
-        s.ConfigureFlashModuleThermocyclerServices();
-        s.AddInstrumentBuilderRegistration().AddPlateStore().AddMicroplateStore().AddMessaging().AddSuiteConnectionConfigurator();
-        s.AddSingleton<IMaintenanceCommandContainer, MaintenanceCommandContainer>();
-        s.AddTransient<IMaintenanceCommandEvaluator, MaintenanceCommandEvaluator>();
-        s.AddTransient<IPrimerRollerServicingService, PrimerRollerServicingService>();
-        s.AddTransient<IThermocyclerServicingService, ThermocyclerServicingService>();
-        s.AddTransient<IErrorClearingService, ErrorClearingService>();
-        s.AddSingleton<IServiceOperator, ServiceOperator>().AddSingleton<ServicingService>();
-        s.AddSingleton(Imager.Service).AddSingleton(Recorder<IHandToModuleCalibrationService>.Create().Service)
-            .AddSingleton(Recorder<IServiceOperatorHelper>.Create().Service);
-        Provider = s.BuildServiceProvider();
-        Get<IInstrumentFunctionLifecycleService>().Initialize();
+        Provider = SimulatedInstrument.Start(s =>
+        {
+            s.AddMicroplateStore().AddSuiteConnectionConfigurator();
+            s.AddSingleton<IMaintenanceCommandContainer, MaintenanceCommandContainer>();
+            s.AddTransient<IMaintenanceCommandEvaluator, MaintenanceCommandEvaluator>();
+            s.AddTransient<IPrimerRollerServicingService, PrimerRollerServicingService>();
+            s.AddTransient<IThermocyclerServicingService, ThermocyclerServicingService>();
+            s.AddTransient<IErrorClearingService, ErrorClearingService>();
+            s.AddSingleton<IServiceOperator, ServiceOperator>().AddSingleton<ServicingService>();
+            s.AddSingleton(Imager.Service).AddSingleton(Recorder<IHandToModuleCalibrationService>.Create().Service)
+                .AddSingleton(Recorder<IServiceOperatorHelper>.Create().Service);
+        });
         Get<IMicroplateReferenceRepositoryUpdater>().UpdateFromFiles();
-        var modules = Get<IInstrumentModules>();
-        foreach (var drawer in modules.Drawers)
-        {
-            drawer.Initialize();
-            drawer.Home();
-        }
-
-        modules.PrimerRoller.Initialize();
-        modules.PrimerRoller.Home();
-        foreach (var tc in modules.TCModules)
-        {
-            tc.Initialize();
-            tc.Home();
-        }
-
-        modules.BarcodeScanner.Initialize();
-        modules.Imager.Initialize();
-        modules.Imager.Home();
-        modules.Hand.Initialize();
-        modules.Hand.Home();
+        Modules.BarcodeScanner.Initialize();
     }
 
     public (IImagerCalibrationService Service, Recorder<IImagerCalibrationService> Recorder) Imager { get; } =

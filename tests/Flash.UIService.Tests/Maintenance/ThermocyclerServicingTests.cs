@@ -13,7 +13,7 @@ public class ThermocyclerServicingTests
         using var instrument = new ServicingInstrument();
         instrument.PlaceInDrawer(2);
         var service = instrument.Get<IThermocyclerServicingService>();
-        var cycler = instrument.Modules.TCModules[0];
+        var cycler = instrument.Modules.TCModules[1];
 
         Assert.Equal(ServiceResponseCode.Success, await service.MovePlateToCyclerAsync(ServicingInstrument.Barcode, cycler.Name));
         Assert.True(cycler.HasPlate());
