@@ -7,7 +7,9 @@ public static class ImagingPositionServiceCollectionExtensions
 {
     public static IServiceCollection AddImagingPositionFeature(this IServiceCollection services)
     {
-        services.AddSingleton<IImagingHandPositionService, ImagingHandPositionService>();
+        services.AddSingleton<ImagingHandPositionService>();
+        services.AddSingleton<IImagingHandPositionService>(sp => sp.GetRequiredService<ImagingHandPositionService>());
+        services.AddSingleton<IHandCameraTuningService>(sp => sp.GetRequiredService<ImagingHandPositionService>());
         return services;
     }
 }

@@ -10,7 +10,7 @@ namespace Flash.Features.LowLevel.ImagingPosition;
 /// Maps plate positions to hand positions with the plane (hand = a * plateX + b * plateY + c, for X, Y
 /// and Z each) that fits the taught corners of the hand camera tuning best (least squares).
 /// </summary>
-public sealed class ImagingHandPositionService : IImagingHandPositionService
+public sealed class ImagingHandPositionService : IImagingHandPositionService, IHandCameraTuningService
 {
     private readonly ICacheService _cacheService;
     private readonly ICSWLogger _logger;
@@ -38,6 +38,14 @@ public sealed class ImagingHandPositionService : IImagingHandPositionService
 
         double Apply(double[] c) => c[0] * wellPositionAtPlate.X + c[1] * wellPositionAtPlate.Y + c[2];
         return new Position3D(Apply(coefficients[0]), Apply(coefficients[1]), Apply(coefficients[2]));
+    }
+
+    public void ReCalculateTransformationMatrix()
+    {
+        lock (_sync)
+        {
+            _coefficients = Fit();
+        }
     }
 
     private double[][] Fit()

@@ -4,7 +4,7 @@ using Flash.DataModel;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.DataModel.Tasks;
-using Flash.DataModel.Utils.Extensions;
+using Flash.Features.Business.Maintenance.ExchangeRoller.Abstractions;
 using Flash.Driver.TwoStateArm;
 using Flash.Features.Business.InternalReporting.Abstractions;
 using Flash.Features.Business.Maintenance.Calibration.Abstractions;

@@ -10,5 +10,6 @@ public enum SpinCameraParamDirection
     Current,
     Negative,
     Positive,
-    Rewind
+    Rewind,
+    Down
 }

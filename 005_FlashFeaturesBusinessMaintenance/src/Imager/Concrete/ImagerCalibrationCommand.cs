@@ -27,7 +27,6 @@ using Flash.Module.Thermocycler;
 using Flash.Storages.Cache.Abstractions;
 using Flash.Infrastructure.Messaging.Abstractions;
 using Flash.Storages.Cache.Abstractions.Extensions;
-using Flash.Module.Common.Extensions;
 using Flash.Storages.PlateStore.Abstractions;
 using Flash.Configuration;
 using Flash.Configuration.Microplate;
@@ -39,7 +38,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Imager.Concrete
     /// Imager calibration operations.
     /// </summary>
     public class ImagerCalibrationCommand
-        : CommandBaseWithHandMovement<ImagerCalibrationTask, ITriggerNotifier>, IPullOutModuleName
+        : CommandBaseWithHandMovement<ImagerCalibrationTask, ITriggerNotifier>, IPullOutModuleName, ICommand
     {
         private readonly string _logPrefix = "Imager calibration:";
         private readonly AFSettings _afSetting;

@@ -12,7 +12,7 @@ using Talbetra.Flash.Driver.Motor;
 namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Concrete
 {
     public class PrimerFillingCalibrationCommand : CommandBase<PrimerFillingCalibrationTask, ICommandNotifier>,
-        IAbortableCommand
+        IAbortableCommand, ICommand
     {
         private readonly IPrimerRollerModule _primerRollerModule;
         private readonly ManualResetEvent _waitForCommandProcess;

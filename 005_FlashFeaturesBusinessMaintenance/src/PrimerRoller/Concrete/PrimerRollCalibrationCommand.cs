@@ -7,16 +7,13 @@ using Flash.Module.PrimerRoller;
 using Flash.Features.Business.PlateProcessing.Operator.Commands;
 using Talbetra.Flash.Common.Logger;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Notifiers;
-using Flash.Features.Business.PlateProcessing.Operator.Commands.Notifiers.PlatePosition;
-using Flash.Features.Business.PlateProcessing.Operator.Commands.Notifiers.RollCalibration;
-using Flash.Features.Business.PlateProcessing.Operator.Commands.Progresses;
 using Talbetra.Flash.Driver.Arm;
 
 namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Concrete
 {
     public class PrimerRollCalibrationCommand :
         CommandBase<PrimerRollCalibrationTask, ICommandNotifier>,
-        IAbortableCommand
+        IAbortableCommand, ICommand
     {
         private readonly IPrimerRollerModule _primerRollerModule;
         private readonly string _logPrefix = "Primer Roller roll calibration:";
