@@ -21,6 +21,7 @@ namespace Flash.Configuration.Sequence
             {
                 "SequenceMove" => jObject.ToObject<SequenceMotorMove>(),
                 nameof(SequenceTwoStateMove) => jObject.ToObject<SequenceTwoStateMove>(),
+                nameof(SequenceMultiAxisArmMove) => jObject.ToObject<SequenceMultiAxisArmMove>(),
                 nameof(SequenceMovePlateConditional) => jObject.ToObject<SequenceMovePlateConditional>(),
                 nameof(SequenceWait) => jObject.ToObject<SequenceWait>(),
                 _ => throw new NotImplementedException()
