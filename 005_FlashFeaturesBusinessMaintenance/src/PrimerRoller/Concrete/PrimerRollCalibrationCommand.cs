@@ -49,7 +49,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Conc
                     _logger.LogInfo($"{_logPrefix} start requested");
 
                     if (!_aborted) position = Calibrate();
-                    CommandTask.State = _aborted ? TaskState.Abort : TaskState.Complete;
+                    CommandTask.State = _aborted ? TaskState.Abort : TaskState.Successful;
                 }
                 catch (Exception e)
                 {
@@ -80,7 +80,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Conc
             try
             {
                 var primerMotor = _primerRollerModule.PressureArm.PressureMotor;
-                _primerRollerModule.PressureArm.Home(ArmAxes.Axis1, true);
+                _primerRollerModule.PressureArm.Home(ArmAxes.Z, true);
 
                 var home = primerMotor.Position;
                 var basehome = primerMotor.BasePressureMotor.Position;

@@ -1,0 +1,214 @@
+using Flash.Common.Services.HardwareInfo.Abstractions;
+using Flash.Common.Services.Registrations;
+using Flash.Common.ServiceResponse;
+using Flash.Configuration.Sequence;
+using Flash.DataModel.Tasks;
+using Flash.Driver;
+using Flash.Features.Business.HardwareStatistics.Registrations;
+using Flash.Features.Business.InternalReporting.Abstractions;
+using Flash.Features.Business.Maintenance.Calibration.Abstractions;
+using Flash.Features.Business.Maintenance.Calibration.Core.Hand;
+using Flash.Features.Business.Maintenance.Calibration.Core.Hand.Concrete;
+using Flash.Features.Business.Maintenance.Calibration.Core.Imager;
+using Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller;
+using Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Concrete;
+using Flash.Features.Business.Maintenance.Common;
+using Flash.Features.Business.Maintenance.Common.Maintenance.Operator;
+using Flash.Features.LowLevel.AuditTrail.Abstractions;
+using Flash.Features.LowLevel.AutoFocus.Abstractions;
+using Flash.Features.LowLevel.ImagingPosition.Abstractions;
+using Flash.Features.LowLevel.InstrumentBuilder.Abstractions;
+using Flash.Features.LowLevel.InstrumentBuilder.Registrations;
+using Flash.Infrastructure.DeviceAdapters.Registrations;
+using Flash.Infrastructure.Messaging.Abstractions;
+using Flash.Module.ThermoCycler;
+using Flash.NorvoLio.Client.Permissions;
+using Flash.Storages.Cache.Abstractions;
+using Flash.Storages.MicroplateStore.Abstractions;
+using Flash.Storages.PlateStore.Abstractions;
+using Flash.UIService.Tests.Storages;
+using Microsoft.Extensions.DependencyInjection;
+using Talbetra.Flash.Driver.Sensor;
+using Xunit;
+
+namespace Flash.UIService.Tests.Maintenance;
+
+/// <summary>
+/// The calibration services on the simulated instrument (modules built from the shipped Config, fake bus), behind
+/// their controllers. Files a save writes into the output's Config are put back afterwards.
+/// </summary>
+[Collection("Config")]
+public sealed class CalibrationServicesTests : IDisposable
+{
+    private static readonly string Config = Path.Combine(AppContext.BaseDirectory, "Config");
+    private readonly Dictionary<string, string?> _files = new();
+    private readonly (IAuditTrailService Service, Recorder<IAuditTrailService> Recorder) _audit = Recorder<IAuditTrailService>.Create();
+    private readonly ServiceProvider _instrument = StorageFixture.Services(s =>
+    {
+        s.AddMemoryCache();
+        s.AddFlashCommonServices();
+        s.ConfigureFlashDriverServices();
+        s.AddDeviceAdapters();
+        s.AddModulesStatistics();
+        s.ConfigureFlashModuleThermocyclerServices();
+        s.AddInstrumentBuilderRegistration();
+        s.AddSingleton<IMaintenanceCommandContainer, MaintenanceCommandContainer>();
+    });
+
+    public CalibrationServicesTests()
+    {
+        Keep("Sequences/Hand/StoreToPrimerRoller.sequence", "Sequences/Hand/RetrieveFromPrimerRoller.sequence",
+            "Sequences/PrimerRoller/RollCalibration.sequence");
+        _instrument.GetRequiredService<IInstrumentFunctionLifecycleService>().Initialize();
+    }
+
+    private IInstrumentModules Modules => _instrument.GetRequiredService<IInstrumentModules>();
+
+    private IMaintenanceCommandContainer Commands => _instrument.GetRequiredService<IMaintenanceCommandContainer>();
+
+    [Fact]
+    public async Task HandTaughtAtThePrimerRollerIsSavedThroughTheCache()
+    {
+        Modules.Hand.Initialize();
+        Modules.Hand.Home();
+        ((SensorSimulator<bool>)Modules.Hand.TeachingSensor.BaseSensor).SetValue(true);
+        var progress = Recorder<IGripperCalibrationProgressNotifier>.Create();
+        using var host = Host(s =>
+        {
+            s.AddSingleton(progress.Service);
+            s.AddSingleton(Recorder<IImagerCalibrationService>.Create().Service);
+            s.AddSingleton(Recorder<ITransportLockCalibrationService>.Create().Service);
+            s.AddSingleton<HandTeachingOffsetService>();
+            s.AddSingleton<IHandTeachingSettingsService, HandTeachingSettingsService>();
+            s.AddTransient<IHandToModuleCalibrationService, HandToModuleCalibrationService>();
+            s.AddTransient<IHandGripperCalibrationService, HandGripperCalibrationService>();
+        });
+        var client = host.Client(NorvoLioPermission.ManagementWorklistWrite);
+
+        var started = await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/sequence/primer/PrimerRoller", null));
+        await Until(() => Commands.GetCommand<GripperCalibrationCommand>()!.CurrentTask.State == TaskState.Completed);
+        var saved = await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/save", null));
+
+        Assert.Equal((int)ServiceResponseCode.Success, (int)started["code"]);
+        Assert.True((bool)saved["payload"]);
+        var store = Cache.GetSequenceCacheItem<ModuleSequence>(SequenceCacheKey.HandSequencesStoreToPrimerRoller);
+        Assert.Equal(new[] { "150,120,0", "150,120,50", "150,120,0" }, store.Sequences.OfType<SequenceMultiAxisArmMove>().Select(m => m.PositionXYZR));
+        Assert.Equal(6, progress.Recorder.Calls.Count);
+        Assert.Equal(2, _audit.Recorder.Calls.Count);
+        Assert.Null(Commands.GetCommand<GripperCalibrationCommand>());
+    }
+
+    [Fact]
+    public async Task PrimerRollCalibrationIsSavedButFillingWithoutAMotorSkipIsNot()
+    {
+        var primer = Modules.PrimerRoller;
+        primer.Initialize();
+        primer.Home();
+        primer.UnClamp();
+        primer.Clamp();
+        ((SensorSimulator<bool>)Modules.PrimerRoller.PlatePresenceSensor.BaseSensor).SetValue(true);
+        var roll = ActivatorUtilities.CreateInstance<PrimerRollCalibrationService>(_instrument);
+        var filling = ActivatorUtilities.CreateInstance<PrimerFillingCalibrationService>(_instrument);
+        using var host = Host(s => s.AddSingleton<IPrimerRollCalibrationService>(roll).AddSingleton<IPrimerFillingCalibrationService>(filling));
+        var client = host.Client(NorvoLioPermission.Flash_Common_AdminFunctions);
+
+        Assert.Equal(ServiceResponseCode.Success, roll.StartCalibration());
+        await Until(() => Commands.GetCommand<PrimerRollCalibrationCommand>()!.CurrentTask.State != TaskState.Started);
+        Assert.Equal(ServiceResponseCode.Success, filling.StartCalibration());
+        await Until(() => Commands.GetCommand<PrimerFillingCalibrationCommand>()!.CurrentTask.State != TaskState.Started);
+        var status = (await MaintenanceHost.Json(await client.GetAsync("api/calibration/primer/status")))["payload"]!;
+        var savedRoll = await MaintenanceHost.Json(await client.PostAsync("api/calibration/primer/save/roll", null));
+        var savedFilling = await MaintenanceHost.Json(await client.PostAsync("api/calibration/primer/save/filling", null));
+
+        Assert.True((bool)status["isRollCalibrating"]);
+        Assert.True((bool)status["isPlateDetected"]);
+        Assert.Equal((int)ServiceResponseCode.PrimerFillingMotorSkipFailed, (int)status["fillingStatus"]);
+        var rollResult = (double)status["rollResult"];
+        Assert.True((bool)savedRoll["payload"]);
+        Assert.Equal((int)ServiceResponseCode.CalibrationCommandNotSuccessful, (int)savedFilling["code"]);
+        var move = (SequenceMotorMove)Cache.GetSequenceCacheItem<ModuleSequence>(SequenceCacheKey.PrimerRollerRollCalibration).Sequences.Single();
+        Assert.Equal(rollResult, move.Position, 3);
+        Assert.Single(_audit.Recorder.Calls);
+    }
+
+    [Fact]
+    public async Task ImagerCameraIsSetButTheArmWaitsForACalibrationPlate()
+    {
+        var imager = Modules.Imager;
+        imager.Initialize();
+        imager.Home();
+        using var host = Host(s =>
+        {
+            s.AddSingleton(Recorder<IMicroplateReferenceRepository>.Create().Service);
+            s.AddSingleton(Recorder<IBarcodesTracker>.Create().Service);
+            s.AddSingleton(Recorder<IMessageBus>.Create().Service);
+            s.AddSingleton(Recorder<ICameraAutoFocusService>.Create().Service);
+            s.AddSingleton(Recorder<IImagingHandPositionService>.Create().Service);
+            s.AddSingleton(Recorder<IHandCameraTuningService>.Create().Service);
+            s.AddSingleton(_ => _instrument.GetRequiredService<Flash.Common.Services.SystemInfo.Abstractions.ISystemInformationProvider>());
+            s.AddTransient<IImagerCalibrationService, ImagerCalibrationService>();
+        });
+        var client = host.Client(NorvoLioPermission.Flash_Common_AdminFunctions);
+        var exposure = Math.Round(imager.MinExposureDuration + 1, 2);
+
+        var exposed = await MaintenanceHost.Json(await client.PostAsync(FormattableString.Invariant($"api/calibration/imager/setting/exposure/{exposure}"), null));
+        var gained = await MaintenanceHost.Json(await client.PostAsync(FormattableString.Invariant($"api/calibration/imager/setting/gain/{imager.MinGain}"), null));
+        var moved = await MaintenanceHost.Json(await client.PostAsync("api/calibration/imager/arm/move", MaintenanceHost.Body(new { X = 10, Y = 10, Z = 10 })));
+        var picked = await MaintenanceHost.Json(await client.PostAsync("api/calibration/imager/pick/UNKNOWN-1", null));
+
+        Assert.Equal((int)ServiceResponseCode.Ok, (int)exposed["code"]);
+        Assert.Equal((int)ServiceResponseCode.Ok, (int)gained["code"]);
+        Assert.Equal(exposure, imager.GetCaptureExposure(), 3);
+        Assert.Equal(imager.MinGain, imager.GetCaptureGain(), 3);
+        Assert.Equal((int)ServiceResponseCode.ImageControllerCalibrationCommandNotcreateYet, (int)moved["code"]);
+        Assert.Equal((int)ServiceResponseCode.NotSourceDrawerFoundPlateNotStored, (int)picked["code"]);
+    }
+
+    public void Dispose()
+    {
+        _instrument.GetRequiredService<IInstrumentFunctionLifecycleService>().Shutdown();
+        _instrument.Dispose();
+        foreach (var (path, content) in _files)
+        {
+            if (content == null)
+            {
+                File.Delete(path);
+            }
+            else
+            {
+                File.WriteAllText(path, content);
+            }
+        }
+    }
+
+    private ICacheService Cache => _instrument.GetRequiredService<ICacheService>();
+
+    private MaintenanceHost Host(Action<IServiceCollection> services) => new(s =>
+    {
+        foreach (var type in new[] { typeof(IInstrumentModules), typeof(IHardwareInfo), typeof(ICacheService), typeof(IConfigFileSaver), typeof(IMaintenanceCommandContainer) })
+        {
+            s.AddSingleton(type, _ => _instrument.GetRequiredService(type));
+        }
+
+        s.AddSingleton(_audit.Service);
+        services(s);
+    });
+
+    private void Keep(params string[] files)
+    {
+        foreach (var file in files.Select(f => Path.Combine(Config, f)))
+        {
+            _files[file] = File.Exists(file) ? File.ReadAllText(file) : null;
+        }
+    }
+
+    private static async Task Until(Func<bool> done)
+    {
+        for (var i = 0; i < 600 && !done(); i++)
+        {
+            await Task.Delay(50);
+        }
+
+        Assert.True(done());
+    }
+}
