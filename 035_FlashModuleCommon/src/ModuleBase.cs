@@ -27,7 +27,7 @@ namespace Flash.Module.Common
       _logger = logger;
       CurrentState = default;
 
-      bool hasId = moduleType == ModuleType.Column || moduleType == ModuleType.Gripper;
+      bool hasId = moduleType == ModuleType.Column || moduleType == ModuleType.Gripper || moduleType == ModuleType.Drawer;
       Name = hasId ? $"{moduleType}{id}" : moduleType.ToString();
       FriendlyName = hasId ? $"{moduleType} [{id + 1}]" : moduleType.ToString();
       FriendlyName = FriendlyName.ToUpperInvariant();

@@ -98,7 +98,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Hand
                 return ServiceResponseCode.CommandAlreadyBooked;
             }
 
-            if (!(!module.Booked && module.CurrentState == DrawerModuleState.PlateInDrawer) || !_handModule.Free)
+            if (!(!module.Booked && module.CurrentState == DrawerModuleState.Homed) || !_handModule.Free)
             {
                 return ServiceResponseCode.CannotRunUiCommandWhenRunningProtocol;
             }

@@ -109,7 +109,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Imager
                 if (!ValidationHelper.AreModulesHealthy(new IModule[] { _handModule, _imagerModule }
                     , out var responseCode)) return responseCode;
                 if (_handModule.Booked || _imagerModule.Booked || Array.Exists(_drawerModules, e => e.Booked) ||
-                    Array.Exists(_drawerModules, e => (e.CurrentState != DrawerModuleState.Initialized))) return ServiceResponseCode.MovePlateDestinationNotAvailable;
+                    Array.Exists(_drawerModules, e => (e.CurrentState != DrawerModuleState.Homed))) return ServiceResponseCode.MovePlateDestinationNotAvailable;
 
                 var plateInfo = new PlateInfo(barcode, microplateReference, null, source);
 

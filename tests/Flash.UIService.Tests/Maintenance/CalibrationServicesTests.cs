@@ -57,7 +57,7 @@ public sealed class CalibrationServicesTests : IDisposable
 
     public CalibrationServicesTests()
     {
-        Keep("Sequences/Hand/StoreToPrimerRoller.sequence", "Sequences/Hand/RetrieveFromPrimerRoller.sequence",
+        Keep("Sequences/Hand/StoreToDrawer1Slot1.sequence", "Sequences/Hand/RetrieveFromDrawer1Slot1.sequence", "Sequences/Hand/ScanDrawer1Slot1.sequence",
             "Sequences/PrimerRoller/RollCalibration.sequence");
         _instrument.GetRequiredService<IInstrumentFunctionLifecycleService>().Initialize();
     }
@@ -67,10 +67,12 @@ public sealed class CalibrationServicesTests : IDisposable
     private IMaintenanceCommandContainer Commands => _instrument.GetRequiredService<IMaintenanceCommandContainer>();
 
     [Fact]
-    public async Task HandTaughtAtThePrimerRollerIsSavedThroughTheCache()
+    public async Task HandTaughtAtADrawerSlotIsSavedThroughTheCache()
     {
         Modules.Hand.Initialize();
         Modules.Hand.Home();
+        Modules.Drawers[0].Initialize();
+        Modules.Drawers[0].Home();
         ((SensorSimulator<bool>)Modules.Hand.TeachingSensor.BaseSensor).SetValue(true);
         var progress = Recorder<IGripperCalibrationProgressNotifier>.Create();
         using var host = Host(s =>
@@ -85,16 +87,16 @@ public sealed class CalibrationServicesTests : IDisposable
         });
         var client = host.Client(NorvoLioPermission.ManagementWorklistWrite);
 
-        var started = await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/sequence/primer/PrimerRoller", null));
+        var started = await MaintenanceHost.Json(await client.PostAsync($"api/calibration/hand/sequence/drawer/{Modules.Drawers[0].Name}/0", null));
         await Until(() => Commands.GetCommand<GripperCalibrationCommand>()!.CurrentTask.State == TaskState.Completed);
         var saved = await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/save", null));
 
         Assert.Equal((int)ServiceResponseCode.Success, (int)started["code"]);
         Assert.True((bool)saved["payload"]);
-        var store = Cache.GetSequenceCacheItem<ModuleSequence>(SequenceCacheKey.HandSequencesStoreToPrimerRoller);
-        Assert.Equal(new[] { "150,120,0", "150,120,50", "150,120,0" }, store.Sequences.OfType<SequenceMultiAxisArmMove>().Select(m => m.PositionXYZR));
+        var store = Cache.GetSequenceCacheItem<ModuleSequence>(SequenceCacheKey.HandSequencesStoreToDrawer1Slot1);
+        Assert.Equal(new[] { "50,20,0", "50,20,50", "50,20,0" }, store.Sequences.OfType<SequenceMultiAxisArmMove>().Select(m => m.PositionXYZR));
         Assert.Equal(6, progress.Recorder.Calls.Count);
-        Assert.Equal(2, _audit.Recorder.Calls.Count);
+        Assert.Equal(3, _audit.Recorder.Calls.Count);
         Assert.Null(Commands.GetCommand<GripperCalibrationCommand>());
     }
 
