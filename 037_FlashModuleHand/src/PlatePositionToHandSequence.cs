@@ -16,6 +16,7 @@ namespace Flash.Module.Hand
                     sequence = HandSequence.RetrieveFromPrimerRoller;
                     break;
 
+                case ModuleType.Imager:
                 case ModuleType.Imaging:
                     sequence = HandSequence.RetrieveFromImager;
                     break;
@@ -56,6 +57,7 @@ namespace Flash.Module.Hand
                     sequence = HandSequence.StoreToPrimerRoller;
                     break;
 
+                case ModuleType.Imager:
                 case ModuleType.Imaging:
                     sequence = HandSequence.StoreToImager;
                     break;

@@ -422,7 +422,7 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
 
     private void SimulateReleasePlate(PlatePosition position)
     {
-        if (position.Module.ModuleType != ModuleType.Drawer)
+        if (position.Module.ModuleType is not (ModuleType.Drawer or ModuleType.Imager))
         {
             this.SimulatePlatePresensce(position, true);
         }

@@ -1,4 +1,12 @@
+using Flash.Common.Coordinate;
 using Flash.Common.Services.HardwareInfo.Abstractions;
+using Flash.Common.Services.SystemInfo.Abstractions;
+using Flash.DataModel.Plates;
+using Flash.Features.Business.LabwareFiles.Abstractions;
+using Flash.Features.LowLevel.ImagingPosition.Registrations;
+using Flash.Storages.Cache.Abstractions.Extensions;
+using Flash.Storages.Registrations;
+using Newtonsoft.Json.Linq;
 using Flash.Common.Services.Registrations;
 using Flash.Common.ServiceResponse;
 using Flash.Configuration.Sequence;
@@ -52,13 +60,16 @@ public sealed class CalibrationServicesTests : IDisposable
         s.AddModulesStatistics();
         s.ConfigureFlashModuleThermocyclerServices();
         s.AddInstrumentBuilderRegistration();
+        s.AddMicroplateStore();
+        s.AddImagingPositionFeature();
         s.AddSingleton<IMaintenanceCommandContainer, MaintenanceCommandContainer>();
     });
 
     public CalibrationServicesTests()
     {
         Keep("Sequences/Hand/StoreToDrawer1Slot1.sequence", "Sequences/Hand/RetrieveFromDrawer1Slot1.sequence", "Sequences/Hand/ScanDrawer1Slot1.sequence",
-            "Sequences/PrimerRoller/RollCalibration.sequence");
+            "Sequences/PrimerRoller/RollCalibration.sequence",
+            "HandCameraTuning.var.json", "Imager/Imager.var.json");
         _instrument.GetRequiredService<IInstrumentFunctionLifecycleService>().Initialize();
     }
 
@@ -134,36 +145,59 @@ public sealed class CalibrationServicesTests : IDisposable
     }
 
     [Fact]
-    public async Task ImagerCameraIsSetButTheArmWaitsForACalibrationPlate()
+    public async Task ImagerCalibrationPicksThePlateMovesTheArmSetsTheCameraAndSavesTheCorners()
     {
+        var drawer = Modules.Drawers[0];
+        ((SensorSimulator<bool>)drawer.Slots[0].PlateSensor.BaseSensor).SetValue(true);
+        foreach (var module in Modules.Drawers)
+        {
+            module.Initialize();
+            module.Home();
+        }
+
+        drawer.SetPlateRecognitionInSlots(new bool?[] { true, false, false, false });
+        Modules.Hand.Initialize();
+        Modules.Hand.Home();
         var imager = Modules.Imager;
         imager.Initialize();
         imager.Home();
+        var tracker = Recorder<IBarcodesTracker>.Create();
+        tracker.Recorder.Answers["SearchBarcodeInDrawer"] = new PlatePositionAtDrawer(drawer, 0);
         using var host = Host(s =>
         {
-            s.AddSingleton(Recorder<IMicroplateReferenceRepository>.Create().Service);
-            s.AddSingleton(Recorder<IBarcodesTracker>.Create().Service);
+            s.AddSingleton(tracker.Service);
             s.AddSingleton(Recorder<IMessageBus>.Create().Service);
             s.AddSingleton(Recorder<ICameraAutoFocusService>.Create().Service);
-            s.AddSingleton(Recorder<IImagingHandPositionService>.Create().Service);
-            s.AddSingleton(Recorder<IHandCameraTuningService>.Create().Service);
-            s.AddSingleton(_ => _instrument.GetRequiredService<Flash.Common.Services.SystemInfo.Abstractions.ISystemInformationProvider>());
+            foreach (var type in new[] { typeof(IMicroplateReferenceRepository), typeof(IImagingHandPositionService), typeof(IHandCameraTuningService), typeof(ISystemInformationProvider) })
+            {
+                s.AddSingleton(type, _ => _instrument.GetRequiredService(type));
+            }
+
             s.AddTransient<IImagerCalibrationService, ImagerCalibrationService>();
         });
+        _instrument.GetRequiredService<IMicroplateReferenceRepositoryUpdater>().UpdateFromFiles();
         var client = host.Client(NorvoLioPermission.Flash_Common_AdminFunctions);
         var exposure = Math.Round(imager.MinExposureDuration + 1, 2);
+        async Task<JObject> Post(string route, object body = null) =>
+            await MaintenanceHost.Json(await client.PostAsync("api/calibration/imager/" + route, body == null ? null : MaintenanceHost.Body(body)));
 
-        var exposed = await MaintenanceHost.Json(await client.PostAsync(FormattableString.Invariant($"api/calibration/imager/setting/exposure/{exposure}"), null));
-        var gained = await MaintenanceHost.Json(await client.PostAsync(FormattableString.Invariant($"api/calibration/imager/setting/gain/{imager.MinGain}"), null));
-        var moved = await MaintenanceHost.Json(await client.PostAsync("api/calibration/imager/arm/move", MaintenanceHost.Body(new { X = 10, Y = 10, Z = 10 })));
-        var picked = await MaintenanceHost.Json(await client.PostAsync("api/calibration/imager/pick/UNKNOWN-1", null));
+        Assert.Equal(0, (int)(await Post("pick/Q24000123"))["code"]);
+        var corner = (await Post("proceed/0"))["payload"]!;
+        Assert.Equal((double)corner["x"], Modules.Hand.Position[Axis.X], 2);
+        Assert.Equal((double)corner["y"], Modules.Hand.Position[Axis.Y], 2);
+        var moved = (await Post("arm/move", new { X = 80, Y = 25, Z = 31 }))["payload"]!;
+        Assert.Equal((80.0, 31.0), ((double)moved["x"], (double)moved["z"]));
+        Assert.Equal(0, (int)(await Post(FormattableString.Invariant($"setting/exposure/{exposure}")))["code"]);
+        Assert.Equal(0, (int)(await Post(FormattableString.Invariant($"setting/gain/{imager.MinGain}")))["code"]);
+        var corners = Enumerable.Range(0, 4).Select(i => new { X = 80 + i, Y = 25.0, Z = 31.0 }).ToArray();
+        Assert.True((bool)(await Post("save", corners))["payload"]);
 
-        Assert.Equal((int)ServiceResponseCode.Ok, (int)exposed["code"]);
-        Assert.Equal((int)ServiceResponseCode.Ok, (int)gained["code"]);
         Assert.Equal(exposure, imager.GetCaptureExposure(), 3);
         Assert.Equal(imager.MinGain, imager.GetCaptureGain(), 3);
-        Assert.Equal((int)ServiceResponseCode.ImageControllerCalibrationCommandNotcreateYet, (int)moved["code"]);
-        Assert.Equal((int)ServiceResponseCode.NotSourceDrawerFoundPlateNotStored, (int)picked["code"]);
+        Assert.Equal(81, Cache.GetHandCameraTuningConfigJson().WellCorners[WellCorner.TopRight].HandX);
+        Assert.Single(_audit.Recorder.Calls);
+        Assert.True(Modules.Hand.HasPlate());
+        Assert.False(drawer.IsPlateExist(0));
     }
 
     public void Dispose()
