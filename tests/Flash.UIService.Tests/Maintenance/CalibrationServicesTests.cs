@@ -86,16 +86,7 @@ public sealed class CalibrationServicesTests : IDisposable
         Modules.Drawers[0].Home();
         ((SensorSimulator<bool>)Modules.Hand.TeachingSensor.BaseSensor).SetValue(true);
         var progress = Recorder<IGripperCalibrationProgressNotifier>.Create();
-        using var host = Host(s =>
-        {
-            s.AddSingleton(progress.Service);
-            s.AddSingleton(Recorder<IImagerCalibrationService>.Create().Service);
-            s.AddSingleton(Recorder<ITransportLockCalibrationService>.Create().Service);
-            s.AddSingleton<HandTeachingOffsetService>();
-            s.AddSingleton<IHandTeachingSettingsService, HandTeachingSettingsService>();
-            s.AddTransient<IHandToModuleCalibrationService, HandToModuleCalibrationService>();
-            s.AddTransient<IHandGripperCalibrationService, HandGripperCalibrationService>();
-        });
+        using var host = HandHost(progress.Service);
         var client = host.Client(NorvoLioPermission.ManagementWorklistWrite);
 
         var started = await MaintenanceHost.Json(await client.PostAsync($"api/calibration/hand/sequence/drawer/{Modules.Drawers[0].Name}/0", null));
@@ -109,6 +100,25 @@ public sealed class CalibrationServicesTests : IDisposable
         Assert.Equal(6, progress.Recorder.Calls.Count);
         Assert.Equal(3, _audit.Recorder.Calls.Count);
         Assert.Null(Commands.GetCommand<GripperCalibrationCommand>());
+    }
+
+    [Fact]
+    public async Task AbortedHandTeachingStopsAndLeavesNothingToSave()
+    {
+        Modules.Hand.Initialize();
+        Modules.Hand.Home();
+        using var host = HandHost(Recorder<IGripperCalibrationProgressNotifier>.Create().Service);
+        var client = host.Client(NorvoLioPermission.ManagementWorklistWrite);
+
+        await client.PostAsync("api/calibration/hand/sequence/primer/PrimerRoller", null);
+        var command = Commands.GetCommand<GripperCalibrationCommand>()!;
+        await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/abort", null));
+        await Until(() => command.CurrentTask.State == TaskState.Abort && Modules.Hand.Free);
+        var saved = await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/save", null));
+
+        Assert.Null(command.CurrentTask.Sequences);
+        Assert.Equal((int)ServiceResponseCode.Internal_Service_Error_933, (int)saved["code"]);
+        Assert.Empty(_audit.Recorder.Calls);
     }
 
     [Fact]
@@ -228,6 +238,17 @@ public sealed class CalibrationServicesTests : IDisposable
 
         s.AddSingleton(_audit.Service);
         services(s);
+    });
+
+    private MaintenanceHost HandHost(IGripperCalibrationProgressNotifier progress) => Host(s =>
+    {
+        s.AddSingleton(progress);
+        s.AddSingleton(Recorder<IImagerCalibrationService>.Create().Service);
+        s.AddSingleton(Recorder<ITransportLockCalibrationService>.Create().Service);
+        s.AddSingleton<HandTeachingOffsetService>();
+        s.AddSingleton<IHandTeachingSettingsService, HandTeachingSettingsService>();
+        s.AddTransient<IHandToModuleCalibrationService, HandToModuleCalibrationService>();
+        s.AddTransient<IHandGripperCalibrationService, HandGripperCalibrationService>();
     });
 
     private void Keep(params string[] files)

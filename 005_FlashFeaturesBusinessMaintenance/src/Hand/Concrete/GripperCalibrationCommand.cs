@@ -121,10 +121,12 @@ public class GripperCalibrationCommand : CommandBase<GripperCalibrationTask, ICo
         });
     }
 
+    /// <summary>
+    /// Stops the teaching before its next step.
+    /// </summary>
     public void Abort()
     {
         _aborted = true;
-        _handModule.Abort();
     }
 
     public override string ToString() => $"Hand teaching at {CommandTask.TargetCalibration}";
