@@ -107,11 +107,7 @@ public class GripperCalibrationCommand : CommandBase<GripperCalibrationTask, ICo
             }
             catch (Exception err)
             {
-                HandleError(_aborted ? new OperationCanceledException("Aborted", err) : err);
-                if (_aborted)
-                {
-                    CommandTask.State = TaskState.Abort;
-                }
+                HandleError(err);
             }
             finally
             {
