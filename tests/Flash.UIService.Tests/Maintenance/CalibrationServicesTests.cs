@@ -122,6 +122,20 @@ public sealed class CalibrationServicesTests : IDisposable
     }
 
     [Fact]
+    public async Task TeachingSensorOffsetIsSavedAndItsHeightMovesEveryTeachingStart()
+    {
+        using var host = HandHost(Recorder<IGripperCalibrationProgressNotifier>.Create().Service);
+        var client = host.Client(NorvoLioPermission.ManagementWorklistWrite);
+
+        await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/teaching-sensor-offset/save", MaintenanceHost.Body(new { X1 = 1, X2 = 2, Y = 3, Z = 4.567 })));
+        var offset = (await MaintenanceHost.Json(await client.GetAsync("api/calibration/hand/teaching-sensor-offset")))["payload"]!;
+
+        Assert.Equal(4.567, (double)offset["z"]);
+        Assert.Equal(4.57, Cache.GetHandTeachingSettings("TeachCycler1").SearchStartPositionOffset.Z);
+        Assert.True(File.Exists(Path.Combine(Config, "MechanicalTeaching/Hand/TeachingSettings/TeachDrawer1Slot1.var.json")));
+    }
+
+    [Fact]
     public async Task PrimerRollCalibrationIsSavedButFillingWithoutAMotorSkipIsNot()
     {
         var primer = Modules.PrimerRoller;
@@ -214,6 +228,11 @@ public sealed class CalibrationServicesTests : IDisposable
     {
         _instrument.GetRequiredService<IInstrumentFunctionLifecycleService>().Shutdown();
         _instrument.Dispose();
+        foreach (var file in Directory.GetFiles(Path.Combine(Config, "MechanicalTeaching"), "*.var.json", SearchOption.AllDirectories))
+        {
+            File.Delete(file);
+        }
+
         foreach (var (path, content) in _files)
         {
             if (content == null)
