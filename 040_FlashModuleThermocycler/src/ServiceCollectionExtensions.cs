@@ -35,8 +35,10 @@ namespace Flash.Module.ThermoCycler
             var statistics = new ThermocyclerStatisticsService(key, cache, sp.GetRequiredService<IConfigFileSaver>(),
                 sp.GetRequiredService<ISystemClock>(), logger);
 
-            return new TCModuleBuilder(settings, sp.GetRequiredService<ITeldedexDependenciesProvider>(), statistics,
+            var module = new TCModuleBuilder(settings, sp.GetRequiredService<ITeldedexDependenciesProvider>(), statistics,
                 sp.GetService<IOverUndershootFunction>(), cache, sp.GetRequiredService<IDelayer>(), logger).Build();
+            module.Name = moduleName; // its settings' name, by which the initializer finds them
+            return module;
         }
     }
 }

@@ -10,6 +10,7 @@ using Flash.Common.Services.RemovableDisk;
 using Flash.Common.Services.RemovableDisk.Abstractions;
 using Flash.Common.Services.SystemInfo;
 using Flash.Common.Services.SystemInfo.Abstractions;
+using Flash.Utils.Serialization.Json;
 using Flash.Utils.Time;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -29,6 +30,7 @@ public static class FlashCommonServicesServiceCollectionExtensions
         services.TryAddSingleton<ISystemClock, SystemClock>();
         services.TryAddSingleton<IDelayer, Delayer>();
         services.TryAddSingleton<IProcessLauncher, ProcessLauncher>();
+        services.TryAddSingleton<IJsonConverter, JsonConverter>(); // the Suite connector and the NorvoLio client take it
 
         services.AddSingleton<ISystemInformationProvider, SystemInformationProvider>();
         services.AddSingleton<ISystemService, SystemService>();

@@ -9,6 +9,7 @@ public static class PlateCreatingServiceCollectionExtensions
     public static IServiceCollection AddPlateCreatingFeature(this IServiceCollection services)
     {
         services.AddScoped<IPlateSuiteService, PlateSuiteService>();
+        services.AddScoped<IPlateService, PlateService>();
         return services;
     }
 }

@@ -55,8 +55,10 @@ internal sealed class InstrumentModules : IInstrumentModules
         {
             var settings = cache.GetConfigCacheItem<DrawerModuleSettings>(keys.drawer);
             var slotsStatus = cache.GetConfigCacheItem<DrawerSlotsStatus>(keys.slotsStatus);
-            return (IDrawerModule)new DrawerModuleBuilder(settings, slotsStatus, dependencies, settings.SlotSettings.Count,
+            var drawer = new DrawerModuleBuilder(settings, slotsStatus, dependencies, settings.SlotSettings.Count,
                 illuminatorConfig, cache, logger, services.GetRequiredService<IConfigFileSaver>(), delayer).Build();
+            drawer.Name = keys.drawer.ToString(); // its settings' name, by which the initializer and the drawer button find it
+            return (IDrawerModule)drawer;
         }).ToArray();
 
         Imager = new ImagerModuleBuilder(services.GetRequiredService<ISystemInformationProvider>(), dependencies,

@@ -426,6 +426,11 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
         {
             this.SimulatePlatePresensce(position, true);
         }
+        else
+        {
+            // the hand module sets the drawer slot's sensor itself; the hand's own is left to the command
+            (this.HandModule.PlatePresenceSensor.BaseSensor as TrueFalseSensorSimulator)?.SetValue(false);
+        }
     }
 
     private void UnClampIfNeeded(PlatePosition position, bool useAlternativeUnClamp = false)

@@ -120,7 +120,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
                 return null;
             }
 
-            if (drawerModule.CurrentState == DrawerModuleState.OpenedAndFullyRetracted &&
+            if (drawerModule.CurrentState == DrawerModuleState.Homed &&
                 !drawerModule.Booked &&
                 (platePosition?.Module.IsFaulted == false || platePosition?.Module.ModuleType == ModuleType.Hand))
             {
@@ -351,7 +351,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
 
             if (commonPrereq?.Module.IsFaulted == false)
             {
-                var allDrawerRetracted = _modules.DrawerModules.All(x => x.CurrentState == DrawerModuleState.OpenedAndFullyRetracted);
+                var allDrawerRetracted = _modules.DrawerModules.All(x => x.CurrentState == DrawerModuleState.Homed);
                 var allDrawerNotBooked = _modules.DrawerModules.All(x => !x.Booked);
                 var imagerIdle = _modules.ImagerModule.CurrentState == ModuleState.Idle;
                 var imagerNotBooked = !_modules.ImagerModule.Booked;
@@ -444,7 +444,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
             if (platePosition is PlatePositionAtDrawer)
             {
                 var drawer = _modules.DrawerModules[platePosition.Module.ID];
-                if (!(drawer.CurrentState == DrawerModuleState.OpenedAndFullyRetracted && !drawer.Booked) ||
+                if (!(drawer.CurrentState == DrawerModuleState.Homed && !drawer.Booked) ||
                     platePosition.Module.Name == _operator.InvalidPlatePosition?.ModuleName)
                 {
                     _logger.LogInfo("Drawer condition is not satisfied (barcode: " + barcode + ").");

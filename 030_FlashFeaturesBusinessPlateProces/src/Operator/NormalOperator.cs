@@ -454,7 +454,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
             {
                 ScanBarcodeTask scanBarcodeTask = _tasksContainer.ScanBarcodeTasks[i];
 
-                bool drawerOpened = _drawerModules[scanBarcodeTask.DrawerID].CurrentState == DrawerModuleState.Open;
+                bool drawerOpened = _drawerModules[scanBarcodeTask.DrawerID].CurrentState == DrawerModuleState.Homed;
                 bool drawerBooked = _drawerModules[scanBarcodeTask.DrawerID].Booked;
                 if (drawerOpened && !drawerBooked)
                 {

@@ -42,11 +42,12 @@ using Flash.NorvoLio.Client;
 using Flash.Storages.Entities.Configuration;
 using Flash.Storages.Registrations;
 using Microsoft.Extensions.DependencyInjection;
+using SignalRMessaging.Registrations;
 
 namespace Flash.UIService.Tests.Operator;
 
 /// <summary>
-/// The registrations Program.cs makes, in its order, as far as they compile (046's maintenance ones do not yet).
+/// The registrations Program.cs makes, in its order, as far as they compile (046's maintenance ones do not yet), and the SignalR services.
 /// </summary>
 internal static class ProgramServices
 {
@@ -99,6 +100,8 @@ internal static class ProgramServices
         services.AddModuleDebugInfoDumper();
         services.AddSingleton<Redbus.Interfaces.IEventBus>(RedbusMessageBus.Instance.EventBus);
         services.AddPlateOwnership();
+        services.AddLogging();
+        services.AddSignalServices();
         return services;
     }
 }

@@ -42,13 +42,13 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator.Drawer
             var commandString = drawer.CurrentState switch
             {
                 DrawerModuleState.Ejected => "Retract",
-                DrawerModuleState.Retracted => "Eject",
+                DrawerModuleState.Homed => "Eject",
                 _ => $"...problem, drawer in state {drawer.CurrentState}"
             };
             
             _logger.LogInfo($"Preparing to {commandString} drawer with Id: {drawerID}, Name: {moduleName}");
 
-            if (drawer.CurrentState == DrawerModuleState.Faulty)
+            if (drawer.CurrentState == DrawerModuleState.Fault)
             {
                 _logger.LogInfo($"EjectOrRetractDrawer, selected module is faulty, request ignored.");
                 return Task.FromResult(new EjectRetractCompletedResponse(moduleName, drawerID,
@@ -73,8 +73,8 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator.Drawer
                 case DrawerModuleState.Ejecting:
                     currentState = DrawerModuleState.Ejected;
                     return RetractDrawer(drawerID, moduleName);
-                case DrawerModuleState.Retracted:
-                    currentState = DrawerModuleState.Retracted;
+                case DrawerModuleState.Homed:
+                    currentState = DrawerModuleState.Homed;
                     return EjectDrawer(drawerID, moduleName);
                 default:
                     _logger.LogWarn(
@@ -90,7 +90,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator.Drawer
 
             _logger.LogInfo($"Preparing to {DrawerTaskType.Home} drawer with Id: {drawer.ID}, Name: {drawer.Name}");
 
-            if (drawer.CurrentState == DrawerModuleState.Faulty)
+            if (drawer.CurrentState == DrawerModuleState.Fault)
             {
                 return Task.FromResult(new HomeCompletedResponse(drawerName, ServiceResponseCode.DrawerIsFaulty));
             }
@@ -199,7 +199,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator.Drawer
         }
 
         private static DrawerModuleState GetDrawerModuleFinalStateFromDrawerTaskType(DrawerTaskType taskType) =>
-            taskType == DrawerTaskType.Eject ? DrawerModuleState.Ejected : DrawerModuleState.Retracted;
+            taskType == DrawerTaskType.Eject ? DrawerModuleState.Ejected : DrawerModuleState.Homed;
 
         private Task<EjectRetractCompletedResponse> PerformDrawerCommandAsync(int drawerId, DrawerTaskType type,
             string moduleName)
