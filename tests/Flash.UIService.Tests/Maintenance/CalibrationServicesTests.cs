@@ -20,7 +20,10 @@ using Flash.Features.Business.Maintenance.Calibration.Core.Hand.Concrete;
 using Flash.Features.Business.Maintenance.Calibration.Core.Imager;
 using Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller;
 using Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Concrete;
+using Flash.Features.Business.Maintenance.Calibration.Core.Thermocycler;
+using Flash.Features.Business.Maintenance.Calibration.Core.Thermocycler.Concrete;
 using Flash.Features.Business.Maintenance.Common;
+using Flash.Features.Business.Maintenance.ErrorClearing.Abstractions;
 using Flash.Features.Business.Maintenance.Common.Maintenance.Operator;
 using Flash.Features.LowLevel.AuditTrail.Abstractions;
 using Flash.Features.LowLevel.AutoFocus.Abstractions;
@@ -133,6 +136,34 @@ public sealed class CalibrationServicesTests : IDisposable
         Assert.Equal(4.567, (double)offset["z"]);
         Assert.Equal(4.57, Cache.GetHandTeachingSettings("TeachCycler1").SearchStartPositionOffset.Z);
         Assert.True(File.Exists(Path.Combine(Config, "MechanicalTeaching/Hand/TeachingSettings/TeachDrawer1Slot1.var.json")));
+    }
+
+    [Fact]
+    public async Task CyclerCalibrationStartedOnAClampedCartridgeIsAborted()
+    {
+        var cycler = Modules.TCModules[0];
+        cycler.Initialize();
+        cycler.Home();
+        ((SensorSimulator<bool>)cycler.PlatePresenceSensor.BaseSensor).SetValue(true);
+        cycler.ClampCartridge();
+        var tracker = Recorder<IBarcodesTracker>.Create();
+        tracker.Recorder.Answers["GetPlateInfo"] = new PlateInfo("TC000001", null, null, new PlatePositionAtDrawer(Modules.Drawers[0], 0));
+        var evaluator = ActivatorUtilities.CreateInstance<MaintenanceCommandEvaluator>(_instrument, tracker.Service, Recorder<IMicroplateReferenceRepository>.Create().Service);
+        var service = ActivatorUtilities.CreateInstance<ThermocycleCalibrationService>(_instrument, tracker.Service, evaluator,
+            Recorder<IMessageBus>.Create().Service, Recorder<IMaintenanceCommandNotifier>.Create().Service, Recorder<IErrorClearingRequestHandler>.Create().Service,
+            ActivatorUtilities.CreateInstance<ThermocyclerCalibrationOutputService>(_instrument));
+
+        var started = service.StartThermoCalibrationAsync(cycler.Name);
+        await Until(() => Commands.GetCommand<ThermocycleCalibrationCommand>(cycler.Name)?.CurrentTask.TaskProgressReport.IsProcessing == true);
+        var command = Commands.GetCommand<ThermocycleCalibrationCommand>(cycler.Name)!;
+        await service.CancelThermoCalibrationAsync();
+        var (code, result) = await started;
+
+        Assert.Equal(ServiceResponseCode.Ok, code);
+        Assert.Equal(TaskState.Aborted, command.CurrentTask.State);
+        Assert.Null(result!.MaintenanceOutputs);
+        Assert.False(cycler.Booked);
+        Assert.Null(Commands.GetCommand<ThermocycleCalibrationCommand>(cycler.Name));
     }
 
     [Fact]
