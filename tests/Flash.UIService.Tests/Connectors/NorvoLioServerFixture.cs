@@ -30,6 +30,7 @@ public sealed class NorvoLioServerFixture : IDisposable
     public ICSWLogger Logger { get; } = new CSWLogger(LogManager.GetLogger("NorvoLioTests"));
     public IJsonConverter Json { get; } = new JsonConverter();
     public HttpClient Http { get; }
+    public string CaFile => Path.Combine(_folder, "ca.crt");
 
     public NorvoLioServerFixture()
     {

@@ -35,6 +35,7 @@ public sealed class SuiteFixture : IDisposable
 
     public NorvoLioServerFixture NorvoLio { get; } = new();
     public string SuiteUrl { get; }
+    public string CertificateFile => Path.Combine(_folder, "suite.crt");
     public HttpClient Http { get; } = new(new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true });
 
     public SuiteFixture()

@@ -1,4 +1,10 @@
+using Flash.Common.Services.Registrations;
 using Flash.DataModel.Suite;
+using Flash.Driver;
+using Flash.Features.Business.HardwareStatistics.Registrations;
+using Flash.Features.LowLevel.InstrumentBuilder.Registrations;
+using Flash.Infrastructure.DeviceAdapters.Registrations;
+using Flash.Module.ThermoCycler;
 using Flash.Features.Business.PlateProcessing.Abstractions;
 using Flash.Features.Business.PlateProcessing.Core;
 using Flash.Infrastructure.Messaging.Abstractions;
@@ -22,15 +28,22 @@ namespace Flash.UIService.Tests.Storages;
 [Collection("Config")]
 public class PlateStoreTests
 {
-    /// <summary>Plate store, messaging and SignalR as their registrations join them, with 029's message buffer.</summary>
+    /// <summary>Plate store, messaging and SignalR as their registrations join them, over the drawers the instrument builder
+    /// makes from the shipped settings, with 029's message buffer.</summary>
     private static void AddPlateServices(IServiceCollection services)
     {
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         services.AddSingleton<ICSWLogger>(new CSWLogger(LogManager.GetLogger(typeof(PlateStoreTests))));
         services.AddCacheService();
         services.AddSingleton<IFlashPlateMessageBuffer, FlashPlateMessageBuffer>();
+        services.AddMemoryCache();
+        services.AddFlashCommonServices();
+        services.ConfigureFlashDriverServices();
+        services.AddDeviceAdapters();
+        services.AddModulesStatistics();
+        services.ConfigureFlashModuleThermocyclerServices();
+        services.AddInstrumentBuilderRegistration();
         services.AddPlateStore();
-        services.AddSingleton<IFlashPlateInfoRepository, SlotPlateInfoRepository>();
         services.AddMessaging();
         services.AddSignalServices();
     }
@@ -94,11 +107,11 @@ public class PlateStoreTests
     public async Task MessageWithABarcodeReportsWhereThePlateIsNow()
     {
         using var provider = Services();
-        provider.GetRequiredService<IFlashPlateInfoRepository>().UpdatePlateInfoByLocalization(1, 2, new FlashPlateInfo { Barcode = "Q24-3" });
+        provider.GetRequiredService<IFlashPlateInfoRepository>().UpdatePlateInfoByLocalization(0, 2, new FlashPlateInfo { Barcode = "Q24-3" });
 
         await provider.GetRequiredService<IMessageBus>().PublishAsync(new FlashPlateInfoUpdateMessage(0, 0, "Q24-3"));
 
         var update = provider.GetRequiredService<IFlashPlateMessageBuffer>().Dequeue();
-        Assert.Equal((1, 2), (update.DrawerId, update.SlotIndex));
+        Assert.Equal((0, 2), (update.DrawerId, update.SlotIndex));
     }
 }
