@@ -12,35 +12,39 @@ namespace Flash.UIService.Tests.Maintenance;
 public class ImagerServicingControllerTests
 {
     [Fact]
-    public async Task PickCaptureMoveReadSaveAndReturn()
+    public async Task PickMoveCaptureReadSaveAndReturn()
     {
         using var instrument = new ServicingInstrument();
+        instrument.PlaceInDrawer(0);
         var imager = instrument.Modules.Imager;
-        imager.SetCaptureExposure(imager.MinExposureDuration + 1);
-        instrument.Imager.Recorder.Answers["MoveHand"] = new Position3D(10, 20, 3);
+        var filter = imager.GetAllSupportedFilters().First();
+        var well = new MicroplatePos(1, 2, 0, 0);
+        var capture = new ImagerSingleCaptureData
+        {
+            Barcode = ServicingInstrument.Barcode, Exposure = (float)imager.MinExposureDuration + 1, Gain = (float)imager.MinGain,
+            MicroplatePos = well, CameraFilter = filter, LedFilter = filter, LedPower = 50
+        };
         using var host = new MaintenanceHost(instrument.Share);
         var client = host.Client(NorvoLioPermission.Flash_Common_AdminFunctions);
-        var well = new MicroplatePos(1, 2, 0, 0);
-        var capture = new ImagerSingleCaptureData { Barcode = ServicingInstrument.Barcode, Exposure = 20, Gain = 2, MicroplatePos = well };
         async Task<JObject> Post(string route, object body = null) => await MaintenanceHost.Json(
             await client.PostAsync("api/servicing/imager/" + route, body == null ? null : MaintenanceHost.Body(body)));
         async Task<JToken> Get(string route) =>
             (await MaintenanceHost.Json(await client.GetAsync("api/servicing/imager/" + route)))["payload"];
 
-        Assert.True((bool)(await Post("pick/" + ServicingInstrument.Barcode))["payload"]);
-        Assert.True((bool)(await Post("captureWithArgs", capture))["payload"]);
-        Assert.Equal(20, (double)(await Post("move-arm", well))["payload"]!["y"]);
-        Assert.Equal(imager.MinExposureDuration + 1, (double)await Get("camera/exposure"), 3);
-        Assert.Equal(imager.GetCaptureGain(), (double)await Get("camera/gain"), 3);
+        Assert.Equal(0, (int)(await Post("pick/" + ServicingInstrument.Barcode))["code"]);
+        var moved = (await Post("move-arm", well))["payload"]!;
+        Assert.Equal((double)moved["x"], instrument.Modules.Hand.Position[Axis.X], 2);
+        Assert.Equal(0, (int)(await Post("captureWithArgs", capture))["code"]);
+        Assert.True(File.Exists(Path.Combine("Storage", "SingleCapture", "image.PNG")));
+        Assert.Equal(capture.Exposure, (double)await Get("camera/exposure"), 3);
+        Assert.Equal(capture.Gain, (double)await Get("camera/gain"), 3);
         var definition = (JObject)await Get("plate-definition/" + ServicingInstrument.Barcode);
-        var save = await Post("save", capture);
-        Assert.True((bool)(await Post("return/" + ServicingInstrument.Barcode))["payload"]);
-
         Assert.Equal((4, 6), ((int)definition["rowCount"], (int)definition["colCount"]));
-        Assert.Equal((int)ServiceResponseCode.NoValidRemovableDiskWasFound, (int)save["code"]);
-        var calls = instrument.Imager.Recorder.Calls;
-        Assert.Equal(new[] { "MovePlateToImager", "SingleCapture", "MoveHand", "ReturnPlateFromImager" }, calls.Select(c => c.Method));
-        Assert.Equal(20, ((ImagerSingleCaptureData)calls[1].Args[0]).Exposure);
-        Assert.Equal(well.WellCol, ((MicroplatePos)calls[2].Args[0]).WellCol);
+        Assert.Equal((int)ServiceResponseCode.NoValidRemovableDiskWasFound, (int)(await Post("save", capture))["code"]);
+        instrument.ReadSlotBase(0);
+        Assert.Equal(0, (int)(await Post("return/" + ServicingInstrument.Barcode))["code"]);
+
+        Assert.False(instrument.Modules.Hand.HasPlate());
+        Assert.True(instrument.Modules.Drawers[0].IsPlateExist(0));
     }
 }

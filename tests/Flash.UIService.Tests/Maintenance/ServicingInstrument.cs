@@ -2,6 +2,7 @@ using Flash.Common.Services.HardwareInfo.Abstractions;
 using Flash.Driver;
 using Flash.Features.Business.LabwareFiles.Abstractions;
 using Flash.Features.Business.Maintenance.Calibration.Abstractions;
+using Flash.Features.Business.Maintenance.Calibration.Core.Imager;
 using Flash.Features.Business.Maintenance.Common;
 using Flash.Features.Business.Maintenance.Common.Maintenance.Operator;
 using Flash.Features.Business.Maintenance.ErrorClearing.Abstractions;
@@ -11,6 +12,8 @@ using Flash.Features.Business.Maintenance.Servicing.Core;
 using Flash.Features.Business.Maintenance.Servicing.Core.PrimerRoller;
 using Flash.Features.Business.Maintenance.Servicing.Core.Thermocycler;
 using Flash.Features.Business.SuiteConnectionConfigurator.Registrations;
+using Flash.Features.LowLevel.AutoFocus.Registrations;
+using Flash.Features.LowLevel.ImagingPosition.Registrations;
 using Flash.Features.LowLevel.InstrumentBuilder.Abstractions;
 using Flash.Storages.PlateStore.Abstractions;
 using Flash.Storages.Registrations;
@@ -21,8 +24,8 @@ namespace Flash.UIService.Tests.Maintenance;
 
 /// <summary>
 /// The servicing services on the simulated instrument built from the shipped Config, every module initialized
-/// and homed. The imager and hand-to-module calibration services (part 005, not in the build yet) and the
-/// operator helper are recording doubles.
+/// and homed. The hand-to-module calibration service and the operator helper, which no servicing route here
+/// reaches, are recording doubles.
 /// </summary>
 internal sealed class ServicingInstrument : IDisposable
 {
@@ -32,22 +35,19 @@ internal sealed class ServicingInstrument : IDisposable
     {
         Provider = SimulatedInstrument.Start(s =>
         {
-            s.AddMicroplateStore().AddSuiteConnectionConfigurator();
+            s.AddMicroplateStore().AddSuiteConnectionConfigurator().AddImagingPositionFeature().AddAutoFocus();
             s.AddSingleton<IMaintenanceCommandContainer, MaintenanceCommandContainer>();
             s.AddTransient<IMaintenanceCommandEvaluator, MaintenanceCommandEvaluator>();
             s.AddTransient<IPrimerRollerServicingService, PrimerRollerServicingService>();
             s.AddTransient<IThermocyclerServicingService, ThermocyclerServicingService>();
             s.AddTransient<IErrorClearingService, ErrorClearingService>();
             s.AddSingleton<IServiceOperator, ServiceOperator>().AddSingleton<ServicingService>();
-            s.AddSingleton(Imager.Service).AddSingleton(Recorder<IHandToModuleCalibrationService>.Create().Service)
-                .AddSingleton(Recorder<IServiceOperatorHelper>.Create().Service);
+            s.AddTransient<IImagerCalibrationService, ImagerCalibrationService>();
+            s.AddSingleton(Recorder<IHandToModuleCalibrationService>.Create().Service).AddSingleton(Recorder<IServiceOperatorHelper>.Create().Service);
         });
         Get<IMicroplateReferenceRepositoryUpdater>().UpdateFromFiles();
         Modules.BarcodeScanner.Initialize();
     }
-
-    public (IImagerCalibrationService Service, Recorder<IImagerCalibrationService> Recorder) Imager { get; } =
-        Recorder<IImagerCalibrationService>.Create();
 
     public ServiceProvider Provider { get; }
 
@@ -78,7 +78,7 @@ internal sealed class ServicingInstrument : IDisposable
     /// <summary>The backend's services this instrument's controllers use, for a test host.</summary>
     public void Share(IServiceCollection services) => services
         .AddSingleton(Get<IServiceOperator>()).AddSingleton(Get<IPrimerRollerServicingService>())
-        .AddSingleton(Get<ServicingService>()).AddSingleton(Get<IHardwareInfo>()).AddSingleton(Imager.Service);
+        .AddSingleton(Get<ServicingService>()).AddSingleton(Get<IHardwareInfo>()).AddSingleton(Get<IImagerCalibrationService>());
 
     public void Dispose()
     {
