@@ -4,6 +4,7 @@ using Flash.Feature.LowLevel.InstrumentRegistration.Registrations;
 using Flash.Feature.LowLevel.SuiteSynchronization.Core.Worker;
 using Flash.Feature.LowLevel.SuiteSynchronization.Registrations;
 using Flash.Features.Business.InternalReporting.Registrations;
+using Flash.Features.Business.LabwareFiles.Abstractions;
 using Flash.Features.Business.LabwareFiles.Registrations;
 using Flash.Features.LowLevel.AuditTrail.Abstractions;
 using Flash.Features.LowLevel.SuiteConnectionTesting.Abstractions;
@@ -19,6 +20,11 @@ using Flash.Storages.Entities.Configuration;
 using Flash.Storages.Entities.Services.Interfaces;
 using Flash.Storages.Registrations;
 using Flash.Utils.Time;
+using System.IO.Compression;
+using Flash.DataModel.Database.Enums;
+using Flash.DataModel.Suite;
+using Flash.Storages.Entities.Models;
+using Flash.Storages.Entities.Repositories.Interfaces;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -35,11 +41,9 @@ public class SuiteSynchronizationTests
 
     public SuiteSynchronizationTests(SuiteFixture suite) => _suite = suite;
 
-    [Fact]
-    public async Task QueuedNotificationAndAuditEventAreSentBySynchronizer()
+    private ServiceProvider Synchronizer(string database)
     {
-        var database = Path.Combine(Path.GetTempPath(), $"flash-sync-{Guid.NewGuid():N}.db");
-        using var services = _suite.Services(more: s => s
+        var services = _suite.Services(more: s => s
             .ConfigureFlashEntitiesServices()
             .AddAuditTrail()
             .AddMicroplateStore()
@@ -56,14 +60,19 @@ public class SuiteSynchronizationTests
             .AddTransient<ISetMasterUrlRequestBuilder, SetSetMasterUrlRequestBuilder>()
             .AddTransient<IMasterUrlService, MasterUrlService>());
         services.GetRequiredService<ICacheService>().GetApplicationSettingsConfigJson().SQLiteSettings.ConnectionString = $"Data Source={database}";
+        using var scope = services.CreateScope();
+        scope.ServiceProvider.GetRequiredService<IDatabaseMigrator>().MigrateAsync().GetAwaiter().GetResult();
+        services.GetRequiredService<ISuiteConnectionWorkerService>().DoTest(CancellationToken.None).GetAwaiter().GetResult();
+        return services;
+    }
+
+    [Fact]
+    public async Task QueuedNotificationAndAuditEventAreSentBySynchronizer()
+    {
+        var database = Path.Combine(Path.GetTempPath(), $"flash-sync-{Guid.NewGuid():N}.db");
+        using var services = Synchronizer(database);
         try
         {
-            using (var scope = services.CreateScope())
-            {
-                await scope.ServiceProvider.GetRequiredService<IDatabaseMigrator>().MigrateAsync();
-            }
-
-            await services.GetRequiredService<ISuiteConnectionWorkerService>().DoTest(CancellationToken.None);
             services.GetRequiredService<IAuditTrailService>().AuditLogInAction("TestUserAdmin", LoginResult.Success);
             await services.GetRequiredService<IRepositoryBridge>().NotifyImageTransferStateAsync("SEED-PLATE-0001",
                 "5eed0001-0000-1000-8000-000000000001", 2, false, 3);
@@ -79,6 +88,49 @@ public class SuiteSynchronizationTests
         {
             SqliteConnection.ClearAllPools();
             File.Delete(database);
+        }
+    }
+
+    /// <summary>An image upload task as FlashImageToUpload reads it (Path = the well's zip, Parameter1 = canonical path,
+    /// Parameter2 = position); nothing in the program queues one yet (ImagingCommand only publishes ImageCapturedMessage).</summary>
+    [Fact]
+    public async Task QueuedImageUploadIsSentBySynchronizer()
+    {
+        var database = Path.Combine(Path.GetTempPath(), $"flash-sync-{Guid.NewGuid():N}.db");
+        var zip = Path.ChangeExtension(database, ".zip");
+        using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+        {
+            using var entry = new StreamWriter(archive.CreateEntry("03/A_FAM.png").Open());
+            entry.Write("image");
+        }
+
+        using var services = Synchronizer(database);
+        services.GetRequiredService<IMicroplateReferenceRepositoryUpdater>().UpdateFromFiles(); // as at start-up
+        try
+        {
+            using (var scope = services.CreateScope())
+            {
+                var plateId = await scope.ServiceProvider.GetRequiredService<IFlashPlateRepository>().SavePlateAsync(
+                    new FlashPlateInfo { Uuid = "5eed0001-0000-1000-8000-000000000001", Barcode = "Q24000123" });
+                await scope.ServiceProvider.GetRequiredService<ISynchronizationTaskRepository>().CreateAsync(new SynchronizationTask
+                {
+                    FlashPlateId = plateId, SynchronizationActivity = SynchronizationActivityEnum.UploadImage,
+                    SynchronizationStatus = SynchronizationStatusEnum.Queued, RunStepId = 2, Path = zip,
+                    Parameter1 = "5eed0001/2-Imaging/03.zip", Parameter2 = "3"
+                });
+            }
+
+            await services.GetRequiredService<SuiteSynchronizerWorker>().RunOnceAsync(CancellationToken.None);
+
+            var image = Assert.Single(_suite.Received()["images"]!, i => (string)i["uuid"] == "5eed0001-0000-1000-8000-000000000001");
+            Assert.Equal(("2", "3", "5eed0001/2-Imaging/03.zip"), ((string)image["runStepId"], (string)image["position"], (string)image["cannonicalPath"]));
+            Assert.Contains("03/A_FAM.png", image["entries"]!.Values<string>());
+        }
+        finally
+        {
+            SqliteConnection.ClearAllPools();
+            File.Delete(database);
+            File.Delete(zip);
         }
     }
 }
