@@ -1,3 +1,5 @@
+using Flash.Common.Services.HardwareInfo.Abstractions;
+using Flash.DataModel.Modules;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Flash.Features.Debugging.ModuleDebugInfoDump;
@@ -6,7 +8,8 @@ public static class ModuleDebugInfoDumpServiceCollectionExtensions
 {
     public static IServiceCollection AddModuleDebugInfoDumper(this IServiceCollection services)
     {
-        services.AddSingleton<IModulesDebugInfosDumper, ModulesDebugInfosDumper>();
+        services.AddSingleton<IModulesDebugInfosDumper>(sp => new ModulesDebugInfosDumper(
+            sp.GetRequiredService<IHardwareInfo>().AllModules.OfType<IModuleWithDebugInfos>()));
         return services;
     }
 }

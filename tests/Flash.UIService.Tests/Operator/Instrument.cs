@@ -35,7 +35,7 @@ internal sealed class Instrument : IDisposable
 {
     private readonly string _database = Path.Combine(Path.GetTempPath(), $"flash-plates-{Guid.NewGuid():N}.db");
 
-    public Instrument(SuiteFixture suite)
+    public Instrument(SuiteFixture suite, Action<IServiceCollection> more = null)
     {
         Suite = suite;
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
@@ -47,6 +47,7 @@ internal sealed class Instrument : IDisposable
             new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true });
         // 027's FlashErrorNotification does not compile yet; start-up only resolves it
         services.AddSingleton(Recorder<IFlashErrorNotification>.Create().Service);
+        more?.Invoke(services);
         Services = services.BuildServiceProvider();
 
         var cache = Get<ICacheService>();
