@@ -22,6 +22,7 @@ public class PrimerRollerServicingControllerTests
         async Task<ServiceResponseCode> Post(string route) =>
             (ServiceResponseCode)(int)(await MaintenanceHost.Json(await client.PostAsync("api/servicing/primer-roller/" + route, null)))["code"];
 
+        Assert.Equal(ServiceResponseCode.PlateNotFoundInDrawer, await Post("store/Q24999999"));
         Assert.Equal(ServiceResponseCode.Success, await Post("store/" + ServicingInstrument.Barcode));
         Assert.True(instrument.Modules.PrimerRoller.HasPlate());
         Assert.Equal(ServiceResponseCode.PrimingRollingFailedVelocityProfileIsNotFound, await Post("run/vp-2"));
