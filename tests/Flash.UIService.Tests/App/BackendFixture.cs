@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using Flash.UIService.Tests.Connectors;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -31,7 +30,7 @@ public sealed class BackendFixture : IDisposable
         var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
         AppFolder = Path.Combine(_folder, "app");
         Copy(Path.Combine(root, "042_FlashUIService/bin/Debug/net10.0"), AppFolder);
-        var port = FreePort();
+        var port = NorvoLioServerFixture.FreePort();
         Edit("ApplicationSettings.json", j => j["ControlSoftwareSettings"]!["WebServicePort"] = port);
         Edit("NorvoLioSettings.json", j =>
         {
@@ -141,15 +140,6 @@ public sealed class BackendFixture : IDisposable
         {
             File.Copy(file, file.Replace(from, to));
         }
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     public void Dispose()

@@ -119,7 +119,7 @@ public sealed class NorvoLioServerFixture : IDisposable
         return ca;
     }
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
