@@ -20,10 +20,11 @@ using Flash.Storages.Entities.Configuration;
 using Flash.Storages.Entities.Services.Interfaces;
 using Flash.Storages.Registrations;
 using Flash.Utils.Time;
-using System.IO.Compression;
-using Flash.DataModel.Database.Enums;
+using Flash.DataModel.EventArguments;
+using Flash.Infrastructure.Messaging.Abstractions;
+using Flash.Infrastructure.Messaging.Abstractions.Messages;
+using Flash.Infrastructure.Messaging.Registrations;
 using Flash.DataModel.Suite;
-using Flash.Storages.Entities.Models;
 using Flash.Storages.Entities.Repositories.Interfaces;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
@@ -53,6 +54,7 @@ public class SuiteSynchronizationTests
             .AddInternalReportingServices()
             .AddSuiteSynchronizerWorker()
             .AddMemoryCache()
+            .AddMessaging()
             .AddSingleton<ISystemClock, SystemClock>()
             .AddSingleton<IDelayer, Delayer>()
             .AddTimeSynchronization()
@@ -91,18 +93,15 @@ public class SuiteSynchronizationTests
         }
     }
 
-    /// <summary>An image upload task as FlashImageToUpload reads it (Path = the well's zip, Parameter1 = canonical path,
-    /// Parameter2 = position); nothing in the program queues one yet (ImagingCommand only publishes ImageCapturedMessage).</summary>
+    /// <summary>A well's captured images, as ImagingCommand announces them, are zipped and queued by the handler
+    /// (Path = the well's zip, Parameter1 = canonical path, Parameter2 = position) and sent by the synchronizer.</summary>
     [Fact]
-    public async Task QueuedImageUploadIsSentBySynchronizer()
+    public async Task CapturedWellIsUploadedBySynchronizer()
     {
         var database = Path.Combine(Path.GetTempPath(), $"flash-sync-{Guid.NewGuid():N}.db");
-        var zip = Path.ChangeExtension(database, ".zip");
-        using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
-        {
-            using var entry = new StreamWriter(archive.CreateEntry("03/A_FAM.png").Open());
-            entry.Write("image");
-        }
+        var well = Path.Combine(Path.ChangeExtension(database, null), "5eed0001-0000-1000-8000-000000000001", "2-Imaging", "03");
+        Directory.CreateDirectory(well);
+        File.WriteAllBytes(Path.Combine(well, "A_FAM.png"), [0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A]);
 
         using var services = Synchronizer(database);
         services.GetRequiredService<IMicroplateReferenceRepositoryUpdater>().UpdateFromFiles(); // as at start-up
@@ -110,27 +109,23 @@ public class SuiteSynchronizationTests
         {
             using (var scope = services.CreateScope())
             {
-                var plateId = await scope.ServiceProvider.GetRequiredService<IFlashPlateRepository>().SavePlateAsync(
+                await scope.ServiceProvider.GetRequiredService<IFlashPlateRepository>().SavePlateAsync(
                     new FlashPlateInfo { Uuid = "5eed0001-0000-1000-8000-000000000001", Barcode = "Q24000123" });
-                await scope.ServiceProvider.GetRequiredService<ISynchronizationTaskRepository>().CreateAsync(new SynchronizationTask
-                {
-                    FlashPlateId = plateId, SynchronizationActivity = SynchronizationActivityEnum.UploadImage,
-                    SynchronizationStatus = SynchronizationStatusEnum.Queued, RunStepId = 2, Path = zip,
-                    Parameter1 = "5eed0001/2-Imaging/03.zip", Parameter2 = "3"
-                });
             }
 
+            services.GetRequiredService<IMessageBus>().Publish(new ImageCapturedMessage<ImageCapturedData>(
+                new ImageCapturedData(well, "Q24000123", "5eed0001-0000-1000-8000-000000000001", 2, 3)));
             await services.GetRequiredService<SuiteSynchronizerWorker>().RunOnceAsync(CancellationToken.None);
 
             var image = Assert.Single(_suite.Received()["images"]!, i => (string)i["uuid"] == "5eed0001-0000-1000-8000-000000000001");
-            Assert.Equal(("2", "3", "5eed0001/2-Imaging/03.zip"), ((string)image["runStepId"], (string)image["position"], (string)image["cannonicalPath"]));
+            Assert.Equal(("2", "3", "5eed0001-0000-1000-8000-000000000001/2-Imaging/03.zip"), ((string)image["runStepId"], (string)image["position"], (string)image["cannonicalPath"]));
             Assert.Contains("03/A_FAM.png", image["entries"]!.Values<string>());
         }
         finally
         {
             SqliteConnection.ClearAllPools();
             File.Delete(database);
-            File.Delete(zip);
+            Directory.Delete(Path.ChangeExtension(database, null), true);
         }
     }
 }
