@@ -288,7 +288,7 @@ public class PlateService : IPlateService
 
             if (lockedPlate.ErrorStatus is ServiceResponseCode.Success or ServiceResponseCode.ExperimentNotCompleted)
             {
-                if (PlateExist(plateNewData))
+                if (!PlateExist(plateNewData))
                 {
                     _repositoryBridge.NotifyPlateAdded(lockedPlate);
                 }

@@ -95,11 +95,11 @@ internal sealed class Instrument : IDisposable
         ((BarcodeScannerSimulator)Get<IHardwareInfo>().BarcodeScannerModule.Scanner).SetScanValue(barcode);
     }
 
-    /// <summary>A plate the Suite knows (the seed plate under another barcode and uuid) with a short run: prime and roll,
+    /// <summary>The seed plate's definition under another barcode and uuid, with a short run: prime and roll,
     /// one second at 25 °C, imaging of one channel.</summary>
-    public string SeedSuitePlate(string barcode)
+    public static JObject PlateJson(string barcode)
     {
-        var plate = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/SuiteServer/seed.json")))["plates"]![0]!;
+        var plate = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/SuiteServer/seed.json")))["plates"]![0]!;
         plate["barcode"] = barcode;
         plate["uuid"] = Guid.NewGuid().ToString();
         plate["dpcrRunSteps"] = JArray.Parse("""
@@ -109,7 +109,15 @@ internal sealed class Instrument : IDisposable
               { "index": 2, "status": "NotCompleted", "referenceChannel": "ROX",
                 "imagingChannels": [ { "filterName": "FAM", "excitation": "FAM", "emission": "FAM", "durationOfExposure": 100, "gain": 1.0 } ] } ]
             """);
+        return plate;
+    }
 
+    public void TakePlate(int drawer, int slot) => ((TrueFalseSensorSimulator)Drawer(drawer).Slots[slot].PlateSensor.BaseSensor).SetValue(false);
+
+    /// <summary>A plate the Suite knows; its uuid.</summary>
+    public string SeedSuitePlate(string barcode)
+    {
+        var plate = PlateJson(barcode);
         Suite.Http.PostAsync(new Uri(new Uri(Suite.SuiteUrl), "/_stub/plates"),
             new StringContent(plate.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
         return (string)plate["uuid"];

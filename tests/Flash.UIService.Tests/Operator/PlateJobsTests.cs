@@ -1,7 +1,11 @@
 using Flash.Common.ServiceResponse;
 using Flash.DataModel.Modules;
 using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer;
+using Flash.DataModel.Suite;
+using Flash.Features.Business.PlateCreating.Abstractions;
+using Flash.Storages.Entities.Repositories.Interfaces;
 using Flash.Storages.PlateStore.Abstractions;
+using Microsoft.Extensions.DependencyInjection;
 using Flash.UIService.Tests.Connectors;
 using Xunit;
 
@@ -40,5 +44,55 @@ public class PlateJobsTests
         Assert.Equal(ServiceResponseCode.Success, plates.GetPlateInfoByLocalization(0, 1).ErrorStatus);
         Assert.Equal(3, plate.RunSteps.Count);
         Assert.NotNull(_suite.Received()["locks"]![uuid]); // locked for this instrument
+    }
+
+    [Fact]
+    public void PlateTakenOutOfTheOpenedDrawerIsRemovedAndItsUnlockQueued()
+    {
+        using var instrument = new Instrument(_suite);
+        var uuid = instrument.SeedSuitePlate("Q24-EJECT-0001");
+        Load(instrument, 1, 2, "Q24-EJECT-0001");
+        var plates = instrument.Get<IFlashPlateInfoRepository>();
+        Instrument.WaitUntil(() => plates.GetPlateInfoByLocalization(1, 2)?.Uuid == uuid, "plate linked to the Suite");
+
+        instrument.PressButton(1);
+        Instrument.WaitUntil(() => instrument.Drawer(1).CurrentState == DrawerModuleState.Ejected && !instrument.Drawer(1).Booked, "drawer ejected");
+        instrument.TakePlate(1, 2);
+        instrument.PressButton(1);
+
+        var sequencer = instrument.Get<ITaskSequencer>();
+        Instrument.WaitUntil(() => sequencer.GetPlate("Q24-EJECT-0001") == null, "plate removed");
+        using var scope = instrument.Services.CreateScope();
+        var tasks = scope.ServiceProvider.GetRequiredService<IFlashTaskRepository>();
+        Instrument.WaitUntil(() => tasks.HasPendingUnlockTasks(uuid), "unlock queued");
+        Assert.Null(plates.GetPlateInfoByLocalization(1, 2)?.Uuid);
+    }
+
+    [Fact]
+    public async Task CreatedPlateIsLinkedWhenLoadedAndEditedWhileLoaded()
+    {
+        using var instrument = new Instrument(_suite);
+        var definition = Instrument.PlateJson("Q24-NEW-0001");
+        definition["uuid"] = "";
+        definition["name"] = "Created";
+        using var scope = instrument.Services.CreateScope();
+        var service = scope.ServiceProvider.GetRequiredService<IPlateService>();
+
+        var created = await service.CreatePlateAsync(definition.ToObject<FlashPlateInfo>());
+        Load(instrument, 0, 3, "Q24-NEW-0001");
+
+        Assert.Equal(ServiceResponseCode.Success, created.Code);
+        var plates = instrument.Get<IFlashPlateInfoRepository>();
+        Instrument.WaitUntil(() => !string.IsNullOrEmpty(plates.GetPlateInfoByLocalization(0, 3)?.Uuid), "plate linked to the Suite");
+        var linked = plates.GetPlateInfoByLocalization(0, 3);
+        definition["name"] = "Edited";
+
+        var edited = await service.EditPlateAsync(definition.ToObject<FlashPlateInfo>(), linked);
+
+        Assert.Equal(ServiceResponseCode.Success, edited.Code);
+        Assert.Equal("Edited", plates.GetPlateInfoByLocalization(0, 3).Name);
+        Assert.Equal(3, instrument.Get<ITaskSequencer>().GetPlate("Q24-NEW-0001").RunSteps.Count);
+        var posted = _suite.Received()["postedPlates"]!.Select(p => p["plate"]!).Where(p => (string)p["uuid"] == linked.Uuid);
+        Assert.Equal(new[] { "Created", "Edited" }, posted.Select(p => (string)p["name"]).Distinct());
     }
 }
