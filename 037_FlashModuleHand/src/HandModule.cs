@@ -613,7 +613,7 @@ namespace Flash.Module.Hand
                     {
                         var drawerModule = TryGetDrawerModule(positionFrom);
 
-                        drawerModule?.ReadCurrentToFSensorsValues();
+                        drawerModule?.ReadCurrentToFSensorsValues(clear: true);
 
                         RunSequence(positionFrom.ToRetrieveSequence());
 
@@ -681,7 +681,7 @@ namespace Flash.Module.Hand
 
                         if (plateExist)
                         {
-                            drawerModule?.ReadCurrentToFSensorsValues();
+                            drawerModule?.ReadCurrentToFSensorsValues(clear: true);
                         }
 
                         RunSequence(positionTo.ToStoreSequence());

@@ -16,7 +16,7 @@ namespace Flash.Module.Hand
                     sequence = HandSequence.RetrieveFromPrimerRoller;
                     break;
 
-                case ModuleType.Imaging:
+                case ModuleType.Imager:
                     sequence = HandSequence.RetrieveFromImager;
                     break;
 
@@ -56,7 +56,7 @@ namespace Flash.Module.Hand
                     sequence = HandSequence.StoreToPrimerRoller;
                     break;
 
-                case ModuleType.Imaging:
+                case ModuleType.Imager:
                     sequence = HandSequence.StoreToImager;
                     break;
 

@@ -1,9 +1,12 @@
+using Flash.DataModel.EventArguments;
 using Flash.Features.Business.PlateProcessing.Abstractions;
 using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer;
 using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer.PlatePriority;
 using Flash.Features.Business.PlateProcessing.Core;
 using Flash.Features.Business.PlateProcessing.Core.TaskSequencer;
 using Flash.Features.Business.PlateProcessing.Operator.Operator.State;
+using Flash.Infrastructure.Messaging.Abstractions.Messages;
+using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Flash.Features.Business.PlateProcessing.Registrations;
@@ -25,6 +28,9 @@ public static class PlateProcessingServiceCollectionExtensions
         services.AddSingleton<IPlatePriorityController>(provider => provider.GetRequiredService<TaskSequencer>());
         services.AddSingleton<FlashPlateInfoDataEventHub>();
         services.AddSingleton<IFlashPlateInfoDataEventHub>(provider => provider.GetRequiredService<FlashPlateInfoDataEventHub>());
+        // the same instance handles the run step messages: AddMessaging's scan then adds no other (each would subscribe again)
+        services.AddSingleton<INotificationHandler<RunStepStateChangedMessage<RunStepStateChangedData>>, FlashPlateInfoDataEventHub>(
+            provider => provider.GetRequiredService<FlashPlateInfoDataEventHub>());
         services.AddHostedService<FlashPlateMessageBufferManager>();
         return services;
     }

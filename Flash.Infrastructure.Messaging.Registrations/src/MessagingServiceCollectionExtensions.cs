@@ -11,7 +11,12 @@ public static class MessagingServiceCollectionExtensions
     /// </summary>
     public static IServiceCollection AddMessaging(this IServiceCollection services)
     {
-        services.AddMediatR(cfg => cfg.RegisterServicesFromAssembly(typeof(MediatorMessageBus).Assembly));
+        // a handler the program registered itself (one instance, subscribed to events) is not added again as transient
+        services.AddMediatR(cfg =>
+        {
+            cfg.RegisterServicesFromAssembly(typeof(MediatorMessageBus).Assembly);
+            cfg.TypeEvaluator = type => services.All(d => d.ServiceType != type);
+        });
         services.AddSingleton<IMessageBus, MediatorMessageBus>();
         return services;
     }

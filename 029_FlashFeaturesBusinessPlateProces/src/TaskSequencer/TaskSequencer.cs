@@ -630,6 +630,7 @@ namespace Flash.Features.Business.PlateProcessing.Core.TaskSequencer
             if (task.State is TaskState.Failed
                 or TaskState.Aborted
                 or TaskState.Success
+                or TaskState.Completed
                 or TaskState.BadPlate
                 or TaskState.Waiting
                 or TaskState.Skipped)

@@ -137,9 +137,16 @@ internal sealed class Instrument : IDisposable
         }
     }
 
-    /// <summary>The drawers write their slots' plate presence into the program's Config; the shipped files say empty.</summary>
+    /// <summary>The drawers write their slots' plate presence into the program's Config (the shipped files say empty),
+    /// the modules their latched errors into *.var.json files.</summary>
     private static void RestoreShippedSlotsStatus()
     {
+        foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Config"), "*.var.json", SearchOption.AllDirectories)
+                     .Where(f => !f.EndsWith("SystemSettings.var.json")))
+        {
+            File.Delete(file);
+        }
+
         var shipped = Path.Combine(AppContext.BaseDirectory, "../../../../../042_FlashUIService/Config/Drawer/SlotsStatus");
         foreach (var file in Directory.GetFiles(shipped))
         {

@@ -1,4 +1,7 @@
+using Flash.DataModel.EventArguments;
 using Flash.Features.Business.PlateProcessing.Abstractions;
+using Flash.Infrastructure.Messaging.Abstractions.Messages;
+using MediatR;
 using Flash.Features.Business.PlateProcessing.Operator.Operator;
 using Flash.Features.Business.PlateProcessing.Operator.Operator.Drawer;
 using Microsoft.Extensions.DependencyInjection;
@@ -10,7 +13,7 @@ namespace Flash.UIService.Tests.Operator;
 public class OperatorRegistrationTests
 {
     [Fact]
-    public void ProgramRegistrationsGiveOneOperatorUnderEachOfItsNames()
+    public void ProgramRegistrationsGiveOneOperatorUnderEachOfItsNamesAndOnePlateEventHub()
     {
         Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         using var provider = ProgramServices.Add(new ServiceCollection()).BuildServiceProvider();
@@ -21,5 +24,8 @@ public class OperatorRegistrationTests
         Assert.Same(normalOperator, provider.GetRequiredService<INormalOperatorInitializer>());
         Assert.NotNull(provider.GetRequiredService<IDrawerService>());
         Assert.NotNull(provider.GetRequiredService<IAvailableSlotHelper>());
+        // the plate event hub subscribes to the sequencer once: the run step messages go to that one instance
+        Assert.Same(provider.GetRequiredService<IFlashPlateInfoDataEventHub>(),
+            Assert.Single(provider.GetServices<INotificationHandler<RunStepStateChangedMessage<RunStepStateChangedData>>>()));
     }
 }
