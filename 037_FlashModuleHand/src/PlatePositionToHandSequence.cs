@@ -17,6 +17,7 @@ namespace Flash.Module.Hand
                     break;
 
                 case ModuleType.Imager:
+                case ModuleType.Imaging:
                     sequence = HandSequence.RetrieveFromImager;
                     break;
 
@@ -57,6 +58,7 @@ namespace Flash.Module.Hand
                     break;
 
                 case ModuleType.Imager:
+                case ModuleType.Imaging:
                     sequence = HandSequence.StoreToImager;
                     break;
 

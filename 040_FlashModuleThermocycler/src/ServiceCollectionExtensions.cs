@@ -15,7 +15,7 @@ namespace Flash.Module.ThermoCycler
     {
         /// <summary>
         /// Registers the two thermocycler modules (settings Thermocycler0 and Thermocycler1), each built by
-        /// <see cref="TCModuleBuilder"/> with its own hardware statistic.
+        /// <see cref="TCModuleBuilder"/> with its own hardware statistic and named after its settings.
         /// </summary>
         public static IServiceCollection ConfigureFlashModuleThermocyclerServices(this IServiceCollection services)
         {
@@ -37,7 +37,8 @@ namespace Flash.Module.ThermoCycler
 
             var module = new TCModuleBuilder(settings, sp.GetRequiredService<ITeldedexDependenciesProvider>(), statistics,
                 sp.GetService<IOverUndershootFunction>(), cache, sp.GetRequiredService<IDelayer>(), logger).Build();
-            module.Name = moduleName; // its settings' name, by which the initializer finds them
+            // Named after its settings, as the code that finds a cycler's settings or plate by module name reads it.
+            module.Name = moduleName;
             return module;
         }
     }

@@ -57,7 +57,8 @@ internal sealed class InstrumentModules : IInstrumentModules
             var slotsStatus = cache.GetConfigCacheItem<DrawerSlotsStatus>(keys.slotsStatus);
             var drawer = new DrawerModuleBuilder(settings, slotsStatus, dependencies, settings.SlotSettings.Count,
                 illuminatorConfig, cache, logger, services.GetRequiredService<IConfigFileSaver>(), delayer).Build();
-            drawer.Name = keys.drawer.ToString(); // its settings' name, by which the initializer and the drawer button find it
+            // Named after its settings (Drawer0, Drawer1), as the code that finds a drawer's settings by module name reads it.
+            drawer.Name = keys.drawer.ToString();
             return (IDrawerModule)drawer;
         }).ToArray();
 

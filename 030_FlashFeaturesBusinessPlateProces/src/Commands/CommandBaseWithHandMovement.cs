@@ -422,11 +422,11 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
 
     private void SimulateReleasePlate(PlatePosition position)
     {
-        if (position.Module.ModuleType != ModuleType.Drawer)
+        if (position.Module.ModuleType is not (ModuleType.Drawer or ModuleType.Imager))
         {
             this.SimulatePlatePresensce(position, true);
         }
-        else
+        else if (position.Module.ModuleType is ModuleType.Drawer)
         {
             // the hand module sets the drawer slot's sensor itself; the hand's own is left to the command
             (this.HandModule.PlatePresenceSensor.BaseSensor as TrueFalseSensorSimulator)?.SetValue(false);

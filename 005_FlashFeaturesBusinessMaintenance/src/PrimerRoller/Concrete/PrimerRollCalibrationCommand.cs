@@ -7,16 +7,13 @@ using Flash.Module.PrimerRoller;
 using Flash.Features.Business.PlateProcessing.Operator.Commands;
 using Talbetra.Flash.Common.Logger;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Notifiers;
-using Flash.Features.Business.PlateProcessing.Operator.Commands.Notifiers.PlatePosition;
-using Flash.Features.Business.PlateProcessing.Operator.Commands.Notifiers.RollCalibration;
-using Flash.Features.Business.PlateProcessing.Operator.Commands.Progresses;
 using Talbetra.Flash.Driver.Arm;
 
 namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Concrete
 {
     public class PrimerRollCalibrationCommand :
         CommandBase<PrimerRollCalibrationTask, ICommandNotifier>,
-        IAbortableCommand
+        IAbortableCommand, ICommand
     {
         private readonly IPrimerRollerModule _primerRollerModule;
         private readonly string _logPrefix = "Primer Roller roll calibration:";
@@ -52,7 +49,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Conc
                     _logger.LogInfo($"{_logPrefix} start requested");
 
                     if (!_aborted) position = Calibrate();
-                    CommandTask.State = _aborted ? TaskState.Abort : TaskState.Complete;
+                    CommandTask.State = _aborted ? TaskState.Abort : TaskState.Successful;
                 }
                 catch (Exception e)
                 {
@@ -83,7 +80,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Conc
             try
             {
                 var primerMotor = _primerRollerModule.PressureArm.PressureMotor;
-                _primerRollerModule.PressureArm.Home(ArmAxes.Axis1, true);
+                _primerRollerModule.PressureArm.Home(ArmAxes.Z, true);
 
                 var home = primerMotor.Position;
                 var basehome = primerMotor.BasePressureMotor.Position;
