@@ -1,11 +1,9 @@
 using Flash.Common.Services.LoggedUser.Abstractions;
 using Flash.Configuration;
 using Flash.DataModel.Suite;
-using Flash.Features.Business.InternalReporting.Abstractions;
 using Flash.Features.Business.LabwareFiles.Abstractions;
 using Flash.Features.Business.PlateProcessing.Abstractions;
 using Flash.Features.LowLevel.ApplicationLifecycle.Registrations;
-using Flash.UIService.Tests.Maintenance;
 using Microsoft.AspNetCore.Builder;
 using Flash.Features.LowLevel.ApplicationLifecycle.Core.Interfaces;
 using Flash.Module.Drawer;
@@ -45,8 +43,6 @@ internal sealed class Instrument : IDisposable
             sp.GetRequiredService<ICacheService>(), suite.NorvoLio.Json));
         services.AddHttpClient("suite").ConfigurePrimaryHttpMessageHandler(() =>
             new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true });
-        // 027's FlashErrorNotification does not compile yet; start-up only resolves it
-        services.AddSingleton(Recorder<IFlashErrorNotification>.Create().Service);
         more?.Invoke(services);
         Services = services.BuildServiceProvider();
 

@@ -9,6 +9,7 @@ using Flash.Features.Business.DataBackup.Registrations;
 using Flash.Features.Business.HardwareStatistics.Registrations;
 using Flash.Features.Business.HumanMachineInterfaces.Registrations;
 using Flash.Features.Business.InternalReporting.Registrations;
+using Flash.Features.Business.Maintenance.Common.Maintenance.Registrations;
 using Flash.Features.Business.LabwareFiles.Registrations;
 using Flash.Features.Business.NetworkConfigurator.Registrations;
 using Flash.Features.Business.PlateCreating.Registrations;
@@ -47,7 +48,7 @@ using SignalRMessaging.Registrations;
 namespace Flash.UIService.Tests.Operator;
 
 /// <summary>
-/// The registrations Program.cs makes, in its order, as far as they compile (046's maintenance ones do not yet), and the SignalR services.
+/// The registrations Program.cs makes, in its order, and the SignalR services.
 /// </summary>
 internal static class ProgramServices
 {
@@ -90,9 +91,14 @@ internal static class ProgramServices
         services.AddPlateProcessingFeature();
         services.AddAuditTrail();
         services.AddAutoFocus();
+        services.AddSelfTesting();
         services.ConfigureFlashOperatorServices();
         services.AddApplicationLifecycleHandlers();
         services.AddMessaging();
+        services.AddServicing();
+        services.AddErrorClearing();
+        services.AddCalibrations();
+        services.AddRollerExchanger();
         services.AddMicroplateStore();
         services.ConfigureFlashModuleThermocyclerServices();
         services.AddSystemSettingsManagers();
