@@ -1,11 +1,9 @@
 using Flash.Common.Services.LoggedUser.Abstractions;
 using Flash.Configuration;
 using Flash.DataModel.Suite;
-using Flash.Features.Business.InternalReporting.Abstractions;
 using Flash.Features.Business.LabwareFiles.Abstractions;
 using Flash.Features.Business.PlateProcessing.Abstractions;
 using Flash.Features.LowLevel.ApplicationLifecycle.Registrations;
-using Flash.UIService.Tests.Maintenance;
 using Microsoft.AspNetCore.Builder;
 using Flash.Features.LowLevel.ApplicationLifecycle.Core.Interfaces;
 using Flash.Module.Drawer;
@@ -45,8 +43,6 @@ internal sealed class Instrument : IDisposable
             sp.GetRequiredService<ICacheService>(), suite.NorvoLio.Json));
         services.AddHttpClient("suite").ConfigurePrimaryHttpMessageHandler(() =>
             new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true });
-        // 027's FlashErrorNotification does not compile yet; start-up only resolves it
-        services.AddSingleton(Recorder<IFlashErrorNotification>.Create().Service);
         more?.Invoke(services);
         Services = services.BuildServiceProvider();
 
@@ -96,11 +92,11 @@ internal sealed class Instrument : IDisposable
         ((BarcodeScannerSimulator)Get<IHardwareInfo>().BarcodeScannerModule.Scanner).SetScanValue(barcode);
     }
 
-    /// <summary>A plate the Suite knows (the seed plate under another barcode and uuid) with a short run: prime and roll,
+    /// <summary>The seed plate's definition under another barcode and uuid, with a short run: prime and roll,
     /// one second at 25 °C, imaging of one channel.</summary>
-    public string SeedSuitePlate(string barcode)
+    public static JObject PlateJson(string barcode)
     {
-        var plate = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/SuiteServer/seed.json")))["plates"]![0]!;
+        var plate = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/SuiteServer/seed.json")))["plates"]![0]!;
         plate["barcode"] = barcode;
         plate["uuid"] = Guid.NewGuid().ToString();
         plate["dpcrRunSteps"] = JArray.Parse("""
@@ -110,7 +106,15 @@ internal sealed class Instrument : IDisposable
               { "index": 2, "status": "NotCompleted", "referenceChannel": "ROX",
                 "imagingChannels": [ { "filterName": "FAM", "excitation": "FAM", "emission": "FAM", "durationOfExposure": 100, "gain": 1.0 } ] } ]
             """);
+        return plate;
+    }
 
+    public void TakePlate(int drawer, int slot) => ((TrueFalseSensorSimulator)Drawer(drawer).Slots[slot].PlateSensor.BaseSensor).SetValue(false);
+
+    /// <summary>A plate the Suite knows; its uuid.</summary>
+    public string SeedSuitePlate(string barcode)
+    {
+        var plate = PlateJson(barcode);
         Suite.Http.PostAsync(new Uri(new Uri(Suite.SuiteUrl), "/_stub/plates"),
             new StringContent(plate.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
         return (string)plate["uuid"];
@@ -130,9 +134,16 @@ internal sealed class Instrument : IDisposable
         }
     }
 
-    /// <summary>The drawers write their slots' plate presence into the program's Config; the shipped files say empty.</summary>
+    /// <summary>The drawers write their slots' plate presence into the program's Config (the shipped files say empty),
+    /// the modules their latched errors into *.var.json files.</summary>
     private static void RestoreShippedSlotsStatus()
     {
+        foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Config"), "*.var.json", SearchOption.AllDirectories)
+                     .Where(f => !f.EndsWith("SystemSettings.var.json")))
+        {
+            File.Delete(file);
+        }
+
         var shipped = Path.Combine(AppContext.BaseDirectory, "../../../../../042_FlashUIService/Config/Drawer/SlotsStatus");
         foreach (var file in Directory.GetFiles(shipped))
         {
