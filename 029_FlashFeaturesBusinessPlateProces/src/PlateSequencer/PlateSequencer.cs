@@ -37,7 +37,8 @@ public sealed class PlateSequencer : IPlate
     private readonly ICSWLogger _logger;
     private readonly PlateInfo _plateInfo;
     private List<RunStepTaskPair> _tasks = new();
-    private ProgressiveTaskBase _taskAtOperator;
+    private TaskWithPlateBase _taskAtOperator;
+    private MovePlateTask _returnTask;
     private EventHandler<PlateStateChangedEventArgs> _plateStateChanged;
 
     public PlateSequencer(string barcode, IMicroplateReference microplateReference, ServiceResponseCode errorStatus,
@@ -153,6 +154,13 @@ public sealed class PlateSequencer : IPlate
         var next = _tasks.FirstOrDefault(p => !IsDone(p.Task));
         if (next == null)
         {
+            // a finished plate goes back to its drawer slot before it completes
+            _returnTask = _returnTask == null ? new MovePlateTask(_plateInfo) : null;
+            if (_returnTask != null)
+            {
+                return _taskAtOperator = _returnTask;
+            }
+
             ChangePlateState(PlateState.Completed, true);
             return null;
         }
@@ -175,28 +183,31 @@ public sealed class PlateSequencer : IPlate
     /// </summary>
     public void NotifyTaskStateChanged(TaskWithPlateBase task)
     {
-        if (task is not ProgressiveTaskBase progressiveTask || !ReferenceEquals(progressiveTask, _taskAtOperator))
+        if (!ReferenceEquals(task, _taskAtOperator))
         {
             return;
         }
 
-        if (IsDone(progressiveTask))
+        if (IsDone(task))
         {
-            progressiveTask.State = TaskState.Completed;
-            var info = progressiveTask.TaskProgressInfo;
-            info.ElapsedStepTime = info.EstimatedTotalStepTime;
+            task.State = TaskState.Completed;
+            if (task is ProgressiveTaskBase { TaskProgressInfo: var info })
+            {
+                info.ElapsedStepTime = info.EstimatedTotalStepTime;
+            }
+
             _taskAtOperator = null;
         }
-        else if (AbortedStates.Contains(progressiveTask.State))
+        else if (AbortedStates.Contains(task.State))
         {
             _taskAtOperator = null;
             ChangePlateState(PlateState.Aborted, true);
         }
-        else if (FailedStates.Contains(progressiveTask.State))
+        else if (FailedStates.Contains(task.State))
         {
             _taskAtOperator = null;
-            ErrorStatus = progressiveTask.ErrorCode;
-            ChangePlateState(progressiveTask.State == TaskState.BadPlate ? PlateState.BadPlate : PlateState.Failed, true);
+            ErrorStatus = task.ErrorCode;
+            ChangePlateState(task.State == TaskState.BadPlate ? PlateState.BadPlate : PlateState.Failed, true);
         }
     }
 
@@ -219,7 +230,7 @@ public sealed class PlateSequencer : IPlate
     /// </summary>
     public void ResetPlateState()
     {
-        _taskAtOperator = null;
+        _taskAtOperator = _returnTask = null;
         foreach (var pair in _tasks.Where(p => !p.RunStep.IsCompleted))
         {
             pair.Task.State = TaskState.Queued;
@@ -252,5 +263,5 @@ public sealed class PlateSequencer : IPlate
         }
     }
 
-    private static bool IsDone(ProgressiveTaskBase task) => DoneStates.Contains(task.State);
+    private static bool IsDone(TaskWithPlateBase task) => DoneStates.Contains(task.State);
 }

@@ -103,7 +103,7 @@ internal sealed class Instrument : IDisposable
             [ { "index": 0, "velocityProfile": "default", "status": "NotCompleted" },
               { "index": 1, "status": "NotCompleted", "cycles": [ { "index": 0, "numberOfCycles": 1,
                 "cyclingSteps": [ { "index": 0, "temperature": 25.0, "duration": 1, "rampingSpeed": 2.0 } ] } ] },
-              { "index": 2, "status": "NotCompleted", "referenceChannel": "ROX",
+              { "index": 2, "status": "NotCompleted", "referenceChannel": "REF1",
                 "imagingChannels": [ { "filterName": "FAM", "excitation": "FAM", "emission": "FAM", "durationOfExposure": 100, "gain": 1.0 } ] } ]
             """);
         return plate;

@@ -1,5 +1,7 @@
 using Flash.Common.ServiceResponse;
 using Flash.DataModel.Modules;
+using Flash.DataModel.Plates;
+using Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand.ImageManager;
 using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer;
 using Flash.DataModel.Suite;
 using Flash.Features.Business.PlateCreating.Abstractions;
@@ -94,5 +96,27 @@ public class PlateJobsTests
         Assert.Equal(3, instrument.Get<ITaskSequencer>().GetPlate("Q24-NEW-0001").RunSteps.Count);
         var posted = _suite.Received()["postedPlates"]!.Select(p => p["plate"]!).Where(p => (string)p["uuid"] == linked.Uuid);
         Assert.Equal(new[] { "Created", "Edited" }, posted.Select(p => (string)p["name"]).Distinct());
+    }
+
+    [Fact]
+    public void RunPlateImagesItsWellsQueuesTheirUploadAndReturnsItToItsSlot()
+    {
+        using var instrument = new Instrument(_suite);
+        var uuid = instrument.SeedSuitePlate("Q24-RUN-0001");
+        Load(instrument, 0, 0, "Q24-RUN-0001");
+        var plates = instrument.Get<IFlashPlateInfoRepository>();
+        Instrument.WaitUntil(() => plates.GetPlateInfoByLocalization(0, 0)?.Uuid == uuid, "plate linked to the Suite");
+        var sequencer = instrument.Get<ITaskSequencer>();
+
+        sequencer.RunPlate("Q24-RUN-0001");
+
+        Instrument.WaitUntil(() => sequencer.GetPlate("Q24-RUN-0001").ExecutionState == PlateState.Completed, "plate run", 240);
+        Instrument.WaitUntil(() => instrument.Drawer(0).Slots[0].IsPlatePresentInSlot && !instrument.Drawer(0).Booked, "plate back in its slot");
+        var images = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Storage", uuid, "2-Imaging"), "*.PNG", SearchOption.AllDirectories);
+        Assert.NotEmpty(images);
+        Assert.NotEmpty(instrument.Get<IPngMetadataHelper>().ReadMetadata(images[0]));
+        using var scope = instrument.Services.CreateScope();
+        var uploads = scope.ServiceProvider.GetRequiredService<IFlashTaskRepository>().GetAllQueuedImageFlashTasks();
+        Assert.Contains(uploads, u => u.CanonicalPath.StartsWith(uuid + "/2-Imaging/"));
     }
 }

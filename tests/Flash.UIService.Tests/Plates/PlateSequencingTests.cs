@@ -102,6 +102,10 @@ public class PlateSequencingTests
 
         second.State = TaskState.Success;
         plate.NotifyTaskStateChanged(second);
+        var back = plate.TryDequeueNextTask(); // to its drawer slot
+        Assert.IsType<MovePlateTask>(back);
+        back.State = TaskState.Ended;
+        plate.NotifyTaskStateChanged(back);
         Assert.Null(plate.TryDequeueNextTask());
         Assert.Equal(PlateState.Completed, plate.ExecutionState);
         Assert.Equal(0, plate.PlateRemainTime);

@@ -332,8 +332,8 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
 
                     if (lastFilterActuationTimestamps != null)
                     {
-                        var lastLedActuationTimestamp = lastFilterActuationTimestamps[ArmAxes.arm1];
-                        var lastCameraFilterActuationTimestamp = lastFilterActuationTimestamps[ArmAxes.arm2];
+                        var lastLedActuationTimestamp = lastFilterActuationTimestamps[ArmAxes.X];
+                        var lastCameraFilterActuationTimestamp = lastFilterActuationTimestamps[ArmAxes.Y];
 
                         metadata.SetFiltersData(channel, lastLedActuationTimestamp, lastCameraFilterActuationTimestamp);
                     }
