@@ -3,6 +3,7 @@ using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand.ImageManager;
 using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer;
+using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer.PlatePriority;
 using Flash.DataModel.Suite;
 using Flash.Features.Business.PlateCreating.Abstractions;
 using Flash.Storages.Entities.Repositories.Interfaces;
@@ -118,5 +119,33 @@ public class PlateJobsTests
         using var scope = instrument.Services.CreateScope();
         var uploads = scope.ServiceProvider.GetRequiredService<IFlashTaskRepository>().GetAllQueuedImageFlashTasks();
         Assert.Contains(uploads, u => u.CanonicalPath.StartsWith(uuid + "/2-Imaging/"));
+    }
+
+    [Fact]
+    public void RunningPlatesSwapPrioritiesAndAreAborted()
+    {
+        using var instrument = new Instrument(_suite);
+        var plates = instrument.Get<IFlashPlateInfoRepository>();
+        foreach (var (drawer, barcode) in new[] { (0, "Q24-PRIO-0001"), (1, "Q24-PRIO-0002") })
+        {
+            var uuid = instrument.SeedSuitePlate(barcode);
+            Load(instrument, drawer, 1, barcode);
+            Instrument.WaitUntil(() => plates.GetPlateInfoByLocalization(drawer, 1)?.Uuid == uuid, "plate linked to the Suite");
+        }
+
+        var sequencer = instrument.Get<ITaskSequencer>();
+        var priorities = instrument.Get<IPlatePriorityController>();
+        Assert.Equal(ServiceResponseCode.PlateIsNotRunning, priorities.IncreasePriority("Q24-PRIO-0002"));
+        sequencer.RunPlate("Q24-PRIO-0001");
+        sequencer.RunPlate("Q24-PRIO-0002");
+        Instrument.WaitUntil(() => sequencer.GetPlate("Q24-PRIO-0002").ExecutionState == PlateState.Running, "both plates running");
+        var before = (sequencer.GetPlate("Q24-PRIO-0001").PlateInfo.Priority, sequencer.GetPlate("Q24-PRIO-0002").PlateInfo.Priority);
+
+        Assert.Equal(ServiceResponseCode.Success, priorities.IncreasePriority("Q24-PRIO-0002"));
+        Assert.Equal((before.Item2, before.Item1), (sequencer.GetPlate("Q24-PRIO-0001").PlateInfo.Priority, sequencer.GetPlate("Q24-PRIO-0002").PlateInfo.Priority));
+
+        sequencer.AbortAllRunningPlates();
+        Instrument.WaitUntil(() => new[] { "Q24-PRIO-0001", "Q24-PRIO-0002" }.All(b =>
+            sequencer.GetPlate(b).ExecutionState is PlateState.Aborting or PlateState.Aborted), "runs aborted", 60);
     }
 }
