@@ -2,6 +2,7 @@ using Flash.Common.ServiceResponse;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand.ImageManager;
+using Flash.Features.Business.PlateProcessing.Abstractions;
 using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer;
 using Flash.Features.Business.PlateProcessing.Abstractions.TaskSequencer.PlatePriority;
 using Flash.DataModel.Suite;
@@ -113,6 +114,7 @@ public class PlateJobsTests
 
         Instrument.WaitUntil(() => sequencer.GetPlate("Q24-RUN-0001").ExecutionState == PlateState.Completed, "plate run", 240);
         Instrument.WaitUntil(() => instrument.Drawer(0).Slots[0].IsPlatePresentInSlot && !instrument.Drawer(0).Booked, "plate back in its slot");
+        Assert.Contains(instrument.Get<IFlashPlateMessageBuffer>().DequeueAll(), u => u.FlashPlateInfo?.Uuid == uuid);
         var images = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Storage", uuid, "2-Imaging"), "*.PNG", SearchOption.AllDirectories);
         Assert.NotEmpty(images);
         Assert.NotEmpty(instrument.Get<IPngMetadataHelper>().ReadMetadata(images[0]));
