@@ -7,6 +7,7 @@ using Flash.Infrastructure.DeviceAdapters.Registrations;
 using Flash.Module.ThermoCycler;
 using Flash.UIService.Tests.Storages;
 using Microsoft.Extensions.DependencyInjection;
+using Flash.UIService.Tests.Maintenance;
 using Xunit;
 
 namespace Flash.UIService.Tests.App;
@@ -23,13 +24,7 @@ public class InstrumentModulesTests
     {
         using var provider = StorageFixture.Services(s =>
         {
-            s.AddMemoryCache();
-            s.AddFlashCommonServices();
-            s.ConfigureFlashDriverServices();
-            s.AddDeviceAdapters();
-            s.AddModulesStatistics();
-            s.ConfigureFlashModuleThermocyclerServices();
-            s.AddInstrumentBuilderRegistration();
+            s.AddInstrumentModules();
         });
         Assert.True(provider.GetRequiredService<IInstrumentFunctionLifecycleService>().Initialize());
 

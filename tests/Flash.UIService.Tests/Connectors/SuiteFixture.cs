@@ -1,6 +1,4 @@
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using Flash.Common.Configuration.InstrumentSettings;
 using Flash.Common.Services.HardwareInfo.Abstractions;
 using Flash.Common.Services.LoggedUser.Abstractions;
@@ -41,7 +39,7 @@ public sealed class SuiteFixture : IDisposable
     public SuiteFixture()
     {
         Directory.CreateDirectory(_folder);
-        var port = FreePort();
+        var port = NorvoLioServerFixture.FreePort();
         SuiteUrl = $"https://127.0.0.1:{port}/instrument/v1/";
         StartSuite();
     }
@@ -118,15 +116,6 @@ public sealed class SuiteFixture : IDisposable
         {
             return false;
         }
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     public void Dispose()

@@ -56,13 +56,7 @@ public sealed class CalibrationServicesTests : IDisposable
     private readonly (IAuditTrailService Service, Recorder<IAuditTrailService> Recorder) _audit = Recorder<IAuditTrailService>.Create();
     private readonly ServiceProvider _instrument = StorageFixture.Services(s =>
     {
-        s.AddMemoryCache();
-        s.AddFlashCommonServices();
-        s.ConfigureFlashDriverServices();
-        s.AddDeviceAdapters();
-        s.AddModulesStatistics();
-        s.ConfigureFlashModuleThermocyclerServices();
-        s.AddInstrumentBuilderRegistration();
+        s.AddInstrumentModules();
         s.AddMicroplateStore();
         s.AddImagingPositionFeature();
         s.AddSingleton<IMaintenanceCommandContainer, MaintenanceCommandContainer>();

@@ -28,13 +28,7 @@ internal static class SimulatedInstrument
     {
         var provider = StorageFixture.Services(s =>
         {
-            s.AddMemoryCache();
-            s.AddFlashCommonServices();
-            s.ConfigureFlashDriverServices();
-            s.AddDeviceAdapters();
-            s.AddModulesStatistics();
-            s.ConfigureFlashModuleThermocyclerServices();
-            s.AddInstrumentBuilderRegistration();
+            s.AddInstrumentModules();
             s.AddMessaging();
             s.AddPlateStore();
             services(s);
@@ -53,5 +47,17 @@ internal static class SimulatedInstrument
         }
 
         return provider;
+    }
+
+    /// <summary>The registrations that build the instrument's modules from the shipped settings on the simulators.</summary>
+    public static void AddInstrumentModules(this IServiceCollection s)
+    {
+        s.AddMemoryCache();
+        s.AddFlashCommonServices();
+        s.ConfigureFlashDriverServices();
+        s.AddDeviceAdapters();
+        s.AddModulesStatistics();
+        s.ConfigureFlashModuleThermocyclerServices();
+        s.AddInstrumentBuilderRegistration();
     }
 }

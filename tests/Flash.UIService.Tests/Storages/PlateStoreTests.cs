@@ -1,10 +1,4 @@
-using Flash.Common.Services.Registrations;
 using Flash.DataModel.Suite;
-using Flash.Driver;
-using Flash.Features.Business.HardwareStatistics.Registrations;
-using Flash.Features.LowLevel.InstrumentBuilder.Registrations;
-using Flash.Infrastructure.DeviceAdapters.Registrations;
-using Flash.Module.ThermoCycler;
 using Flash.Features.Business.PlateProcessing.Abstractions;
 using Flash.Features.Business.PlateProcessing.Core;
 using Flash.Infrastructure.Messaging.Abstractions;
@@ -21,6 +15,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SignalRMessaging.Registrations;
 using Talbetra.Flash.Common.Logger;
+using Flash.UIService.Tests.Maintenance;
 using Xunit;
 
 namespace Flash.UIService.Tests.Storages;
@@ -36,13 +31,7 @@ public class PlateStoreTests
         services.AddSingleton<ICSWLogger>(new CSWLogger(LogManager.GetLogger(typeof(PlateStoreTests))));
         services.AddCacheService();
         services.AddSingleton<IFlashPlateMessageBuffer, FlashPlateMessageBuffer>();
-        services.AddMemoryCache();
-        services.AddFlashCommonServices();
-        services.ConfigureFlashDriverServices();
-        services.AddDeviceAdapters();
-        services.AddModulesStatistics();
-        services.ConfigureFlashModuleThermocyclerServices();
-        services.AddInstrumentBuilderRegistration();
+        services.AddInstrumentModules();
         services.AddPlateStore();
         services.AddMessaging();
         services.AddSignalServices();
