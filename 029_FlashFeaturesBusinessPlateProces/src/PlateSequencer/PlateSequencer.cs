@@ -197,6 +197,10 @@ public sealed class PlateSequencer : IPlate
             }
 
             _taskAtOperator = null;
+            if (ExecutionState == PlateState.Aborting)
+            {
+                ChangePlateState(PlateState.Aborted, true);
+            }
         }
         else if (AbortedStates.Contains(task.State))
         {
@@ -212,14 +216,20 @@ public sealed class PlateSequencer : IPlate
     }
 
     /// <summary>
-    /// Stops the plate's run: it aborts at once when none of its tasks is at the operator, otherwise when the
-    /// operator reports that task aborted. The plate takes the given priority (-1: keep).
+    /// Stops the plate's run: it aborts at once when none of its tasks is at the operator or that task has not
+    /// started (the operator drops a queued step without a report), otherwise when the operator reports that task
+    /// aborted. The plate takes the given priority (-1: keep).
     /// </summary>
     public void AbortPlate(int newPriority)
     {
         if (newPriority >= 0)
         {
             _plateInfo.Priority = newPriority;
+        }
+
+        if (_taskAtOperator is ProgressiveTaskBase { State: TaskState.Queued })
+        {
+            _taskAtOperator = null;
         }
 
         ChangePlateState(_taskAtOperator == null ? PlateState.Aborted : PlateState.Aborting, true);

@@ -619,12 +619,12 @@ namespace Flash.Features.Business.PlateProcessing.Core.TaskSequencer
             var plateSequencer = FindPlate(task.PlateInfo.Barcode);
             if (plateSequencer != null)
             {
+                plateSequencer.NotifyTaskStateChanged(task);
                 if (task is ProgressiveTaskBase t)
                 {
                     var runStepStateChangedData = new RunStepStateChangedData(plateSequencer, plateSequencer.GetRunStep(t));
                     _messageBus.PublishAsync(new RunStepStateChangedMessage<RunStepStateChangedData>(runStepStateChangedData)).GetAwaiter().GetResult();
                 }
-                plateSequencer.NotifyTaskStateChanged(task);
             }
 
             if (task.State is TaskState.Failed

@@ -33,8 +33,8 @@ public class CacheServiceTests
         var instrument = Services().GetRequiredService<ICacheService>().GetInstrumentSettingsJson();
 
         Assert.Equal(InstrumentInterfaceType.FakeInstrumentFunction, instrument.InstrumentInterface);
-        Assert.Equal(InstrumentType.P1, instrument.Type);
-        Assert.Equal("D.P1", Services().GetRequiredService<ICacheImmutabilities>().InstrumentAndVersion);
+        Assert.Equal(InstrumentType.P8, instrument.Type);
+        Assert.Equal("D.P8", Services().GetRequiredService<ICacheImmutabilities>().InstrumentAndVersion);
     }
 
     [Fact]

@@ -115,6 +115,7 @@ public class PlateJobsTests
         Instrument.WaitUntil(() => sequencer.GetPlate("Q24-RUN-0001").ExecutionState == PlateState.Completed, "plate run", 240);
         Instrument.WaitUntil(() => instrument.Drawer(0).Slots[0].IsPlatePresentInSlot && !instrument.Drawer(0).Booked, "plate back in its slot");
         Assert.Contains(instrument.Get<IFlashPlateMessageBuffer>().DequeueAll(), u => u.FlashPlateInfo?.Uuid == uuid);
+        Assert.Equal(100f, plates.GetPlateInfoByBarcode("Q24-RUN-0001").Progress);
         var images = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Storage", uuid, "2-Imaging"), "*.PNG", SearchOption.AllDirectories);
         Assert.NotEmpty(images);
         Assert.NotEmpty(instrument.Get<IPngMetadataHelper>().ReadMetadata(images[0]));
@@ -148,6 +149,6 @@ public class PlateJobsTests
 
         sequencer.AbortAllRunningPlates();
         Instrument.WaitUntil(() => new[] { "Q24-PRIO-0001", "Q24-PRIO-0002" }.All(b =>
-            sequencer.GetPlate(b).ExecutionState is PlateState.Aborting or PlateState.Aborted), "runs aborted", 60);
+            sequencer.GetPlate(b).ExecutionState == PlateState.Aborted) && !sequencer.IsAnyRunningPlates(), "runs aborted");
     }
 }

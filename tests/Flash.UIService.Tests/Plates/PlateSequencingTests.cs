@@ -113,18 +113,30 @@ public class PlateSequencingTests
     }
 
     [Fact]
-    public void AbortWaitsForTheTaskAtTheOperatorAndAFailedTaskEndsTheRun()
+    public void AbortWaitsForAStartedTaskAtTheOperatorAndAFailedTaskEndsTheRun()
     {
         var plate = Plate("Q24000123", 0);
         plate.RunPlate(0, "operator");
         var task = plate.TryDequeueNextTask();
 
+        // the operator drops a step it has not started without a report
         plate.AbortPlate(-1);
-        Assert.Equal(PlateState.Aborting, plate.ExecutionState);
-        Assert.Null(plate.TryDequeueNextTask());
-        task.State = TaskState.Aborted;
-        plate.NotifyTaskStateChanged(task);
         Assert.Equal(PlateState.Aborted, plate.ExecutionState);
+
+        // a started step ends the abort when it reports aborted, or finished after all
+        foreach (var reported in new[] { TaskState.Aborted, TaskState.Finished })
+        {
+            plate.ResetPlateState();
+            Assert.True(plate.RunPlate(0, "operator"));
+            task = plate.TryDequeueNextTask();
+            task.State = TaskState.InProgress;
+            plate.AbortPlate(-1);
+            Assert.Equal(PlateState.Aborting, plate.ExecutionState);
+            Assert.Null(plate.TryDequeueNextTask());
+            task.State = reported;
+            plate.NotifyTaskStateChanged(task);
+            Assert.Equal(PlateState.Aborted, plate.ExecutionState);
+        }
 
         plate.ResetPlateState();
         Assert.True(plate.RunPlate(0, "operator"));
