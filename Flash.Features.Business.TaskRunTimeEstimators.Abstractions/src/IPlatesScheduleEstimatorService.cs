@@ -6,7 +6,5 @@ public interface IPlatesScheduleEstimatorService
 {
     void BuildSchedule(IEnumerable<IPlate> runningPlateList, int retrieveInProgressRemainTime = 0);
 
-    int GetEstimatedPlateFinishTime(string barcode);
-
     string CreateScheduleLog(string optionalMessage = "");
 }
