@@ -2,6 +2,7 @@ using Flash.Common.ServiceResponse;
 using Flash.Common.Services.LoggedUser.Abstractions;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.Plate;
 using Flash.DataModel.Plates;
+using Flash.DataModel.RunSteps;
 using Flash.DataModel.Suite;
 using Flash.Features.Business.HumanMachineInterfaces.Abstractions.LED.Bus;
 using Flash.Features.Business.PlateCreating.Abstractions;
@@ -49,7 +50,10 @@ public class PlateSuiteService : IPlateSuiteService
     {
         // IPlateService uses this service too: resolved here, when the plate arrives, not in the constructor.
         var plateService = _serviceProvider.GetRequiredService<IPlateService>();
-        var plateInfo = await plateService.GetPlateInfo(plate);
+        // A plate with no labware definition can't be given tasks: it keeps its error (PlateDefinitionNotFound) at its slot, unlinked.
+        var plateInfo = plate.PlateInfo.MicroplateReference is null
+            ? new FlashPlateInfo { Barcode = plate.PlateInfo.Barcode, ErrorStatus = plate.ErrorStatus, DpcrRunSteps = new List<RunStepBase>() }
+            : await plateService.GetPlateInfo(plate);
         plateInfo.PlateStatus = plate.ExecutionState;
         plateInfo.RunPriority = plate.PlateInfo.Priority;
 

@@ -51,6 +51,24 @@ public class PlateJobsTests
     }
 
     [Fact]
+    public void PlateWithNoLabwareDefinitionIsFlaggedAtItsSlotAndTheInstrumentGoesOn()
+    {
+        using var instrument = new Instrument(_suite);
+        instrument.SeedSuitePlate("ZZZ-NO-LABWARE-1");
+
+        Load(instrument, 0, 1, "ZZZ-NO-LABWARE-1");
+
+        var plates = instrument.Get<IFlashPlateInfoRepository>();
+        Instrument.WaitUntil(() => plates.GetPlateInfoByLocalization(0, 1)?.ErrorStatus == ServiceResponseCode.PlateDefinitionNotFound, "plate flagged at its slot");
+        var sequencer = instrument.Get<ITaskSequencer>();
+        Assert.Empty(sequencer.GetPlate("ZZZ-NO-LABWARE-1").RunSteps);
+        var uuid = instrument.SeedSuitePlate("Q24-AFTER-0001");
+        Load(instrument, 1, 1, "Q24-AFTER-0001");
+        Instrument.WaitUntil(() => plates.GetPlateInfoByLocalization(1, 1)?.Uuid == uuid, "next plate linked to the Suite");
+        Assert.Equal(3, sequencer.GetPlate("Q24-AFTER-0001").RunSteps.Count);
+    }
+
+    [Fact]
     public void PlateTakenOutOfTheOpenedDrawerIsRemovedAndItsUnlockQueued()
     {
         using var instrument = new Instrument(_suite);
