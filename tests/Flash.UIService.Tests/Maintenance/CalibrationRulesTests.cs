@@ -1,6 +1,5 @@
 using Flash.Common.Coordinate;
 using Flash.Configuration.Sequence;
-using Flash.Features.Business.Maintenance.Calibration.Core.TransportLock;
 using Flash.Features.Business.Maintenance.Common;
 using Flash.Features.Business.Maintenance.Common.Maintenance.Operator;
 using Flash.Storages.Cache.Abstractions;
@@ -10,18 +9,6 @@ namespace Flash.UIService.Tests.Maintenance;
 
 public class CalibrationRulesTests
 {
-    [Fact]
-    public void TransportLockPositionSavedIsReadBack()
-    {
-        var service = new TransportLockCalibrationService(new MaintenanceCommandContainer());
-        var sequence = new ModuleSequence { Sequences = new Sequence[] { new SequenceMultiAxisArmMove { ArmName = "Hand", PositionXYZR = "0,0,0" } } };
-
-        service.SetTransportLockCalibrationPosition(sequence, new Coordinates(Axis.X, 101.5, Axis.Y, 20.25, Axis.Z, -3));
-        var position = service.GetTransportLockCalibrationPosition(sequence);
-
-        Assert.Equal((101.5, 20.25, -3.0), (position.X, position.Y, position.Z));
-    }
-
     [Fact]
     public void TemplateStepsMoveRelativeToTheTaughtPositionUnlessAbsolute()
     {

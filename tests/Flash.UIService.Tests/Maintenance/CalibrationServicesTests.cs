@@ -22,6 +22,7 @@ using Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller;
 using Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Concrete;
 using Flash.Features.Business.Maintenance.Calibration.Core.Thermocycler;
 using Flash.Features.Business.Maintenance.Calibration.Core.Thermocycler.Concrete;
+using Flash.Features.Business.Maintenance.Calibration.Core.TransportLock;
 using Flash.Features.Business.Maintenance.Common;
 using Flash.Features.Business.Maintenance.ErrorClearing.Abstractions;
 using Flash.Features.Business.Maintenance.Common.Maintenance.Operator;
@@ -65,7 +66,7 @@ public sealed class CalibrationServicesTests : IDisposable
     public CalibrationServicesTests()
     {
         Keep("Sequences/Hand/StoreToDrawer1Slot1.sequence", "Sequences/Hand/RetrieveFromDrawer1Slot1.sequence", "Sequences/Hand/ScanDrawer1Slot1.sequence",
-            "Sequences/PrimerRoller/RollCalibration.sequence",
+            "Sequences/PrimerRoller/RollCalibration.sequence", "Sequences/Instrument/TransportLock.sequence",
             "HandCameraTuning.var.json", "Imager/Imager.var.json");
         _instrument.GetRequiredService<IInstrumentFunctionLifecycleService>().Initialize();
     }
@@ -130,6 +131,23 @@ public sealed class CalibrationServicesTests : IDisposable
         Assert.Equal(4.567, (double)offset["z"]);
         Assert.Equal(4.57, Cache.GetHandTeachingSettings("TeachCycler1").SearchStartPositionOffset.Z);
         Assert.True(File.Exists(Path.Combine(Config, "MechanicalTeaching/Hand/TeachingSettings/TeachDrawer1Slot1.var.json")));
+    }
+
+    [Fact]
+    public async Task TransportLockPositionIsReadSavedAndReadBack()
+    {
+        using var host = HandHost(Recorder<IGripperCalibrationProgressNotifier>.Create().Service);
+        var client = host.Client(NorvoLioPermission.ManagementWorklistWrite);
+
+        var shipped = (await MaintenanceHost.Json(await client.GetAsync("api/calibration/hand/transport-lock")))["payload"]!;
+        var saved = await MaintenanceHost.Json(await client.PostAsync("api/calibration/hand/transport-lock/save", MaintenanceHost.Body(new { x = 10.5, y = 20.25, z = 3 })));
+        var read = (await MaintenanceHost.Json(await client.GetAsync("api/calibration/hand/transport-lock")))["payload"]!;
+
+        Assert.Equal((int)ServiceResponseCode.Success, (int)shipped["code"]);
+        Assert.Equal(0.0, (double)shipped["payload"]!["x"]);
+        Assert.True((bool)saved["payload"]);
+        Assert.Equal((10.5, 20.25, 3.0), ((double)read["payload"]!["x"], (double)read["payload"]!["y"], (double)read["payload"]!["z"]));
+        Assert.Contains("<Position>10.5,20.25,3</Position>", File.ReadAllText(Path.Combine(Config, "Sequences/Instrument/TransportLock.sequence")));
     }
 
     [Fact]
@@ -288,7 +306,7 @@ public sealed class CalibrationServicesTests : IDisposable
     {
         s.AddSingleton(progress);
         s.AddSingleton(Recorder<IImagerCalibrationService>.Create().Service);
-        s.AddSingleton(Recorder<ITransportLockCalibrationService>.Create().Service);
+        s.AddTransient<ITransportLockCalibrationService, TransportLockCalibrationService>();
         s.AddSingleton<HandTeachingOffsetService>();
         s.AddSingleton<IHandTeachingSettingsService, HandTeachingSettingsService>();
         s.AddTransient<IHandToModuleCalibrationService, HandToModuleCalibrationService>();
