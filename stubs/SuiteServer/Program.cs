@@ -1,6 +1,7 @@
 // Stands in for the outside lab data server ("Suite") that the backend's Suite connector calls:
 // HTTPS on the loopback address and port of Suite:SuiteUrl (appsettings.json), endpoints under
-// that URL's path, in-memory state seeded from Suite:SeedFile. Start:
+// that URL's path, in-memory state seeded from Suite:SeedFile; the host's time by SNTP on UDP port
+// Suite:TimeSynchronizationPort. Start:
 //   dotnet run --project stubs/SuiteServer
 // Settings can be overridden by --Suite:Key=value or the Suite__Key environment variables.
 using System.Net;
@@ -17,11 +18,10 @@ var certificate = SuiteCertificate.LoadOrCreate(
     settings["CertificatePassword"],
     loggerFactory.CreateLogger("SuiteServer"));
 
-builder.WebHost.ConfigureKestrel(kestrel =>
-{
-    var address = IPAddress.TryParse(suiteUrl.Host, out var ip) ? ip : IPAddress.Loopback;
-    kestrel.Listen(address, suiteUrl.Port, listen => listen.UseHttps(certificate));
-});
+var address = IPAddress.TryParse(suiteUrl.Host, out var ip) ? ip : IPAddress.Loopback;
+builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(address, suiteUrl.Port, listen => listen.UseHttps(certificate)));
+builder.Services.AddHostedService(sp => new SntpResponder(
+    new IPEndPoint(address, int.Parse(settings["TimeSynchronizationPort"] ?? "8080")), sp.GetRequiredService<ILogger<SntpResponder>>()));
 
 var seedFile = settings["SeedFile"];
 builder.Services.AddSingleton(new SuiteState(

@@ -33,6 +33,7 @@ public sealed class SuiteFixture : IDisposable
 
     public NorvoLioServerFixture NorvoLio { get; } = new();
     public string SuiteUrl { get; }
+    public int TimePort { get; } = NorvoLioServerFixture.FreePort();
     public string CertificateFile => Path.Combine(_folder, "suite.crt");
     public HttpClient Http { get; } = new(new HttpClientHandler { ServerCertificateCustomValidationCallback = (_, _, _, _) => true });
 
@@ -57,6 +58,7 @@ public sealed class SuiteFixture : IDisposable
         var start = new ProcessStartInfo("dotnet", $"\"{dll}\"") { WorkingDirectory = project, RedirectStandardOutput = true };
         start.Environment["Suite__SuiteUrl"] = SuiteUrl;
         start.Environment["Suite__CertificateFile"] = Path.Combine(_folder, "suite.pfx");
+        start.Environment["Suite__TimeSynchronizationPort"] = TimePort.ToString();
         _suite = Process.Start(start)!;
         _suite.OutputDataReceived += (_, _) => { };
         _suite.BeginOutputReadLine();
