@@ -82,7 +82,7 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Core
                         continue;
                     }
 
-                    if (latchingError == ServiceResponseCode.None)
+                    if (latchingError != ServiceResponseCode.None)
                     {
                         drawer.SetHmiLed(slotIndex, HmiLedEvent.LatchingError);
                     }
