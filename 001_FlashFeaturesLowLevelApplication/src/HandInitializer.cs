@@ -188,7 +188,7 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Core
 
             new RecoverPlateInHandCommand(Module, new PlatePosition(Module), platePositionAtDrawer, task, toDrawer, null, _thermoCyclerModules, _barcodeScannerModule, _barcodesTracker, _logger).RunAsync().Wait();
 
-            return ServiceResponseCode.Success;
+            return task.ErrorCode;
         }
 
         private ServiceResponseCode ReturnPlateIfNeeded(NeedReturnPlate needReturnPlate, IModule from)
