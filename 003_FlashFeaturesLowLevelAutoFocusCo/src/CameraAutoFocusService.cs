@@ -349,7 +349,10 @@ public sealed class CameraAutoFocusService : ICameraAutoFocusService
 
                     _logger.LogWarn($"Slope decreasing for {targetPosition}. End searching.{(recursionEnable ? string.Empty : "recursion")} progressive search could not detect peak. ::  focusPoints: {string.Join(' ', search.FocusPoints.OrderByDescending(s=>s.Focus).Take(3).Select(s => $" {s.Z}({s.Focus}) "))}");
                     
-                    break;
+                    throw new InvalidDataException(
+                        $"Unable to find best Z position for {targetPosition} slope decreasing" +
+                        $"{(recursionEnable ? string.Empty : "recursion")} progressive search could not detect peak. ::  " +
+                        $"focusPoints: {string.Join(' ', search.FocusPoints.OrderByDescending(s=>s.Focus).Take(3).Select(s => $" {s.Z}({s.Focus}) "))}");
                 }
             }
         }
