@@ -20,12 +20,18 @@ public abstract class ImageUtility
         if (required_memory != data.Length)
             throw new Exception("invalid byte array");
 
+        if (bpp > 8)
+            throw new Exception("unsupported bit depth");
+
         Bitmap bmp = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
         BitmapData? bmpdata = null;
         try
         {
             bmpdata = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, bmp.PixelFormat);
-            Marshal.Copy(data, 0, bmpdata.Scan0, data.Length);
+            for (int y = 0; y < height; ++y)
+            {
+                Marshal.Copy(data, y * width, bmpdata.Scan0 + y * bmpdata.Stride, width);
+            }
         }
         finally
         {
@@ -54,7 +60,7 @@ public abstract class ImageUtility
     /// <returns>An ImageCodecInfo reference to specified image format or null if a suitable encoder was not found.</returns>
     public static ImageCodecInfo? GetEncoder(ImageFormat format)
     {
-        ImageCodecInfo[] codecs = ImageCodecInfo.GetImageDecoders();
+        ImageCodecInfo[] codecs = ImageCodecInfo.GetImageEncoders();
         foreach (ImageCodecInfo codec in codecs)
         {
             if (codec.FormatID == format.Guid)

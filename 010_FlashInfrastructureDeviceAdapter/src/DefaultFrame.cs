@@ -53,6 +53,7 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core
         {
             var stride = GetMemoryRequirement(width, height, bpp);
             if (stride != data.Length) throw new Exception("invalid byte array");
+            if (bpp > 8) throw new Exception("unsupported bit depth");
 
             var bitmap = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
 
@@ -64,7 +65,8 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core
                     new Rectangle(0, 0, bitmap.Width, bitmap.Height),
                     ImageLockMode.WriteOnly, bitmap.PixelFormat);
 
-                Marshal.Copy(data, 0, bitmapData.Scan0, data.Length);
+                for (var y = 0; y < height; y++)
+                    Marshal.Copy(data, y * width, bitmapData.Scan0 + y * bitmapData.Stride, width);
             }
             finally
             {
