@@ -505,7 +505,7 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Imager.Concrete
         private void SetCameraSetting()
         {
             _imagerModule.SetCaptureBinning(_setting.Binning);
-            _imagerModule.SetCaptureExposure(SpinCameraParamDirection.Down);
+            _imagerModule.SetCaptureExposure(_setting.ExposureTime);
             _imagerModule.SetCaptureGain(_setting.Gain);
         }
 
