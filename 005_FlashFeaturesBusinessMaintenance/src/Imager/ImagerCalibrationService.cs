@@ -142,6 +142,10 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Imager
             {
                 _handModule.BookedBy = null;
                 _imagerModule.BookedBy = null;
+                foreach (var drawerModule in _drawerModules)
+                {
+                    drawerModule.BookedBy = null;
+                }
                 _commandContainer.AbandonCommand<ImagerCalibrationCommand>();
             }
             return ack;

@@ -267,6 +267,34 @@ public sealed class CalibrationServicesTests : IDisposable
         Assert.False(drawer.IsPlateExist(0));
     }
 
+    [Fact]
+    public void FailedImagerCalibrationPickFreesTheDrawers()
+    {
+        foreach (var module in Modules.Drawers)
+        {
+            module.Initialize();
+            module.Home();
+        }
+
+        Modules.Hand.Initialize();
+        Modules.Hand.Home();
+        Modules.Imager.Initialize();
+        Modules.Imager.Home();
+        ((SensorSimulator<bool>)Modules.Hand.PlatePresenceSensor.BaseSensor).SetValue(true);
+        var tracker = Recorder<IBarcodesTracker>.Create();
+        tracker.Recorder.Answers["SearchBarcodeInDrawer"] = new PlatePositionAtDrawer(Modules.Drawers[0], 0);
+        _instrument.GetRequiredService<IMicroplateReferenceRepositoryUpdater>().UpdateFromFiles();
+        var service = ActivatorUtilities.CreateInstance<ImagerCalibrationService>(_instrument, tracker.Service, Recorder<IMessageBus>.Create().Service,
+            Recorder<ICameraAutoFocusService>.Create().Service);
+
+        var failed = service.MovePlateToImager("Q24000123");
+        ((SensorSimulator<bool>)Modules.Hand.PlatePresenceSensor.BaseSensor).SetValue(false);
+        Modules.Hand.ClearFault();
+
+        Assert.Equal(ServiceResponseCode.ModuleOperationFailedPlateStillOnHand, failed);
+        Assert.Equal(ServiceResponseCode.Ok, service.MovePlateToImager("Q24000123"));
+    }
+
     public void Dispose()
     {
         _instrument.GetRequiredService<IInstrumentFunctionLifecycleService>().Shutdown();
