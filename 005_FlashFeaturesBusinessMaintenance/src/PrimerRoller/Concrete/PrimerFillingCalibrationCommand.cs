@@ -142,6 +142,10 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Conc
 
 				_primerRollerModule.FillArm.ClearFaults();
 			}
+			finally
+			{
+				_primerRollerModule.SetFillArmTravelCurrent(storedCurrent);
+			}
 
 			if (offsetInMotorSteps is null)
 			{
@@ -152,7 +156,6 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.PrimerRoller.Conc
 				throw exception;
 			}
 
-			_primerRollerModule.SetFillArmTravelCurrent(storedCurrent);
 			return (calibratedHomeOffsetInMillimeters, offsetInMotorSteps);
 		}
 	}
