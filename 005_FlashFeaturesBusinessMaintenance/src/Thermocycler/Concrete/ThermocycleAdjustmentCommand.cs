@@ -72,6 +72,8 @@ public class ThermocycleAdjustmentCommand : CommandBase<TcMaintenanceTask, ITrig
                 _logger.LogInfo($"{_logPrefix} cartridge enabled.");
                 if (_cancellationSource.IsCancellationRequested)
                 {
+                    CommandTask.State = TaskState.Aborted;
+                    ReportChanges();
                     return;
                 }
 

@@ -82,6 +82,8 @@ public class ThermocycleCalibrationCommand : CommandBase<TcMaintenanceTask, ITri
                 _logger.LogInfo($"{_logPrefix} cartridge enabled.");
                 if (_cancellationSource.IsCancellationRequested)
                 {
+                    CommandTask.State = TaskState.Aborted;
+                    ReportChanges();
                     return;
                 }
 
