@@ -246,8 +246,6 @@ public class ThermocycleCalibrationService : IThermocycleCalibrationService
                 $"Could not return plate with {nameof(MovePlateCommand)}. " +
                 $"Plate {barcode} from {moduleName} to {platePositionOnDrawer}, check result code {checkResultCode}");
             
-            _barcodesTracker.PlateLeftModule(barcode);
-            
             return checkResultCode;
         }
 

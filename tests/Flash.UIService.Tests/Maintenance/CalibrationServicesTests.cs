@@ -38,6 +38,7 @@ using Flash.NorvoLio.Client.Permissions;
 using Flash.Storages.Cache.Abstractions;
 using Flash.Storages.MicroplateStore.Abstractions;
 using Flash.Storages.PlateStore.Abstractions;
+using Flash.Storages.PlateStore.Core;
 using Flash.UIService.Tests.Storages;
 using Microsoft.Extensions.DependencyInjection;
 using Talbetra.Flash.Driver.Sensor;
@@ -176,6 +177,24 @@ public sealed class CalibrationServicesTests : IDisposable
         Assert.Null(result!.MaintenanceOutputs);
         Assert.False(cycler.Booked);
         Assert.Null(Commands.GetCommand<ThermocycleCalibrationCommand>(cycler.Name));
+    }
+
+    [Fact]
+    public async Task RefusedReturnOfTheCyclerPlateLeavesItTrackedForARetry()
+    {
+        var cycler = Modules.TCModules[0];
+        cycler.Initialize();
+        cycler.Home();
+        ((SensorSimulator<bool>)cycler.PlatePresenceSensor.BaseSensor).SetValue(true);
+        var tracker = ActivatorUtilities.CreateInstance<BarcodesTracker>(_instrument);
+        tracker.ReportPlatePosition(cycler.Name, new PlateInfo("TC000001", null, null, new PlatePositionAtDrawer(Modules.Drawers[0], 0)));
+        var evaluator = ActivatorUtilities.CreateInstance<MaintenanceCommandEvaluator>(_instrument, tracker, Recorder<IMicroplateReferenceRepository>.Create().Service);
+        var service = ActivatorUtilities.CreateInstance<ThermocycleCalibrationService>(_instrument, tracker, evaluator,
+            Recorder<IMessageBus>.Create().Service, Recorder<IMaintenanceCommandNotifier>.Create().Service, Recorder<IErrorClearingRequestHandler>.Create().Service,
+            ActivatorUtilities.CreateInstance<ThermocyclerCalibrationOutputService>(_instrument));
+
+        Assert.Equal(ServiceResponseCode.SvcHandNotReady, await service.MoveCyclerCalibrationPlateToDrawerAsync(cycler.Name));
+        Assert.Equal(ServiceResponseCode.SvcHandNotReady, await service.MoveCyclerCalibrationPlateToDrawerAsync(cycler.Name));
     }
 
     [Fact]
