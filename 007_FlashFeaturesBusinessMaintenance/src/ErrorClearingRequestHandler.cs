@@ -23,6 +23,7 @@ namespace Flash.Features.Business.Maintenance.ErrorClearing.Core;
 public class ErrorClearingRequestHandler : IErrorClearingRequestHandler
 {
     private const string CLEARING_ERRORS_IN_PROGRESS = "CLEARING_ERRORS_IN_PROGRESS";
+    private static readonly object _clearingLock = new object();
 
     private readonly ICSWLogger _logger;
     private readonly IErrorClearingProgressNotifier _errorClearingProgressNotifier;
@@ -81,28 +82,40 @@ public class ErrorClearingRequestHandler : IErrorClearingRequestHandler
             return new ErrorsClearingDto(new List<ModuleError>(), new List<ModuleError>(), null, null, true);
         }
 
-        if (_memoryCache.TryGetValue(CLEARING_ERRORS_IN_PROGRESS, out bool isInProgress) && isInProgress)
+        lock (_clearingLock)
         {
-            _logger.LogInfo("Another clearing errors process is in progress.");
-            return new ErrorsClearingDto(new List<ModuleError>(), new List<ModuleError>(), null, null, false);
-        }
+            if (_memoryCache.TryGetValue(CLEARING_ERRORS_IN_PROGRESS, out bool isInProgress) && isInProgress)
+            {
+                _logger.LogInfo("Another clearing errors process is in progress.");
+                return new ErrorsClearingDto(new List<ModuleError>(), new List<ModuleError>(), null, null, false);
+            }
 
-        // handle restart required
-        if (ShouldPerformRestart())
-        {
-            _logger.LogWarn("Modules require IfLib reinitialization. Instrument restart is required.");
+            // handle restart required
+            if (ShouldPerformRestart())
+            {
+                _logger.LogWarn("Modules require IfLib reinitialization. Instrument restart is required.");
 
-            var faultedModules = _hardwareInfo.AllModules.Where(m => m.IsFaulted);
-            var uncleardError = faultedModules.Select(module => new ModuleError(module.Name, (int) module.ErrorCode)).ToList();
+                var faultedModules = _hardwareInfo.AllModules.Where(m => m.IsFaulted);
+                var uncleardError = faultedModules.Select(module => new ModuleError(module.Name, (int) module.ErrorCode)).ToList();
 
-            return new ErrorsClearingDto(new List<ModuleError>(), uncleardError, null, null, false);
-        }
+                return new ErrorsClearingDto(new List<ModuleError>(), uncleardError, null, null, false);
+            }
 
-        _logger.LogInfo("Error clearing for all modules triggered.");
+            _logger.LogInfo("Error clearing for all modules triggered.");
         
-        _memoryCache.Set(CLEARING_ERRORS_IN_PROGRESS, true);
+            _memoryCache.Set(CLEARING_ERRORS_IN_PROGRESS, true);
+        }
 
-        var errorsClearingResult = ClearAllErrorsAndHome();
+        ErrorsClearingDto errorsClearingResult;
+        try
+        {
+            errorsClearingResult = ClearAllErrorsAndHome();
+        }
+        catch
+        {
+            _memoryCache.Set(CLEARING_ERRORS_IN_PROGRESS, false);
+            throw;
+        }
 
         if (!errorsClearingResult.ClearingSuccessful)
         {
@@ -232,15 +245,19 @@ public class ErrorClearingRequestHandler : IErrorClearingRequestHandler
             return new ErrorsClearingDto(new List<ModuleError>(), new List<ModuleError>(), null, null, true);
         }
         
-        if (_memoryCache.TryGetValue(CLEARING_ERRORS_IN_PROGRESS, out bool isInProgress) && isInProgress)
+        lock (_clearingLock)
         {
-            _logger.LogInfo("Another clearing errors process is in progress.");
-            return new ErrorsClearingDto(new List<ModuleError>(), new List<ModuleError>(), null, null, false);
+            if (_memoryCache.TryGetValue(CLEARING_ERRORS_IN_PROGRESS, out bool isInProgress) && isInProgress)
+            {
+                _logger.LogInfo("Another clearing errors process is in progress.");
+                return new ErrorsClearingDto(new List<ModuleError>(), new List<ModuleError>(), null, null, false);
+            }
+
+            _memoryCache.Set(CLEARING_ERRORS_IN_PROGRESS, true);
         }
 
         try
         {
-            _memoryCache.Set(CLEARING_ERRORS_IN_PROGRESS, true);
             unclearedErrors = ClearAllErrorsWithoutHoming();
             RedbusMessageBus.Instance.EventBus.Publish(new Redbus.Events.PayloadEvent<Flash.DataModel.EventArguments.InstrumentIsRebootingEventArgs>(new Flash.DataModel.EventArguments.InstrumentIsRebootingEventArgs (true)));
         }
