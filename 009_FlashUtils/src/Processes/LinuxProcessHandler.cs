@@ -12,6 +12,7 @@ namespace Flash.Utils.Processes
         private LinuxProcessHandler(string fileName)
         {
             _process = System.Diagnostics.Process.Start(fileName);
+            Id = _process?.Id ?? 0;
         }
 
         private LinuxProcessHandler(int pid)
@@ -50,7 +51,16 @@ namespace Flash.Utils.Processes
                     continue;
                 }
 
-                var process = new LinuxProcessHandler(stat.PID);
+                LinuxProcessHandler process;
+                try
+                {
+                    process = new LinuxProcessHandler(stat.PID);
+                }
+                catch (ArgumentException)
+                {
+                    // Process exited after its stat file was read
+                    continue;
+                }
                 process.ProcessState = stat.State;
 
                 if (stat.FileName == "(mono)")
