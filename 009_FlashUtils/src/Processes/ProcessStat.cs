@@ -8,12 +8,14 @@ namespace Flash.Utils.Processes
         {
             try
             {
-                var fields = procLine.Split(new char[]{' '});
+                int open = procLine.IndexOf('(');
+                int close = procLine.LastIndexOf(')');
+                var fields = procLine.Substring(close + 1).Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
 
-                PID = Convert.ToInt32(fields[0]);
-                FileName = fields[1];
+                PID = Convert.ToInt32(procLine.Substring(0, open).Trim());
+                FileName = procLine.Substring(open, close - open + 1);
 
-                switch (fields[2][0])
+                switch (fields[0][0])
                 {
                     case 'R':
                         State = ProcessState.Running;
