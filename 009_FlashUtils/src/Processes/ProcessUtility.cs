@@ -9,7 +9,7 @@ namespace Flash.Utils.Processes
         {
             string escapedArgs = cmd.Replace("\"", "\\\"");
 
-            var process = new Process()
+            using (var process = new Process()
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -20,13 +20,16 @@ namespace Flash.Utils.Processes
                     UseShellExecute = false,
                     CreateNoWindow = true,
                 }
-            };
-            process.Start();
-            string stdOut = process.StandardOutput.ReadToEnd();
-            string stdErr = process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            result = (process.ExitCode == 0) ? stdOut : stdErr;
-            return process.ExitCode;
+            })
+            {
+                process.Start();
+                var stdErrTask = process.StandardError.ReadToEndAsync();
+                string stdOut = process.StandardOutput.ReadToEnd();
+                string stdErr = stdErrTask.Result;
+                process.WaitForExit();
+                result = (process.ExitCode == 0) ? stdOut : stdErr;
+                return process.ExitCode;
+            }
         }
 
         public static int RunProcess(string command, string args, out string output)
@@ -62,13 +65,16 @@ namespace Flash.Utils.Processes
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.CreateNoWindow         = true;
                 process.StartInfo.UseShellExecute        = false;
+                process.StartInfo.RedirectStandardError  = true;
 
                 process.Start();
 
-                process.OutputDataReceived += (sender, arg) => received(arg.Data);
-                process.ErrorDataReceived  += (sender, arg) => received(arg.Data);
+                var sync = new object();
+                process.OutputDataReceived += (sender, arg) => { lock (sync) received(arg.Data); };
+                process.ErrorDataReceived  += (sender, arg) => { lock (sync) received(arg.Data); };
 
                 process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
 
                 process.WaitForExit();
 
