@@ -149,12 +149,15 @@ namespace Talbetra.Flash.Common.Serializer {
                 this.DefaultValueHandling = DefaultValueHandling.Ignore;
                 Formatting prevFQ = this.DefaultFormatting;
                 this.DefaultFormatting = Formatting.None;
-            
-                var serializedObject = JsonConvert.SerializeObject(model, _serializerSettings);
-
-                this.DefaultValueHandling = prevDv;
-                this.DefaultFormatting = prevFQ;
-                return serializedObject;
+                try
+                {
+                    return JsonConvert.SerializeObject(model, _serializerSettings);
+                }
+                finally
+                {
+                    this.DefaultValueHandling = prevDv;
+                    this.DefaultFormatting = prevFQ;
+                }
             }
         }
 
@@ -192,9 +195,14 @@ namespace Talbetra.Flash.Common.Serializer {
             {
                 var prev = this.DefaultValueHandling;
                 this.DefaultValueHandling = defaultValueHandling;
-                var serializedModel = JsonConvert.SerializeObject(model, this._serializerSettings);
-                this.DefaultValueHandling = prev;
-                return serializedModel;
+                try
+                {
+                    return JsonConvert.SerializeObject(model, this._serializerSettings);
+                }
+                finally
+                {
+                    this.DefaultValueHandling = prev;
+                }
             }
         }
 

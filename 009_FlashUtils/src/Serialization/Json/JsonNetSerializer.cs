@@ -50,9 +50,14 @@ namespace Flash.Utils.Serialization.Json
                 {
                     var previous = DefaultValueHandling;
                     DefaultValueHandling = defaultValueHandling;
-                    var result = JsonConvert.SerializeObject(model, _settings);
-                    DefaultValueHandling = previous;
-                    return result;
+                    try
+                    {
+                        return JsonConvert.SerializeObject(model, _settings);
+                    }
+                    finally
+                    {
+                        DefaultValueHandling = previous;
+                    }
                 }
         }
 
