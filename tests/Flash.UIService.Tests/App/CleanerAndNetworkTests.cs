@@ -8,6 +8,7 @@ using Flash.UIService.Tests.Storages;
 using Flash.Utils.Time;
 using Microsoft.Extensions.DependencyInjection;
 using SignalRMessaging.Registrations;
+using Talbetra.Flash.Common.Linux.Processes;
 using Xunit;
 
 namespace Flash.UIService.Tests.App;
@@ -100,5 +101,18 @@ public class CleanerAndNetworkTests
         var result = validator.Validate(new LanIpInfo { IpAddress = "192.168.1.10", SubnetMask = "255.255.255.0", Gateway = "192.168.2.1" });
 
         Assert.Equal("Gateway is outside of network", Assert.Single(result.Errors).ErrorMessage);
+    }
+
+    [Fact]
+    public async Task ACommandWithMuchErrorOutputRunsToCompletion()
+    {
+        using var provider = StorageFixture.Services(s => s.AddFlashCommonServices());
+        var launcher = provider.GetRequiredService<IProcessLauncher>();
+
+        var result = await Task.Run(() => launcher.RunToCompletionUsingBash("head -c 200000 /dev/zero >&2; echo done"))
+            .WaitAsync(TimeSpan.FromSeconds(30));
+
+        Assert.Equal("done", result.StandardOutput.Trim());
+        Assert.Equal(200000, result.StandardError.Length);
     }
 }

@@ -73,9 +73,11 @@ namespace Talbetra.Flash.Common.Linux.Processes
             // Result
             //----------------------------------
 
+            var stdErrTask = process.StandardError.ReadToEndAsync();
+
             var stdOut = process.StandardOutput.ReadToEnd();
 
-            var stdErr = process.StandardError.ReadToEnd();
+            var stdErr = stdErrTask.GetAwaiter().GetResult();
 
             process.WaitForExit();
 
