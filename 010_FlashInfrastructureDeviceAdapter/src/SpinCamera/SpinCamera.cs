@@ -767,14 +767,14 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core.SpinCamera
                 _binningMode = GetBinningMode(spinModeH);
                 _binningLevel = paramBinningLevelH.Value;
 
+                // The size the camera now reports is cached before the request check;
+                // IsPhotoParamsValid uses it to check frame sizes.
+                _resolution = new Size((int)paramWidth.Value, (int)paramHeight.Value);
+
                 if (mode != _binningMode || !(_binningLevel == level))
                 {
                     throw new InvalidOperationException($"Problem with setting binning. Expected {mode}-{level}, actual camera mode: {_binningMode}-{_binningLevel}.");
                 }
-
-                // Only after both checks pass is the new resolution cached; IsPhotoParamsValid
-                // uses it to check frame sizes.
-                _resolution = new Size((int)paramWidth.Value, (int)paramHeight.Value);
             }
 
             _logger.LogInfo($"Set binning to {_binningLevel}-{_binningMode} DONE");
@@ -1173,8 +1173,9 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core.SpinCamera
 
         /// <summary>
         /// Captures and hands off frames until cancelled. Each CaptureImage call takes _syncRoot,
-        /// so other callers can get in between frames. Exceptions are logged and the loop
-        /// continues, so one failed capture does not stop streaming.
+        /// so other callers can get in between frames. Exceptions are logged and, unless the camera
+        /// was disposed, the loop waits briefly and continues, so one failed capture does not stop
+        /// streaming.
         /// </summary>
         private void LiveStreamingLoop(CaptureComplete freeRunCaptureComplete, CancellationToken token)
         {
@@ -1189,6 +1190,13 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.Core.SpinCamera
                 catch (Exception ex)
                 {
                     _logger.LogError(ex.Message, ex);
+
+                    if (_disposed)
+                    {
+                        return;
+                    }
+
+                    token.WaitHandle.WaitOne(_settings.GrabImageTimeout);
                 }
             }
         }
