@@ -56,14 +56,14 @@ internal class FlashPlateInfoUpdateHandler : IMessageHandler<FlashPlateInfoUpdat
         }
 
         FlashPlateInfo? plateInfoByBarcodeResponse = _flashPlateInfoRepository.GetPlateInfoByBarcode(notification.Barcode);
-        // The position is looked up by the barcode of the found info and then unpacked into the
-        // record's drawer and slot fields.
-        var localization = _flashPlateInfoRepository.GetPlateLocalizationByBarcode(plateInfoByBarcodeResponse.Barcode);
+        // The position is looked up by the message's barcode and then unpacked into the
+        // record's drawer and slot fields; without a known position the message's own is used.
+        var localization = _flashPlateInfoRepository.GetPlateLocalizationByBarcode(notification.Barcode);
 
         return new FlashPlateInfoUpdateData
         {
-            DrawerId = localization.DrawerId,
-            SlotIndex = localization.SlotNo,
+            DrawerId = localization?.DrawerId ?? notification.DrawerId,
+            SlotIndex = localization?.SlotNo ?? notification.SlotIndex,
             FlashPlateInfo = plateInfoByBarcodeResponse
         };
 
