@@ -72,7 +72,7 @@ internal class ImageCleaningService : IImageCleaningService
                 var tasksToDo = await synchronizationTaskRepository.GetUnpurgedTasksAsync();
                 var unpurgedTasks = _flashDataModelConverter.ConvertSynchronizationTasksToISynchronizationQuery(tasksToDo);
 
-                SendImageTransferFinishNotification(unpurgedTasks);
+                await SendImageTransferFinishNotification(unpurgedTasks);
 
                 _logger.LogDebug("Setting purged state for unpurged tasks from database.");
 
