@@ -74,27 +74,29 @@ internal sealed class ProcessedTaskFileCleaner : ICleanJob
                 if (File.Exists(path))
                 {
                     var fileInfo = new FileInfo(path);
-                    totalFilesSize += fileInfo.Length;
-                    deletedFilesCount++;
+                    var fileSize = fileInfo.Length;
 
                     File.Delete(path);
+                    totalFilesSize += fileSize;
+                    deletedFilesCount++;
                     _logger.LogDebug($"Deleting file: {path}");
                 }
                 else if (Directory.Exists(path))
                 {
-                    totalDirsSize += CalculateDirectorySize(path);
-                    deletedDirsCount++;
+                    var dirSize = CalculateDirectorySize(path);
 
                     Directory.Delete(path, true);
+                    totalDirsSize += dirSize;
+                    deletedDirsCount++;
                     _logger.LogDebug($"Deleting directory: {path}");
                 }
+
+                syncTaskRepository.ChangeStateAsync(task.Id, SynchronizationStatusEnum.TaskPurged).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
                 _logger.LogError("Something wrong occurred while deleting file: " + path + ".", ex);
             }
-
-            syncTaskRepository.ChangeStateAsync(task.Id, SynchronizationStatusEnum.TaskPurged);
         }
 
         _logger.LogInfo($"Removal processed tasks finished. Removed {deletedFilesCount} files with total size {totalFilesSize / 1024}kb. " +
