@@ -108,6 +108,7 @@ internal sealed class TemporaryDataCleanerWorker : ITemporaryDataCleanerWorker, 
             if (!_thread.Join(5000))
             {
                 _logger.LogError("Worker thread did not terminated in time.");
+                return;
             }
             _thread = null;
             _cts.Dispose();
@@ -126,6 +127,7 @@ internal sealed class TemporaryDataCleanerWorker : ITemporaryDataCleanerWorker, 
         // Mark start of cleaning
         lock (_syncStatus)
         {
+            _status.CleanProgress = 0;
             _status.IsCleaningTempData = true;
         }
 
