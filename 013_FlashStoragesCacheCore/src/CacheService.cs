@@ -199,7 +199,7 @@ public class CacheService : ICacheService, IConfigCache, ISequencesCache
                         availableFiles = Directory.GetFiles(directory).Select(Path.GetFileName).ToArray();
                     }
                     _logger.LogError($"Could not find sequences {file} or {path}. Files in this directory: {string.Join(", ", availableFiles)} ");
-                    return;
+                    continue;
                 }
 
             }
