@@ -90,6 +90,16 @@ public class MigratorRulesTests
         Assert.Equal("new", config.Read("Drawer.json"));
     }
 
+    [Fact]
+    public void VarFileWithOnlyAnOldStyleOldFile_IsNotDeleted()
+    {
+        using var config = new TempConfig().Write("Motion.var.json", "new").Write("Motion.var.old.json", "old");
+
+        Migrate(config, "Motion.var.json", new InstrumentMigration());
+
+        Assert.Equal("new", config.Read("Motion.var.json"));
+    }
+
     [Theory]
     [InlineData("""{"ImagingFeature":{"AvailableImagingFilters":[{"Filter":"FAM"},{"Filter":"HEX"}]}}""", null, PlexType.DualPlex)]
     [InlineData("""{"ImagingFeature":{"AvailableImagingFilters":[{"Filter":"FAM"},{"Filter":"HEX"}]}}""",

@@ -71,7 +71,7 @@ public class MigratorService : IMigratorService
             }
             RenameFile(oldNewNewFile, newFile);
         }
-        else if (string.IsNullOrEmpty(oldFile) && !_fileCommands.Exists(oldFile) && !_fileCommands.Exists(fileNameNewOrOldExtension))
+        else if ((string.IsNullOrEmpty(oldFile) || !_fileCommands.Exists(oldFile)) && !_fileCommands.Exists(fileNameNewOrOldExtension))
         {
             _log.Debug("Old file not found for '" + newFile + "', update skipped");
         }
@@ -148,9 +148,9 @@ public class MigratorService : IMigratorService
         _log.Debug("Trying to remove '" + newFile + "'");
         if (_fileCommands.Exists(newFile))
         {
-            _fileCommands.Delete(newFile);
             if (_fileCommands.Exists(oldFile))
             {
+                _fileCommands.Delete(newFile);
                 _fileCommands.Move(oldFile, newFile);
             }
             _log.Debug("New file removed, and used old file '" + oldFile + "'");
