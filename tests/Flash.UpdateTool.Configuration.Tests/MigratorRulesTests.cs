@@ -119,4 +119,15 @@ public class MigratorRulesTests
 
         Assert.Equal(expected, plexType);
     }
+
+    [Fact]
+    public void GetPlexType_WithoutOldSystemFeatures_IsFivePlex()
+    {
+        using var config = new TempConfig();
+        using var services = config.Services();
+
+        var plexType = services.GetRequiredService<ISystemFeaturesService>().GetPlexType(config.File("SystemFeature.json"));
+
+        Assert.Equal(PlexType.FivePlex, plexType);
+    }
 }

@@ -27,11 +27,11 @@ public class SystemFeaturesService : ISystemFeaturesService
         {
             availableFiltersCount = oldSystemFeatureConfigVar.ImagingFeature.AvailableImagingFilters.Any()
                 ? oldSystemFeatureConfigVar.ImagingFeature.AvailableImagingFilters.Count()
-                : oldSystemFeatureConfigJson!.ImagingFeature.AvailableImagingFilters.Count();
+                : oldSystemFeatureConfigJson?.ImagingFeature.AvailableImagingFilters.Count() ?? 0;
         }
         else
         {
-            availableFiltersCount = oldSystemFeatureConfigJson!.ImagingFeature.AvailableImagingFilters.Count();
+            availableFiltersCount = oldSystemFeatureConfigJson?.ImagingFeature.AvailableImagingFilters.Count() ?? 0;
         }
 
         // Only two filters are available in 2 plex instrument.
