@@ -32,7 +32,7 @@ namespace Flash.Connectors.SuiteConnector.Abstractions.Converters
                 var value = jToken.Value<string>();
                 // Name matching is case-sensitive, so "WellImagesAlreadyStored" parses and "Foo"
                 // gives UnknownError.
-                return Enum.TryParse(value, out SuiteErrorCode answer) ? answer : SuiteErrorCode.UnknownError;
+                return Enum.TryParse(value, out SuiteErrorCode answer) && Enum.IsDefined(typeof(SuiteErrorCode), answer) ? answer : SuiteErrorCode.UnknownError;
             }
 
             if (jToken.Type != JTokenType.Integer) return SuiteErrorCode.UnknownError;
