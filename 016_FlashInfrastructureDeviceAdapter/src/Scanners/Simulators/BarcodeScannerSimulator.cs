@@ -118,6 +118,10 @@ public class BarcodeScannerSimulator : IBarcodeScanner, IDevice, ISimulatedDevic
     ///<inheritdoc />
     public void Shutdown()
     {
+        if (IsScanning)
+        {
+            _scanTimer.Stop(true);
+        }
     }
 
     /// <summary>

@@ -55,6 +55,7 @@ namespace Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Core.Scanner
 
         public void Shutdown()
         {
+            EndScan(false);
             CloseConnection();
             _manualDisconnect = true;
             _scannerConfigured = false;
