@@ -91,6 +91,7 @@ public sealed class KeyenceBL600SimulationScanner : IBarcodeScanner, IDevice, IS
 
             for (var i = 0; i < EXPECTED_BARCODE_PER_SCAN; i++)
             {
+                _scanningPlateAddressIndex %= _scannedBarcode.Count;
                 var returnedBarcode = _scannedBarcode[_scanningPlateAddressIndex];
                 _scanningPlateAddressIndex++;
 
@@ -100,7 +101,10 @@ public sealed class KeyenceBL600SimulationScanner : IBarcodeScanner, IDevice, IS
                     _scanningPlateAddressIndex = 0;
                 }
 
-                BarcodeScanned?.Invoke(this, returnedBarcode);
+                if (_shouldScanBarcode)
+                {
+                    BarcodeScanned?.Invoke(this, returnedBarcode);
+                }
             }
         }
 
