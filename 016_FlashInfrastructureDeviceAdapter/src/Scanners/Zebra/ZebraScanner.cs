@@ -273,6 +273,7 @@ namespace Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Core.Scanner
 
         private void Initialize(bool forceConnect)
         {
+            _manualDisconnect = false;
             if (_setting.LogNativeCall)
             {
                 CoreScannerApi.RegisterLogCallback(_logNativeHandler);
@@ -284,6 +285,7 @@ namespace Flash.Infrastructure.DeviceAdapters.BarcodeScannerAdapter.Core.Scanner
             {
                 SwitchHostMode(CoreScannerUsbHost.HostVariant.SNAPI_IMAGING, false, true);
                 Thread.Sleep(TimeSpan.FromSeconds(5));
+                _scannerId = GetScannerInfo().ScannerID;
             }
             RegisterCallBack(ScannerRandomEventID.EventBarcode, _barcodeEventHandler);
             RegisterCallBack(ScannerRandomEventID.EventAppDisconnect, _appDisconnectedHandler);
