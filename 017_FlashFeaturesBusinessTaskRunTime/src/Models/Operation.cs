@@ -35,6 +35,6 @@ public class Operation
 
     public bool IsValueInRange(TimeSpan value)
     {
-        return value <= End && value >= Start;
+        return value < End && value >= Start;
     }
 }

@@ -99,9 +99,7 @@ public class TimeLine
         foreach (var timeLineOperation in overlappingOperations)
         {
             if (timeLineOperation.IsValueInRange(operation.Start) // is overlap at start of operation
-                || timeLineOperation.IsValueInRange(operation.End) // is overlap at end of operation
-                || operation.IsValueInRange(timeLineOperation.Start) // is operation inside of operation
-                || operation.IsValueInRange(timeLineOperation.End))
+                || operation.IsValueInRange(timeLineOperation.Start)) // is operation inside of operation
             {
                 return true;
             }

@@ -149,6 +149,21 @@ public class PlateSequencingTests
     }
 
     [Fact]
+    public void ScheduleImagesAPlateAsSoonAsItsThermocycleStepEnds()
+    {
+        var cache = Provider.GetRequiredService<ICacheService>();
+        var schedule = new PlatesScheduleEstimatorService(Logger, cache,
+            new SchedulerParameters(new PrimerRollerEstimationParameters(cache), new ThermocycleEstimationParameters(cache)));
+        var plate = Plate("Q24000123", 0);
+        plate.RunPlate(0, "operator");
+
+        schedule.BuildSchedule(new IPlate[] { plate });
+
+        // thermocycle 10..310 s, retrieve from it 25 s, then 300 s imaging with no tick left idle between
+        Assert.Equal((310 + 25 + 300) * 1000, schedule.GetEstimatedPlateFinishTime("Q24000123"));
+    }
+
+    [Fact]
     public void ScheduleOfTwoRunningPlatesPutsTheLowerPriorityOneLater()
     {
         var cache = Provider.GetRequiredService<ICacheService>();
