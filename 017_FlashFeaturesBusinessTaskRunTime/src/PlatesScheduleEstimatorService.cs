@@ -482,11 +482,10 @@ public class PlatesScheduleEstimatorService : IPlatesScheduleEstimatorService
                          .Where(s => s.GetTaskProfileType() == taskType && !s.IsCompleted)
                          .OrderBy(r => r.Index))
             {
-                // The step counts as in progress for Idle, Queued or Canceling status. In-progress
-                // operations are the only ones AddOperationInProgress places.
+                // The step counts as in progress for any status other than Idle, Queued or
+                // Canceling. In-progress operations are the only ones AddOperationInProgress places.
                 var isInProgress = runStep.Status
-                    is TaskState.Idle or TaskState.Queued or
-                    TaskState.Canceling;
+                    is not (TaskState.Idle or TaskState.Queued or TaskState.Canceling);
                 _logger.LogDebug($"added {taskType} operation {plate.PlateInfo.Barcode}, in progress: {isInProgress} ");
                 // Duration is the estimated remaining time and AbsoluteDuration the step's total,
                 // both converted from milliseconds. AddHandOccupancy uses their difference.
