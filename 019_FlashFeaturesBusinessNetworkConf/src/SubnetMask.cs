@@ -32,6 +32,16 @@ internal sealed record SubnetMask
 
     public int Cidr => BitOperations.PopCount(CombineOctetValues(_octets));
 
+    public bool Equals(SubnetMask other)
+    {
+        return other is not null && CombineOctetValues(_octets) == CombineOctetValues(other._octets);
+    }
+
+    public override int GetHashCode()
+    {
+        return CombineOctetValues(_octets).GetHashCode();
+    }
+
     public override string ToString()
     {
         return ToMachineString();
