@@ -137,7 +137,7 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.SpinCameraClient
                 _logger.LogInfo($"Shutting down Spincamera.App service");
                 var shutdownTask = Task.Run(Shutdown);
                 bool shutdownWaitResult = shutdownTask.Wait(_cameraSettings.ParameterTimeout);
-                if (shutdownWaitResult)
+                if (shutdownWaitResult && shutdownTask.Result)
                 {
                     _logger.LogInfo("Spin camera server shutdown completed.");
                 }
@@ -243,7 +243,7 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.SpinCameraClient
                     lock (_sync)
                     {
                         TryConnect();
-                        _logger.LogInfo($"The connection to {PROCESS_NAME} service has been established within {stopwatch.Elapsed.Seconds}seconds.");
+                        _logger.LogInfo($"The connection to {PROCESS_NAME} service has been established within {stopwatch.Elapsed.TotalSeconds}seconds.");
                         return;
                     }
                 }
@@ -432,7 +432,7 @@ namespace Flash.Infrastructure.DeviceAdapters.CameraAdapter.SpinCameraClient
                 }
                 else
                 {
-                    _logger.LogWarn($"End reading ({read} bytes) differs with requested read size ({expectedSize} bytes)");
+                    throw new InvalidOperationException($"End reading ({read} bytes) differs with requested read size ({expectedSize} bytes)");
                 }
             }
             catch (Exception e)
