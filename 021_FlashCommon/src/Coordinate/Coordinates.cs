@@ -15,6 +15,7 @@ using System.Xml.Serialization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Runtime.CompilerServices;
+using System.Globalization;
 
 
 namespace Flash.Common.Coordinate;
@@ -473,7 +474,13 @@ public class Coordinates : IStringConvertible, IXmlSerializable
     /// </summary>
     public void ReadXml(XmlReader reader)
     {
+        bool isEmpty = reader.IsEmptyElement;
         reader.ReadStartElement();
+        if (isEmpty)
+        {
+            return;
+        }
+
         while (reader.NodeType != XmlNodeType.EndElement)
         {
             SetCoordinate(reader.Name, reader.ReadElementString());
@@ -584,7 +591,7 @@ public class Coordinates : IStringConvertible, IXmlSerializable
                     throw new FormatException(GetType().Name + " must be comma separated in the form {Axis=Offset}*");
                 }
 
-                SetCoordinate(pair[0], pair[1]);
+                SetCoordinateInvariant(pair[0], pair[1]);
             }
         }
     }
@@ -601,7 +608,7 @@ public class Coordinates : IStringConvertible, IXmlSerializable
             sb.Append("=");
             // Values are rounded to three places, so 1.23456 prints as "X=1.235" and parsing the
             // text back does not restore the exact value.
-            sb.Append(Math.Round(this[axis], 3));
+            sb.Append(Math.Round(this[axis], 3).ToString(CultureInfo.InvariantCulture));
 
             if (i < axes.Count - 1)
             {
@@ -626,6 +633,17 @@ public class Coordinates : IStringConvertible, IXmlSerializable
     {
         Axis axis = (Axis)Enum.Parse(typeof(Axis), axisValue, true);
         var offset = ParseToDouble(offsetValue);
+        SetCoordinate(axis, offset);
+    }
+
+    private void SetCoordinateInvariant(string axisValue, string offsetValue)
+    {
+        Axis axis = (Axis)Enum.Parse(typeof(Axis), axisValue, true);
+        if (!double.TryParse(offsetValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var offset))
+        {
+            throw new FormatException($"Failed to convert to double type, \"{offsetValue}\" is not a correct number format.");
+        }
+
         SetCoordinate(axis, offset);
     }
 }
