@@ -11,8 +11,11 @@ namespace Flash.Configuration.Extensions
                 return filePath;
             }
 
-            string filePathWithoutVar = filePath.Replace(".var", string.Empty);
-            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(filePathWithoutVar);
+            string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(filePath);
+            if (fileNameWithoutExtension.EndsWith(".var", System.StringComparison.Ordinal))
+            {
+                fileNameWithoutExtension = fileNameWithoutExtension.Substring(0, fileNameWithoutExtension.Length - ".var".Length);
+            }
             return fileNameWithoutExtension;
         }
     }
