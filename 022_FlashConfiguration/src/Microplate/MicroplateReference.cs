@@ -68,7 +68,7 @@ namespace Flash.Configuration.Microplate
                 section * rowColDefinition.SectionPitch;
 
         public string GetSectionAlphabet(MicroplatePos microplatePos) =>
-            ((char) (65 + (microplatePos.SectionRow * this.ColDefinition.Sections + microplatePos.SectionCol + 1)))
+            ((char) (65 + (microplatePos.SectionRow * this.ColDefinition.Sections + microplatePos.SectionCol)))
                 .ToString();
 
         public Point GetImagingSectorCoordinates(MicroplatePos microplatePos)
