@@ -25,7 +25,7 @@ namespace Flash.Configuration.Sequence
             get
             {
                 var p = PositionXY.Split(new[] { ',' }, 3, StringSplitOptions.RemoveEmptyEntries); // Using 3 will protect any additional tokens after this one.
-                if (double.TryParse(p[0], out var x))
+                if (p.Length >= 2 && double.TryParse(p[0], out var x))
                 {
                     if (double.TryParse(p[1], out var y))
                     {
