@@ -36,8 +36,9 @@ namespace Flash.Configuration.Sequence
             {
                 var p = PositionXYZR.Split(new[] { ',' }, 4, StringSplitOptions.RemoveEmptyEntries); // Using 4 will protect any additional tokens after this one.
                 Coordinates coord = null;
-                double y = 0, z = 0;
-                bool isCorrect =  double.TryParse(p[0], out var x) &&  
+                double x = 0, y = 0, z = 0;
+                bool isCorrect =  p.Length >= 3 &&
+                                  double.TryParse(p[0], out x) &&  
                                   double.TryParse(p[1], out y) &&  
                                   double.TryParse(p[2], out z);
 
