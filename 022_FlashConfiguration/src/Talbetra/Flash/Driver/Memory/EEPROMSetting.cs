@@ -7,7 +7,7 @@ namespace Talbetra.Flash.Driver.Memory
     {
         public bool ReverseEndianness
         {
-            get;
+            get; set;
         }
     }
 }
