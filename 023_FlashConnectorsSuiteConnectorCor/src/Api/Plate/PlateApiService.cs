@@ -55,7 +55,7 @@ namespace Flash.Connectors.SuiteConnector.Core.Api.Plate
 
         public async Task<FlashPlateInfo> GetPlateUuidAsync(string id)
         {
-            var url = _uriService.CreateUri("{0}v2/plate{1}", id);
+            var url = _uriService.CreateUri("{0}v2/plate/{1}", id);
             try
             {
                 var response = await _commonHttpClient.SendGetAsync<string>(url, true, true, null, true);
