@@ -108,7 +108,7 @@ namespace Flash.Connectors.SuiteConnector.Core.Api.Plate
             }
 
             _logger.LogDebug("Response payload : \n" + response.RawContent);
-            var isRedirected = response.RawContent.IndexOf("doctype html") > 0;
+            var isRedirected = response.RawContent.IndexOf("doctype html", StringComparison.OrdinalIgnoreCase) > 0;
             if (isRedirected)
             {
                 throw new RedirectedWebException(nameof(PlateApiService));
