@@ -323,6 +323,7 @@ internal class CommonHttpClient<TClient, TService> : ICommonHttpClient<TClient, 
         {
             try
             {
+                response = null;
                 response = await _httpClient.SendAsync(await request(), cancellationToken: cancellationToken);
 
                 if (repeatIfUnauthorized)
@@ -401,6 +402,10 @@ internal class CommonHttpClient<TClient, TService> : ICommonHttpClient<TClient, 
                 if (repeatIfUnauthorized && response.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     retryCounter++;
+                }
+                else
+                {
+                    retryCounter = 0;
                 }
 
                 await WaitOnRetry(retryCounter);

@@ -45,6 +45,14 @@ public class SuiteErrorRulesTests
         Assert.Equal(ServiceResponseCode.GeneralError, plate.ErrorStatus);
     }
 
+    [Fact]
+    public async Task ServerErrorAfterARefusedTokenIsReportedLikeAnyRefusedLock()
+    {
+        var plate = await Lock(new Scripted((HttpStatusCode.Unauthorized, ""), (HttpStatusCode.ServiceUnavailable, "")));
+
+        Assert.Equal(ServiceResponseCode.ResultRejectedByOwnershipControl, plate.ErrorStatus);
+    }
+
     private async Task<Flash.DataModel.Suite.FlashPlateInfo> Lock(Scripted transport)
     {
         using var services = _suite.Services(suiteTransport: () => transport);
