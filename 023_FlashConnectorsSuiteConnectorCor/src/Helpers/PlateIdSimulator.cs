@@ -58,7 +58,7 @@ public sealed class PlateIdSimulator
     {
         long time = GetUnixTimeMilliseconds();
         long nano = 0;
-        if (time < Instance._lastTime)
+        if (time <= Instance._lastTime)
         {
             Instance._clockSeq = Instance._clockSeq + 1 & 0x3FFF;
         }
