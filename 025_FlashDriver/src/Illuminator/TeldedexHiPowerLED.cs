@@ -7,6 +7,7 @@ using Talbetra.Flash.Driver.Illuminator;
 using InstrumentInterface;
 using MeasurementData = InstrumentInterface.MeasurementData;
 using LEDCurrentData = InstrumentInterface.LEDCurrentData;
+using System.Threading;
 using System.Threading.Tasks;
 using Flash.Utils.Time;
 using HiPowerLEDSelfTestSetting = Talbetra.Flash.Driver.Illuminator.LightSourceSelfTestSetting;
@@ -182,11 +183,14 @@ namespace Flash.Driver.Illuminator
         public void Refresh()
         {
             _logger.LogInfo($"{ToString()}, Refresh");
-            if (_isSleepingOnIdle)
+            lock (_lock)
             {
-                _logger.LogInfo($"{ToString()}, awaken from sleep.. ");
-                SetBrightnessNative(_appliedCurrentBeforeSleep);
-                _isSleepingOnIdle = false;
+                if (_isSleepingOnIdle)
+                {
+                    _logger.LogInfo($"{ToString()}, awaken from sleep.. ");
+                    SetBrightnessNative(_appliedCurrentBeforeSleep);
+                    _isSleepingOnIdle = false;
+                }
             }
             _logger.LogInfo($"{ToString()}, Refresh OK");
         }
@@ -325,14 +329,27 @@ namespace Flash.Driver.Illuminator
         private void OnIdleTimerElapsed(object sender, HighResolutionTimerElapsedEventArgs e)
         {
             if (_idleTimer.IsRunning) { _idleTimer.Stop(true); }
-            _logger.LogInfo($"{ToString()}, sleep timer elapsed, dimming the brightness to min level while asleep..");
-            _appliedCurrentBeforeSleep = AppliedCurrent;
-            _isSleepingOnIdle = true;
-
-            var result = SetLedCurrent(_minCurrent);
-            if (result != LEDCurrentData.eLedCurrentResult.DONE)
+            if (!Monitor.TryEnter(_lock))
             {
-                ThrowLedError(result);
+                // brightness is being set concurrently; that call restarts the idle timer
+                return;
+            }
+
+            try
+            {
+                _logger.LogInfo($"{ToString()}, sleep timer elapsed, dimming the brightness to min level while asleep..");
+                _appliedCurrentBeforeSleep = AppliedCurrent;
+                _isSleepingOnIdle = true;
+
+                var result = SetLedCurrent(_minCurrent);
+                if (result != LEDCurrentData.eLedCurrentResult.DONE)
+                {
+                    ThrowLedError(result);
+                }
+            }
+            finally
+            {
+                Monitor.Exit(_lock);
             }
         }
 
@@ -535,7 +552,10 @@ namespace Flash.Driver.Illuminator
                              $"rtnCode={ledPowerData.ResultCode}");
 
             var result = ledPowerData.ResultCode;
-            _lastSuccessfulSetCurrent = current;
+            if (result == LEDCurrentData.eLedCurrentResult.DONE)
+            {
+                _lastSuccessfulSetCurrent = current;
+            }
             return result;
         }
 
