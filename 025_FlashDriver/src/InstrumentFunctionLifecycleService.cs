@@ -53,6 +53,6 @@ public class InstrumentFunctionLifecycleService : IInstrumentFunctionLifecycleSe
 
     private string GetErrorMsg(string errorMsg, int responseCode)
     {
-        return Enum.TryParse(responseCode.ToString(), out eRETURN_VALUES parsedReturnValue) ? $"{errorMsg} {parsedReturnValue}" : $"{errorMsg} {(IF_RETURN_VALUE)responseCode}";
+        return Enum.TryParse(responseCode.ToString(), out eRETURN_VALUES parsedReturnValue) && Enum.IsDefined(typeof(eRETURN_VALUES), parsedReturnValue) ? $"{errorMsg} {parsedReturnValue}" : $"{errorMsg} {(IF_RETURN_VALUE)responseCode}";
     }
 }
