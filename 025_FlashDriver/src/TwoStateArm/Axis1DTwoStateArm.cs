@@ -137,7 +137,7 @@ namespace Flash.Driver.TwoStateArm
 
         public void Stop(ArmAxes axis)
         {
-            Actuator.Stop();
+            TwoStateActuators[axis].Stop();
         }
 
         public void Stop()
