@@ -126,6 +126,8 @@ public abstract class TwoStateArmBase : IDevice
             val.Shutdown();
             if (_errorHandler.ContainsKey(key))
                 val.MotorErrorOccurred -= _errorHandler[key];
+            val.ToggleStateRequested -= TwoStateActuatorToggleStateRequested;
+            val.ChangeStateRequested -= TwoStateActuatorChangeStateRequested;
         }
     }
 
