@@ -168,6 +168,17 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core
             uploadImageTask.CreatedDate = uploadImageTask.GetCreatedDateUTC(_configSuite.TimeFormat);
 
             bool isTransferred = false;
+            var reportCancelledTransfer = taskAction.OnCancelTask;
+            taskAction.OnCancelTask = () =>
+            {
+                reportCancelledTransfer();
+                // a transfer given up for good counts as cancelled; if it is the last one, the transfer is completed
+                if (!isTransferred && (countProcessedImages + countCancelledImages + 1) == expectedTotalWell)
+                {
+                    _logger.LogInfoForLogAnalyzer($"Image transfer completed sent/unsent/all: {countProcessedImages}/{countCancelledImages + 1}/{expectedTotalWell} - Barcode: {barcode}, Uuid: {uuid}, Step:{runStepIndex}");
+                    _repositoryBridge.NotifyImageTransferStateAsync(barcode, uuid, runStepIndex, true, countCancelledImages + 1).GetAwaiter().GetResult();
+                }
+            };
             try
             {   
                 await _uploadApiService.UploadImageAsync(uploadImageTask);
@@ -187,10 +198,9 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core
             }
             finally
             {
-                if (!isTransferred) countCancelledImages++;
-                else countProcessedImages++;
+                if (isTransferred) countProcessedImages++;
 
-                if ((countProcessedImages + countCancelledImages) == expectedTotalWell)
+                if (isTransferred && (countProcessedImages + countCancelledImages) == expectedTotalWell)
                 {
                     _logger.LogInfoForLogAnalyzer($"Image transfer completed sent/unsent/all: {countProcessedImages}/{countCancelledImages}/{expectedTotalWell} - Barcode: {barcode}, Uuid: {uuid}, Step:{runStepIndex}");
                     await _repositoryBridge.NotifyImageTransferStateAsync(barcode, uuid, runStepIndex, true, countCancelledImages);

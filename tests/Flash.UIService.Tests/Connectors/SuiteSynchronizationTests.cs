@@ -25,6 +25,8 @@ using Flash.Infrastructure.Messaging.Abstractions;
 using Flash.Infrastructure.Messaging.Abstractions.Messages;
 using Flash.Infrastructure.Messaging.Registrations;
 using Flash.DataModel.Suite;
+using Flash.DataModel.Database.Enums;
+using Flash.Storages.Entities.Models;
 using Flash.Storages.Entities.Repositories.Interfaces;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
@@ -85,6 +87,44 @@ public class SuiteSynchronizationTests
             Assert.Contains(received["auditEvents"]!, e => (string)e["userName"] == "TestUserAdmin");
             Assert.Contains(received["notifications"]!, n => (string)n["uuid"] == "5eed0001-0000-1000-8000-000000000001");
             Assert.NotEmpty(received["registrations"]!);
+        }
+        finally
+        {
+            SqliteConnection.ClearAllPools();
+            File.Delete(database);
+        }
+    }
+
+    /// <summary>The last image of a run step that cannot be sent (its file is gone) is given up, and the transfer is
+    /// notified as completed with that one image unsent.</summary>
+    [Fact]
+    public async Task LastImageGivenUpCompletesTheTransfer()
+    {
+        var database = Path.Combine(Path.GetTempPath(), $"flash-sync-{Guid.NewGuid():N}.db");
+        using var services = Synchronizer(database);
+        services.GetRequiredService<IMicroplateReferenceRepositoryUpdater>().UpdateFromFiles(); // as at start-up
+        try
+        {
+            using (var scope = services.CreateScope())
+            {
+                var plateId = await scope.ServiceProvider.GetRequiredService<IFlashPlateRepository>().SavePlateAsync(
+                    new FlashPlateInfo { Uuid = "5eed0001-0000-1000-8000-000000000001", Barcode = "Q24000123" });
+                await scope.ServiceProvider.GetRequiredService<ISynchronizationTaskRepository>().CreateAsync(new SynchronizationTask
+                {
+                    FlashPlateId = plateId, SynchronizationActivity = SynchronizationActivityEnum.ImageTransfer,
+                    SynchronizationStatus = SynchronizationStatusEnum.Queued, RunStepId = 2,
+                    Path = Path.ChangeExtension(database, ".zip"), Parameter1 = "03.zip", Parameter2 = "3", Parameter3 = "1"
+                });
+            }
+
+            await services.GetRequiredService<SuiteSynchronizerWorker>().RunOnceAsync(CancellationToken.None);
+
+            using (var scope = services.CreateScope())
+            {
+                var tasks = await scope.ServiceProvider.GetRequiredService<ISynchronizationTaskRepository>().GetUnpurgedTasksAsync();
+                Assert.Contains(tasks, t => t.SynchronizationActivity == SynchronizationActivityEnum.Notification
+                    && t.Parameter1 == NotificationStatus.IMAGE_TRANSFER_COMPLETED.ToString() && t.Parameter2 == "1");
+            }
         }
         finally
         {
