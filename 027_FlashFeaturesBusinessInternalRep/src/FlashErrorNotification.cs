@@ -49,6 +49,7 @@ namespace Flash.Features.Business.InternalReporting.Core
                 foreach (var drawerModule in _hardwareInfo.DrawerModules)
                 {
                     ++drawerCounter;
+                    plateProcessedCounter = 0;
                     foreach (var plate in _flashPlateInfoRepository.GetPlatesByDrawerId(drawerModule.ID))
                     {
                         ++plateProcessedCounter;

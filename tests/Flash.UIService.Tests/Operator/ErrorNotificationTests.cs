@@ -40,4 +40,19 @@ public class ErrorNotificationTests
         Assert.Equal(new[] { "plate 2" }, reported[ServiceResponseCode.ImageCaptureFailed]);
         Assert.DoesNotContain(reported.Values, names => names.Contains("plate 3"));
     }
+
+    [Fact]
+    public void UnnamedPlateIsReportedByItsOwnDrawersSlot()
+    {
+        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+        using var provider = ProgramServices.Add(new ServiceCollection()).BuildServiceProvider();
+        var plates = provider.GetRequiredService<IFlashPlateInfoRepository>();
+        plates.UpdatePlateInfoByLocalization(0, 0, new FlashPlateInfo { DpcrRunSteps = new() });
+        plates.UpdatePlateInfoByLocalization(1, 0, new FlashPlateInfo { DpcrRunSteps = new() { new ThermocycleRunStep { ErrorStatus = ServiceResponseCode.CyclerGenericError } } });
+
+        var reported = provider.GetRequiredService<IFlashErrorNotification>().GetErrorNotification()
+            .OfType<ServiceResponse<List<string>>>().ToDictionary(r => r.Code, r => r.Payload);
+
+        Assert.Equal(new[] { ">> Drawer 2 slot 1 <<" }, reported[ServiceResponseCode.PCRProcessingFailed]);
+    }
 }
