@@ -162,7 +162,6 @@ public sealed class FlashPlateInfoDataEventHub : IFlashPlateInfoDataEventHub, IM
         catch(Exception e)
         {
             _logger.LogError("An error occurred while handling plate removed event", e);
-            throw;
         }
     }
 
