@@ -132,6 +132,13 @@ namespace Flash.Features.Business.PlateProcessing.Core.TaskSequencer
             _logger.LogDebug($"{plateBarcode}, entering lock");
 
             var plateSequencer = _platesContainer.FindPlateByBarcode(plateBarcode);
+            if (plateSequencer == null)
+            {
+                _logger.LogError(
+                    $"Plate {plateBarcode} not found {ServiceResponseCode.CommandIsNotPermitted}");
+                return ServiceResponseCode.CommandIsNotPermitted;
+            }
+
             var taskRunStepPairList = new List<RunStepTaskPair>();
 
             // at the beginning, if it has an error => use it as the latest error code. Otherwise use Success.
@@ -191,7 +198,7 @@ namespace Flash.Features.Business.PlateProcessing.Core.TaskSequencer
 
         private bool IsAutomaticSealerUsed(PlateSequencer.PlateSequencer plateSequencer, string velocityProfile)
         {
-            var profile = plateSequencer.PlateInfo.MicroplateReference.VelocityProfiles.Find(x =>
+            var profile = plateSequencer.PlateInfo.MicroplateReference?.VelocityProfiles.Find(x =>
                 x.Uuid.Equals(velocityProfile, StringComparison.OrdinalIgnoreCase));
             var isAutomaticSealerUsed = profile != null && profile.Waypoints.Any();
             return isAutomaticSealerUsed;
