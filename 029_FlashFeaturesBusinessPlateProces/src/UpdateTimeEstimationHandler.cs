@@ -63,6 +63,10 @@ public class UpdateTimeEstimationHandler : IMessageHandler<ProgressChangedMessag
     private static float CalculatePlateProgress(IPlate plate)
     {
         var plateTotalTime = plate.RunSteps.Sum(s => s.TotalTimeMillis);
+        if (plateTotalTime == 0)
+        {
+            return 0f;
+        }
         var plateEstimatedTimeElapsed = plate.RunSteps.Sum(s => s.EstimatedStepDuration);
         float progress = (float)(plateTotalTime - plateEstimatedTimeElapsed) / plateTotalTime;
 
