@@ -174,6 +174,15 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
                     ReportRetrieveAction(false, unclampIteration);
                     RetrieveBase(fromPosition, false);
                 }
+                else if (isHandHasPlate && isTcHasPlate)
+                {
+                    _logger.LogError($"Plate detected in Hand and in TC{moduleId}");
+                    HandModule.SetFault(ServiceResponseCode.ModuleOperationFailedPlateStillOnHand);
+                    thermocycler.ResetUnclampIterations();
+                    ReportRetrieveAction(true);
+                    throw new ServiceResponseException($"Plate detected in Hand and in TC{moduleId}",
+                        ServiceResponseCode.ModuleOperationFailedPlateStillOnHand);
+                }
                 
                 (isHandHasPlate, isTcHasPlate) = CheckPlateLocalization(HandModule, thermocycler);
                 if (!isTcHasPlate)
@@ -190,6 +199,7 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
 
                         HandModule.SetFault(ServiceResponseCode.ModuleOperationFailedPlateNotRetrieved);
                         thermocycler.SetFault(ServiceResponseCode.TempControllerOperationFailedPlateNotRetrievedInternal);
+                        break;
                     }
 
                     thermocycler.ResetUnclampIterations();
