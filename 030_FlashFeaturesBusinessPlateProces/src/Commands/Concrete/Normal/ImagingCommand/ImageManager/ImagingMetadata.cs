@@ -104,15 +104,15 @@ public class ImagingMetadata
         {
             values.Add($"{PREFIX}EmissionFilter",EmissionFilter);
         }
-        values.Add($"{PREFIX}EmissionFilterSetTime", EmissionFilterSetTimeUtc.ToString(DATE_FORMAT));
+        values.Add($"{PREFIX}EmissionFilterSetTime", EmissionFilterSetTimeUtc.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
         if(!IsReferenceChannel)
         {
             values.Add($"{PREFIX}ExcitationFilter",ExcitationFilter);
         }
-        values.Add($"{PREFIX}ExcitationFilterSetTime",ExcitationFilterSetTimeUtc.ToString(DATE_FORMAT));
+        values.Add($"{PREFIX}ExcitationFilterSetTime",ExcitationFilterSetTimeUtc.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
         values.Add($"{PREFIX}LedPower",IlluminationPower.ToString(CultureInfo.InvariantCulture));
-        values.Add($"{PREFIX}ImageCapturingStartTime",ImageCapturingStartTimeUtc.ToString(DATE_FORMAT));
-        values.Add($"{PREFIX}ImageCapturingEndTime", ImageCapturingEndTimeUtc.ToString(DATE_FORMAT));
+        values.Add($"{PREFIX}ImageCapturingStartTime",ImageCapturingStartTimeUtc.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
+        values.Add($"{PREFIX}ImageCapturingEndTime", ImageCapturingEndTimeUtc.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
         values.Add($"{PREFIX}Gain",Gain.ToString(CultureInfo.InvariantCulture));
         values.Add($"{PREFIX}ExposureTime",ExposureTime.ToString(CultureInfo.InvariantCulture));
         if (!double.IsNaN(Gamma))
