@@ -368,7 +368,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
                 return new List<ImagingCapturedImageData>();
 
             var imageAllChannelsCounter = imageWellCounter.StartSubCounterScope("Image all channels", "imaging-target-all-channels");
-            List<ImagingCapturedImageData> wellImageData;
+            List<ImagingCapturedImageData> wellImageData = null;
             try
             {
                 wellImageData = new(_imagingChannels.Count);
@@ -386,6 +386,11 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
                     wellImageData.Add(imageData);
                     CommandTask.CurrentCapturedImage += 1;
                 }
+            }
+            catch
+            {
+                wellImageData?.ForEach(imageData => imageData.Frame.Dispose());
+                throw;
             }
             finally
             {
