@@ -89,6 +89,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
         {
             TokenSource?.Dispose();
             SoftwareShutdownTokenSource?.Dispose();
+            WaitForCommandProcess?.Dispose();
         }
 
         protected void UnBookPlateOrigin()
