@@ -363,19 +363,24 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
 
                 keepAlive?.Wait();
                 
-                if (_exception == null)
+                try
                 {
-                    _logger.LogInfoForLogAnalyzer(BarcodeSection + " Disabling thermo output control.", GetType().Name);
-                    using (counterCreator.StartSubCounterScope("DisableThermoControl")) 
-                        Module.DisableThermoControl();
+                    if (_exception == null)
+                    {
+                        _logger.LogInfoForLogAnalyzer(BarcodeSection + " Disabling thermo output control.", GetType().Name);
+                        using (counterCreator.StartSubCounterScope("DisableThermoControl")) 
+                            Module.DisableThermoControl();
 
-                    _logger.LogInfoForLogAnalyzer(BarcodeSection + " Cooling down.", GetType().Name);
-                    using (counterCreator.StartSubCounterScope("Cooldown"))
-                        Module.CoolingDown();
+                        _logger.LogInfoForLogAnalyzer(BarcodeSection + " Cooling down.", GetType().Name);
+                        using (counterCreator.StartSubCounterScope("Cooldown"))
+                            Module.CoolingDown();
+                    }
                 }
-
-                UnsubscribeThermoEvent();
-                _waitForCleanUp.Set();
+                finally
+                {
+                    UnsubscribeThermoEvent();
+                    _waitForCleanUp.Set();
+                }
                 
                 _logger.LogInfo($"waitForCleanUp was set", GetType().Name);
                 
@@ -730,7 +735,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
             catch (Exception e)
             {
                 _logger.LogException(BarcodeSection + " Keep alive cycling process error " + e.Message, e);
-                HandleException(e);
+                Task.Run(() => HandleException(e));
             }
             finally
             {
