@@ -221,6 +221,13 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
             _logger.LogDebug($"{message} task='{task}'");
             var commonPrereq = IsCommonPTIRPrereqSatisfied(task.PlateInfo.Barcode, out code);
             var hasPlate = _modules.PrimerRollerModule.HasPlate(out var errorCode).GetValueOrDefault();
+            if (errorCode != ServiceResponseCode.NoError)
+            {
+                code = errorCode;
+                busyTargetModule = default!;
+                _logger.LogWarn($"{message} Error occurred while reading primer plate sensor value.");
+                return null;
+            }
 
             ValidatePlateInModule(hasPlate, _modules.PrimerRollerModule);
             code = _modules.PrimerRollerModule.IsFaulted ? _modules.PrimerRollerModule.ErrorCode : code;
@@ -267,7 +274,13 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
             foreach (var tc in _modules.ThermoCyclerModules)
             {
                 var tcModule = (TCModule)tc;
-                var hasPlate = tcModule.HasPlate(out _);
+                var hasPlate = tcModule.HasPlate(out var tcErrorCode);
+                if (tcErrorCode != ServiceResponseCode.NoError || hasPlate == null)
+                {
+                    _logger.LogWarn($"{message} Error occurred while reading {tcModule.Name} plate sensor value ({tcErrorCode}).");
+                    continue;
+                }
+
                 ValidatePlateInModule(hasPlate.Value, tcModule);
             }
 
