@@ -79,7 +79,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator.Drawer
                 default:
                     _logger.LogWarn(
                         $"[DrawerCommandHandler], unknown device state {drawer.CurrentState}. EjectRetract request ignored.");
-                    return Task.FromResult(new EjectRetractCompletedResponse(moduleName, drawerID, ServiceResponseCode.Ok));
+                    return Task.FromResult(new EjectRetractCompletedResponse(moduleName, drawerID, ServiceResponseCode.DrawerIsBusy));
             }
         }
 
