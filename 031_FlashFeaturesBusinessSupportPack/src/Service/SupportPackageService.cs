@@ -74,15 +74,16 @@ internal class SupportPackageService : ISupportPackageService
         lock (_syncCancel)
         {
             cancellationTokenSource = _ctsExportOrUpload;
+
+            if (cancellationTokenSource == null || _mreExportOrUploadComplete.WaitOne(0))
+            {
+                //Ignore double cancellation
+                return true;
+            }
+
+            cancellationTokenSource.Cancel();
         }
 
-        if (cancellationTokenSource == null)
-        {
-            //Ignore double cancellation
-            return true;
-        }
-
-        cancellationTokenSource.Cancel();
         _mreExportOrUploadComplete.WaitOne();
         UpdateSupportPackageEvent(SupportPackageStatus.Cancelled);
         return true;
@@ -215,11 +216,13 @@ internal class SupportPackageService : ISupportPackageService
     public async Task<ServiceResponse> UploadToSuiteAsync(DateTime fromDate, DateTime toDate)
     {
         RecreateCancellationTokenSource();
+        string? tempZipFilePath = null;
 
         try
         {
             UpdateSupportPackageEvent(SupportPackageStatus.Uploading);
             var generatePackageResult = GeneratePackageInternal(fromDate, toDate);
+            tempZipFilePath = generatePackageResult.PackagePath;
             if (generatePackageResult.IsSuccess == false)
             {
                 return new ServiceResponse(ServiceResponseCode.Ok);
@@ -259,6 +262,7 @@ internal class SupportPackageService : ISupportPackageService
         }
         finally
         {
+            _fileSystemUtility.DeleteFileIgnoreErrors(tempZipFilePath);
             _mreExportOrUploadComplete.Set();
         }
     }

@@ -4,9 +4,12 @@ using Flash.Common.Services.Registrations;
 using Flash.Common.Services.SystemInfo.Abstractions;
 using Flash.Features.Business.SupportPackages.Abstractions;
 using Flash.Features.Business.SupportPackages.Registrations;
+using Flash.Infrastructure.Messaging.Abstractions.Deprecated;
 using Flash.NorvoLio.Client.Services;
 using Flash.NorvoLio.Client.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
+using Redbus;
+using Redbus.Events;
 using Xunit;
 
 namespace Flash.UIService.Tests.Connectors;
@@ -30,11 +33,11 @@ public class SupportPackageTests
         public string GetSystemInformation() => "test";
     }
 
-    private ServiceProvider Services() => _suite.Services(more: s => s
+    private ServiceProvider Services(Func<HttpMessageHandler> suiteTransport = null) => _suite.Services(more: s => s
         .AddFlashCommonServices()
         .AddSingleton<ISystemInformationProvider, NotLinux>()
         .AddSingleton<INorvoLioLogsManager, NorvoLioLogsManager>()
-        .AddSupportPackages());
+        .AddSupportPackages(), suiteTransport: suiteTransport);
 
     [Fact]
     public void PackageHoldsTheLogsAndMasksTheNorvoLioClientSecret()
@@ -80,5 +83,39 @@ public class SupportPackageTests
         var uploaded = _suite.Received()["supportPackages"]!.Last!;
         Assert.StartsWith("SP_", uploaded.Value<string>("fileName"));
         Assert.Contains("InstrumentMetadata/Config/NorvoLioSettings.json", uploaded["entries"]!.ToString());
+    }
+
+    [Fact]
+    public async Task FailedUploadLeavesNoPackageBehind()
+    {
+        // A transport that does not trust the stand-in's self-signed certificate: the upload request fails.
+        using var services = Services(() => new HttpClientHandler());
+        var packages = Directory.GetFiles(AppContext.BaseDirectory, "SP_*").Length;
+
+        var response = await services.GetRequiredService<ISupportPackageService>()
+            .UploadToSuiteAsync(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow);
+
+        Assert.NotEqual(ServiceResponseCode.Ok, response.Code);
+        Assert.Equal(packages, Directory.GetFiles(AppContext.BaseDirectory, "SP_*").Length);
+    }
+
+    [Fact]
+    public async Task CancelAfterTheUploadLeavesItFinished()
+    {
+        using var services = Services();
+        var status = new TaskCompletionSource<SupportPackageEventArgs>();
+        var token = RedbusMessageBus.Instance.EventBus.Subscribe<PayloadEvent<SupportPackageEventArgs>>(e => status.TrySetResult(e.Payload));
+        try
+        {
+            var supportPackages = services.GetRequiredService<ISupportPackageService>();
+            await supportPackages.UploadToSuiteAsync(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow);
+            supportPackages.CancelExporting();
+
+            Assert.Equal(SupportPackageStatus.Finished, (await status.Task.WaitAsync(TimeSpan.FromSeconds(10))).Status);
+        }
+        finally
+        {
+            RedbusMessageBus.Instance.EventBus.Unsubscribe(token);
+        }
     }
 }
