@@ -124,7 +124,7 @@ internal sealed class SupportPackageUploadWorker : ISupportPackageUploadWorker
             Path = path,
             RunStepId = -1,
             Parameter4 = fromDate.ToString(dateFormat, CultureInfo.InvariantCulture) + ',' + toDate.ToString(dateFormat, CultureInfo.InvariantCulture)
-        });
+        }).GetAwaiter().GetResult();
     }
 
     private bool IsItTimeForNextCheck()
