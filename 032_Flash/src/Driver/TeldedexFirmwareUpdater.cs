@@ -24,6 +24,7 @@ internal class TeldedexFirmwareUpdater : ITeldedexFirmwareUpdater
 
     private readonly ManualResetEvent _waitDeviceRestart = new ManualResetEvent(false);
     private readonly ManualResetEvent _waitFirmwareUpdated = new ManualResetEvent(false);
+    private bool _firmwareUpdateSucceeded;
     private readonly ManualResetEvent _waitForDeviceReadyAfterUpdated = new ManualResetEvent(false);
     
     public TeldedexFirmwareUpdater(InstrumentFunction instrumentFunction, ICSWLogger logger)
@@ -106,6 +107,7 @@ internal class TeldedexFirmwareUpdater : ITeldedexFirmwareUpdater
             return;
         }
         _logger.LogInfo($"OnFirmwareUpdated EVT dev={data.deviceID} result={data.ResultCode}");
+        _firmwareUpdateSucceeded = data.ResultCode == InstrumentInterface.FirmwareUpdatedData.eFirmwareUpdateResult.SUCCESS;
         _waitFirmwareUpdated.Set();
     }
 
@@ -142,7 +144,7 @@ internal class TeldedexFirmwareUpdater : ITeldedexFirmwareUpdater
             // Experienced cases in which Download Firmware was successful, 
             // but SDK did not report the restart (but its still managed in clean-up)
 
-            if (_waitFirmwareUpdated.WaitOne(downloadTimeout))
+            if (_waitFirmwareUpdated.WaitOne(downloadTimeout) && _firmwareUpdateSucceeded)
             {
                 if (_waitForDeviceReadyAfterUpdated.WaitOne(restartTimeout))
                 {
