@@ -33,7 +33,7 @@ public class SuiteConnectionSustainerWorker : BackgroundService
     {
         _logger.LogDebug("Suite connection keeper started.");
         return Task.Factory.StartNew(() => WorkerLoop(cancellationToken), cancellationToken,
-            TaskCreationOptions.LongRunning, TaskScheduler.Current);
+            TaskCreationOptions.LongRunning, TaskScheduler.Current).Unwrap();
     }
 
     private async Task WorkerLoop(CancellationToken cancellationToken)
