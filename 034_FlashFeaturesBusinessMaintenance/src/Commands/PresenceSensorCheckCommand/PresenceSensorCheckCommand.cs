@@ -75,7 +75,7 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.Presence
         public System.Collections.Generic.IList<InstrumentTestReport> GetCurrentProgress()
         {
             lock (_syncRoot) {
-                return _result;
+                return _result.ToList();
             }
         }
 
@@ -108,6 +108,10 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.Presence
             if (_cancellationTokenSource.IsCancellationRequested) {
                 _cancellationTokenSource.Dispose();
                 _cancellationTokenSource = new CancellationTokenSource();
+            }
+            lock (_syncRoot) {
+                _failReceived = false;
+                _result.Clear();
             }
         }
 
@@ -190,6 +194,9 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.Presence
                         currentIteration++;
                     }
                 }
+                catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
+                {
+                }
                 catch (Exception e)
                 {
                     SendProgressReport($"[SensorCheck] Self Test Failed. ErrMsg: {e.Message}", InstrumentTestReportType.Error);
@@ -198,8 +205,10 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.Presence
                 finally
                 {
                     _logger.LogInfo("End.");
-                    if (_failReceived) {
-                        SendProgressReport($"[SensorCheck] Sensor Check Completed with failure after {currentIteration} iteration(s).", InstrumentTestReportType.Failed);
+                    bool failReceived;
+                    lock (_syncRoot) { failReceived = _failReceived; }
+                    if (failReceived) {
+                        SendProgressReport($"[SensorCheck] Sensor Check Completed with failure after {currentIteration - 1} iteration(s).", InstrumentTestReportType.Failed);
                     }
                     else {
                         if (_cancellationTokenSource.IsCancellationRequested)
@@ -324,6 +333,9 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core.Commands.Presence
         private void SendProgressReport(string message, InstrumentTestReportType reportType)
         {
             _logger.LogInfo(message);
+            if (reportType == InstrumentTestReportType.Error) {
+                lock (_syncRoot) { _failReceived = true; }
+            }
             _progressReport.Report(new InstrumentTestReport(message, reportType, false));
         }
 
