@@ -78,7 +78,7 @@ namespace Flash.Features.Business.Maintenance.SelfTesting.Core
                     Directory.CreateDirectory(dirName);
                 }
 
-                StreamWriter file = new StreamWriter(path, false);
+                using StreamWriter file = new StreamWriter(path, false);
                 file.Write(selfTestLogResult.LogResult);
                 file.Close();
 
