@@ -123,7 +123,7 @@ namespace Flash.Module.Common
         {
           if (motorInfo.MotorError != "0")
           {
-            var report = InstrumentTestReport.Success(motorInfo.Identifier + ": MotorError: " + motorInfo.MotorError);
+            var report = InstrumentTestReport.PreProcess("#ERR: " + motorInfo.Identifier + ": MotorError: " + motorInfo.MotorError);
             progressReport.Report(report);
           }
         }
