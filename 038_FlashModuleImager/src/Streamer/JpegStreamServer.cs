@@ -49,6 +49,7 @@ public class JpegStreamServer : StreamServerBase
     private CancellationTokenSource? _stopListeningTokenSource;
     private Socket? _socketServer;
     private Thread? _serverThread;
+    private int _clientIndex;
 
     /// <summary>
     /// maxFps sets the target delay between frames sent to each client. maxQueuedFrame goes to the
@@ -227,7 +228,7 @@ public class JpegStreamServer : StreamServerBase
                         seq = 0;
                     }
 
-                    using var fileStream = new FileStream(filename, FileMode.Open);
+                    using var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
                     try
                     {
                         writer.Write(fileStream);
@@ -348,40 +349,46 @@ public class JpegStreamServer : StreamServerBase
 
                             var accepted = false;
 
-                            // A connection whose remote address and port match an existing client
-                            // is not served a second time.
-                            foreach (var c in _clients)
+                            lock (_clients)
                             {
-                                if (client.RemoteEndPoint.ToString() == c.RemoteEndPoint.ToString())
+                                // A connection whose remote address and port match an existing client
+                                // is not served a second time.
+                                foreach (var c in _clients)
                                 {
-                                    accepted = true;
-                                    break;
+                                    if (client.RemoteEndPoint.ToString() == c.RemoteEndPoint.ToString())
+                                    {
+                                        accepted = true;
+                                        break;
+                                    }
+                                }
+
+                                if (!accepted)
+                                {
+                                    _clients.Add(client);
+
+                                    _logger.LogDebug($"{nameof(JpegStreamServer)}.{nameof(ServerThread)} Spawning worker for: {client.RemoteEndPoint}");
+
+                                    var clientThread = ThreadHelper.CreateBgThread(
+                                        ClientThread,
+                                        $"{nameof(JpegStreamServer)}.Client-{client.RemoteEndPoint}");
+                                    // The index comes from a running counter, so the first client
+                                    // gets 1. It is used only to keep temporary file names apart.
+                                    clientThread.Start(new NumberedSocket(client, Interlocked.Increment(ref _clientIndex)));
+                                }
+                                else
+                                {
+                                    _logger.LogDebug($"{nameof(JpegStreamServer)}.{nameof(ServerThread)} Socket already Exists: {client.RemoteEndPoint}");
+                                    client.Close();
                                 }
                             }
-
-                            if (!accepted)
-                            {
-                                _clients.Add(client);
-
-                                _logger.LogDebug($"{nameof(JpegStreamServer)}.{nameof(ServerThread)} Spawning worker for: {client.RemoteEndPoint}");
-
-                                var clientThread = ThreadHelper.CreateBgThread(
-                                    ClientThread,
-                                    $"{nameof(JpegStreamServer)}.Client-{client.RemoteEndPoint}");
-                                // The index is the list count after adding, so the first client
-                                // gets 1. It is used only to keep temporary file names apart.
-                                clientThread.Start(new NumberedSocket(client, _clients.Count));
-                            }
-                            else
-                            {
-                                _logger.LogDebug($"{nameof(JpegStreamServer)}.{nameof(ServerThread)} Socket already Exists: {client.RemoteEndPoint}");
-                            }
-
-                            alreadyListening = false;
                         }
                         catch (Exception ex)
                         {
                             _logger.LogWarn($"{nameof(JpegStreamServer)}.{nameof(ServerThread)}.acceptHandler: IGNORED - " + ex.Message);
+                        }
+                        finally
+                        {
+                            alreadyListening = false;
                         }
                     }, _socketServer);
                 }
