@@ -45,7 +45,7 @@ namespace Flash.Module.Imager.Streamer
             {
                 _imagesSource.Enqueue( bitmap );
 
-                if( _imagesSource.Count() >= _maxQueueFrameCount )
+                if( _imagesSource.Count() > _maxQueueFrameCount )
                     using( Dequeue() )
                         ;
             }
