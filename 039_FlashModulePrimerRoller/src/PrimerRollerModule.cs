@@ -842,6 +842,7 @@ namespace Flash.Module.PrimerRoller {
                 _logger.LogException(
                     $"[ExchangeRoller] During unclamp primer pressure arm with position={_rollerExchangeSettings.PressureArmUnclamp.Position}, velocity={_rollerExchangeSettings.PressureArmUnclamp.Velocity}, acc={_rollerExchangeSettings.PressureArmUnclamp.Acceleration} for roller exchange, exception occur.",
                     ex);
+                throw;
             }
         }
 
@@ -862,6 +863,7 @@ namespace Flash.Module.PrimerRoller {
                 _logger.LogException(
                     $"[ExchangeRoller] During move PrimerRoller roller arm with direction=inverted, velocity={calcVelocity}, acceleration={calcAcceleration} to limit switch position for roller exchange, exception occur.",
                     ex);
+                throw;
             }
         }
     }
