@@ -574,8 +574,14 @@ namespace Flash.Module.Thermocycler
                     try
                     {
                         UnsubscribeThermoEvent();
-                        ThermoController.Restart();
-                        SubscribeThermoEvent();
+                        try
+                        {
+                            ThermoController.Restart();
+                        }
+                        finally
+                        {
+                            SubscribeThermoEvent();
+                        }
                     }
                     catch (TeldedexDeviceUnableToSendException ex)
                     {
