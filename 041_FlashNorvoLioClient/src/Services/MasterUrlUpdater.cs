@@ -82,7 +82,7 @@ namespace Flash.NorvoLio.Client.Services
 
         private async Task<bool> WaitForMasterNorvoLioSet(SetMasterUrlRequest request, CancellationToken cancellationToken)
         {
-            var timer = new PeriodicTimer(_masterUrlSettingInterval);
+            using var timer = new PeriodicTimer(_masterUrlSettingInterval);
             _logger.LogInfo("Waiting for the healthy NorvoLio Master");
 
             while (!cancellationToken.IsCancellationRequested)
