@@ -142,7 +142,14 @@ namespace Flash.NorvoLio.Client.Services
             }
             else
             {
-                response.Error = await DeserializeContent<NorvoLioErrorResponse>(result);
+                try
+                {
+                    response.Error = await DeserializeContent<NorvoLioErrorResponse>(result);
+                }
+                catch (JsonException)
+                {
+                    response.Error = null;
+                }
             }
 
             return response;
