@@ -37,6 +37,7 @@ namespace Flash.NorvoLio.Client.Worker
                 {
                     throw new InvalidOperationException("Worker is already running.");
                 }
+                _stopped = false;
                 var intervalTimeSpan = GetIntervalFromConfig();
                 _timer = new Timer(async _ => await TimerCallback(), null, TimeSpan.FromSeconds(1), intervalTimeSpan);
             }
@@ -56,9 +57,10 @@ namespace Flash.NorvoLio.Client.Worker
                 _stopped = true;
                 _timer.Dispose();
                 _timer = null;
-                _syncHandler.Wait();
-                _syncHandler.Release();
             }
+
+            _syncHandler.Wait();
+            _syncHandler.Release();
 
             _logger.LogInfo("Worker stopped.");
         }
