@@ -5,7 +5,7 @@
  * only when sign-in succeeds. Logout reads and clears that same logged-in state through the
  * logged-user service. During sign-in, network failures and timeouts also send an
  * identity-server-down notice, and every exception raised inside the sign-in call is logged and
- * ends in a null result.
+ * ends in an error status response.
  */
 using System;
 using System.Net.Http;
@@ -96,7 +96,7 @@ namespace Flash.UIService.Controllers
         public async Task<ActionResult<TokenResponse>> UserToken([FromBody] UserCredentials user)
         {
             // This check sits outside the try below, so its exception reaches the caller instead
-            // of being turned into a null result.
+            // of being turned into an error status response.
             if (user == null!)
             {
                 Logger.LogError($"User is null {ServiceResponse.ServiceResponseCode.UserIdIsNull}");
@@ -152,7 +152,7 @@ namespace Flash.UIService.Controllers
                             result.Error?.ErrorDescription
                         });
                     // This exception is thrown inside the try, so the generic catch below logs it
-                    // and returns null.
+                    // and returns an error status.
                     default:
                         Logger.LogError($"Unknown error {ServiceResponse.ServiceResponseCode.UserIdIsNull}");
                         throw new ServiceResponse.ServiceException(ServiceResponse.ServiceResponseCode.UserIdIsNull,
@@ -167,16 +167,16 @@ namespace Flash.UIService.Controllers
                 // other exceptions.
                 _serviceStatusNotifier.NotifyNorvoLioIsDown();
 
-                return null!;
+                return StatusCode(503);
             }
             catch (Exception e)
             {
                 // This also catches the ServiceException from the default branch, so unknown
-                // result types are logged twice and end in a null result.
+                // result types are logged twice and end in an error status response.
                 Logger.LogException(
                     "Can not get or process user access token. Generic error." , e);
                 
-                return null!;
+                return StatusCode(500);
             }
         }
 

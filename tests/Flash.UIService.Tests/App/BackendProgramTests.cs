@@ -74,6 +74,13 @@ public class BackendProgramTests(BackendFixture backend)
     }
 
     [Fact]
+    public async Task UserWithoutTheLoginRoleGetsAnError()
+    {
+        var login = await backend.Http.PostAsJsonAsync("api/access-token/user", new { UserName = "TestUser", Password = "TestUser" });
+        Assert.Equal(HttpStatusCode.InternalServerError, login.StatusCode);
+    }
+
+    [Fact]
     public async Task OwnRoutesAnswerAsTheCodeSays()
     {
         var token = (string)(await Login())["access_token"];
