@@ -37,6 +37,7 @@ internal static class ConsoleHelper
             {
                 "y" or "yes" => true,
                 "n" or "no" => false,
+                null => false,
                 _ => null
             };
 

@@ -59,6 +59,23 @@ public class BackendProgramTests(BackendFixture backend)
     }
 
     [Fact]
+    public void SecondStartClosesWhenItsInputEnds()
+    {
+        var output = new ConcurrentQueue<string>();
+        using var second = backend.Start(output);
+        try
+        {
+            second.StandardInput.Close();
+            Assert.True(second.WaitForExit(30000), "still running");
+            Assert.Contains(output, l => l.Contains("The current CSW instance will now close."));
+        }
+        finally
+        {
+            second.Kill(true);
+        }
+    }
+
+    [Fact]
     public async Task UserLogsInRefreshesAndLogsOutThroughNorvoLio()
     {
         Assert.Equal(HttpStatusCode.Unauthorized, (await backend.Http.GetAsync("api/version")).StatusCode);
