@@ -303,7 +303,7 @@ class Program
       {
         builder
           .WithOrigins(
-            $"http://localhost:{cswSettings.ControlSoftwareSettings.WebServicePort}/",
+            $"http://localhost:{cswSettings.ControlSoftwareSettings.WebServicePort}",
             "http://localhost:3000"
           )
           .AllowAnyMethod()

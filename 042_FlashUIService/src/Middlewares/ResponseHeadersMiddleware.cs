@@ -27,20 +27,21 @@ namespace Flash.UIService.Middlewares
 
         public async Task InvokeAsync(HttpContext context)
         {
-            await _next(context);
-
             if (context.Response.HasStarted)
             {
+                await _next(context);
                 return;
             }
 
             if (_staticFilesDirectoryPath.Any(x => context.Request.Path.Value.StartsWith(x, StringComparison.InvariantCulture)))
             {
+                await _next(context);
                 return;
             }
 
             if (context.Request.Path.Value.Contains(_manifestFile))
             {
+                await _next(context);
                 return;
             }
 
@@ -48,7 +49,7 @@ namespace Flash.UIService.Middlewares
                           {
                               {
                                   HeaderNames.AccessControlAllowOrigin,
-                                  $"http://localhost:{_cacheService.GetApplicationSettingsConfigJson().ControlSoftwareSettings.WebServicePort}/"
+                                  $"http://localhost:{_cacheService.GetApplicationSettingsConfigJson().ControlSoftwareSettings.WebServicePort}"
                               },
                               {
                                   HeaderNames.AccessControlAllowMethods,
@@ -76,13 +77,20 @@ namespace Flash.UIService.Middlewares
                               }
                           };
 
-            foreach (var header in headers)
+            context.Response.OnStarting(() =>
             {
-                if (!context.Response.Headers.ContainsKey(header.Key))
+                foreach (var header in headers)
                 {
-                    context.Response.Headers.Add(header.Key, header.Value);
+                    if (!context.Response.Headers.ContainsKey(header.Key))
+                    {
+                        context.Response.Headers.Add(header.Key, header.Value);
+                    }
                 }
-            }
+
+                return Task.CompletedTask;
+            });
+
+            await _next(context);
         }
     }
 }
