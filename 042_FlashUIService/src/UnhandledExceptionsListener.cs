@@ -61,7 +61,6 @@ namespace Flash.UIService
                 DumpExceptionDetailsToConsole(exception, sender);
                 DumpExceptionDetailsToLogger(exception, sender);
                 DumpThreadInfo();
-                DumpClrTerminationMessage();
 
                 LogManager.Flush(250);
             }
