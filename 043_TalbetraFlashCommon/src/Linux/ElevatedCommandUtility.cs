@@ -8,9 +8,12 @@ namespace Talbetra.Flash.Common.Linux {
 		public static int FileWriteAllText(string path, string contents) {
 			var fileName = Path.GetFileName(path);
 			var dirName = Path.GetDirectoryName(path);
-			var tempFile = Path.Combine("/dev/shm", fileName ?? throw new InvalidOperationException());
-			File.WriteAllText(tempFile, contents);
-			return Move(tempFile, dirName);
+			var tempFile = Path.Combine("/dev/shm", (fileName ?? throw new InvalidOperationException()) + "." + Path.GetRandomFileName());
+			using (var stream = new FileStream(tempFile, FileMode.CreateNew, FileAccess.Write))
+			using (var writer = new StreamWriter(stream)) {
+				writer.Write(contents);
+			}
+			return Move(tempFile, Path.Combine(dirName ?? string.Empty, fileName));
 		}
 
 		public static int Move(string source, string targetDir) {
