@@ -35,7 +35,11 @@ namespace Talbetra.Flash.Common.Linux {
 			var networkPlan = NetworkPlan.CreateNewEthernet(interfaceName, networkInterface);
 			try {
 				string yaml = Serializer.Serialize(networkPlan);
-				ElevatedCommandUtility.FileWriteAllText(filePath, yaml);
+				var writeExitCode = ElevatedCommandUtility.FileWriteAllText(filePath, yaml);
+				if (writeExitCode != 0) {
+					Log.LogError($"Error occurred during writing to file '{filePath}'");
+					return ServiceResponseCode.SaveConfigurationFailed;
+				}
 			}
 			catch (Exception e) {
 				Log.LogError($"Error occurred during writing to file '{filePath}'", e);
