@@ -12,8 +12,8 @@ namespace Talbetra.Flash.Common.Linux
             using (var process = new Process())
             {
                 process.EnableRaisingEvents = false;
-                process.StartInfo.FileName = "/usr/bin/sudo";
-                process.StartInfo.Arguments = String.Format(" {0} {1} ", command, args);
+                process.StartInfo.FileName = command;
+                process.StartInfo.Arguments = args;
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.UseShellExecute = false;
