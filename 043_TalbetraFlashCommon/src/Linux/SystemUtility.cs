@@ -34,7 +34,8 @@ namespace Talbetra.Flash.Common.Linux {
 					result = string.IsNullOrEmpty(cliResult) ? "success" : cliResult;
 
 					// Update etc/hosts by re-reading etc/hostname
-					ProcessUtility.RunProcess("sed", " -i 's@^127.0.1.1.*@127.0.1.1\t$(cat /etc/hostname)@' /etc/hosts", out var cliRes);
+					var newHostname = System.IO.File.ReadAllText("/etc/hostname").Trim();
+					ProcessUtility.RunProcess("sed", $" -i 's@^127.0.1.1.*@127.0.1.1\t{newHostname}@' /etc/hosts", out var cliRes);
 					if (!string.IsNullOrEmpty(cliRes)) {
 						Log.LogWarning("update etc/host failed" + cliRes);
 					}
