@@ -14,7 +14,7 @@ namespace Talbetra.Flash.Common.Linux {
 				ProcessUtility.RunProcess("nmcli", "-t -f ssid,mode,rate,signal,security,active,bssid dev wifi", out var cliResult);
 				var rawResult = cliResult.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				foreach (var item in rawResult) {
-					var arr = item.Split(':');
+					var arr = SplitTerseFields(item);
 					var active = "yes".Equals(arr[5].Trim().ToLower());
 					var bssid = string.Empty;
 					for (int i = 6; i < arr.Length; i++)
@@ -80,6 +80,23 @@ namespace Talbetra.Flash.Common.Linux {
 
 		public static void StartScanWifi() {
 			ProcessUtility.RunProcess("nmcli", "dev wifi rescan", out var result);
+		}
+
+		private static string[] SplitTerseFields(string line) {
+			var fields = new List<string>();
+			var current = new System.Text.StringBuilder();
+			for (int i = 0; i < line.Length; i++) {
+				if (line[i] == '\\' && i + 1 < line.Length)
+					current.Append(line[++i]);
+				else if (line[i] == ':') {
+					fields.Add(current.ToString());
+					current.Clear();
+				}
+				else
+					current.Append(line[i]);
+			}
+			fields.Add(current.ToString());
+			return fields.ToArray();
 		}
 
 		private static string EscapeSingleQuoted(string value) {
