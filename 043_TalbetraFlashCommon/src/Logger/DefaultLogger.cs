@@ -215,13 +215,13 @@ namespace Talbetra.Flash.Common.Logger
 
         /// <summary>
         /// The frame index is fixed. StackTrace(1) skips this method, frame 0 is the public helper
-        /// that called it, and index 2 is the one read. The helpers must therefore call this method
+        /// that called it, and index 1, the helper's caller, is the one read. The helpers must therefore call this method
         /// directly, because any extra layer between them shifts which method name is reported.
         /// </summary>
         private string GetMethodName()
         {
             var trace = new StackTrace(1);
-            return trace.GetFrame(2).GetMethod().Name;
+            return trace.GetFrame(1).GetMethod().Name;
         }
     }
 }
