@@ -65,7 +65,7 @@ namespace Talbetra.Flash.Common.Logger
         {
             try
             {
-                var logger = this.hierarchy.GetLogger(id) as Logger;
+                var logger = id.Equals("root") ? this.hierarchy.Root : this.hierarchy.GetLogger(id) as Logger;
                 var log = LogManager.GetLogger(this.hierarchy.Name, id);
                 return new DynamicSelviliaLogger(log, logger);
             }
@@ -90,6 +90,7 @@ namespace Talbetra.Flash.Common.Logger
                 { "info", Level.Info }, 
                 { "warn", Level.Warn }, 
                 { "error", Level.Error }, 
+                { "fatal", Level.Fatal }, 
                 { "all", Level.All }
             };
 
@@ -100,7 +101,7 @@ namespace Talbetra.Flash.Common.Logger
                 foreach (var logParam in config.Split(';', '\n'))
                 {
                     var value = logParam.Split('=');
-                    if (!string.IsNullOrEmpty(value[0].Trim()) && !string.IsNullOrEmpty(value[1].Trim()))
+                    if (value.Length > 1 && !string.IsNullOrEmpty(value[0].Trim()) && !string.IsNullOrEmpty(value[1].Trim()))
                     {
                         this.logParameters.Add(value[0].ToLower().Trim(), value[1].Trim());
                     }
