@@ -6,7 +6,7 @@ namespace Talbetra.Flash.Common.Resources {
     public class HardDisk : IResource {
         public static HardDisk Instance;
 
-        private static long _requiredSpace;
+        private long _requiredSpace;
         private DriveInfo      _driveInfo;
         public HardDisk(string driveName, int requiredSpaceGb = 4) {
             _driveInfo               = new DriveInfo(driveName);
