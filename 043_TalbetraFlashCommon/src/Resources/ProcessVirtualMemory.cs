@@ -41,10 +41,10 @@ namespace Talbetra.Flash.Common.Resources
         {
             PropertyFile appSettings = AppSettings.Instance;
             // Settings are given in GB and stored in bytes, so the default 0.3 becomes about 322
-            // million after the int cast drops the fraction. A setting of 2 GB or more does not
-            // fit that cast.
-            _minimumVirtualMemoryAvailable = (int)(((AbstractPropertySource)appSettings).GetValue<float>("MinimumVirtualMemoryAvailableInGB", 0.3f) * 1024 * 1024 * 1024);
-            _minimumVirtualMemoryAvailableForRecovery = (int)(((AbstractPropertySource)appSettings).GetValue<float>("MinimumVirtualMemoryAvailableForRecoveryInGB", 0.35f) * 1024 * 1024 * 1024);
+            // million after the long cast drops the fraction. A setting of 2 GB or more also
+            // fits that cast.
+            _minimumVirtualMemoryAvailable = (long)(((AbstractPropertySource)appSettings).GetValue<float>("MinimumVirtualMemoryAvailableInGB", 0.3f) * 1024 * 1024 * 1024);
+            _minimumVirtualMemoryAvailableForRecovery = (long)(((AbstractPropertySource)appSettings).GetValue<float>("MinimumVirtualMemoryAvailableForRecoveryInGB", 0.35f) * 1024 * 1024 * 1024);
         }
 
         public string GetVMInfo()
