@@ -66,10 +66,10 @@ namespace Talbetra.Flash.Common
             long nanos = 0; // NOTE: assume time is less than 1 millisecond
 
             // NOTE: adjusting the clock sequence in case the generator is ran again within the same millisecond
-            if (now < Instance._lastTime)
+            if (now <= Instance._lastTime)
             {
-                // This runs only when the clock reads earlier than on the previous call; the
-                // sequence wraps from 16383 to 0.
+                // This runs when the clock reads the same as or earlier than on the previous call;
+                // the sequence wraps from 16383 to 0.
                 Instance._clockSeq = (Instance._clockSeq + 1) & 0x3fff;
             }
 
@@ -83,8 +83,8 @@ namespace Talbetra.Flash.Common
             // The low 28 bits of milliseconds times 10000, reduced mod 2^32, fill bytes 0–3; nanos
             // is always 0.
             var tl = ((now & 0xfffffff) * 10000 + nanos) % 4294967296;
-            // Milliseconds divided by 2^32, times 10000, kept to 28 bits, feed bytes 4–7.
-            var tmh = ((now / 4294967296) * 10000) & 0xfffffff;
+            // Milliseconds times 10000, divided by 2^32, kept to 28 bits, feed bytes 4–7.
+            var tmh = ((now * 10000) / 4294967296) & 0xfffffff;
 
             uuid[0] = (byte)((tl & (0xffL << 24)) >> 24);
             uuid[1] = (byte)((tl & (0xffL << 16)) >> 16);
