@@ -233,7 +233,7 @@ namespace Talbetra.Flash.Driver.Motor
             MapMoveArg(relativePositionOffset, velocity, acceleration, out var posNative, out var velNative,
                 out var accNative);
 
-            BaseMotor.MoveRelative(posNative, velNative, accNative, wait);
+            BaseMotor.MoveRelative(_positionMapper.DistanceToNative(relativePositionOffset), velNative, accNative, wait);
         }
 
         /// <inheritdoc />
@@ -254,7 +254,7 @@ namespace Talbetra.Flash.Driver.Motor
 
             MapMoveArg(distance, velocity, acceleration, out var posNative, out var velNative, out var accNative);
 
-            BaseMotor.MoveUnconditional(posNative, velNative, accNative, wait);
+            BaseMotor.MoveUnconditional(_positionMapper.DistanceToNative(distance), velNative, accNative, wait);
         }
 
         /// <inheritdoc />
@@ -290,6 +290,8 @@ namespace Talbetra.Flash.Driver.Motor
 
             velVal = Math.Min(velVal, MaxVelocity);
             velVal = Math.Max(velVal, MinVelocity);
+            accVal = Math.Min(accVal, MaxAcceleration);
+            accVal = Math.Max(accVal, MinAcceleration);
 
             mappedPosition = _positionMapper.PositionToNative(posVal);
             mappedVelocity = _positionMapper.VelocityToNative(velVal);

@@ -38,6 +38,21 @@ public class MotorTests : IClassFixture<DriverFixture>
     }
 
     [Fact]
+    public void SimulatedMotorMovesRelativeByTheDistanceInUserUnits()
+    {
+        var motor = _fixture.Motor("Simulator", "HandZ");
+        motor.Initialize();
+        motor.Home();
+        Assert.True(motor.Wait(5000));
+        motor.MoveAbsolute(10, double.NaN, double.NaN, true);
+
+        motor.MoveRelative(2, double.NaN, double.NaN, true);
+
+        // the 5 mm offset of the mapper counts for positions, not for distances
+        Assert.Equal(12, motor.Position, 3);
+    }
+
+    [Fact]
     public void TeldedexMotorHomesAndMovesOnTheFakeBusInUserUnits()
     {
         var motor = _fixture.Motor("Teldedex", "HandX");

@@ -4,7 +4,7 @@ namespace Talbetra.Flash.Driver.Motor.PositionMapper;
 
 /// <summary>
 /// <see cref="IMotorUnitMapper"/> over a <see cref="LinearMotorPositionMapper"/>: a NaN velocity or acceleration
-/// takes the default of the move setting, the velocity is kept within its minimum and maximum.
+/// takes the default of the move setting, the velocity and acceleration are kept within their minimum and maximum.
 /// </summary>
 public class LinearMotorUnitMapper : IMotorUnitMapper
 {
@@ -25,6 +25,8 @@ public class LinearMotorUnitMapper : IMotorUnitMapper
 
         velVal = Math.Min(velVal, _moveSetting.MaxVelocity);
         velVal = Math.Max(velVal, _moveSetting.MinVelocity);
+        accVal = Math.Min(accVal, _moveSetting.MaxAcceleration);
+        accVal = Math.Max(accVal, _moveSetting.MinAcceleration);
 
         mappedPosition = _positionMapper.PositionToNative(position);
         mappedVelocity = _positionMapper.VelocityToNative(velVal);
