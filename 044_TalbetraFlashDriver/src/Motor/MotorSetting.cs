@@ -47,7 +47,7 @@ namespace Talbetra.Flash.Driver.Motor
 
         public string ToJson(DefaultValueHandling handling = DefaultValueHandling.Include)
         {
-            var json = _jsonSerializer.Serialize(this);
+            var json = _jsonSerializer.Serialize(this, handling);
             return json;
         }
     }
