@@ -102,6 +102,21 @@ public class MotorTests : IClassFixture<DriverFixture>
     }
 
     [Fact]
+    public void ShuttingDownAMovingSimulatedMotorReleasesItsWaiters()
+    {
+        var motor = _fixture.Motor("Simulator", "HandZ", timeModifier: 1);
+        motor.Initialize();
+        motor.Home();
+        Assert.True(motor.Wait(5000));
+        motor.MoveAbsolute(20, double.NaN, double.NaN, false);
+
+        motor.Shutdown();
+
+        Assert.True(motor.Wait(1000));
+        Assert.False(motor.IsMoving);
+    }
+
+    [Fact]
     public void TheCanOpenBusDoesNotStartWithoutItsNativeLibrary()
     {
         var canOpen = new InstrumentFunctionFactory().Create(InstrumentInterfaceType.LinuxCanOpen);

@@ -52,6 +52,8 @@ namespace Talbetra.Flash.Driver.Motor.Simulation
         {
             _simulationUpdateTimer.Stop(true);
             _motionProfileSimulator.Reset(_motionProfileSimulator.Position);
+            IsMoving = false;
+            SignalWaitHandler();
         }
 
         public void ClearFaults()
@@ -61,15 +63,19 @@ namespace Talbetra.Flash.Driver.Motor.Simulation
 
         public void MoveAbsolute(double setPoint, double velocity, double acceleration, bool wait = false)
         {
-            ResetWaitHandler();
-            SetNewSetPoint(setPoint, velocity, acceleration);
-
-            if (!_simulationUpdateTimer.IsRunning && !IsFaulted)
+            lock (_sync)
             {
-                _elapsedMillis = 0;
-                _motionProfileSimulator.Reset(_motionProfileSimulator.Position);
-                _simulationUpdateTimer.Start();
-                IsMoving = true;
+                if (!IsFaulted)
+                    ResetWaitHandler();
+                SetNewSetPoint(setPoint, velocity, acceleration);
+
+                if (!_simulationUpdateTimer.IsRunning && !IsFaulted)
+                {
+                    _elapsedMillis = 0;
+                    _motionProfileSimulator.Reset(_motionProfileSimulator.Position);
+                    _simulationUpdateTimer.Start();
+                    IsMoving = true;
+                }
             }
 
             if (MotionStarted != null && !IsFaulted)
@@ -116,35 +122,38 @@ namespace Talbetra.Flash.Driver.Motor.Simulation
 
         private void OnTimerElapsed(object sender, HighResolutionTimerElapsedEventArgs e)
         {
-            try
+            bool finished;
+            lock (_sync)
             {
-                UpdateMotionState();
-            }
-            catch (Exception ex)
-            {
-                IsFaulted = true;
-                LastFault = ex;
-            }
-            finally
-            {
-                if (_motionProfileSimulator.IsFinished || IsFaulted)
-                    IsMoving = false;
-
-                if (IsFaulted && MotionFaulted != null)
+                try
                 {
-                    MotionFaulted(LastFault);
+                    UpdateMotionState();
+                }
+                catch (Exception ex)
+                {
+                    IsFaulted = true;
+                    LastFault = ex;
                 }
 
-                if (_motionProfileSimulator.IsFinished || IsFaulted)
+                finished = _motionProfileSimulator.IsFinished;
+                if (finished || IsFaulted)
                 {
+                    IsMoving = false;
                     _simulationUpdateTimer.Stop(true);
                     SignalWaitHandler();
                 }
+            }
 
-                if (_motionProfileSimulator.IsFinished && MotionCompleted != null)
-                {
-                    MotionCompleted(_elapsedMillis, _motionProfileSimulator.Position, _motionProfileSimulator.Velocity, _motionProfileSimulator.Acceleration);
-                }
+            // Raised outside the lock: handlers (e.g. TwoStateActuatorSimulator) take their own lock,
+            // which a caller of MoveAbsolute may hold while it waits for _sync.
+            if (IsFaulted && MotionFaulted != null)
+            {
+                MotionFaulted(LastFault);
+            }
+
+            if (finished && MotionCompleted != null)
+            {
+                MotionCompleted(_elapsedMillis, _motionProfileSimulator.Position, _motionProfileSimulator.Velocity, _motionProfileSimulator.Acceleration);
             }
         }
 
