@@ -128,15 +128,19 @@ namespace Talbetra.Flash.Driver.Sensor
         /// <param name="value">value</param>
         public void SetValue(TReturnType value)
         {
-            TReturnType oldValue = CurrentValue;
+            TReturnType oldValue;
 
-            CurrentValue = value;
+            lock (_syncLock)
+            {
+                oldValue = _currentValue;
+                _currentValue = value;
+            }
 
             _logger.LogInfo($"{ToString()}, SetValue commanded, arg: {value}");
 
-            if (!CurrentValue.Equals(oldValue))
+            if (!value.Equals(oldValue))
             {
-                ReadingChanged?.Invoke(this, CurrentValue);
+                ReadingChanged?.Invoke(this, value);
             }
         }
 
