@@ -41,7 +41,7 @@ namespace Talbetra.Flash.Driver.ThermoController
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return MeasuredTemp.Aggregate(17, (h, t) => unchecked(h * 31 + (t == 0f ? 0 : t.GetHashCode())));
         }
 
         public override string ToString()
