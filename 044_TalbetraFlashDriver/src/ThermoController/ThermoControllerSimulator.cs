@@ -57,13 +57,23 @@ namespace Talbetra.Flash.Driver.ThermoController
         /// </summary>
         private readonly object _temperatureLock;
 
+        /// <summary>
+        /// Lets only one ramp step _currentTemp at a time; a later target ends the earlier ramp.
+        /// </summary>
+        private readonly object _rampLock = new object();
+
+        /// <summary>
+        /// Counts the targets set; a ramp whose number is no longer the latest stops without TemperatureReached.
+        /// </summary>
+        private int _rampCount;
+
         private readonly ThermoControllerSetting _setting;
 
         /// <summary>
         /// Fires every 1000 ms on a thread-pool thread once Initialize starts it. Each tick while
         /// enabled counts as one second of duty.
         /// </summary>
-        private readonly System.Timers.Timer _cyclerDutyTimer;
+        private System.Timers.Timer _cyclerDutyTimer;
 
         private bool _enabled;
 
@@ -333,6 +343,12 @@ namespace Talbetra.Flash.Driver.ThermoController
             _logger.LogInfo("initialized");
 
             // Duty counting starts only after _initialized is set.
+            if (_cyclerDutyTimer == null)
+            {
+                _cyclerDutyTimer = new System.Timers.Timer(1000);
+                _cyclerDutyTimer.Elapsed += OnCyclerDutyTimerElapsed;
+            }
+
             _cyclerDutyTimer.Start();
         }
 
@@ -384,7 +400,8 @@ namespace Talbetra.Flash.Driver.ThermoController
 
             // Returns at once. The ramp and its RampingStarted and TemperatureReached events run
             // on a thread-pool thread.
-            Task.Run(new Action(() => SetTemperature(temperaturetarget, rampRate)));
+            var ramp = Interlocked.Increment(ref _rampCount);
+            Task.Run(new Action(() => { lock (_rampLock) { SetTemperature(temperaturetarget, rampRate, ramp); } }));
         }
 
         public void SetTargetGradientTemperature(float[] targetGradient, float rampRate)
@@ -413,7 +430,8 @@ namespace Talbetra.Flash.Driver.ThermoController
 
             // The simulator has only one temperature, so it ramps to the highest element. For an
             // empty array, Max throws inside the background task, not to the caller.
-            Task.Run(new Action(() => SetTemperature(targetGradient.Max(), rampRate)));
+            var ramp = Interlocked.Increment(ref _rampCount);
+            Task.Run(new Action(() => { lock (_rampLock) { SetTemperature(targetGradient.Max(), rampRate, ramp); } }));
         }
 
         public void Shutdown()
@@ -424,6 +442,7 @@ namespace Talbetra.Flash.Driver.ThermoController
             _logger.LogInfo("Deinitialized");
             _cyclerDutyTimer?.Stop();
             _cyclerDutyTimer?.Dispose();
+            _cyclerDutyTimer = null;
         }
 
         public void StartMaintenanceProcess(CyclerMaintenanceType type)
@@ -503,10 +522,10 @@ namespace Talbetra.Flash.Driver.ThermoController
                 lock (_maintenanceLock)
                 {
                     // Catches an abort that arrives after the delay but before this lock is taken.
-                    // No completion event is raised on this path.
+                    // This path is then handled as an abort.
                     if (cancelToken.IsCancellationRequested)
                     {
-                        return;
+                        throw new OperationCanceledException(cancelToken);
                     }
 
                     // The heatsink result uses fixed values 35, 45 and 60.
@@ -577,7 +596,7 @@ namespace Talbetra.Flash.Driver.ThermoController
             }
         }
 
-        private void SetTemperature(float temperaturetarget, float rampRate)
+        private void SetTemperature(float temperaturetarget, float rampRate, int ramp)
         {
             const int granularity = 10;
             // One tenth of the rate is applied per 100 ms step, so rampRate is in degrees per
@@ -589,6 +608,9 @@ namespace Talbetra.Flash.Driver.ThermoController
 
             while (Math.Abs(_currentTemp - temperaturetarget) > TOLERANCE)
             {
+                if (ramp != Volatile.Read(ref _rampCount))
+                    return;
+
                 // 1000 / granularity is integer division and gives 100 ms per step.
                 float sleep = 1000 / granularity;
                 if (_currentTemp < temperaturetarget)
@@ -708,7 +730,14 @@ namespace Talbetra.Flash.Driver.ThermoController
             }
 
             // Cleared only here, which allows a later Enable to start a new loop.
-            _temperatureLogRunning = false;
+            lock (_temperatureLock)
+            {
+                _temperatureLogRunning = _enabled;
+                if (_temperatureLogRunning)
+                {
+                    Task.Run(new Action(() => UpdateTemperatureLog()));
+                }
+            }
         }
     }
 }

@@ -118,6 +118,28 @@ public class DeviceTests : IClassFixture<DriverFixture>
         cycler.Shutdown();
     }
 
+    [Fact]
+    public void SimulatedThermoControllerTakesANewTargetWhileRamping()
+    {
+        var cycler = new ThermoControllerFactory(_fixture.Provider, _fixture.Logger).Create(DriverFixture.Setting<ThermoControllerSetting>("""
+            { "Name": "TC", "Type": "Simulator", "DeviceId": "Cycler1", "MaxRampRate": 100, "MaxTemperature": 99,
+              "MinAmbientTemperature": 25, "MinRampRate": 0.1, "MinTemperature": 4, "EnableTimeout": 10, "RampingTimeoutPercentage": 10 }
+            """));
+        var reached = new TaskCompletionSource<TCFinalTemperaturesDto>();
+        cycler.TemperatureReached += (_, final) => reached.TrySetResult(final);
+        cycler.Initialize();
+        cycler.Enable();
+
+        cycler.SetTargetTemperature(95, 20);
+        Thread.Sleep(300);
+        cycler.SetTargetTemperature(10, 20);
+
+        Assert.True(reached.Task.Wait(5000));
+        Assert.Equal(10, reached.Task.Result.FinalTemperatureForZoneL0, 0);
+        cycler.Disable();
+        cycler.Shutdown();
+    }
+
     private sealed class ImagerStatistics : IImagerStatisticsService
     {
         public void IncrementOnOffLedCycle()
