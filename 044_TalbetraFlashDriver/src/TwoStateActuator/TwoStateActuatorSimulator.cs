@@ -56,7 +56,7 @@ namespace Talbetra.Flash.Driver.TwoStateActuator
             {
                 lock (_syncRoot)
                 {
-                    return Math.Abs(_motor!.Position - _activatedPosition) < 0.1;
+                    return Math.Abs(_motor!.Position - (double.IsNaN(_activatedPosition) ? 0 : _activatedPosition)) < 0.1;
                 }
             }
         }
@@ -67,7 +67,7 @@ namespace Talbetra.Flash.Driver.TwoStateActuator
             {
                 lock (_syncRoot)
                 {
-                    return Math.Abs(_motor!.Position - _deactivatedPosition) < 0.1;
+                    return Math.Abs(_motor!.Position - (double.IsNaN(_deactivatedPosition) ? 0 : _deactivatedPosition)) < 0.1;
                 }
             }
         }
@@ -314,7 +314,7 @@ namespace Talbetra.Flash.Driver.TwoStateActuator
         {
             if (positionString!.Equals("HOME", StringComparison.InvariantCultureIgnoreCase))
             {
-                position = 0;
+                position = double.NaN;
                 return true;
             }
 
