@@ -50,7 +50,7 @@ namespace InstrumentFunctions.Command
 
             data.result = (eResultCode)bData[3];
 
-            data.cyclerBlockType = BitConverter.ToUInt16(bData, 4);
+            data.cyclerBlockType = (ushort)((bData[4] << 8) | bData[5]);
 
             data.firmwareMajorVer = bData[6];
 
