@@ -24,6 +24,7 @@ namespace InstrumentFunctions.Command
             }
             catch (Exception e) {
                 m_logger.LogException(e);
+                throw;
             }
             m_logger.LogInfo(string.Format("{0} [{1}] [-->] Serial Number = {2}", "IF_Lib", data.deviceID, new System.Text.ASCIIEncoding().GetString(request)));
         }
