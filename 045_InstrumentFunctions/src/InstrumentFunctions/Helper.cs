@@ -31,7 +31,7 @@ namespace InstrumentFunctions
 
             var offset = BitConverter.ToInt32(buffer, 0x3C);
             var secondsSince1970 = BitConverter.ToInt32(buffer, checked(offset + 0x08));
-            var epoch = new DateTime(1970, 1, 1, 2, 0, 0, DateTimeKind.Utc);
+            var epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
 
             return epoch.AddSeconds(secondsSince1970);
