@@ -224,6 +224,8 @@ namespace InstrumentFunctions
                 {
                     m_ResponseReceivedEvent.Close();
                     m_ResponseReceivedEvent.Dispose();
+                    m_WrConfirm.Dispose();
+                    m_WaitForDeviceStartedEvent.Dispose();
                 }
                 m_isDisposed = true;
             }
