@@ -21,6 +21,7 @@ namespace InstrumentFunctions.Logging
         /// Singleton logger instance.
         /// </summary>
         private static Logger m_instance;
+        private static readonly object m_instanceLock = new object();
         /// <summary>
         /// Indicate if the list of log entries has reached its upper border.
         /// </summary>
@@ -53,7 +54,13 @@ namespace InstrumentFunctions.Logging
             {
                 if (m_instance == null)
                 {
-                    m_instance = new Logger(new TeldedexInstrumentLogger());
+                    lock (m_instanceLock)
+                    {
+                        if (m_instance == null)
+                        {
+                            m_instance = new Logger(new TeldedexInstrumentLogger());
+                        }
+                    }
                 }
                 return m_instance;
             }
