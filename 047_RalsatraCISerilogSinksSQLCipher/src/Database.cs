@@ -22,7 +22,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
         private readonly string _additionalColumnName;
         private readonly bool _addAdditionalColumn;
         /// <summary>
-        /// Set only after the CREATE TABLE succeeds, so later reconnects skip all schema work.
+        /// Set only after the CREATE TABLE and column additions succeed, so later reconnects skip all schema work.
         /// </summary>
         private bool _isInitialized;
         private bool _disposed;
@@ -124,6 +124,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
             {
                 try
                 {
+                    _connection?.Dispose();
                     _connection = new SqliteConnection(_connectionString);
                     _connection.Open();
 
@@ -134,6 +135,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
                         // added here.
                         AddAdditionalColumn(true, "correlationId");
                         AddAdditionalColumn(_addAdditionalColumn, _additionalColumnName);
+                        _isInitialized = true;
                     }
                 }
                 catch (Exception e)
@@ -162,7 +164,6 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
             command.CommandText = createTableString;
             // The statement returns no rows; ExecuteScalar only runs it and the result is ignored.
             command.ExecuteScalar();
-            _isInitialized = true;
         }
 
         private void AddAdditionalColumn(bool addColumn, string columnName)
