@@ -60,11 +60,19 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
             }
         }
 
+        private bool TryDequeue(out IList<LogEvent> events)
+        {
+            lock (_lock)
+            {
+                return _queue.TryDequeue(out events);
+            }
+        }
+
         private async Task ExecuteTask()
         {
             while (!_cancellationToken!.IsCancellationRequested)
             {
-                if (_database!.VerifyDatabaseConnection() && _queue.TryDequeue(out var events))
+                if (_database!.VerifyDatabaseConnection() && TryDequeue(out var events))
                 {
                     await BatchWriteToDatabase(events);
                 }
