@@ -29,6 +29,7 @@ namespace Ralsatra.CommonInterfaces.Common.Services
             };
             using var process = new Process { StartInfo = startInfo };
             process.Start();
+            process.StandardInput.Close();
             var outputTask = ReadFromStream(process.StandardOutput);
             var errorTask = ReadFromStream(process.StandardError);
             var output = await outputTask;
