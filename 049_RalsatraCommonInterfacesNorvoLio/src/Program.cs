@@ -55,6 +55,12 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App
             }
             catch (Exception ex)
             {
+                if (_configurationRoot == null)
+                {
+                    Console.Error.WriteLine($"NorvoLio terminated unexpectedly with exception: {ex}");
+                    return;
+                }
+
                 var configuration =
                     new LoggerConfiguration();
 
