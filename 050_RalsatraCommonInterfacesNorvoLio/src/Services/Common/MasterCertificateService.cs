@@ -69,6 +69,8 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Common
 
                     await process.WaitForExitAsync();
                 }
+
+                File.Delete(tempFilePath);
             }
 
             X509Certificate2 downloadedCert;
