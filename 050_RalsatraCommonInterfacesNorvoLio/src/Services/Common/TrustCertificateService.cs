@@ -33,9 +33,15 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Common
         private static void AddCertToRootStore(X509Certificate2 cert, StoreLocation storeLocation)
         {
             X509Store store = new X509Store(StoreName.Root, storeLocation);
-            store.Open(OpenFlags.ReadWrite);
-            store.Add(cert);
-            store.Close();
+            try
+            {
+                store.Open(OpenFlags.ReadWrite);
+                store.Add(cert);
+            }
+            finally
+            {
+                store.Close();
+            }
         }
     }
 }
