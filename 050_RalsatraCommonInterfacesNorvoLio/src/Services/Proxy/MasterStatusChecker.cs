@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Security.Authentication;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Ralsatra.CommonInterfaces.Common.Models.Exceptions;
@@ -33,8 +34,8 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy
             try
             {
                 var healthCheckUrl = UrlHelper.Combine(url, "/health");
-                _httpClient.Timeout = TimeSpan.FromSeconds(10);
-                var response = await _httpClient.GetAsync(healthCheckUrl);
+                using var timeoutCts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+                var response = await _httpClient.GetAsync(healthCheckUrl, timeoutCts.Token);
                 if (response.IsSuccessStatusCode)
                 {
                     var jsonResponse = await response.Content.ReadAsStringAsync();
