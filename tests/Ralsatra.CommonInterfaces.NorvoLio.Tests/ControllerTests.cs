@@ -156,6 +156,23 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Tests
         }
 
         [Fact]
+        public async Task UsersMigration_IdTakenByOtherUser_KeepsTheRoles()
+        {
+            var client = await _factory.Client(await _factory.ClientToken("identity_setup"));
+            await client.PutAsync("api/v1/users-migration/local/mig-a",
+                Json("{\"id\":\"1a6f1c52-2a4e-4d8b-9c3e-7f1a2b3c4d5e\",\"firstName\":\"A\",\"lastName\":\"A\",\"isActive\":true,\"passwordHash\":\"x\",\"roleNames\":[\"GLOBAL_USERS_READ\"]}"));
+            await client.PutAsync("api/v1/users-migration/local/mig-b",
+                Json("{\"id\":\"2b6f1c52-2a4e-4d8b-9c3e-7f1a2b3c4d5e\",\"firstName\":\"B\",\"lastName\":\"B\",\"isActive\":true,\"passwordHash\":\"x\",\"roleNames\":[]}"));
+
+            var clash = await (await client.PutAsync("api/v1/users-migration/local/mig-a",
+                Json("{\"id\":\"2b6f1c52-2a4e-4d8b-9c3e-7f1a2b3c4d5e\",\"firstName\":\"A\",\"lastName\":\"A\",\"isActive\":true,\"passwordHash\":\"x\",\"roleNames\":[]}"))).Read();
+            var user = await (await (await _factory.AdminClient()).GetAsync("api/v1/users/by-name/mig-a")).Read();
+
+            Assert.Equal("UseridAlreadyExists", (string)clash["status"]);
+            Assert.Equal("GLOBAL_USERS_READ", (string)user["roles"]![0]!["name"]);
+        }
+
+        [Fact]
         public async Task Health_IsHealthy()
         {
             var health = await (await _factory.CreateClient().GetAsync("health/local")).Read();

@@ -47,10 +47,6 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
                 }
 
                 _logger.LogInformation($"User with userName '{userName}' already exists. User will be overriden");
-
-                // remove roles
-                var userRoles = await _repository.GetEntities<UserRole>(ur => ur.UserId == user.Id);
-                await _repository.RemoveRange(userRoles);
             }
 
             if (await _repository.Exists<User>(u => u.Id == migrationUser.Id && u.UserName != userName))
@@ -103,6 +99,13 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
                     Status = MigrationStatus.Failed,
                     Message = message
                 };
+            }
+
+            // remove roles
+            if (user != null)
+            {
+                var userRoles = await _repository.GetEntities<UserRole>(ur => ur.UserId == user.Id);
+                await _repository.RemoveRange(userRoles);
             }
 
             // set password
