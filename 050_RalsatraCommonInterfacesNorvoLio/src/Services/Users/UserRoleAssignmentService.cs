@@ -172,7 +172,8 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
         {
             return await _repository.GetEntities<RoleGroup>(
                 x => x.Users.Any(u => u.UsersId == userId),
-                x => x.Include(rg => rg.Roles));
+                x => x.Include(rg => rg.Roles)
+                        .Include(rg => rg.Users));
         }
 
         private async Task<IList<Role>> GetRoles(string[] roleNames, bool getWithUserRolesAndRoleGroups)
