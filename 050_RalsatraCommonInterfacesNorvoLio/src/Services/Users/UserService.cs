@@ -117,7 +117,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
 
             if (addableUser.RoleGroups != null)
             {
-                await AddRoleGroupsToNewUser(id, addableUser.RoleGroups, clientId);
+                await AddRoleGroupsToNewUser(id, addableUser.RoleGroups, currentUserId, clientId);
             }
 
             var user = await _repository.Get<UserViewModel, User>(z => z.Id == id);
@@ -200,7 +200,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
             }
         }
 
-        private async Task AddRoleGroupsToNewUser(string userId, int[] roleGroupIDs, string clientId)
+        private async Task AddRoleGroupsToNewUser(string userId, int[] roleGroupIDs, string currentUserId, string clientId)
         {
             List<Exception> exceptions = new List<Exception>();
 
@@ -216,7 +216,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
                 }
                 else
                 {
-                    await _repository.Add(new UserRoleGroup { UsersId = userId, RoleGroupsId = roleGroupId }, userId, clientId);
+                    await _repository.Add(new UserRoleGroup { UsersId = userId, RoleGroupsId = roleGroupId }, currentUserId, clientId);
                 }
             }
 
