@@ -23,7 +23,10 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Common
         public async Task<TEntity> GetById(TKey id)
         {
             var entity = await this.DbSet.FindAsync(id);
-            this.Context.Entry(entity).State = EntityState.Detached;
+            if (entity != null)
+            {
+                this.Context.Entry(entity).State = EntityState.Detached;
+            }
 
             return entity;
         }
