@@ -30,6 +30,11 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Common
             await this.DbSet.AddRangeAsync(entities);
             await this.Context.SaveChangesAsync();
 
+            foreach (var entity in entities)
+            {
+                this.Context.Entry(entity).State = EntityState.Detached;
+            }
+
             return entities;
         }
 
