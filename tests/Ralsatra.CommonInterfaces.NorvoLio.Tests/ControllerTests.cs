@@ -32,6 +32,20 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Tests
         }
 
         [Fact]
+        public async Task Users_DeleteWhileOthersHoldTheRequiredRole_IsAllowed()
+        {
+            var admin = await _factory.AdminClient();
+            var group = await (await admin.PostAsync("api/v1/role-group", Json("{\"name\":\"Deleters\",\"description\":\"d\"}"))).Read();
+            await admin.PostAsync($"api/v1/role-group/{group["id"]}/assign/role/GLOBAL_USERS_DELETE", null);
+            var dora = await (await admin.PostAsync("api/v1/users",
+                Json("{\"userName\":\"dora\",\"firstName\":\"D\",\"lastName\":\"D\",\"password\":\"Secret#123\",\"roles\":[\"GLOBAL_USERS_DELETE\"]}"))).Read();
+
+            var deleted = await admin.DeleteAsync($"api/v1/users/{dora["id"]}");
+
+            Assert.True(deleted.IsSuccessStatusCode, deleted.StatusCode.ToString());
+        }
+
+        [Fact]
         public async Task UsersPasswordManagement_ChangeOwnPasswordThenLogInWithIt()
         {
             var admin = await _factory.AdminClient();

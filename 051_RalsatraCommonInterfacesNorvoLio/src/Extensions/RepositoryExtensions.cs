@@ -71,7 +71,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Extensions
 
         internal static async Task<bool> IsTheLastUserAssignedToRequiredRole(this IRepository repository, string userId)
         {
-            return await repository.Exists<UserRole>(ur => ur.UserId == userId && ur.Role.RequireAssignedUser && (ur.Role.UserRoles.Count(u => !u.User.IsDeleted) == 1 || ur.Role.RoleGroups.Any(x => !x.RoleGroup.Users.Any(u => !u.User.IsDeleted && u.UsersId != userId))));
+            return await repository.Exists<UserRole>(ur => ur.UserId == userId && ur.Role.RequireAssignedUser && ur.Role.UserRoles.Count(u => !u.User.IsDeleted) == 1 && !ur.Role.RoleGroups.Any(x => x.RoleGroup.Users.Any(u => !u.User.IsDeleted && u.UsersId != userId)));
         }
     }
 }
