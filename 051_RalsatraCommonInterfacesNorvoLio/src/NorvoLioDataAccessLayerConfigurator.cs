@@ -54,15 +54,21 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer
             var tempFilePath = filePath + "_temp";
             using var connection = new SqliteConnection(configuration.GetSqliteConnectionString(nameof(ConnectionStringSection.DefaultConnection), password));
             connection.Open();
-            // The attach, export and detach run as one command inside a serializable transaction
-            // on the connection opened with the password.
+            // The attach and detach run outside the transaction; the export runs inside a
+            // serializable transaction on the connection opened with the password.
+            var attachCommand = connection.CreateCommand();
+            attachCommand.CommandText = $"ATTACH DATABASE 'file:{tempFilePath}' AS tempDb KEY '';";
+            attachCommand.ExecuteNonQuery();
             using (var transaction = connection.BeginTransaction(System.Data.IsolationLevel.Serializable))
             {
                 var command = connection.CreateCommand();
                 command.CommandText =
-                    $"ATTACH DATABASE 'file:{tempFilePath}' AS tempDb KEY ''; SELECT sqlcipher_export('tempDb'); DETACH DATABASE tempDb;";
+                    "SELECT sqlcipher_export('tempDb');";
                 command.ExecuteNonQuery();
                 transaction.Commit();
+                var detachCommand = connection.CreateCommand();
+                detachCommand.CommandText = "DETACH DATABASE tempDb;";
+                detachCommand.ExecuteNonQuery();
                 connection.Close();
             }
 
