@@ -21,7 +21,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer
     public static class NorvoLioDataAccessLayerConfigurator
     {
         /// <summary>
-        /// Both repositories are transient, but every instance still shares the static mutex from
+        /// Both repositories are transient, but every instance still shares the static semaphore from
         /// BaseRepository.
         /// </summary>
         public static void AddNorvoLioDataAccessLayer(this IServiceCollection services)

@@ -1,5 +1,5 @@
 /*
- * Base for repositories that holds the injected AutoMapper instance and one static Mutex, which
+ * Base for repositories that holds the injected AutoMapper instance and one static semaphore, which
  * every repository instance in the process shares.
  */
 using System.Diagnostics.CodeAnalysis;
@@ -12,7 +12,10 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
     public class BaseRepository
     {
         protected readonly IMapper Mapper;
-        protected static readonly Mutex Mutex = new Mutex();
+        /// <summary>
+        /// Serializes database work; unlike a mutex it may be released from any thread.
+        /// </summary>
+        protected static readonly SemaphoreSlim DbSemaphore = new SemaphoreSlim(1, 1);
 
         protected BaseRepository(IMapper mapper)
         {

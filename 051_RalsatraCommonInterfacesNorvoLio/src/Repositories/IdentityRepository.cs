@@ -1,10 +1,10 @@
 /*
  * Wraps the ASP.NET Core Identity UserManager for looking up, creating and updating users and for
- * changing passwords. Each store operation runs while holding the static mutex inherited from
- * BaseRepository. The mutex is taken with WaitOne and released in a finally block, so operations
+ * changing passwords. Each store operation runs while holding the static semaphore inherited from
+ * BaseRepository. The semaphore is awaited and released in a finally block, so operations
  * from different instances run one at a time. View models are mapped onto User entities with
  * AutoMapper before they are saved. ChangeUserPassword looks the user up through GetByName, which
- * takes and releases the mutex itself, and then takes the mutex again for the change.
+ * takes and releases the semaphore itself, and then takes the semaphore again for the change.
  */
 using System;
 using System.Diagnostics.CodeAnalysis;
@@ -34,7 +34,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
         /// </summary>
         public async Task<User> GetByName(string userName)
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 var user = await _userManager.FindByNameAsync(userName);
@@ -43,7 +43,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -61,7 +61,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
                 entity.Id = Guid.NewGuid().ToString();
             }
 
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 IdentityResult identityResult;
@@ -79,14 +79,14 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
         [ExcludeFromCodeCoverage]
         public async Task<IdentityResult> Update(User user, UserViewModel viewModel)
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 // Mapper.Map copies the view model onto the existing user instead of building a
@@ -96,14 +96,14 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
         [ExcludeFromCodeCoverage]
         public async Task<IdentityResult> SetPasswordHash(string userId, string passwordHash)
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 // The given hash is stored as it is, without hashing or validation, and the change
@@ -117,14 +117,14 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
         [ExcludeFromCodeCoverage]
         public async Task SetPassword(User user, string password, DateTime lastPasswordChangeDate)
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 // The password is hashed with the manager's PasswordHasher. The caller's date is
@@ -138,7 +138,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -160,7 +160,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
                 throw new ValidationException($"New password supplied is the same as the previous password. Please supply a different new password.");
             }
 
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 // The date is set before ChangePasswordAsync, so it is already on the user object
@@ -193,14 +193,14 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
         [ExcludeFromCodeCoverage]
         public async Task<IdentityResult> ChangeOtherUserPassword(string userId, string newPassword)
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 var user = await _userManager.FindByIdAsync(userId);
@@ -231,14 +231,14 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
         [ExcludeFromCodeCoverage]
         public async Task<bool> CheckUserPassword(string userId, PasswordViewModel userPassword)
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
             try
             {
                 var user = await _userManager.FindByIdAsync(userId);
@@ -250,7 +250,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
     }

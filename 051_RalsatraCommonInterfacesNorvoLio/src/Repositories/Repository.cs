@@ -3,7 +3,7 @@
  * is untracked by default and takes an optional include and filter, then either project it to a
  * model through the mapper's configuration or return entities. Writes add, attach or remove
  * entities, save, and then detach what they saved. Every public method that touches the database
- * waits on the inherited Mutex and releases it in a finally block, so one failed query cannot
+ * waits on the inherited semaphore and releases it in a finally block, so one failed query cannot
  * leave it held. The Add and Update overloads that take a model first map the model and then
  * delegate to the entity overloads.
  */
@@ -50,7 +50,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             where TModel : class
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -61,7 +61,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -73,7 +73,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             where TModel : class
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -83,7 +83,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -91,7 +91,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             where TModel : class
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -101,7 +101,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -112,7 +112,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
         public async Task<TEntity> GetEntity<TEntity>(Expression<Func<TEntity, bool>> predicate = null, bool trackChanges = false)
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -121,7 +121,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -132,7 +132,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             Func<IQueryable<TEntity>, IIncludableQueryable<TEntity, object>> include = null)
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -141,7 +141,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -151,7 +151,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
         public async Task<bool> Exists<TEntity>(Expression<Func<TEntity, bool>> predicate = null)
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -160,7 +160,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -177,7 +177,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
         public async Task<TEntity> Add<TEntity>(TEntity entity, string userId, string clientId = null)
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -198,14 +198,14 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
         public async Task<TEntity> Update<TEntity>(TEntity entity, string userId, string clientId = null)
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -228,7 +228,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
@@ -246,7 +246,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
         public async Task Remove<TEntity>(TEntity entity)
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -258,14 +258,14 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
         public async Task RemoveRange<TEntity>(IEnumerable<TEntity> entities)
             where TEntity : class
         {
-            Mutex.WaitOne();
+            await DbSemaphore.WaitAsync();
 
             try
             {
@@ -276,7 +276,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
             }
             finally
             {
-                Mutex.ReleaseMutex();
+                DbSemaphore.Release();
             }
         }
 
