@@ -92,6 +92,9 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.DataAccessLayer.Repositories
                 return IdentityResult.Failed(new IdentityError()
                 { Description = "User not permitted to change password." });
             NorvoLioUserIdentity userToChange = await _userManager.FindByIdAsync(userIdToChange);
+            if (userToChange == null)
+                return IdentityResult.Failed(new IdentityError()
+                { Description = "User to change not found." });
             userToChange.PasswordHash = _userManager.PasswordHasher.HashPassword(userToChange, newPassword);
             return await _userManager.UpdateAsync(userToChange);
         }
