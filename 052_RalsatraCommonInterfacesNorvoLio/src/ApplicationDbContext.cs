@@ -58,7 +58,17 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Entities
                 var builder = new StringBuilder();
 
                 var errorKeys = e.InnerException?.Message.Split(":") ?? Array.Empty<string>();
+                if (errorKeys.Length < 2 || !(e.InnerException.Message.Contains("NOT NULL") || e.InnerException.Message.Contains("UNIQUE")))
+                {
+                    throw;
+                }
+
                 var errorColumns = errorKeys[errorKeys.Length - 1].Split(",");
+                if (errorColumns.Any(z => z.Split(".").Length < 2))
+                {
+                    throw;
+                }
+
                 var columnList = string.Join("', '", errorColumns.Select(z => z.Split(".")[1].Replace("'", string.Empty)));
                 builder.AppendFormat("'{0}'", columnList);
 
