@@ -92,14 +92,20 @@ public class ServiceOperatorHelper : IServiceOperatorHelper
     {
         _memoryCache.Set<bool>(CSW_BUTTON_DRAWER_PRESSED_ON_UI, true);
 
-        var drawer = _hardwareInfo.DrawerModules.Single(dw => dw.Name == moduleName);
+        try
+        {
+            var drawer = _hardwareInfo.DrawerModules.Single(dw => dw.Name == moduleName);
 
-        var result = _drawerService.EjectOrRetractDrawer(drawer);
+            var result = _drawerService.EjectOrRetractDrawer(drawer);
 
-        RedbusMessageBus.Instance.EventBus.Publish(new Redbus.Events.PayloadEvent<EjectRetractCompletedResponse>(result));
+            RedbusMessageBus.Instance.EventBus.Publish(new Redbus.Events.PayloadEvent<EjectRetractCompletedResponse>(result));
 
-        _memoryCache.Remove(CSW_BUTTON_DRAWER_PRESSED_ON_UI);
-        return result.Status;
+            return result.Status;
+        }
+        finally
+        {
+            _memoryCache.Remove(CSW_BUTTON_DRAWER_PRESSED_ON_UI);
+        }
     }
 
     public ServiceResponseCode HomeDrawerHandler(string moduleName)
