@@ -55,7 +55,7 @@ public class ServicingService
             Path.Combine(disk.RootDirectory.ToString(),
                 serialNumber,
                 imagerSingleCaptureData.Barcode,
-                wellNumber.ToString().PadLeft(2));
+                wellNumber.ToString().PadLeft(2, '0'));
 
         // Converting the single capture related info into the image name
         var destinationFileName = $"{imagerSingleCaptureData.CameraFilter}_{imagerSingleCaptureData.LedFilter}_{imagerSingleCaptureData.Exposure}_{imagerSingleCaptureData.Gain}_{imagerSingleCaptureData.LedPower}_{currentDateTime}.PNG";
