@@ -138,21 +138,26 @@ namespace Flash.Features.Business.Maintenance.Servicing.Core.Thermocycler.Concre
             }
             finally
             {
-                _logger.LogInfo($"[HEATING] disable thermo control");
-                _tcModule.DisableThermoControl();
+                try
+                {
+                    _logger.LogInfo($"[HEATING] disable thermo control");
+                    _tcModule.DisableThermoControl();
 
-                UnSubscribeEvent();
+                    UnSubscribeEvent();
 
-                _heatingCancellationSource.Dispose();
-                _logger.LogInfo($"[HEATING] saving temperature logs");
-                SaveTemperatureLog();
+                    _heatingCancellationSource.Dispose();
+                    _logger.LogInfo($"[HEATING] saving temperature logs");
+                    SaveTemperatureLog();
+                }
+                finally
+                {
+                    _logger.LogInfo($"[HEATING] stopping watchdog");
+                    watchDog.Elapsed -= WatchDog_Elapsed;
+                    watchDog.Stop();
+                    watchDog.Dispose();
 
-                _logger.LogInfo($"[HEATING] stopping watchdog");
-                watchDog.Elapsed -= WatchDog_Elapsed;
-                watchDog.Stop();
-                watchDog.Dispose();
-
-                IsHeating = false;
+                    IsHeating = false;
+                }
             }
 
             _logger.LogInfo($"[HEATING] heating process done");
