@@ -92,8 +92,8 @@ public sealed class CameraAutoFocusService : ICameraAutoFocusService
                     positionShift = progressiveSearch.PositionShiftExtended;
                 }
 
-                double startPoint = CollideWithHandZAxisMovementLimit(bestZPosition - positionShift);
-                double end = CollideWithHandZAxisMovementLimit(bestZPosition + progressiveSearch.EndPositionShift);
+                double startPoint = ClampToHandZTravelRange(bestZPosition - positionShift);
+                double end = ClampToHandZTravelRange(bestZPosition + progressiveSearch.EndPositionShift);
                 bestFocusPoint = ProgressiveSearch(targetPosition, startPoint, progressiveSearch.Step, end, true, cancellationToken);
                 bestZPosition = bestFocusPoint.Z;
                 _logger.LogInfoForLogAnalyzer($"Best Focus for {targetPosition} found at: " +
@@ -148,8 +148,8 @@ public sealed class CameraAutoFocusService : ICameraAutoFocusService
     {
         var roughSearchFocusPoints = new FocusPointCollection();
 
-        double startPoint = CollideWithHandZAxisMovementLimit(zReferencePos - range);
-        double end = CollideWithHandZAxisMovementLimit(zReferencePos + range);
+        double startPoint = ClampToHandZTravelRange(zReferencePos - range);
+        double end = ClampToHandZTravelRange(zReferencePos + range);
 
 
         for (double currentRoughSearch = startPoint;
@@ -340,8 +340,8 @@ public sealed class CameraAutoFocusService : ICameraAutoFocusService
                     if (recursionEnable)
                     {
                         ProgressiveSearchSettings progressiveSearchSettings = _parameters.ProgressiveSearch;
-                        double newStartPoint = CollideWithHandZAxisMovementLimit(startPoint - progressiveSearchSettings.PositionShiftExtended);
-                        double newEnd = CollideWithHandZAxisMovementLimit(startPoint + progressiveSearchSettings.EndPositionShift);
+                        double newStartPoint = ClampToHandZTravelRange(startPoint - progressiveSearchSettings.PositionShiftExtended);
+                        double newEnd = ClampToHandZTravelRange(startPoint + progressiveSearchSettings.EndPositionShift);
                         bestFocusPoint = ProgressiveSearch(targetPosition, newStartPoint,
                             progressiveSearchSettings.Step, newEnd, false, cancellationToken);
                         return bestFocusPoint;
@@ -423,9 +423,8 @@ public sealed class CameraAutoFocusService : ICameraAutoFocusService
         return defaultBestZPosition;
     }
 
-    private double CollideWithHandZAxisMovementLimit( double zPoint)
+    private double ClampToHandZTravelRange( double zPoint)
     {
-        double k = Math.Max(_minHandZTravel, Math.Min(zPoint, _maxHandZTravel)).ToPrecisionOfPositionDouble(3);
-            return k;
+        return Math.Max(_minHandZTravel, Math.Min(zPoint, _maxHandZTravel)).ToPrecisionOfPositionDouble(3);
     }
 }
