@@ -40,8 +40,7 @@ namespace Flash.Connectors.SuiteConnector.Abstractions.Converters
             var answerInt = jToken.Value<int>();
             // The IsDefined check keeps undefined numbers out: 301 maps to
             // WellImagesAlreadyStored, while 500 maps to UnknownError.
-            var value1 = Enum.IsDefined(typeof(SuiteErrorCode), answerInt) ? (SuiteErrorCode)answerInt : SuiteErrorCode.UnknownError;
-            return value1;
+            return Enum.IsDefined(typeof(SuiteErrorCode), answerInt) ? (SuiteErrorCode)answerInt : SuiteErrorCode.UnknownError;
         }
 
         public override void WriteJson(JsonWriter writer, object? value, JsonSerializer serializer)
