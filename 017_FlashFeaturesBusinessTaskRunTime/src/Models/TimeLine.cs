@@ -110,12 +110,11 @@ public class TimeLine
 
     private Operation? GetLastOperation(string barcode)
     {
-        var noOp = _timeLine.Any(t => t.Barcode == barcode);
+        var hasOperation = _timeLine.Any(t => t.Barcode == barcode);
 
-        if (noOp)
+        if (hasOperation)
         {
-            var lastOperation = _timeLine.Last(t => t.Barcode == barcode);
-            return lastOperation;
+            return _timeLine.Last(t => t.Barcode == barcode);
         }
 
         return null;
