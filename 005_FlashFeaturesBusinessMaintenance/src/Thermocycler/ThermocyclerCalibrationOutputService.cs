@@ -60,7 +60,7 @@ public class ThermocyclerCalibrationOutputService : IThermocyclerCalibrationOutp
     {
         _logger.LogInfo("Temperature Accuracy:");
         // Temperature Accuracy relative to set point
-        var averageTemp = (float)maintenanceResult.Zones.Sum(x => x.MeasuredTemp[i]) / maintenanceResult.Zones.Length;
+        var averageTemp = maintenanceResult.Zones.Sum(x => x.MeasuredTemp[i]) / maintenanceResult.Zones.Length;
         var diff = Math.Abs(maintenanceResult.CalibrationTemperature.MeasuredTemp[i] - averageTemp);
         var allowedDeviation = _setting.Tolerance[i];
         var result = new CyclerMaintenanceTempOutput
@@ -97,9 +97,9 @@ public class ThermocyclerCalibrationOutputService : IThermocyclerCalibrationOutp
     private CyclerMaintenanceTempOutput CalculateHomogeneityStd(CyclerMaintenanceCompletedEventArgs maintenanceResult,int i)
     {
         _logger.LogInfo("Temperature Homogeneity (StdDev):");
-        var avg = (float)maintenanceResult.Zones.Sum(x => x.MeasuredTemp[i]) / maintenanceResult.Zones.Length;
-        var var = (double)maintenanceResult.Zones.Sum(x => Math.Pow(x.MeasuredTemp[i] - avg, 2)) / (maintenanceResult.Zones.Length - 1);
-        var diff = (float)Math.Sqrt(var);
+        var avg = maintenanceResult.Zones.Sum(x => x.MeasuredTemp[i]) / maintenanceResult.Zones.Length;
+        var variance = maintenanceResult.Zones.Sum(x => Math.Pow(x.MeasuredTemp[i] - avg, 2)) / (maintenanceResult.Zones.Length - 1);
+        var diff = (float)Math.Sqrt(variance);
         var allowedDeviation = _setting.Tolerance[i];
         // Temperature Homogeneity
         var result = new CyclerMaintenanceTempOutput
