@@ -83,11 +83,9 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Imager
             _messageBus = messageBus;
             _autoFocusService = autoFocusService;
             _handModule = modules.Hand;
-            var drawerModules = modules.Drawers;
-            _drawerModules = drawerModules;
+            _drawerModules = modules.Drawers;
             _imagerModule = modules.Imager;
-            var thermoCyclerModules = modules.TCModules;
-            _thermoCyclerModules = thermoCyclerModules;
+            _thermoCyclerModules = modules.TCModules;
             _barcodeScannerModule = modules.BarcodeScanner;
         }
 

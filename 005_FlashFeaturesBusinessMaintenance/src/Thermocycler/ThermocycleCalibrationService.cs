@@ -75,10 +75,8 @@ public class ThermocycleCalibrationService : IThermocycleCalibrationService
         _errorClearingRequestHandler = errorClearingRequestHandler;
 
         _handModule = modules.Hand;
-        var drawerModules = modules.Drawers;
-        _drawerModules = drawerModules;
-        var thermoCyclerModules = modules.TCModules;
-        _thermoCyclerModules = thermoCyclerModules;
+        _drawerModules = modules.Drawers;
+        _thermoCyclerModules = modules.TCModules;
         _barcodeScannerModule = modules.BarcodeScanner;
     }
 
