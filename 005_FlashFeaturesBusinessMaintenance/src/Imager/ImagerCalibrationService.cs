@@ -111,9 +111,9 @@ namespace Flash.Features.Business.Maintenance.Calibration.Core.Imager
 
                 var plateInfo = new PlateInfo(barcode, microplateReference, null, source);
 
-                var task2 = new ImagerCalibrationTask(plateInfo);
+                var calibrationTask = new ImagerCalibrationTask(plateInfo);
                 cmd = new ImagerCalibrationCommand(
-                    _handModule, _imagerModule, task2
+                    _handModule, _imagerModule, calibrationTask
                     , null, source, "Storage", _thermoCyclerModules
                     , _barcodeScannerModule, _logger, _cacheService
                     , _handModule.HandArm.Position[Axis.Z]
