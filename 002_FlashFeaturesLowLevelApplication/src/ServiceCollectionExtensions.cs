@@ -82,11 +82,11 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Registrations
             InitializeApplication(app);
         }
 
-        private static void ExtendOrRetractPlateLoader(IHardwareInfo hardwareInfo, IDrawerService drawerService, IMessageBus messageBus, ILoggedUserService loggedUserSevice, string moduleName, bool pushedManually, ICSWLogger logger)
+        private static void ExtendOrRetractPlateLoader(IHardwareInfo hardwareInfo, IDrawerService drawerService, IMessageBus messageBus, ILoggedUserService loggedUserService, string moduleName, bool pushedManually, ICSWLogger logger)
         {
             EjectRetractCompletedResponse response;
 
-            var isLoggedIn = loggedUserSevice.IsLoggedToCsw;
+            var isLoggedIn = loggedUserService.IsLoggedToCsw;
             var drawer = hardwareInfo.DrawerModules.SingleOrDefault(dw => dw.Name == moduleName);
 
             if (drawer == null)
@@ -98,7 +98,7 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Registrations
 
             if (!isLoggedIn)
             {
-                isLoggedIn = RetryLoggedInCheck(loggedUserSevice, logger);
+                isLoggedIn = RetryLoggedInCheck(loggedUserService, logger);
                 if(!isLoggedIn)
                 {
                     response = new EjectRetractCompletedResponse(moduleName, drawer.ID, ServiceResponseCode.NotLoggedIn);//status is not logged as the target status for this drawer is unknown
@@ -147,7 +147,7 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Registrations
             var normalOperator = app.ApplicationServices.GetRequiredService<NormalOperator>();
             var drawerService = app.ApplicationServices.GetRequiredService<IDrawerService>();
             var hardwareInfo = app.ApplicationServices.GetRequiredService<IHardwareInfo>();
-            var loggedUserSevice = app.ApplicationServices.GetRequiredService<ILoggedUserService>();
+            var loggedUserService = app.ApplicationServices.GetRequiredService<ILoggedUserService>();
 
             hardwareInfo.DrawerButtonPressed += (_, args) =>
             {
@@ -155,7 +155,7 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Registrations
                 {
                     try
                     {
-                        ExtendOrRetractPlateLoader(hardwareInfo, drawerService, messageBus, loggedUserSevice, args.Drawer.Name, false, logger);
+                        ExtendOrRetractPlateLoader(hardwareInfo, drawerService, messageBus, loggedUserService, args.Drawer.Name, false, logger);
                     }
                     catch (Exception e)
                     {
@@ -171,7 +171,7 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Registrations
                 {
                     try
                     {
-                        ExtendOrRetractPlateLoader(hardwareInfo, drawerService, messageBus, loggedUserSevice, args.Drawer.Name, true, logger);
+                        ExtendOrRetractPlateLoader(hardwareInfo, drawerService, messageBus, loggedUserService, args.Drawer.Name, true, logger);
                     }
                     catch (Exception e)
                     {
@@ -189,7 +189,7 @@ namespace Flash.Features.LowLevel.ApplicationLifecycle.Registrations
                 {
                     try
                     {
-                        ExtendOrRetractPlateLoader(hardwareInfo, drawerService, messageBus, loggedUserSevice, args.ModuleName, false, logger);
+                        ExtendOrRetractPlateLoader(hardwareInfo, drawerService, messageBus, loggedUserService, args.ModuleName, false, logger);
                     }
                     catch (Exception e)
                     {
