@@ -234,23 +234,23 @@ public class CacheService : ICacheService, IConfigCache, ISequencesCache
 
     string MergeConfigsForBaseConfigPath(string path, string currentInstrumentAndVersionType)
     {
-        var addIntsrumentToPath = "." + currentInstrumentAndVersionType;
+        var instrumentSuffix = "." + currentInstrumentAndVersionType;
         if(!_fileSystemUtility.FileExists(path))
         {
-            path = path.Replace(".json",addIntsrumentToPath+".json");
+            path = path.Replace(".json",instrumentSuffix+".json");
         }
         var currentConfigJson = (JContainer)JToken.Parse(_fileProvider.ReadAllText(path));
         AddFileToCollection(path);
         var directory = Path.GetDirectoryName(path);
         var filenameWithInstrument = Path.GetFileNameWithoutExtension(path);
-        var filename = filenameWithInstrument.Replace(addIntsrumentToPath, string.Empty);
+        var filename = filenameWithInstrument.Replace(instrumentSuffix, string.Empty);
         var varFilePath_typeNotSpecified = Path.Combine(directory,filename+".var.json");
-        var varFilePath_typeSpecified = Path.Combine(directory, filename+addIntsrumentToPath+".var.json");
+        var varFilePath_typeSpecified = Path.Combine(directory, filename+instrumentSuffix+".var.json");
         MergeAndStartWatchingIfExists(varFilePath_typeNotSpecified,currentConfigJson);
         MergeAndStartWatchingIfExists(varFilePath_typeSpecified,currentConfigJson);
 
         var simFilePath_typeNotSpecified = Path.Combine(directory,filename+".sim.json");
-        var simFilePath_typeSpecified = Path.Combine(directory, filename + addIntsrumentToPath+".sim.json");
+        var simFilePath_typeSpecified = Path.Combine(directory, filename + instrumentSuffix+".sim.json");
         MergeAndStartWatchingIfExists(simFilePath_typeNotSpecified,currentConfigJson);
         MergeAndStartWatchingIfExists(simFilePath_typeSpecified,currentConfigJson);
         return currentConfigJson.ToString();
