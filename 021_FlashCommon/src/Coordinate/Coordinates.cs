@@ -569,7 +569,7 @@ public class Coordinates : IStringConvertible, IXmlSerializable
 
         string[] strList = text.Split(',');
 
-        //If an even number of parameters exist, assume they are alternating axis-value pairs (bug 5579, 5453)
+        //If an even number of parameters exist, assume they are alternating axis-value pairs
         if (strList.Length % 2 == 0 && !text.Contains("="))
         {
             for (int i = 0; i < strList.Length; i += 2)
