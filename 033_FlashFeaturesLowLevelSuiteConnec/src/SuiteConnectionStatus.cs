@@ -2,8 +2,8 @@ namespace Flash.Features.LowLevel.SuiteConnectionTesting.Core;
 
 public class SuiteConnectionStatus
 {
-    private readonly object _lock1 = new();
-    private readonly object _lock2 = new();
+    private readonly object _compatibilityLock = new();
+    private readonly object _connectionLock = new();
     private bool? _isSuiteCompatible;
     private bool _isSuiteConnected;
 
@@ -11,14 +11,14 @@ public class SuiteConnectionStatus
     {
         get
         {
-            lock (_lock1)
+            lock (_compatibilityLock)
             {
                 return _isSuiteCompatible;
             }
         }
         internal set
         {
-            lock (_lock1)
+            lock (_compatibilityLock)
             {
                 _isSuiteCompatible = value;
             }
@@ -29,14 +29,14 @@ public class SuiteConnectionStatus
     {
         get
         {
-            lock (_lock2)
+            lock (_connectionLock)
             {
                 return _isSuiteConnected;
             }
         }
         internal set
         {
-            lock (_lock2)
+            lock (_connectionLock)
             {
                 _isSuiteConnected = value;
             }
