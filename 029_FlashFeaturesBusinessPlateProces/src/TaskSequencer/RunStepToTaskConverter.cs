@@ -33,14 +33,14 @@ public sealed class RunStepToTaskConverter : IRunStepToTaskConverter
                     (int)_taskRunTimeEstimator.EstimateExecutionTime(primeAndRollTask).TotalMilliseconds;
                 return primeAndRollTask;
 
-            case ThermocycleRunStep serthermocycleRunStep:
-                var thermocycleTask = new ThermocycleTask(serthermocycleRunStep, stepProgressInfo, plateInfo);
+            case ThermocycleRunStep thermocycleRunStep:
+                var thermocycleTask = new ThermocycleTask(thermocycleRunStep, stepProgressInfo, plateInfo);
                 stepProgressInfo.EstimatedTotalStepTime =
                     (int)_taskRunTimeEstimator.EstimateExecutionTime(thermocycleTask).TotalMilliseconds;
                 return thermocycleTask;
 
-            case ImagingRunStep serimagingRunStep:
-                var imagingTask = new ImagingTask(serimagingRunStep, stepProgressInfo, plateInfo);
+            case ImagingRunStep imagingRunStep:
+                var imagingTask = new ImagingTask(imagingRunStep, stepProgressInfo, plateInfo);
                 stepProgressInfo.EstimatedTotalStepTime =
                     (int)_taskRunTimeEstimator.EstimateExecutionTime(imagingTask).TotalMilliseconds;
                 return imagingTask;
