@@ -252,9 +252,9 @@ public class JpegStreamServer : StreamServerBase
                     // as frames arrive. frames is at least 1 here because it was just incremented.
                     if (second < Now()) // dump the frame status per-second.
                     {
-                        var __i = baseInterval - 1000 / frames;
-                        interval = __i >= 0 ? __i : 0;
-                        _logger.LogDebug($"Streamer-Write fps: {frames}, interval: {interval}, debug: {_fps};{__i}");
+                        var rawInterval = baseInterval - 1000 / frames;
+                        interval = rawInterval >= 0 ? rawInterval : 0;
+                        _logger.LogDebug($"Streamer-Write fps: {frames}, interval: {interval}, debug: {_fps};{rawInterval}");
                         second = Now();
                         frames = 0;
                     }
