@@ -310,7 +310,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
             var gain = channel.Gain;
             var zPos = new Coordinates { [Axis.Z] = zPosition };
             
-            Task[] pretakingVars = new Task[]
+            Task[] preCaptureSetupTasks = new Task[]
             {
                 Task.Run(async () =>
                     {
@@ -355,7 +355,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
                 })
             };
 
-            Task.WaitAll(pretakingVars);
+            Task.WaitAll(preCaptureSetupTasks);
         }
 
         private IList<ImagingCapturedImageData> ImageTarget(MicroplatePos platePosition, int wellIndex, ITimeSubCounterCreator creator)
