@@ -596,22 +596,22 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Nor
             if (!CommandTask.PlateBestZPositions.Any()) return;
 
             var sb = new StringBuilder("Focus matrix for plate: \r\n");
-            var k = new StringBuilder("display focus matrix keys: \r\n");
+            var keys = new StringBuilder("display focus matrix keys: \r\n");
             for (var i = 0; i <= CommandTask.PlateBestZPositions.Max(s => s.Key.WellRow); i++)
             {
                 sb.Append("row: ");
                 for (var j = 0; j <= CommandTask.PlateBestZPositions.Max(s => s.Key.WellCol); j++)
                 {
-                    var dummypos = new MicroplatePos(i, j, 0, 0);
-                    sb.Append($"{CommandTask.PlateBestZPositions[dummypos].ToPrecisionOfPositionDouble(3):###.000}  ");
-                    k.Append(dummypos + " ");
+                    var wellPos = new MicroplatePos(i, j, 0, 0);
+                    sb.Append($"{CommandTask.PlateBestZPositions[wellPos].ToPrecisionOfPositionDouble(3):###.000}  ");
+                    keys.Append(wellPos + " ");
                 }
 
                 sb.AppendLine();
-                k.AppendLine();
+                keys.AppendLine();
             }
 
-            _logger.LogDebug(k.ToString());
+            _logger.LogDebug(keys.ToString());
             _logger.LogInfo(sb.ToString());
         }
         
