@@ -71,7 +71,7 @@ namespace Flash.Module.Drawer
             }
             
             var factory = new SensorFactory(DependenciesProvider, _logger);
-            var factory2 = new SensorFactory(DependenciesProvider, _logger);
+            var sealingSensorFactory = new SensorFactory(DependenciesProvider, _logger);
             var iluminatorFactory = new IlluminatorFactory(DependenciesProvider, _logger, null);
             var slots = new List<IDrawerSlot>();
             foreach (var item in moduleSettings.SlotSettings)
@@ -81,11 +81,11 @@ namespace Flash.Module.Drawer
 
                 var led = iluminatorFactory.Create(setting.HmiLed, _delayer);
                 var plateSensor = factory.Create(setting.PlateSensor);
-                var plateSealingSensor = factory2.Create(setting.PlateSealingSensor);
+                var plateSealingSensor = sealingSensorFactory.Create(setting.PlateSealingSensor);
                 var sensor = new DrawerSlotSensor(plateSensor, slotIndex, moduleSettings.ToFThreshold, _logger);
-                var sensor2 = new DrawerSlotSensor(plateSealingSensor, slotIndex, _logger);
+                var sealingSensor = new DrawerSlotSensor(plateSealingSensor, slotIndex, _logger);
                 var drawerLedIndicator = new DrawerLEDIndicator(led, slotIndex);
-                var slot = new DrawerSlot(moduleId, slotIndex, sensor, sensor2, drawerLedIndicator, _logger);
+                var slot = new DrawerSlot(moduleId, slotIndex, sensor, sealingSensor, drawerLedIndicator, _logger);
                 slots.Add(slot);
             }
 
