@@ -1331,17 +1331,17 @@ namespace Flash.Driver.Motor
             }
 
             // Do the mapping to our motor error code
-            if (!_motorErrorMapper.TryGetValue(errorCode, out var error1))
+            if (!_motorErrorMapper.TryGetValue(errorCode, out var motorErrorCode))
             {
                 // Fallback for combined values. For example, if LIMIT_NEG and ENCODER_LOST arrive
                 // together, both NegativeLimit and EncoderLost match and the one with the lower
                 // MotorErrorCode value wins. When nothing matches, General is used.
-                error1 = _motorErrorMapper.Where(pair => errorCode.HasFlag(pair.Key)).Select(x => x.Value).OrderBy(e => e)
+                motorErrorCode = _motorErrorMapper.Where(pair => errorCode.HasFlag(pair.Key)).Select(x => x.Value).OrderBy(e => e)
                              .FirstOrDefault(MotorErrorCode.General);
             }
             // The error event is raised before the handle is set, so listeners run before a
             // waiting thread resumes.
-            RaiseMotorErrorOccurred(error1);
+            RaiseMotorErrorOccurred(motorErrorCode);
             // Any motor event ends a wait, so a caller blocked in Wait returns after an error
             // instead of waiting for a completion that may never come.
             SignalWaitHandle();
