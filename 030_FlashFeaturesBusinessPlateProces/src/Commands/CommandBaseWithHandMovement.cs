@@ -402,9 +402,9 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
         return scanned;
     }
 
-    private void SimulateGrabPlate(PlatePosition position) => this.SimulatePlatePresensce(position, false);
+    private void SimulateGrabPlate(PlatePosition position) => this.SimulatePlatePresence(position, false);
 
-    private void SimulatePlatePresensce(PlatePosition position, bool value)
+    private void SimulatePlatePresence(PlatePosition position, bool value)
     {
         TrueFalseSensorSimulator sensor;
 
@@ -434,7 +434,7 @@ public abstract class CommandBaseWithHandMovement<TTask, TNotifier> : CommandBas
     {
         if (position.Module.ModuleType is not (ModuleType.Drawer or ModuleType.Imager))
         {
-            this.SimulatePlatePresensce(position, true);
+            this.SimulatePlatePresence(position, true);
         }
         else if (position.Module.ModuleType is ModuleType.Drawer)
         {
