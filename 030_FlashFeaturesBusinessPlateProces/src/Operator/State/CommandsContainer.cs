@@ -23,12 +23,12 @@ public sealed class CommandsContainer : ICommandsContainer
 
         #endregion
 
-        const int NoInDex = -1;
+        const int NoIndex = -1;
 
         lock (_sync)
         {
             var i = _commands.FindIndex(kvp => kvp.Key == barcode && kvp.Value.ProtocolTask.State.IsAbortable());
-            if (i == NoInDex)
+            if (i == NoIndex)
                 return AsAsync(null);
 
             var command = _commands[i].Value;
