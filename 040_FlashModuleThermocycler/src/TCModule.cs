@@ -426,8 +426,7 @@ namespace Flash.Module.Thermocycler
                 {
                     try
                     {
-                        var response = ThermoController.GetCyclerMaintenanceStatus();
-                        return response;
+                        return ThermoController.GetCyclerMaintenanceStatus();
                     }
                     catch (Exception ex)
                     {
@@ -445,8 +444,7 @@ namespace Flash.Module.Thermocycler
                 {
                     try
                     {
-                        var response = ThermoController.GetCartridgeSerialNumber();
-                        return response;
+                        return ThermoController.GetCartridgeSerialNumber();
                     }
                     catch (Exception ex)
                     {

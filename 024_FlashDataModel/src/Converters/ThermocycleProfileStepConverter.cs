@@ -76,8 +76,7 @@ namespace Flash.DataModel.Converters
                 jToken[JSON_FIELD_TEMPERATURE] = new JValue(0.0F);
             }
 
-            var result = jToken.ToObject<ThermocycleProfileStep>();
-            return result;
+            return jToken.ToObject<ThermocycleProfileStep>();
         }
 
         private void Write(JsonWriter writer, IEnumerable<ThermocycleProfileStep> steps)

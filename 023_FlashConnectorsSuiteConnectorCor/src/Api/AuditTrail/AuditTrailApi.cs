@@ -40,8 +40,7 @@ namespace Flash.Connectors.SuiteConnector.Core.Api.AuditTrail
 				eventValue,
 				eventActionDate,
 				INSTRUMENT_CATEGORY);
-			var response = await ReportEvent(content, userLogin, SynchronizationAuditEnum.AutoLogOffActionEvent);
-			return response;
+			return await ReportEvent(content, userLogin, SynchronizationAuditEnum.AutoLogOffActionEvent);
 		}
 
 		public async Task<bool> ReportCalibrationAsync(string eventValue, string userLogin, DateTimeOffset eventActionDate)
