@@ -42,9 +42,9 @@ public class BackupService : IBackupService
     {
         var zipFilePath = $"{filePath}.zip";
 
-        using var nsourceFile = File.Create(zipFilePath);
+        using var zipFile = File.Create(zipFilePath);
 
-        using var stream = new ZipOutputStream(nsourceFile);
+        using var stream = new ZipOutputStream(zipFile);
 
         stream.SetLevel(9);
         var entry = new ZipEntry(fileName) { DateTime = DateTime.UtcNow };
