@@ -88,27 +88,27 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Auth
 
         private static GrantValidationResult GetResult(GrantsValidationErrorCode errorCode, bool isDeleted = false, string lockedUntil = null)
         {
-            string erroredMassage;
+            string errorMessage;
             Dictionary<string, object> customResult;
             switch (errorCode)
             {
                 case GrantsValidationErrorCode.E01:
-                    erroredMassage = "Incorrect password or username.";
+                    errorMessage = "Incorrect password or username.";
                     break;
                 case GrantsValidationErrorCode.E02:
-                    erroredMassage = $"User is {(isDeleted ? "deleted": "deactivated")}.";
+                    errorMessage = $"User is {(isDeleted ? "deleted": "deactivated")}.";
                     break;
                 case GrantsValidationErrorCode.E03:
-                    erroredMassage = "User's password expired.";
+                    errorMessage = "User's password expired.";
                     break;
                 case GrantsValidationErrorCode.E04:
-                    erroredMassage = $"User is locked out";
+                    errorMessage = $"User is locked out";
                     break;
                 default:
-                    erroredMassage = null;
+                    errorMessage = null;
                     break;
             }
-            customResult = new Dictionary<string, object> { { MSG, erroredMassage } };
+            customResult = new Dictionary<string, object> { { MSG, errorMessage } };
             if (!string.IsNullOrWhiteSpace(lockedUntil))
             {
                 customResult.Add("lockedUntil", lockedUntil);
