@@ -17,7 +17,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
         private readonly int _writeInterval;
         private readonly List<LogEvent> _events;
         private readonly Queue<IList<LogEvent>> _queue;
-        private CancellationTokenSource? _cancellationToken;
+        private CancellationTokenSource? _cancellationTokenSource;
         private Database? _database;
         private Timer? _timer;
         private bool _disposed;
@@ -34,7 +34,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
             _lock = new object();
             _queue = new Queue<IList<LogEvent>>();
             _events = new List<LogEvent>();
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
             _timer = new Timer((_) => Enqueue(), null, _writeInterval, _writeInterval);
             Task.Run(ExecuteTask);
         }
@@ -70,7 +70,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
 
         private async Task ExecuteTask()
         {
-            while (!_cancellationToken!.IsCancellationRequested)
+            while (!_cancellationTokenSource!.IsCancellationRequested)
             {
                 if (_database!.VerifyDatabaseConnection() && TryDequeue(out var events))
                 {
@@ -88,7 +88,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
             await using var command = _database!.CreateSqlInsertCommand();
             for (int i = 0; i < events.Count; i++)
             {
-                if (_cancellationToken!.IsCancellationRequested)
+                if (_cancellationTokenSource!.IsCancellationRequested)
                 {
                     lock (_lock)
                     {
@@ -104,9 +104,9 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
         {
             if (!_disposed && disposing)
             {
-                _cancellationToken!.Cancel();
+                _cancellationTokenSource!.Cancel();
                 Task.Delay(500).Wait();
-                _cancellationToken = new CancellationTokenSource();
+                _cancellationTokenSource = new CancellationTokenSource();
                 lock (_lock)
                 {
                     var connected = _database!.VerifyDatabaseConnection();
