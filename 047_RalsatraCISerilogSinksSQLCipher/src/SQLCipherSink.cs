@@ -76,7 +76,7 @@ namespace Ralsatra.CI.Serilog.Sinks.SQLCipher
                 {
                     await BatchWriteToDatabase(events);
                 }
-                await Task.Delay((int)TimeSpan.FromMilliseconds(100).TotalMilliseconds);
+                await Task.Delay(100);
             }
         }
 
