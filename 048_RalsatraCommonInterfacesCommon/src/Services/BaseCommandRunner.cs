@@ -16,10 +16,10 @@ namespace Ralsatra.CommonInterfaces.Common.Services
             _logger = logger;
         }
         
-        protected async Task<CommandResult> Run(string command, string fileName)
+        protected async Task<CommandResult> Run(string arguments, string fileName)
         {
-            _logger.LogInformation($"Running '{fileName}' with arguments '{command}'");
-            var startInfo = new ProcessStartInfo(fileName, command)
+            _logger.LogInformation($"Running '{fileName}' with arguments '{arguments}'");
+            var startInfo = new ProcessStartInfo(fileName, arguments)
             {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
