@@ -147,7 +147,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Proxy
             }
         }
 
-        private static string GetErrorsMessage(IdentityResult roleResult) =>
-            roleResult.Errors.Select(e => e.Code + ": " + e.Description).Aggregate((a, b) => a + ", " + b);
+        private static string GetErrorsMessage(IdentityResult identityResult) =>
+            identityResult.Errors.Select(e => e.Code + ": " + e.Description).Aggregate((a, b) => a + ", " + b);
     }
 }
