@@ -36,8 +36,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("USERS_READ", "identity_setup")]
         public async Task<IEnumerable<UserViewModel>> GetUsers([FromQuery] bool showAll = false, [FromQuery] bool showDeleted = false)
         {
-            var users = await _userService.GetUsers(showAll, showDeleted);
-            return users;
+            return await _userService.GetUsers(showAll, showDeleted);
         }
 
         /// <summary>
@@ -50,8 +49,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("USERS_READ", "identity_setup")]
         public async Task<IEnumerable<UserViewModel>> GetUsersByRoleGroupId(int roleGroupId)
         {
-            var users = await _userService.GetUsersByRoleGroupId(roleGroupId);
-            return users;
+            return await _userService.GetUsersByRoleGroupId(roleGroupId);
         }
 
         /// <summary>
@@ -65,8 +63,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("USERS_READ", "identity_setup")]
         public async Task<UserViewModel> GetUser(string userId)
         {
-            var user = await _userService.GetUser(userId);
-            return user;
+            return await _userService.GetUser(userId);
         }
 
         /// <summary>
@@ -80,8 +77,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("USERS_READ", "identity_setup")]
         public async Task<UserViewModel> GetUserByName(string userName)
         {
-            var user = await _userService.GetUserByName(userName);
-            return user;
+            return await _userService.GetUserByName(userName);
         }
 
         /// <summary>
@@ -133,8 +129,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("USERS_MANAGE", null)]
         public async Task<UserViewModel> UpdateOwnUser([FromBody] UpdateableOwnUser updateableOwnUser)
         {
-            var user = await _userService.UpdateOwnUser(User.GetClientId(), User.GetCurrentUserId(), updateableOwnUser);
-            return user;
+            return await _userService.UpdateOwnUser(User.GetClientId(), User.GetCurrentUserId(), updateableOwnUser);
         }
 
         /// <summary>
@@ -149,8 +144,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("USERS_MANAGE", "identity_setup")]
         public async Task<UserViewModel> UpdateUser(string userId, [FromBody] UpdateableUser updateableUser)
         {
-            var user = await _userService.UpdateUser(User.GetClientId(), userId, updateableUser);
-            return user;
+            return await _userService.UpdateUser(User.GetClientId(), userId, updateableUser);
         }
 
         /// <summary>
