@@ -120,9 +120,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
                 await AddRoleGroupsToNewUser(id, addableUser.RoleGroups, currentUserId, clientId);
             }
 
-            var user = await _repository.Get<UserViewModel, User>(z => z.Id == id);
-
-            return user;
+            return await _repository.Get<UserViewModel, User>(z => z.Id == id);
         }
 
         public async Task<UserViewModel> UpdateOwnUser(string clientId, string userId, UpdateableOwnUser updateableOwnUser)
@@ -236,9 +234,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.BusinessLogic.Services.Users
 
             await _repository.Update<User, TModel>(user, viewModel, userId);
 
-            var updatedUser = await _repository.Get<UserViewModel, User>(z => z.Id == user.Id);
-
-            return updatedUser;
+            return await _repository.Get<UserViewModel, User>(z => z.Id == user.Id);
         }
 
         private async Task<User> GetAndValidateUser(string id, bool ignoreIsEditable)
