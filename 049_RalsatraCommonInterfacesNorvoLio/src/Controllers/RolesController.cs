@@ -88,9 +88,9 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("ROLES_MANAGE", "identity_setup")]
         public async Task<IActionResult> AddMultipleRoles(AddableRole[] rolesData)
         {
-            var retObj = await _roleService.AddRoles(User.GetClientId(), User.GetCurrentUserId(), rolesData);
+            var result = await _roleService.AddRoles(User.GetClientId(), User.GetCurrentUserId(), rolesData);
             var resourceId = Url.Action(nameof(GetClientRoles));
-            return Created(resourceId, retObj);
+            return Created(resourceId, result);
         }
 
         /// <summary>
@@ -106,9 +106,9 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.App.Controllers
         [PermissionValidationFilter("ROLES_MANAGE", "identity_setup")]
         public async Task<IActionResult> AddMultipleLocalRoles(AddableRole[] rolesData)
         {
-            var retObj = await _roleService.AddRoles(User.GetClientId(), User.GetCurrentUserId(), rolesData);
+            var result = await _roleService.AddRoles(User.GetClientId(), User.GetCurrentUserId(), rolesData);
             var resourceId = Url.Action(nameof(GetClientRoles));
-            return Created(resourceId, retObj);
+            return Created(resourceId, result);
         }
 
 
