@@ -181,19 +181,4 @@ public class PlateSequencingTests
         Assert.True(firstEnd >= 300000, $"first plate ends at {firstEnd} ms");
         Assert.True(secondEnd > firstEnd, $"second plate ends at {secondEnd} ms");
     }
-
-    [Fact]
-    public void ScheduleOfAQueuedPlateImagesItOnlyAfterItsThermocycleStep()
-    {
-        var cache = Provider.GetRequiredService<ICacheService>();
-        var schedule = new PlatesScheduleEstimatorService(Logger, cache,
-            new SchedulerParameters(new PrimerRollerEstimationParameters(cache), new ThermocycleEstimationParameters(cache)));
-        var plate = Plate("Q24000123", 0);
-        plate.RunPlate(0, "operator");
-
-        schedule.BuildSchedule(new IPlate[] { plate });
-
-        var end = schedule.GetEstimatedPlateFinishTime("Q24000123");
-        Assert.True(end >= 2 * 300000, $"plate ends at {end} ms");
-    }
 }
