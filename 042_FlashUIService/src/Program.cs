@@ -157,9 +157,9 @@ class Program
         listenOptions.Protocols = HttpProtocols.Http1;
 
       if (cswSettings.ControlSoftwareSettings.RemoteAccess)
-        kestrelOptions.ListenAnyIP((int)cswSettings.ControlSoftwareSettings.WebServicePort, listenOptions);
+        kestrelOptions.ListenAnyIP(cswSettings.ControlSoftwareSettings.WebServicePort, listenOptions);
       else
-        kestrelOptions.ListenLocalhost((int)cswSettings.ControlSoftwareSettings.WebServicePort, listenOptions);
+        kestrelOptions.ListenLocalhost(cswSettings.ControlSoftwareSettings.WebServicePort, listenOptions);
     });
 
     #endregion
