@@ -5,10 +5,7 @@ namespace Talbetra.Flash.Common.Serializer {
         public string Apply(string value) {
             if (string.IsNullOrEmpty(value.Trim())) return string.Empty;
 
-            var val = value;
-            val = value[0].ToString().ToLower() + value.Substring(1);
-
-            return val;
+            return value[0].ToString().ToLower() + value.Substring(1);
         }
 
         public string Reverse(string value) {
