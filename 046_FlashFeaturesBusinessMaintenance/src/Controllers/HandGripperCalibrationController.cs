@@ -38,9 +38,9 @@ namespace Flash.Features.Business.Maintenance.Common.Maintenance.Registrations.C
         [HttpGet("activated-position-params")]
         public ServiceResponse<ValidatedMoveSetting> GetActivatedPositionParameters()
         {
-            var activaitedPositionParams = _cacheService.GetHandModuleSettings().GripperSetting.AxisSetting[ArmAxes.Gripper].ValidatedMoveSetting;
+            var activatedPositionParams = _cacheService.GetHandModuleSettings().GripperSetting.AxisSetting[ArmAxes.Gripper].ValidatedMoveSetting;
 
-            return new ServiceResponse<ValidatedMoveSetting>(ServiceResponseCode.Success, activaitedPositionParams);
+            return new ServiceResponse<ValidatedMoveSetting>(ServiceResponseCode.Success, activatedPositionParams);
         }
 
         [HttpPost("grip")]
