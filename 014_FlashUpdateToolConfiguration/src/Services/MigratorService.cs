@@ -63,13 +63,13 @@ public class MigratorService : IMigratorService
         else if (settings.RenameFiles.Any(f => PathExtensions.Equals(newFileWithoutPlateVersion, f.Value)))
         {
             var renameSetting = settings.RenameFiles.First(f => PathExtensions.Equals(newFileWithoutPlateVersion, f.Value));
-            var oldNewNewFile = $"{Path.GetDirectoryName(newFile)}{Path.DirectorySeparatorChar}{Path.GetFileName(renameSetting.Key)}{newOldExtension}";
-            if (!_fileCommands.Exists(oldNewNewFile))
+            var oldFileBeforeRename = $"{Path.GetDirectoryName(newFile)}{Path.DirectorySeparatorChar}{Path.GetFileName(renameSetting.Key)}{newOldExtension}";
+            if (!_fileCommands.Exists(oldFileBeforeRename))
             {
                 _log.Debug("Old file not found for '" + newFile + "', update skipped");
                 return;
             }
-            RenameFile(oldNewNewFile, newFile);
+            RenameFile(oldFileBeforeRename, newFile);
         }
         else if ((string.IsNullOrEmpty(oldFile) || !_fileCommands.Exists(oldFile)) && !_fileCommands.Exists(fileNameNewOrOldExtension))
         {
