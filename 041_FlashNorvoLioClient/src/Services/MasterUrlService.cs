@@ -96,8 +96,7 @@ namespace Flash.NorvoLio.Client.Services
             _logger.LogInfo("Update Master Url response: " + _jsonConverter.SerializeObject(response.Data));
 
             _tokenStore.ClearTokenStore();
-            var isMasterUrlChanged = response.Data.IsMasterHealthy == true && response.Data.IsMasterCertificateTrusted == true;
-            return isMasterUrlChanged;
+            return response.Data.IsMasterHealthy == true && response.Data.IsMasterCertificateTrusted == true;
         }
         
         public async Task ClearMasterUrlIfNeededAsync()
