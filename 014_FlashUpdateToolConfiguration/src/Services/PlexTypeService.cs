@@ -29,7 +29,6 @@ public class PlexTypeService : IPlexTypeService
         _systemFeaturesService = systemFeaturesService;
         _fileProvider = fileProvider;
         _fileCommands = fileCommands;
-        _fileProvider = fileProvider;
     }
 
     public void UpdatePlexType(string instrumentVersion, string instrumentType, string[] twoPlexSerialNumbers, string systemFeatureFile)
