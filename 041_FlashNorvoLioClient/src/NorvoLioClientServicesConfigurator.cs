@@ -39,7 +39,7 @@ namespace Flash.NorvoLio.Client
             services.AddTransient<IMasterUrlUpdater, MasterUrlUpdater>();
             services.AddTransient<IMasterUrlService, MasterUrlService>();
             services.AddTransient<IUserService, UserService>();
-            services.AddTransient<ISetMasterUrlRequestBuilder, SetSetMasterUrlRequestBuilder>();
+            services.AddTransient<ISetMasterUrlRequestBuilder, SetMasterUrlRequestBuilder>();
             services.AddSingleton<INorvoLioLogsManager, NorvoLioLogsManager>();
             services.AddSingleton<IServiceStatusNotifier, ServiceStatusNotifier>();
             services.AddTransient<ITokenEndpointHelper, TokenEndpointHelper>();

@@ -61,7 +61,7 @@ public class SuiteSynchronizationTests
             .AddSingleton<IDelayer, Delayer>()
             .AddTimeSynchronization()
             .AddTransient<IMasterUrlUpdater, MasterUrlUpdater>()
-            .AddTransient<ISetMasterUrlRequestBuilder, SetSetMasterUrlRequestBuilder>()
+            .AddTransient<ISetMasterUrlRequestBuilder, SetMasterUrlRequestBuilder>()
             .AddTransient<IMasterUrlService, MasterUrlService>());
         services.GetRequiredService<ICacheService>().GetApplicationSettingsConfigJson().SQLiteSettings.ConnectionString = $"Data Source={database}";
         using var scope = services.CreateScope();

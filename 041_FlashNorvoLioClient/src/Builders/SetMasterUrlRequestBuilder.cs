@@ -13,12 +13,12 @@ using Flash.Storages.Cache.Abstractions.Extensions;
 
 namespace Flash.NorvoLio.Client.Builders;
 
-public class SetSetMasterUrlRequestBuilder : ISetMasterUrlRequestBuilder
+public class SetMasterUrlRequestBuilder : ISetMasterUrlRequestBuilder
 {
     private readonly NorvoLioSettings _norvoLioSettings;
     private readonly SuiteConnectionSettings _suiteConnectionSettings;
 
-    public SetSetMasterUrlRequestBuilder(ICacheService cacheService)
+    public SetMasterUrlRequestBuilder(ICacheService cacheService)
     {
         _norvoLioSettings = cacheService.GetNorvoLioSettingsConfigJson();
         // The cast throws InvalidCastException if the given cache service does not also implement
