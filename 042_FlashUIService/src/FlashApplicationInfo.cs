@@ -44,9 +44,9 @@ namespace Flash.UIService
 
         private static void LogSystemInfo(ICSWLogger logger, ISystemInformationProvider systemInformationProvider)
         {
-            var iResult = Assembly.GetEntryAssembly();
+            var entryAssembly = Assembly.GetEntryAssembly();
             var culture = System.Globalization.CultureInfo.CurrentCulture;
-            var fileInfo = new System.IO.FileInfo(iResult.Location);
+            var fileInfo = new System.IO.FileInfo(entryAssembly.Location);
             var lastModifiedTime = fileInfo.LastWriteTime;
 
             var systemInfo = systemInformationProvider.GetSystemInformation();
