@@ -31,7 +31,7 @@ namespace InstrumentFunctions
             m_ProtocolVersion = 0;
             m_FirmwareDownloadCounter = 0;
             m_FirmwareBinary = IntPtr.Zero;
-            m_dataFirmwareDownload = Marshal.AllocHGlobal(91);
+            m_dataFirmwareDownload = Marshal.AllocHGlobal(CanOpenCommunication.FW_DOWNLOAD_BLOCK_MAX_SIZE);
             m_FirstCommand = true;
             m_comingFromBootloader = false;
             m_applicationStarted = false;
@@ -142,7 +142,7 @@ namespace InstrumentFunctions
                 
                 m_logger.LogInfo(String.Format("{0} [{1}] - Send {2} bytes (counter {3})", 
                     "IF_Lib", data.deviceID, m_FirmwareBinarySize, m_LastMessageID));
-                Marshal.Copy(fwBinary, 0, m_dataFirmwareDownload, 91);
+                Marshal.Copy(fwBinary, 0, m_dataFirmwareDownload, CanOpenCommunication.FW_DOWNLOAD_BLOCK_MAX_SIZE);
 
                 retVal = CanOpenCommunication.InitiateFirmwareDownload((ushort)data.deviceID);
                 m_FirmwareDownloadCounter = 1;
