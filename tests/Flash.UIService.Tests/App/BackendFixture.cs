@@ -29,7 +29,7 @@ public sealed class BackendFixture : IDisposable
     {
         var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
         AppFolder = Path.Combine(_folder, "app");
-        Copy(Path.Combine(root, "042_FlashUIService/bin/Debug/net10.0"), AppFolder);
+        Copy(Path.Combine(root, "Flash.UIService/bin/Debug/net10.0"), AppFolder);
         var port = NorvoLioServerFixture.FreePort();
         Edit("ApplicationSettings.json", j => j["ControlSoftwareSettings"]!["WebServicePort"] = port);
         Edit("NorvoLioSettings.json", j =>

@@ -39,7 +39,7 @@ public sealed class NorvoLioServerFixture : IDisposable
         var ca = MakeCertificates();
         int https = FreePort(), http = FreePort();
         var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
-        var app = Path.Combine(root, "049_RalsatraCommonInterfacesNorvoLio");
+        var app = Path.Combine(root, "Ralsatra.CommonInterfaces.NorvoLio.App");
         var dll = Path.Combine(app, "bin/Debug/net10.0/Ralsatra.CommonInterfaces.NorvoLio.App.dll");
         if (!File.Exists(dll))
         {

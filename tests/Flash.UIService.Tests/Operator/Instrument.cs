@@ -144,7 +144,7 @@ internal sealed class Instrument : IDisposable
             File.Delete(file);
         }
 
-        var shipped = Path.Combine(AppContext.BaseDirectory, "../../../../../042_FlashUIService/Config/Drawer/SlotsStatus");
+        var shipped = Path.Combine(AppContext.BaseDirectory, "../../../../../Flash.UIService/Config/Drawer/SlotsStatus");
         foreach (var file in Directory.GetFiles(shipped))
         {
             File.Copy(file, Path.Combine(AppContext.BaseDirectory, "Config/Drawer/SlotsStatus", Path.GetFileName(file)), true);
