@@ -173,10 +173,10 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core
             {
                 reportCancelledTransfer();
                 // a transfer given up for good counts as cancelled; if it is the last one, the transfer is completed
-                if (!isTransferred && (countProcessedImages + countCancelledImages + 1) == expectedTotalWell)
+                if (!isTransferred)
                 {
-                    _logger.LogInfoForLogAnalyzer($"Image transfer completed sent/unsent/all: {countProcessedImages}/{countCancelledImages + 1}/{expectedTotalWell} - Barcode: {barcode}, Uuid: {uuid}, Step:{runStepIndex}");
-                    _repositoryBridge.NotifyImageTransferStateAsync(barcode, uuid, runStepIndex, true, countCancelledImages + 1).GetAwaiter().GetResult();
+                    countCancelledImages++;
+                    NotifyIfTransferCompletedAsync().GetAwaiter().GetResult();
                 }
             };
             try
@@ -198,14 +198,20 @@ namespace Flash.Feature.LowLevel.SuiteSynchronization.Core
             }
             finally
             {
-                if (isTransferred) countProcessedImages++;
+                if (isTransferred)
+                {
+                    countProcessedImages++;
+                    await NotifyIfTransferCompletedAsync();
+                }
+            }
 
-                if (isTransferred && (countProcessedImages + countCancelledImages) == expectedTotalWell)
+            async Task NotifyIfTransferCompletedAsync()
+            {
+                if ((countProcessedImages + countCancelledImages) == expectedTotalWell)
                 {
                     _logger.LogInfoForLogAnalyzer($"Image transfer completed sent/unsent/all: {countProcessedImages}/{countCancelledImages}/{expectedTotalWell} - Barcode: {barcode}, Uuid: {uuid}, Step:{runStepIndex}");
                     await _repositoryBridge.NotifyImageTransferStateAsync(barcode, uuid, runStepIndex, true, countCancelledImages);
                 }
-                                
             }
         }
 
