@@ -41,11 +41,6 @@ public sealed class NorvoLioServerFixture : IDisposable
         var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
         var app = Path.Combine(root, "Ralsatra.CommonInterfaces.NorvoLio.App");
         var dll = Path.Combine(app, "bin/Debug/net10.0/Ralsatra.CommonInterfaces.NorvoLio.App.dll");
-        if (!File.Exists(dll))
-        {
-            Process.Start("dotnet", $"build \"{app}\" -v:q")!.WaitForExit();
-        }
-
         var start = new ProcessStartInfo("dotnet", $"\"{dll}\"") { WorkingDirectory = Path.GetDirectoryName(dll)!, RedirectStandardOutput = true };
         start.Environment["ASPNETCORE_ENVIRONMENT"] = "Development";
         start.Environment["HostingSettings__HttpPort"] = http.ToString();

@@ -50,11 +50,6 @@ public sealed class SuiteFixture : IDisposable
         var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
         var project = Path.Combine(root, "stubs/SuiteServer");
         var dll = Path.Combine(project, "bin/Debug/net10.0/SuiteServer.dll");
-        if (!File.Exists(dll))
-        {
-            Process.Start("dotnet", $"build \"{project}\" -v:q")!.WaitForExit();
-        }
-
         var start = new ProcessStartInfo("dotnet", $"\"{dll}\"") { WorkingDirectory = project, RedirectStandardOutput = true };
         start.Environment["Suite__SuiteUrl"] = SuiteUrl;
         start.Environment["Suite__CertificateFile"] = Path.Combine(_folder, "suite.pfx");
