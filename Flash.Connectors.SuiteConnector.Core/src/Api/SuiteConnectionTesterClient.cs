@@ -51,7 +51,7 @@ internal sealed class SuiteConnectionTesterClient : ISuiteConnectionTesterClient
             PooledConnectionIdleTimeout = TimeSpan.FromSeconds(10),
             SslOptions = new System.Net.Security.SslClientAuthenticationOptions()
             {
-               // For new connection we pass certificate returned from a test connection api. For connected suite we pass certificate provided during connection process
+               // A new connection is checked by the platform's validation alone. A connected suite or a tested url also has its certificate's dates checked
                RemoteCertificateValidationCallback = (_, certificate, chain, sslPolicyErrors) =>
                {
                    if (isSuiteAlreadyConnected || testUrl)
@@ -78,7 +78,7 @@ internal sealed class SuiteConnectionTesterClient : ISuiteConnectionTesterClient
 
                        return CertificateValidator.Validate(certificate, sslPolicyErrors);
                    }
-                   return true;
+                   return CertificateValidator.Validate(certificate, sslPolicyErrors);
                }
             }
         };

@@ -1,4 +1,5 @@
 using Flash.Common.ServiceResponse;
+using Flash.Connectors.SuiteConnector.Abstractions.Api;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.Plate;
 using Flash.Connectors.SuiteConnector.Abstractions.Api.TestConnection;
 using Flash.DataModel.Suite;
@@ -79,5 +80,15 @@ public class SuiteConnectorTests
         {
             _suite.StartSuite();
         }
+    }
+
+    [Fact]
+    public async Task ConnectionTestOfANewSuiteRefusesACertificateThatIsNotTrusted()
+    {
+        // the stand-in under another name than the connected one; its self-signed certificate is not trusted by this process
+        var tester = _suite.Services().GetRequiredService<ISuiteConnectionTesterClient>();
+        var newSuite = new SuiteConnectionSettings { Url = _suite.SuiteUrl.Replace("127.0.0.1", "localhost") };
+
+        await Assert.ThrowsAsync<HttpRequestException>(() => tester.TestConnectionAsync(newSuite, false));
     }
 }
