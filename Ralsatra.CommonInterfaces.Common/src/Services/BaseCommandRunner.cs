@@ -16,9 +16,9 @@ namespace Ralsatra.CommonInterfaces.Common.Services
             _logger = logger;
         }
         
-        protected async Task<CommandResult> Run(string arguments, string fileName)
+        protected async Task<CommandResult> Run(string arguments, string fileName, params string[] argumentList)
         {
-            _logger.LogInformation($"Running '{fileName}' with arguments '{arguments}'");
+            _logger.LogInformation($"Running '{fileName}' with arguments '{arguments}{string.Join(" ", argumentList)}'");
             var startInfo = new ProcessStartInfo(fileName, arguments)
             {
                 RedirectStandardOutput = true,
@@ -27,6 +27,10 @@ namespace Ralsatra.CommonInterfaces.Common.Services
                 UseShellExecute = false,
                 CreateNoWindow = true
             };
+            foreach (var argument in argumentList)
+            {
+                startInfo.ArgumentList.Add(argument);
+            }
             using var process = new Process { StartInfo = startInfo };
             process.Start();
             process.StandardInput.Close();

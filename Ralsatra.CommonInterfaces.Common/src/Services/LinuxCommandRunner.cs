@@ -15,7 +15,7 @@ namespace Ralsatra.CommonInterfaces.Common.Services
         
         public Task<CommandResult> Run(string command)
         {
-            return Run($"-c \"{command}\"", BASH_PATH);
+            return Run(string.Empty, BASH_PATH, "-c", command);
         }
     }
 }
