@@ -178,10 +178,12 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Tests
             await client.PutAsync("api/v1/users-migration/local/mig-b",
                 Json("{\"id\":\"2b6f1c52-2a4e-4d8b-9c3e-7f1a2b3c4d5e\",\"firstName\":\"B\",\"lastName\":\"B\",\"isActive\":true,\"passwordHash\":\"x\",\"roleNames\":[]}"));
 
-            var clash = await (await client.PutAsync("api/v1/users-migration/local/mig-a",
-                Json("{\"id\":\"2b6f1c52-2a4e-4d8b-9c3e-7f1a2b3c4d5e\",\"firstName\":\"A\",\"lastName\":\"A\",\"isActive\":true,\"passwordHash\":\"x\",\"roleNames\":[]}"))).Read();
+            var clashResponse = await client.PutAsync("api/v1/users-migration/local/mig-a",
+                Json("{\"id\":\"2b6f1c52-2a4e-4d8b-9c3e-7f1a2b3c4d5e\",\"firstName\":\"A\",\"lastName\":\"A\",\"isActive\":true,\"passwordHash\":\"x\",\"roleNames\":[]}"));
+            var clash = await clashResponse.Read();
             var user = await (await (await _factory.AdminClient()).GetAsync("api/v1/users/by-name/mig-a")).Read();
 
+            Assert.Equal(HttpStatusCode.BadRequest, clashResponse.StatusCode);
             Assert.Equal("UseridAlreadyExists", (string)clash["status"]);
             Assert.Equal("GLOBAL_USERS_READ", (string)user["roles"]![0]!["name"]);
         }

@@ -8,7 +8,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Models.Dtos
     public class MigrationResult
     {
         [JsonIgnore]
-        public bool IsSuccessfulResult => Status != MigrationStatus.Failed;
+        public bool IsSuccessfulResult => Status is MigrationStatus.Success or MigrationStatus.SuccessWithoutRoles;
 
         public string Message { get; set; }
 

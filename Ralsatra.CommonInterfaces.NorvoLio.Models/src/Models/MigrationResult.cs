@@ -14,7 +14,7 @@ namespace Ralsatra.CommonInterfaces.NorvoLio.Models.Models
         ///  Gets a value indicating whether it is a successful result or not.
         /// </summary>
         [JsonIgnore]
-        public bool IsSuccessfulResult => Status != MigrationStatus.Failed;
+        public bool IsSuccessfulResult => Status is MigrationStatus.Success or MigrationStatus.SuccessWithoutRoles;
 
         /// <summary>
         ///     Gets or sets a result message.
