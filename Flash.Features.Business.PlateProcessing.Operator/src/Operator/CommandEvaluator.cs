@@ -201,6 +201,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
             {
                 ModuleType.Drawer => ServiceResponseCode.FailedToDetectPlate,
                 ModuleType.PrimerRoller => ServiceResponseCode.PtPlateNotDetectedByPrimer,
+                ModuleType.Cycler => ServiceResponseCode.CyclerPlateNotDetected,
                 _ => throw new Exception($"Not handled module type. {module.ModuleType}"),
             };
         }
@@ -211,6 +212,7 @@ namespace Flash.Features.Business.PlateProcessing.Operator.Operator
             {
                 ModuleType.Drawer => ServiceResponseCode.PlateStillDetected,
                 ModuleType.PrimerRoller => ServiceResponseCode.PtPlateStillDetectedByPrimer,
+                ModuleType.Cycler => ServiceResponseCode.CyclerPlateStillDetected,
                 _ => throw new Exception($"Not handled module type. {module.ModuleType}"),
             };
         }

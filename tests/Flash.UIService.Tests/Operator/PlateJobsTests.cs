@@ -1,4 +1,5 @@
 using Flash.Common.ServiceResponse;
+using Flash.Common.Services.HardwareInfo.Abstractions;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand.ImageManager;
@@ -11,6 +12,7 @@ using Flash.Storages.Entities.Repositories.Interfaces;
 using Flash.Storages.PlateStore.Abstractions;
 using Microsoft.Extensions.DependencyInjection;
 using Flash.UIService.Tests.Connectors;
+using Talbetra.Flash.Driver.Sensor;
 using Xunit;
 
 namespace Flash.UIService.Tests.Operator;
@@ -140,6 +142,25 @@ public class PlateJobsTests
         using var scope = instrument.Services.CreateScope();
         var uploads = scope.ServiceProvider.GetRequiredService<IFlashTaskRepository>().GetAllQueuedImageFlashTasks();
         Assert.Contains(uploads, u => u.CanonicalPath.StartsWith(uuid + "/2-Imaging/"));
+    }
+
+    [Fact]
+    public void PlateInAThermocyclerThatNoRunPutThereFaultsItWhenAThermocycleStepIsEvaluated()
+    {
+        using var instrument = new Instrument(_suite);
+        var uuid = instrument.SeedSuitePlate("Q24-TC-0001");
+        Load(instrument, 0, 2, "Q24-TC-0001");
+        Instrument.WaitUntil(() => instrument.Get<IFlashPlateInfoRepository>().GetPlateInfoByLocalization(0, 2)?.Uuid == uuid, "plate linked to the Suite");
+        var cycler = instrument.Get<IHardwareInfo>().ThermoCyclerModules[0];
+        ((TrueFalseSensorSimulator)cycler.PlatePresenceSensor.BaseSensor).SetValue(true);
+
+        var sequencer = instrument.Get<ITaskSequencer>();
+
+        sequencer.RunPlate("Q24-TC-0001");
+
+        // the plate is thermocycled in another thermocycler
+        Instrument.WaitUntil(() => sequencer.GetPlate("Q24-TC-0001").ExecutionState == PlateState.Completed, "plate run", 240);
+        Assert.Equal(ServiceResponseCode.CyclerPlateStillDetected, cycler.ErrorCode);
     }
 
     [Fact]
