@@ -387,7 +387,7 @@ namespace InstrumentFunctions
                         m_logger.LogWarn(string.Format($"{IF_LOG_PREFIX} [{instrDev.m_Device}] - The received data {BitConverter.ToString(instrDev.m_Data)} ") +
                                             $"might come from an response sending retry done by the firmware.");
 
-                        functionReturn = eRETURN_VALUES.ESUCCESS;
+                        functionReturn = eRETURN_VALUES.INVALIDDATA;
                     }
                 }
                 else

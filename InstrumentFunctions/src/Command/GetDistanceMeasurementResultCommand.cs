@@ -36,7 +36,7 @@ namespace InstrumentFunctions.Command
 
             data.ResultCode = (DistanceMeasurementData.eDistanceMeasurementResultCode)bData[3];
 
-            data.MeasuredDistance = (byte)BitConverter.ToUInt32(MeasuredDistance, 0);
+            data.MeasuredDistance = BitConverter.ToUInt32(MeasuredDistance, 0);
 
             m_logger.LogInfo(string.Format("{0} [{1}] [<--] Received Result Code = {2}", "IF_Lib", data.deviceID.ToString(), data.ResultCode.ToString()));
             m_logger.LogInfo(string.Format("{0} [{1}] [<--] Measured Distance = {2}", "IF_Lib", data.deviceID.ToString(), data.MeasuredDistance.ToString()));
