@@ -33,7 +33,7 @@ namespace Flash.DataModel.Converters
             }
         }
 
-        public override IEnumerable<ThermocycleProfileStep> ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             var steps = new List<ThermocycleProfileStep>();
             JToken t = JToken.Load(reader);
@@ -49,7 +49,7 @@ namespace Flash.DataModel.Converters
                 steps.Add(Read(t));
             }
 
-            return steps;
+            return objectType == typeof(ThermocycleProfileStep) ? steps.Single() : steps;
         }
 
         public override bool CanConvert(Type objectType)

@@ -1,3 +1,4 @@
+using Flash.DataModel.Converters;
 using Flash.DataModel.Profile;
 using Flash.DataModel.RunSteps;
 using Flash.DataModel.Tasks;
@@ -17,6 +18,7 @@ using Flash.Storages.Registrations;
 using Koyashiro.PngChunkUtil;
 using log4net;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
 using Talbetra.Flash.Common.Logger;
 using Talbetra.Flash.Driver.Motor;
 using Xunit;
@@ -116,6 +118,15 @@ public class PlateRulesTests
         // 25 -> 95 °C: 70 / (0.9 * 70^0.3 + 0.5) s + 10 s; 95 -> 93 °C: 2 / 2 * 1.22 s + 5 s
         var ramp = 70 / (0.9 * Math.Pow(70, 0.3) + 0.5);
         Assert.Equal(117000 + (ramp + 10) * 1000 + 6220, time.TotalMilliseconds, 0);
+    }
+
+    [Fact]
+    public void ThermocycleStepConverterReadsASingleStepAsOneStep()
+    {
+        var step = JsonConvert.DeserializeObject<ThermocycleProfileStep>(
+            "{ \"index\": 0, \"temperature\": 60.0, \"duration\": 30, \"rampingSpeed\": 2.0 }", new ThermocycleProfileStepConverter());
+
+        Assert.Equal((60f, 30), (step.Temperature, step.Duration));
     }
 
     private sealed class Linux : ISystemInformationProvider
