@@ -1,5 +1,6 @@
 using Flash.Common.ServiceResponse;
 using Flash.Common.Services.HardwareInfo.Abstractions;
+using Flash.DataModel.Database.Enums;
 using Flash.DataModel.Modules;
 using Flash.DataModel.Plates;
 using Flash.Features.Business.PlateProcessing.Operator.Commands.Concrete.Normal.ImagingCommand.ImageManager;
@@ -50,6 +51,22 @@ public class PlateJobsTests
         Assert.Equal(ServiceResponseCode.Success, plates.GetPlateInfoByLocalization(0, 1).ErrorStatus);
         Assert.Equal(3, plate.RunSteps.Count);
         Assert.NotNull(_suite.Received()["locks"]![uuid]); // locked for this instrument
+    }
+
+    [Fact]
+    public void DrawerEjectedAndRetractedWithItsButtonIsAuditedBothWays()
+    {
+        using var instrument = new Instrument(_suite);
+
+        instrument.PressButton(1);
+        Instrument.WaitUntil(() => instrument.Drawer(1).CurrentState == DrawerModuleState.Ejected && !instrument.Drawer(1).Booked, "drawer ejected");
+        instrument.PressButton(1);
+        Instrument.WaitUntil(() => instrument.Drawer(1).CurrentState == DrawerModuleState.Homed && !instrument.Drawer(1).Booked, "drawer retracted");
+
+        using var scope = instrument.Services.CreateScope();
+        var audited = scope.ServiceProvider.GetRequiredService<IFlashTaskRepository>().GetAllQueuedAuditTrailTasks()
+            .Where(t => t.SynchronizationAudit == SynchronizationAuditEnum.Drawer).Select(t => t.EventValue.Split(' ')[1]);
+        Assert.Equal(new[] { "ejected", "retracted" }, audited);
     }
 
     [Fact]
