@@ -76,7 +76,7 @@ namespace Flash.Driver.Motor
         /// <summary>
         /// Cache of the device's lower and upper limits in steps. Null means "not read yet", and
         /// GetLimits then fetches both with one configuration read. Initialize clears both so the
-        /// next read picks up the values it just wrote.
+        /// next read picks up the values it just wrote; each limit setter stores the value it wrote.
         /// </summary>
         private short? _lowerLimit;
         private short? _upperLimit;
@@ -1438,6 +1438,8 @@ namespace Flash.Driver.Motor
                 throw new TeldedexMotorErrorExHelper<InstrumentInterface.SetMotorConfigurationData.eMotorConfigResultCode>(this)
                     .CreateException(result, new global::Flash.Driver.Motor.ErrorMessage.SetMotorConfigurationErrorMessage());
             }
+
+            _lowerLimit = lowerLimit;
         }
 
         /// <summary>
@@ -1481,6 +1483,8 @@ namespace Flash.Driver.Motor
                 throw new TeldedexMotorErrorExHelper<InstrumentInterface.SetMotorConfigurationData.eMotorConfigResultCode>(this)
                     .CreateException(result, new global::Flash.Driver.Motor.ErrorMessage.SetMotorConfigurationErrorMessage());
             }
+
+            _upperLimit = upperLimit;
         }
 
         /// <summary>

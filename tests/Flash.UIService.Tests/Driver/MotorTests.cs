@@ -83,6 +83,20 @@ public class MotorTests : IClassFixture<DriverFixture>
     }
 
     [Fact]
+    public void TravelLimitSetAfterItWasReadIsTheOneReadNext()
+    {
+        var motor = _fixture.Motor("Teldedex", "HandY", upperLimit: 1000);
+        motor.Initialize();
+        motor.GetTravelLimits(out _, out var before);
+
+        ((TeldedexMotor)motor.BaseMotor).MaxTravel = 1500;
+
+        motor.GetTravelLimits(out _, out var after);
+        // 5 mm offset + 1000 or 1500 steps * 0.01 mm
+        Assert.Equal((15, 20), (before, after));
+    }
+
+    [Fact]
     public void SimulatedMotionTimeShrinksWithTheTimeModifier()
     {
         // every update of the simulation (10 ms apart) advances the motion by 10 ms times the modifier
