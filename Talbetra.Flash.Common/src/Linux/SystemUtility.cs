@@ -30,8 +30,8 @@ namespace Talbetra.Flash.Common.Linux {
 			try {
 				string result = string.Empty;
 				if (IsMono()) {
-					ProcessUtility.RunProcess("hostnamectl", $"set-hostname '{EscapeSingleQuoted(name)}'", out var cliResult);
-					result = string.IsNullOrEmpty(cliResult) ? "success" : cliResult;
+					var exitCode = ProcessUtility.RunProcess("hostnamectl", $"set-hostname '{EscapeSingleQuoted(name)}'", out var cliResult);
+					result = exitCode != 0 ? $"hostnamectl failed with exit code {exitCode}" : string.IsNullOrEmpty(cliResult) ? "success" : cliResult;
 
 					// Update etc/hosts by re-reading etc/hostname
 					var newHostname = System.IO.File.ReadAllText("/etc/hostname").Trim();
