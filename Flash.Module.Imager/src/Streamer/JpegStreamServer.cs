@@ -408,6 +408,17 @@ public class JpegStreamServer : StreamServerBase
             {
                 // not normal exception raised if IsRunning is true.
                 _logger.LogException($"{nameof(JpegStreamServer)}.{nameof(ServerThread)} - {nameof(_stopListeningTokenSource.IsCancellationRequested)}={_stopListeningTokenSource?.IsCancellationRequested}", ex);
+
+                // No listener is left (e.g. the port was taken): the server counts as stopped, so a later Start opens
+                // it again. Stop clears IsRunning before it closes the socket, so it is not waited for here.
+                if (IsRunning)
+                {
+                    MiscUtils.TryLockAction(_isRunningLock, TimeSpan.FromSeconds(5), () =>
+                    {
+                        IsRunning = false;
+                        _camera.StopLiveStreaming();
+                    });
+                }
             }
         }
         finally

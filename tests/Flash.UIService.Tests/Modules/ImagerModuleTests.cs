@@ -3,6 +3,8 @@ using Flash.DataModel.Profile;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction.Models;
 using Flash.Infrastructure.DeviceAdapters.CameraAdapter.Abstraction.Settings;
 using Flash.Module.Common.States;
+using System.Net;
+using System.Net.Sockets;
 using Talbetra.Flash.Driver.Arm;
 using Xunit;
 
@@ -36,6 +38,35 @@ public class ImagerModuleTests : IClassFixture<ModulesFixture>
         Assert.Equal(new[] { ArmAxes.X, ArmAxes.Y }, times.Keys.OrderBy(k => k));
         Assert.NotNull(frame);
         Assert.Equal(ModuleState.Ready, imager.CurrentState);
+    }
+
+    [Fact]
+    public void LiveStreamingStartedAgainAfterItsPortWasTakenListens()
+    {
+        var imager = _fixture.Imager();
+        imager.Initialize();
+        imager.Home();
+        var taken = new TcpListener(IPAddress.Any, 0);
+        taken.Start();
+        var port = ((IPEndPoint)taken.LocalEndpoint).Port;
+        imager.StartLiveStreaming(port);
+        Thread.Sleep(1000);
+        taken.Stop();
+
+        imager.StartLiveStreaming(port);
+        try
+        {
+            using var viewer = new TcpClient();
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                try { viewer.Connect(IPAddress.Loopback, port); return true; }
+                catch (SocketException) { Thread.Sleep(100); return false; }
+            }, 5000));
+        }
+        finally
+        {
+            imager.StopLiveStreaming();
+        }
     }
 
     [Fact]
